@@ -1,0 +1,224 @@
+using CefSharp;
+using CefSharp.WinForms.Internals;
+using LandaTix.Code;
+using LandaTix.Code.Common;
+using LandaTix.Code.Enums;
+using LandaTix.Forms;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using System;
+using System.Net;
+
+namespace LandaTix.Code.JSObjects.Settings
+{
+	public partial class JSSettings
+	{
+		private sealed partial class jm
+		{
+			internal void dhp()
+			{
+				if (code != EnumErrorCode.success)
+				{
+					((FSettings)dho.dhm.parentForm).ExecuteJavascript(Text(102950) + LandaTix.Res.Public.String33 + Text(19316));
+				}
+				else
+				{
+					((FSettings)dho.dhm.parentForm).ExecuteJavascript(Text(102950) + LandaTix.Res.Public.String34 + Text(19316));
+				}
+				// The callback runs whatever the result code, after the message is shown.
+				dho.callback.ExecuteAsync(new object[]
+				{
+					dho.jsarray
+				});
+			}
+
+			private static string Text(int id)
+			{
+				return (string)btFy13pd5uf4WC4h18.kgbOBx7BanbFa22Hp9.ol99ukmDA(id);
+			}
+		}
+
+		private sealed class jn
+		{
+			public string param;
+
+			public JSSettings dhq;
+
+			internal void dhr()
+			{
+				try
+				{
+					PostResult result = new PostResult();
+					result.owner = this;
+					string url = Config.ServerURL + Text(108140);
+					HttpResult response = HttpModule.HttpPost_WithAuth(url, JsonConvert.DeserializeObject(param));
+					// Stays error unless a 200 response carries a JSON object, so a failed
+					// request, another status or a non-object body all report failure.
+					result.code = EnumErrorCode.error;
+					JObject json = null;
+					if (response.StatusCode == HttpStatusCode.OK)
+					{
+						// Arrays or scalars become null through "as", but malformed JSON throws
+						// and is caught below.
+						json = JsonConvert.DeserializeObject(response.Html) as JObject;
+						if (json != null)
+						{
+							result.code = (EnumErrorCode)CheckData.Check_Int(json[Text(11262)]);
+						}
+					}
+					// Report calls ExecuteJavascript on the form, so it is moved to that form's UI
+					// thread when needed.
+					ControlExtensions.InvokeOnUiThreadIfRequired((System.Windows.Forms.Control)dhq.parentForm, new Action(result.Report));
+				}
+				catch (Exception ex)
+				{
+					// Any exception ends here, so Report never runs and the page gets no message.
+					LogHelper.Log(Text(108204) + ex.ToString());
+				}
+			}
+
+			private static string Text(int id)
+			{
+				return (string)btFy13pd5uf4WC4h18.kgbOBx7BanbFa22Hp9.ol99ukmDA(id);
+			}
+		}
+
+		private sealed class PostResult
+		{
+			public EnumErrorCode code;
+
+			public JSSettings.jn owner;
+
+			internal void Report()
+			{
+				FSettings form = (FSettings)owner.dhq.parentForm;
+				if (code == EnumErrorCode.success)
+				{
+					form.ExecuteJavascript(Text(108062));
+				}
+				else if (code == EnumErrorCode.batchsend_no_data)
+				{
+					// This code gets its own message, not the generic failure text.
+					form.ExecuteJavascript(Text(102950) + LandaTix.Res.Public.String47 + Text(108128));
+				}
+				else
+				{
+					form.ExecuteJavascript(Text(102950) + LandaTix.Res.Setting.String52 + Text(19316));
+				}
+			}
+
+			private static string Text(int id)
+			{
+				return (string)btFy13pd5uf4WC4h18.kgbOBx7BanbFa22Hp9.ol99ukmDA(id);
+			}
+		}
+
+		private sealed class jp
+		{
+			public string param;
+
+			public JSSettings dhu;
+
+			public IJavascriptCallback jscb;
+
+			internal void dhv()
+			{
+				try
+				{
+					LoadResult result = new LoadResult();
+					result.owner = this;
+					string url = Config.ServerURL + Text(108260);
+					HttpResult response = HttpModule.HttpPost_WithAuth(url, JsonConvert.DeserializeObject(param));
+					result.code = EnumErrorCode.error;
+					result.jData = null;
+					if (response.StatusCode == HttpStatusCode.OK)
+					{
+						result.jData = JsonConvert.DeserializeObject(response.Html) as JObject;
+						if (result.jData != null)
+						{
+							result.code = (EnumErrorCode)CheckData.Check_Int(result.jData[Text(11262)]);
+						}
+					}
+					// The page callback runs only on success. On failure the page gets an error
+					// message and its callback is never invoked.
+					ControlExtensions.InvokeOnUiThreadIfRequired((System.Windows.Forms.Control)dhu.parentForm, new Action(result.Report));
+				}
+				catch (Exception ex)
+				{
+					LogHelper.Log(Text(108320) + ex.ToString());
+				}
+			}
+
+			private static string Text(int id)
+			{
+				return (string)btFy13pd5uf4WC4h18.kgbOBx7BanbFa22Hp9.ol99ukmDA(id);
+			}
+		}
+
+		private sealed class LoadResult
+		{
+			public EnumErrorCode code;
+
+			public JObject jData;
+
+			public JSSettings.jp owner;
+
+			internal void Report()
+			{
+				if (code == EnumErrorCode.success)
+				{
+					// Success can only be set after jData was parsed as an object, so it is
+					// non-null here. A missing key serializes as "null".
+					owner.jscb.ExecuteAsync(new object[]
+					{
+						JsonConvert.SerializeObject(jData[Text(11286)], Formatting.None)
+					});
+				}
+				else
+				{
+					((FSettings)owner.dhu.parentForm).ExecuteJavascript(Text(102950) + LandaTix.Res.Setting.String1 + Text(19316));
+				}
+			}
+
+			private static string Text(int id)
+			{
+				return (string)btFy13pd5uf4WC4h18.kgbOBx7BanbFa22Hp9.ol99ukmDA(id);
+			}
+		}
+
+		private sealed partial class jr
+		{
+			public string param;
+
+			public JSSettings dhy;
+
+			public IJavascriptCallback jscb;
+
+			internal void dhz()
+			{
+				try
+				{
+					JSSettings.js result = new JSSettings.js();
+					result.dia = this;
+					string url = (string)BafLuvs137EyhnUMgYjW(Config.ServerURL, wSvUcxs1Yv0iyEBf8X5y(108372));
+					HttpResult response = HttpModule.HttpPost_WithAuth(url, yFCjIVs1PkTsA3mGaxZQ(param));
+					// Stays error unless a 200 response carries a JSON object.
+					result.code = EnumErrorCode.error;
+					if (GpWRBAs1qkY0xJaRqGX9(response) == HttpStatusCode.OK)
+					{
+						JObject json = yFCjIVs1PkTsA3mGaxZQ(hxx2Xks11ClnCVIUoIMg(response)) as JObject;
+						if (json != null)
+						{
+							result.code = (EnumErrorCode)aT1GyRs1XH9cpP8WyLBs(CJUq2Ms1bwGmyUdgiUF1(json, wSvUcxs1Yv0iyEBf8X5y(11262)));
+						}
+					}
+					Vg4Dgks1aOgoaUF7WyhO(dhy.parentForm, new Action(result.dib));
+				}
+				catch (Exception ex)
+				{
+					McCqqos1JCTXyPvUHpSh(BafLuvs137EyhnUMgYjW(wSvUcxs1Yv0iyEBf8X5y(108432), ex.ToString()));
+				}
+			}
+		}
+	}
+}

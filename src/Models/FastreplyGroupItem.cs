@@ -1,0 +1,14 @@
+namespace LandaTix.Code.Models
+{
+    /// <summary>
+    /// No constructor, so a new group has id, pid and seq of 0 and null name and op until set.
+    /// </summary>
+    public class FastreplyGroupItem
+    {
+        public int id { get; set; }
+        public string name { get; set; }
+        public int pid { get; set; }
+        public int seq { get; set; }
+        public string op { get; set; }
+    }
+}

@@ -1,0 +1,33 @@
+using System.Web;
+using System.Web.Security;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using System.Web.UI.WebControls.WebParts;
+using System.Web.UI.HtmlControls;
+
+namespace LandaTix.Code.Models
+{
+    /// <summary>
+    /// Link card message body. Every field is a plain string with no checks and stays null unless
+    /// set.
+    /// </summary>
+    public class ImgTxtLinkContentModel
+    {
+        /// <summary>
+        /// 连接
+        /// </summary>
+        public string linkurl { get; set; }
+        /// <summary>
+        /// 图片连接
+        /// </summary>
+        public string imgurl { get; set; }
+        /// <summary>
+        /// 标题
+        /// </summary>
+        public string title { get; set; }
+        /// <summary>
+        /// 描述
+        /// </summary>
+        public string description { get; set; }
+    }
+}
