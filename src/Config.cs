@@ -336,6 +336,13 @@ namespace LandaTix.Code
             }
         }
 
+        //呼叫类型: 0 退出时由页面注销
+        public static int CallType = 0;
+
+        //客户资料: the visitor id field and its cache key
+        public const string visitorid = "visitorid";
+        public const string CacheCustomerInfo_visitorid = "CacheCustomerInfo_{0}";
+
         public static string CustomerFields = string.Empty;
         public static string CustomerFollowState = string.Empty;
 
@@ -368,6 +375,13 @@ namespace LandaTix.Code
 
         //语言定义
         public static Dictionary<string, string> LocalSettings { get; set; }
+
+        //代理设置: the local setting names that SetProxy reads and the login page saves
+        public const string setproxy = "UseProxy";
+        public const string proxyip = "ProxyURLHost";
+        public const string proxyport = "ProxyPort";
+        public const string proxyuser = "ProxyUser";
+        public const string proxypwd = "ProxyPassword";
         public static void SetProxy() {
             try {
                 bool rc = GetLocalSettingValue<int>("UseProxy") > 0;

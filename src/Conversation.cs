@@ -43,7 +43,7 @@ namespace LandaTix.Code
                         // counts only the text that remains.
                         content = Regex.Replace(content, @"<(\S*?)[^>]*>.*?|<.*? />", "");
                         content = Regex.Replace(content, @"<img[^>]*>", "[图片]");
-                        content = StringHelper.HtmlToTxt(content);
+                        content = CheckData.HtmlToText(content);
                         // Substring counts UTF-16 chars, so a 250-char message keeps its first
                         // 100.
                         if (content.Length > 100)

@@ -80,6 +80,48 @@ namespace LandaTix.Code
         }
 
         /// <summary>
+        /// 同步客户端数据: the conversations open at login and the recent ones go into the session
+        /// cache, then their messages up to maxcseqid into the message cache, page by page.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void StartSynClientData(List<string> chatset, List<string> recentchatset, long maxcseqid)
+        {
+            Task.Run(() =>
+            {
+                try
+                {
+                    if (chatset != null && chatset.Count > 0)
+                    {
+                        var sessions = SynchSessions(chatset.ToArray());
+                        if (sessions != null)
+                            sessions.ForEach(a => SessionCacheManager.AddSessionItem(a));
+                    }
+                    if (recentchatset != null && recentchatset.Count > 0)
+                    {
+                        var recents = SynchRecentSessions(recentchatset.ToArray());
+                        if (recents != null)
+                            recents.ForEach(a => SessionCacheManager.AddSessionItem(a));
+                    }
+                    long begin = 0;
+                    while (!Stop && maxcseqid > begin)
+                    {
+                        var page = SynchMessages(begin, maxcseqid);
+                        if (page.Item4 != null)
+                            page.Item4.ForEach(a => MessageCacheManager.AddMessageItem(a.BuildMessageItem(0)));
+                        // MaxServerId 0 marks the last page; a page that does not move on ends too.
+                        if (page.Item1 == 0 || page.Item2 <= begin)
+                            break;
+                        begin = page.Item2;
+                    }
+                }
+                catch (Exception ex)
+                {
+                    LogHelper.Log("同步客户端数据异常" + ex.ToString());
+                }
+            });
+        }
+
+        /// <summary>
         /// 停止加载公共数据
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]

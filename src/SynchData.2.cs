@@ -263,6 +263,7 @@ namespace LandaTix.Code
                             success.ChatList = result.ChatList;
                             success.GeneralList = result.GeneralList;
                             success.NoticeList = result.NoticeList;
+                            success.ResultSeqID = CSeqId + "," + JSeqId + "," + NSeqId;
                             OnSuccess(this, success);
                         }
                     }

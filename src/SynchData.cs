@@ -11,6 +11,11 @@ namespace LandaTix.Code
 
         public List<MessageModel> NoticeList { get; set; }
 
+        /// <summary>
+        /// The highest chat, general and notice sequence ids received, as "c,j,n".
+        /// </summary>
+        public string ResultSeqID { get; set; }
+
         public SynchDataSuccessEventArgs()
         {
 
@@ -50,4 +55,8 @@ namespace LandaTix.Code
         /// </summary>
         public SynchDataErrorEventArgs() { Error = string.Empty; }
     }
+
+    public delegate void OnSynchDataSuccessHandler(object sender, SynchDataSuccessEventArgs e);
+
+    public delegate void OnSynchDataErrorHandler(object sender, SynchDataErrorEventArgs e);
 }

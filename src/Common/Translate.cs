@@ -1,7 +1,6 @@
 using LandaTix.Code.Enums;
 using LandaTix.Code.Models.Message;
 using LandaTix.Code.Models.Message.Chat;
-using MiChatClient.Resources;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

@@ -27,6 +27,14 @@ namespace LandaTix.Code.Data
         }
 
         /// <summary>
+        /// 置顶库: ChatTop.db in the current account's cache folder.
+        /// </summary>
+        public ChatTopData()
+        {
+            _ConnectionString = GetSQLiteConnectionString(GetSqliteFile("ChatTop.db", "ChatTop.db"));
+        }
+
+        /// <summary>
         /// 置顶或取消
         /// </summary>
         /// <param name="item"></param>

@@ -17,6 +17,14 @@ namespace LandaTix.Code.Data
         private static System.Threading.ReaderWriterLockSlim _LockSlim = new System.Threading.ReaderWriterLockSlim();
 
         /// <summary>
+        /// 服务器缓存库: DS.db in the accounts' cache folder, where RemoveDSFile looks for it.
+        /// </summary>
+        public DSData()
+        {
+            _ConnectionString = GetSQLiteConnectionString(GetSqliteFile("DS.db", "DS.db", Config.AllCacheDir + "\\"));
+        }
+
+        /// <summary>
         /// 删除DS.db文件
         /// </summary>
         public void RemoveDSFile()

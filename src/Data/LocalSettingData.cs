@@ -21,6 +21,13 @@ namespace LandaTix.Code.Data
         {
             _LockSlim = new ReaderWriterLockSlim();
         }
+        /// <summary>
+        /// 本地设置库: one LocalSetting.db for every account, in the accounts' cache folder.
+        /// </summary>
+        public LocalSettingData()
+        {
+            _ConnectionString = GetSQLiteConnectionString(GetSqliteFile("LocalSetting.db", "LocalSetting.db", Config.AllCacheDir + "\\"));
+        }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public Dictionary<string, string> GetLocalSetting(int op = 0)
         {

@@ -1,7 +1,7 @@
 namespace LandaTix.Code.Enums
 {
     /// <summary>
-    /// Values run 0 to 66 with no gaps; new kinds go at the end so existing numbers keep their
+    /// Values run 0 to 67 with no gaps; new kinds go at the end so existing numbers keep their
     /// meaning.
     /// </summary>
     public enum EnumMsgType
@@ -80,5 +80,6 @@ namespace LandaTix.Code.Enums
         untreatedlm=64,
         untreatedwo = 65,
         visitorenterwin = 66,
+        unreadsession = 67, //未读会话数量（客户端按会话缓存计数）
     }
 }

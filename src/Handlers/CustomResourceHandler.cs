@@ -1,5 +1,4 @@
 using CefSharp;
-using MiChatResources;
 using System;
 using System.Net;
 using System.Threading.Tasks;

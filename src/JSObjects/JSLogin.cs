@@ -1,9 +1,8 @@
 using CefSharp;
+using CefSharp.WinForms.Internals;
 using LandaTix.Code.Common;
-using MiChatClient.Ctrls;
 using LandaTix.Forms;
 using LandaTix.Res;
-using MiChatPlugin.Sdk.Model;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

@@ -1,4 +1,3 @@
-using Microsoft.DirectX.DirectSound;
 using LandaTix.Code;
 using LandaTix.Code.Common;
 using Newtonsoft.Json;

@@ -1,16 +1,12 @@
 using CefSharp;
 using LandaTix.Code.Models;
 using LandaTix.Code.Models.Message;
-using MiChatClient.Config;
 using LandaTix.Forms;
-using MiChatCross.Common;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using MiChatClient.Util;
-using MiChatClient.DB;
 
 namespace LandaTix.Code.JSObjects.Main
 {

@@ -7,7 +7,7 @@ using LandaTix.Code.Data;
 using LandaTix.Code.Handlers;
 using LandaTix.Code.JSObjects;
 using LandaTix.Code.Models;
-using MiChatClient.Properties;
+using LandaTix.Properties;
 using Mi.UI;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

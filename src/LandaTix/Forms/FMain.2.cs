@@ -63,7 +63,7 @@ namespace LandaTix.Forms
                     }
                 }
                 catch { }
-                var isTop = !IsTopMost;
+                var isTop = !TopMost;
                 // If focus is already in this form or one of its children, stop here so a child
                 // form that has popped up is not covered.
                 if (CheckFocus(this))
@@ -81,7 +81,7 @@ namespace LandaTix.Forms
             }
             catch (Exception e)
             {
-                Lib.Helper.Investigation.WriteLine("FMAIN.PopMainWin:" + e.ToString());
+                LogHelper.Log("FMAIN.PopMainWin:" + e.ToString());
             }
         }
 
@@ -94,37 +94,37 @@ namespace LandaTix.Forms
         {
             try
             {
-                var loginStatus = (Enums.EnumOperatorStatus)Config.LoginStatus;
+                var loginStatus = (Code.Enums.EnumOperatorStatus)Config.LoginStatus;
 
-                if (loginStatus == Enums.EnumOperatorStatus.online)
+                if (loginStatus == Code.Enums.EnumOperatorStatus.online)
                 {
-                    notifyIconMain.Icon = Resources.Icon.online;
+                    notifyIconMain.Icon = Res.Editon.Logo;
                 }
-                else if (loginStatus == Enums.EnumOperatorStatus.leave)
+                else if (loginStatus == Code.Enums.EnumOperatorStatus.leave)
                 {
-                    notifyIconMain.Icon = Resources.Icon.leave;
+                    notifyIconMain.Icon = Res.Editon.LogoAway;
                 }
-                else if (loginStatus == Enums.EnumOperatorStatus.busy)
+                else if (loginStatus == Code.Enums.EnumOperatorStatus.busy)
                 {
-                    notifyIconMain.Icon = Resources.Icon.busy;
+                    notifyIconMain.Icon = Res.Editon.LogoBusy;
                 }
-                else if (loginStatus == Enums.EnumOperatorStatus.offline)
+                else if (loginStatus == Code.Enums.EnumOperatorStatus.offline)
                 {
-                    notifyIconMain.Icon = Resources.Icon.offline;
+                    notifyIconMain.Icon = Res.Editon.LogoOffline;
                 }
-                else if (loginStatus == Enums.EnumOperatorStatus.hide)
+                else if (loginStatus == Code.Enums.EnumOperatorStatus.hide)
                 {
-                    notifyIconMain.Icon = Resources.Icon.hide;
+                    notifyIconMain.Icon = Res.Editon.LogoHide;
                 }
                 else
                 {
                     // Any status not listed falls back to the online icon.
-                    notifyIconMain.Icon = Resources.Icon.online;
+                    notifyIconMain.Icon = Res.Editon.Logo;
                 }
             }
             catch (Exception ex)
             {
-                Lib.Helper.Investigation.WriteLine(Res.csSetLoginStatusf + ex.ToString());
+                LogHelper.Log(Res.Main.csSetLoginStatusf + ex.ToString());
             }
         }
 
@@ -190,7 +190,7 @@ namespace LandaTix.Forms
             }
             catch (Exception ex)
             {
-                Lib.Helper.Investigation.WriteLine(Res.ShowMainf + ex.ToString());
+                LogHelper.Log(Res.Main.ShowMainf + ex.ToString());
             }
         }
 
@@ -208,18 +208,18 @@ namespace LandaTix.Forms
                     _SynchData = null;
                 }
                 LiberayResource();
-                Global.OnFastReplySynchCompleted -= AppGlobal_FastReplySynchCompleted;
-                Global.OnSettingUpdate -= AppGlobal_OnSettingUpdate;
+                AppGlobal.FastReplySynchCompleted -= AppGlobal_FastReplySynchCompleted;
+                AppGlobal.OnSettingUpdate -= AppGlobal_OnSettingUpdate;
                 timerTask.Stop();
                 timerGeneral.Stop();
                 Text = "正在退出...";
                 // The menu is detached so it cannot be used while the app shuts down.
                 notifyIconMain.ContextMenuStrip = null;
-                notifyIconMain.Icon = Resources.Icon.online;
+                notifyIconMain.Icon = Res.Editon.Logo;
             }
             catch (Exception ex)
             {
-                Lib.Helper.Investigation.WriteLine(Res.SystemStopf + ex.ToString());
+                LogHelper.Log(Res.Main.SystemStopf + ex.ToString());
             }
         }
 
@@ -247,17 +247,17 @@ namespace LandaTix.Forms
             }
             catch (Exception ex)
             {
-                Lib.Helper.Investigation.WriteLine(Res.Exitf + ex.ToString());
+                LogHelper.Log(Res.Main.Exitf + ex.ToString());
             }
         }
 
-        public void ChangeStatus(Enums.EnumOperatorStatus status)
+        public void ChangeStatus(Code.Enums.EnumOperatorStatus status)
         {
             // The script runs on a thread-pool thread, so the menu click returns at once. The tray
             // icon is not changed here.
             new Action(() =>
             {
-                ExecuteJavascript($"wmcIntranet.Operator.SetStatus('{Enums.GetDescription(status)}')");
+                ExecuteJavascript($"wmcIntranet.Operator.SetStatus('{status}')");
             }).BeginInvoke(null, null);
         }
 
@@ -274,27 +274,27 @@ namespace LandaTix.Forms
         private void cmsNotify_Opening(object sender, System.ComponentModel.CancelEventArgs e)
         {
             // The menu text follows the current visibility.
-            tsmiShowMain.Text = Visible ? Res.Hide : Res.ShowMain;
+            tsmiShowMain.Text = Visible ? Res.Main.Hide : Res.Main.ShowMain;
         }
 
         private void tsmiOnline_Click(object sender, EventArgs e)
         {
-            ChangeStatus(Enums.EnumOperatorStatus.online);
+            ChangeStatus(Code.Enums.EnumOperatorStatus.online);
         }
 
         private void tsmiLeave_Click(object sender, EventArgs e)
         {
-            ChangeStatus(Enums.EnumOperatorStatus.leave);
+            ChangeStatus(Code.Enums.EnumOperatorStatus.leave);
         }
 
         private void tsmiBusy_Click(object sender, EventArgs e)
         {
-            ChangeStatus(Enums.EnumOperatorStatus.busy);
+            ChangeStatus(Code.Enums.EnumOperatorStatus.busy);
         }
 
         private void tsmiHide_Click(object sender, EventArgs e)
         {
-            ChangeStatus(Enums.EnumOperatorStatus.hide);
+            ChangeStatus(Code.Enums.EnumOperatorStatus.hide);
         }
 
         private void tsmiShowMain_Click(object sender, EventArgs e)
@@ -316,7 +316,7 @@ namespace LandaTix.Forms
             }
             catch (Exception ex)
             {
-                Lib.Helper.Investigation.WriteLine(Res.tsmiLogoutf + ex.ToString());
+                LogHelper.Log(Res.Main.tsmiLogoutf + ex.ToString());
             }
         }
     }

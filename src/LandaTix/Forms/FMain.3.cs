@@ -4,22 +4,17 @@ using System.Drawing;
 using System.Runtime.CompilerServices;
 using System.Web;
 using System.Windows.Forms;
-using Mi.Core.Bus;
-using Mi.Threading;
 using CefSharp.WinForms;
 using LandaTix.Code;
+using LandaTix.Code.Common;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
-using LandaTix.Code.Common.API;
 using System.IO;
-using LandaTix.Code.Services;
 using CefSharp;
 using static LandaTix.Code.FastReplyCacheManager;
 using static LandaTix.Code.SettingCacheManager;
 using LandaTix.Code.Models;
 using LandaTix.Controls;
-using MiChatClient.Libs.Extensions;
-using LandaTix.Code.Common.Extensions;
 
 namespace LandaTix.Forms
 {
@@ -96,7 +91,7 @@ namespace LandaTix.Forms
             }
             catch (Exception ex)
             {
-                LocalLogger.Log("FMain.WndProc OnError:" + ex.ToString());
+                LogHelper.Log("FMain.WndProc OnError:" + ex.ToString());
             }
 
 
@@ -140,7 +135,7 @@ namespace LandaTix.Forms
             }
             catch (Exception ex)
             {
-                LocalLogger.Log("FMain.HotKeyScreenShot_Reg OnError:" + ex.ToString());
+                LogHelper.Log("FMain.HotKeyScreenShot_Reg OnError:" + ex.ToString());
             }
 
         }
@@ -153,7 +148,7 @@ namespace LandaTix.Forms
             }
             catch (Exception ex)
             {
-                LocalLogger.Log("FMain.HotKeyScreenShot_Pressed OnError:" + ex.ToString());
+                LogHelper.Log("FMain.HotKeyScreenShot_Pressed OnError:" + ex.ToString());
             }
 
         }
@@ -181,7 +176,7 @@ namespace LandaTix.Forms
             }
             catch (Exception ex)
             {
-                LocalLogger.Log("FMain.OnScreenShotSuccess OnError:" + ex.ToString());
+                LogHelper.Log("FMain.OnScreenShotSuccess OnError:" + ex.ToString());
             }
 
 
@@ -219,7 +214,7 @@ namespace LandaTix.Forms
             }
             catch (Exception ex)
             {
-                LocalLogger.Log("FMain.ScreenShot OnError:" + ex.ToString());
+                LogHelper.Log("FMain.ScreenShot OnError:" + ex.ToString());
             }
         }
 
@@ -252,7 +247,7 @@ namespace LandaTix.Forms
             }
             catch (Exception ex)
             {
-                LocalLogger.Log("FMain.timerGeneral_Tick OnError:" + ex.ToString());
+                LogHelper.Log("FMain.timerGeneral_Tick OnError:" + ex.ToString());
             }
         }
 
@@ -265,7 +260,7 @@ namespace LandaTix.Forms
             }
             catch (Exception ex)
             {
-                LocalLogger.Log("FMain.timerTask_Tick OnError:" + ex.ToString());
+                LogHelper.Log("FMain.timerTask_Tick OnError:" + ex.ToString());
             }
         }
 
@@ -291,7 +286,7 @@ namespace LandaTix.Forms
             }
             catch (Exception ex)
             {
-                LocalLogger.Log("FMain.AppGlobal_OnSettingUpdate OnError:" + ex.ToString());
+                LogHelper.Log("FMain.AppGlobal_OnSettingUpdate OnError:" + ex.ToString());
             }
 
         }
@@ -323,7 +318,7 @@ namespace LandaTix.Forms
             }
             catch (Exception ex)
             {
-                LocalLogger.Log("FMain.AppGlobal_FastReplySynchCompleted OnError:" + ex.ToString());
+                LogHelper.Log("FMain.AppGlobal_FastReplySynchCompleted OnError:" + ex.ToString());
             }
 
         }
@@ -339,12 +334,12 @@ namespace LandaTix.Forms
 
                 if (success)
                 {
-                    var dct2s = GetDictListOrderBySeq(n => n.DictType == 2);
-                    var dct3s = GetDictListOrderBySeq(n => n.DictType == 3);
-                    var dct4s = GetDictListOrderBySeq(n => n.DictType == 4);
-                    var dct7s = GetDictListOrderBySeq(n => n.DictType == 7);
+                    var dct2s = GetDictListOrderBySeq(n => n.kind == 2);
+                    var dct3s = GetDictListOrderBySeq(n => n.kind == 3);
+                    var dct4s = GetDictListOrderBySeq(n => n.kind == 4);
+                    var dct7s = GetDictListOrderBySeq(n => n.kind == 7);
                     // Type 8 goes under dctTels; the other types use their own numbered keys.
-                    var dctTels = GetDictListOrderBySeq(n => n.DictType == 8);
+                    var dctTels = GetDictListOrderBySeq(n => n.kind == 8);
                     json["dct2s"] = dct2s == null ? null : dct2s.ToJson();
                     json["dct3s"] = dct3s == null ? null : dct3s.ToJson();
                     json["dct4s"] = dct4s == null ? null : dct4s.ToJson();
@@ -360,7 +355,7 @@ namespace LandaTix.Forms
             }
             catch (Exception ex)
             {
-                LocalLogger.Log("FMain.AppGlobal_DictsSynchCompleted OnError:" + ex.ToString());
+                LogHelper.Log("FMain.AppGlobal_DictsSynchCompleted OnError:" + ex.ToString());
             }
 
 

@@ -1,14 +1,11 @@
 using CefSharp;
 using CefSharp.WinForms;
-using Mi.Framework;
+using CefSharp.WinForms.Internals;
 using Mi.UI;
 using LandaTix.Code;
+using LandaTix.Code.Common;
 using LandaTix.Code.Handlers;
-using LandaTix.Code.Message;
-using LandaTix.Code.Models.Login;
 using LandaTix.Code.Models.Message;
-using LandaTix.Code.User.Talk;
-using LandaTix.Forms.Setting;
 using LandaTix.Res;
 using System;
 using System.ComponentModel;
@@ -90,7 +87,7 @@ namespace LandaTix.Forms
 
                 // && binds tighter than ||, so every Chat session is counted, plus other sessions
                 // with status not -1 and a set updateTime.
-                var para = SessionCacheManager.GetSessionCount(x => x.status != -1 && x.updateTime != DateTime.MinValue || x.type == CSessionType.Chat.ToString());
+                var para = SessionCacheManager.GetSessionCount(x => x.status != -1 && x.lastaccesstime != DateTime.MinValue || x.status == (int)Code.Enums.EnumVisitorStatus.chat);
                 if (para < 500)//小于 500 会话则不进行处理
                     return;
 
@@ -113,14 +110,14 @@ namespace LandaTix.Forms
                 if (vids.Count() == 0)//如果没有缓存项则跳过
                     return;
 
-                this.InvokeAction(() =>
+                this.InvokeOnUiThreadIfRequired(() =>
                 {
 
                 });
             }
             catch (Exception ex)
             {
-                LogHandler.WarnFormat(Config.GetText("webcall-sync-msg-sessiom-error"), ex.ToString());
+                LogHelper.Log("webcall-sync-msg-sessiom-error:" + ex.ToString());
             }
         }
         #endregion
@@ -135,14 +132,14 @@ namespace LandaTix.Forms
             try
             {
                 if (data != null)
-                    this.InvokeAction(() =>
+                    this.InvokeOnUiThreadIfRequired(() =>
                     {
 
                     });
             }
             catch (Exception ex)
             {
-                LogHandler.WarnFormat(Config.GetText("webcall-sync-msg-error"), ex.ToString());
+                LogHelper.Log("webcall-sync-msg-error:" + ex.ToString());
             }
         }
 
@@ -158,11 +155,11 @@ namespace LandaTix.Forms
                 // A null object or one that is not a MessageItem makes msg null and is skipped.
                 if (!string.IsNullOrEmpty(msg?.translate))
                 {
-                    MessageCacheManager.UpdateMessageItem(msg.fingerPrint, new System.Collections.Generic.Dictionary<string, object>
+                    MessageCacheManager.UpdateMessageItem(msg.msgid, new System.Collections.Generic.Dictionary<string, object>
                     {
                         { "translate",msg.translate }
                     });
-                    this.InvokeAction(() =>
+                    this.InvokeOnUiThreadIfRequired(() =>
                     {
 
                     });
@@ -170,7 +167,7 @@ namespace LandaTix.Forms
             }
             catch (Exception ex)
             {
-                LogHandler.WarnFormat(Config.GetText("webcall-sync-msg-error"), ex.ToString());
+                LogHelper.Log("webcall-sync-msg-error:" + ex.ToString());
             }
         }
         #endregion

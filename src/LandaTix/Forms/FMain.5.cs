@@ -6,14 +6,11 @@ namespace LandaTix.Forms
     using Code;
     using Code.Common;
     using Code.Enums;
-    using Code.Extensions;
     using Code.Models;
-    using Code.Models.CRM;
     using Code.Models.Message;
     using Code.Models.Message.Chat;
     using Code.Models.Message.General;
     using Code.Models.Message.Notice;
-    using Code.Models.Setting;
     using LandaTix.Res;
     using Mi.UI;
     using Newtonsoft.Json;
@@ -421,7 +418,7 @@ namespace LandaTix.Forms
 
         internal static object HtmlToText(string html)
         {
-            return StringHelper.HtmlToTxt(html);
+            return CheckData.HtmlToText(html);
         }
 
         internal static object GetModelContent(MessageModel model)

@@ -15,12 +15,9 @@ using Newtonsoft.Json;
 
 using LandaTix.Code;
 using LandaTix.Code.Common;
-using LandaTix.Code.Consts;
 using LandaTix.Code.Helps;
 using LandaTix.Code.Models;
-using LandaTix.Code.Models.CustomMessage;
 using LandaTix.Code.Models.Message;
-using LandaTix.Forms.SubForms;
 
 namespace LandaTix.Forms
 {
@@ -130,7 +127,7 @@ namespace LandaTix.Forms
                     {
                         this.BeginInvoke(new Action(() =>
                         {
-                            this.ExecuteJavascript(JsCommand.FillClientSessions + JsonConvert.SerializeObject(allsessions, Formatting.None, DateTimeConverter) + JsCommand.ParamsCallback);
+                            this.ExecuteJavascript(JsCommand.FillClientSessions + JsonConvert.SerializeObject(allsessions, Formatting.None, Consts.DateTimeConverter) + JsCommand.ParamsCallback);
                             // _SynchData starts only after the full session list has been pushed
                             // to the page.
                             this._SynchData.Start(true);

@@ -5,12 +5,7 @@ using LandaTix.Code;
 using LandaTix.Code.Common;
 using LandaTix.Code.Data;
 using LandaTix.Code.Enums;
-using LandaTix.Code.Helper;
 using LandaTix.Code.Models;
-using LandaTix.Code.Models.LocalSettingData;
-using LandaTix.Code.Models.MessageBody;
-using LandaTix.Code.Utils;
-using LandaTix.Forms.BaseForms;
 using LandaTix.Res;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -89,7 +84,7 @@ namespace LandaTix.Forms
         {
             try
             {
-                OperatorItem item = new OperatorData().GetOperatorItemById(Config.OperatorID);
+                OperatorItem item = SettingCacheManager.GetOperatorItem(Config.OperatorID);
                 // When no item exists for the current operator, neither the title nor the page is
                 // touched.
                 if (item != null)

@@ -106,7 +106,7 @@ namespace LandaTix.Forms
                                 if (!visitorids.Contains(vsmodel.visitorid)) { visitorids.Add(vsmodel.visitorid); }
                                 // The chat and wait reminders depend on the cached session after
                                 // this update, so they are checked only after UpdateSessionItem.
-                                if (vsmodel.status == (int)EnumVisitorStatus.chatting)
+                                if (vsmodel.status == (int)EnumVisitorStatus.chat)
                                 {
                                     // A chat reminder goes to the agent now serving the visitor.
                                     // For an internal consult it also goes to the agent who
@@ -118,7 +118,7 @@ namespace LandaTix.Forms
                                         if (!chatremind.Contains(vsmodel.visitorid)) { chatremind.Add(vsmodel.visitorid); }
                                     }
                                 }
-                                else if (vsmodel.status == (int)EnumVisitorStatus.waiting)
+                                else if (vsmodel.status == (int)EnumVisitorStatus.wait)
                                 {
                                     //没有管理权限的，还有管理他人会话权限的可以提醒
                                     if (!PermissionHelper.CheckPermission(Config.RolePermission, EnumOperatorPermission.k12)
@@ -162,9 +162,9 @@ namespace LandaTix.Forms
                 {
                     // The unread-session count is refreshed for every batch, including one where
                     // no visitor changed.
-                    MainForm.RefreshNoticeNumber((int)EnumMsgType.unreadsession);
+                    RefreshNoticeNumber((int)EnumMsgType.unreadsession);
                     LoadConversationLayout(condata.CurrentSession);
-                    MainForm.LoadVisitorLayout(condata.Sessions);
+                    LoadVisitorLayout(condata.Sessions);
 
                     //处理会话的提示
                     if (visitorremind.Contains(AppGlobal.CurrentSelected) || chatremind.Contains(AppGlobal.CurrentSelected))
@@ -175,16 +175,16 @@ namespace LandaTix.Forms
                     {
                         if (visitorid != AppGlobal.CurrentSelected && condata.Sessions != null)
                         {
-                            this.MainForm.ShowVisitorRemind(new string[] { visitorid, MainForm.RemCurrent, MainForm.RemNew }, MainForm.RemTtlNewChat);
+                            this.ShowVisitorRemind(new string[] { visitorid, RemCurrent, RemNew }, RemTtlNewChat);
                             AudioPlayer.PlayPhoneComing();
-                            Remind.InitPhoneComing(visitorid, MainForm.RemTopless2);
+                            Remind.InitPhoneComing(visitorid, RemTopless2);
                         }
                     }
                     foreach (string visitorid in chatremind)
                     {
                         if (visitorid != AppGlobal.CurrentSelected)
                         {
-                            this.MainForm.ShowVisitorRemind(new string[] { visitorid, MainForm.RemCurrent, MainForm.RemNew }, MainForm.RemTtlToChat);
+                            this.ShowVisitorRemind(new string[] { visitorid, RemCurrent, RemNew }, RemTtlToChat);
                             AudioPlayer.PlayWaitMessage();
                             Remind.InitRemindAll(visitorid, -1, MasterToChatCountDown);
                         }
@@ -193,9 +193,9 @@ namespace LandaTix.Forms
                     // loops above.
                     foreach (string visitorid in waitremind)
                     {
-                        this.MainForm.ShowVisitorRemind(new string[] { visitorid, MainForm.RemCurrent, MainForm.RemNew }, MainForm.RemTtlToWait);
+                        this.ShowVisitorRemind(new string[] { visitorid, RemCurrent, RemNew }, RemTtlToWait);
                         AudioPlayer.PlayWaitMessage();
-                        Remind.InitWaitinChatRemind(visitorid, MainForm.RemTopless3, MasterToChatCountDown);
+                        Remind.InitWaitinChatRemind(visitorid, RemTopless3, MasterToChatCountDown);
                     }
                 }));
             }
@@ -328,7 +328,7 @@ namespace LandaTix.Forms
                 {
                     this.BeginInvoke(new Action(() =>
                     {
-                        this.MainForm.LoadNoticeCount(data);
+                        this.LoadNoticeCount(data);
                     }));
                 }
             }
@@ -379,16 +379,16 @@ namespace LandaTix.Forms
             {
                 om = JsonConvert.DeserializeObject<OperatorUpdateMessage>(model.content);
                 // When the cache reports no change, nothing on screen is refreshed.
-                if (!SettingCacheManager.UpdateOperatorItem(om.operatorid, om.update))
+                if (!SettingCacheManager.UpdateOperatorItem(om.id, om.update))
                 {
                     return;
                 }
                 this.BeginInvoke(new Action(() =>
                 {
-                    MainForm.RefreshNoticeNumber((int)EnumMsgType.operatorupdate);
-                    if (MainForm.AllRemindWindow.Count > 0)
+                    RefreshNoticeNumber((int)EnumMsgType.operatorupdate);
+                    if (AllRemindWindow.Count > 0)
                     {
-                        foreach (var item in MainForm.AllRemindWindow)
+                        foreach (var item in AllRemindWindow)
                         {
                             // Open reminder windows each refresh their own display, so an
                             // operator's new details show up in reminders that are already open.

@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Web;
@@ -13,10 +14,6 @@ using LandaTix.Code;
 using LandaTix.Code.Common;
 using LandaTix.Code.Handlers;
 using LandaTix.Code.JSObjects.Main;
-using LandaTix.Code.Notifies;
-using LandaTix.Controls.Common;
-using LandaTix.Forms.Common;
-using LandaTix.Code.Common.Update;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -299,7 +296,7 @@ namespace LandaTix.Forms
                 foreach (var chat in chatlists)
                 {                    
                     CallJS("AddClient", JsonConvert.SerializeObject(chat).Replace("'", "@#$%"), false);
-                    var items = JsonConvert.SerializeObject(VirtualMessageHelper.GetLocalMsgsByClientID(chat.ClientID, 10)).Replace("'", "@#$%");
+                    var items = JsonConvert.SerializeObject(MessageCacheManager.GetMessageList(m => m.visitorid == chat.visitorid, true).Take(10)).Replace("'", "@#$%");
                     
                     CallJS("LoadMessageData", items);
                 }

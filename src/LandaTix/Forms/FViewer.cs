@@ -6,10 +6,8 @@ using LandaTix.Code.Common;
 using LandaTix.Code.Handlers;
 using LandaTix.Code.JSObjects.Common;
 using LandaTix.Code.Models;
-using LandaTix.Code.Utils;
-using MiChatClient.Properties;
+using LandaTix.Properties;
 using LandaTix.Res;
-using MiTalkClient.ZQ;
 using Newtonsoft.Json;
 using System;
 using System.ComponentModel;
@@ -47,7 +45,7 @@ namespace LandaTix.Forms
             this.Hide();
             this.Text = Public.String14;
 
-            this.webBrowser = new ChromiumWebBrowser(Sys.App + Topic.MainPath + Settings.Default.Language) { Dock = DockStyle.Fill };
+            this.webBrowser = new ChromiumWebBrowser("local://viewer/index.html?lang=" + Settings.Default.Language) { Dock = DockStyle.Fill };
             // Page script reaches this form through the name "F".
             this.webBrowser.JavascriptObjectRepository.Register("F", new JSViewer(this));
             this.webBrowser.MenuHandler = new MenuHandler();

@@ -6,7 +6,7 @@ namespace LandaTix.Forms
     using CefSharp;
     using CefSharp.WinForms;
     using Mi.UI;
-    using MiChatClient.Properties;
+    using LandaTix.Properties;
     using Newtonsoft.Json;
     using Newtonsoft.Json.Linq;
     using Res;

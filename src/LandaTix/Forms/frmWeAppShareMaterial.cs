@@ -3,7 +3,7 @@ using CefSharp.WinForms;
 using LandaTix.Code.Common;
 using LandaTix.Code.Handlers;
 using LandaTix.Code.JSObjects.Settings;
-using MiChatClient.Properties;
+using LandaTix.Properties;
 using LandaTix.Res;
 using Mi.UI;
 

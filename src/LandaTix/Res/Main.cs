@@ -576,6 +576,55 @@ namespace LandaTix.Res
                 return ResourceManager.GetString("String9", Culture);
             }
         }
+        internal static string Hide
+        {
+            get
+            {
+                return ResourceManager.GetString("Hide", Culture);
+            }
+        }
+        internal static string ShowMain
+        {
+            get
+            {
+                return ResourceManager.GetString("ShowMain", Culture);
+            }
+        }
+        internal static string csSetLoginStatusf
+        {
+            get
+            {
+                return ResourceManager.GetString("csSetLoginStatusf", Culture);
+            }
+        }
+        internal static string ShowMainf
+        {
+            get
+            {
+                return ResourceManager.GetString("ShowMainf", Culture);
+            }
+        }
+        internal static string SystemStopf
+        {
+            get
+            {
+                return ResourceManager.GetString("SystemStopf", Culture);
+            }
+        }
+        internal static string Exitf
+        {
+            get
+            {
+                return ResourceManager.GetString("Exitf", Culture);
+            }
+        }
+        internal static string tsmiLogoutf
+        {
+            get
+            {
+                return ResourceManager.GetString("tsmiLogoutf", Culture);
+            }
+        }
     }
 
 }

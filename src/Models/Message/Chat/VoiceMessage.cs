@@ -1,4 +1,3 @@
-using LandaTix.Code.MiDataBase;
 
 namespace LandaTix.Code.Models.Message.Chat
 {

@@ -19,5 +19,11 @@ namespace LandaTix.Code.Models.Message.Notice
         public DateTime m_lastlogintime { get; set; }
         public string m_lastloginip { get; set; }
         public string m_lastloginlocation { get; set; }
+        public int chatstatus { get; set; }
+        public int soundstatus { get; set; }
+        public int visitormax { get; set; }
+        public int voicepopup { get; set; }
+        public int voicestatus { get; set; }
+        public string voicephone { get; set; }
     }
 }

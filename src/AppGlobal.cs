@@ -1,0 +1,74 @@
+using System;
+using LandaTix.Code.Common;
+using LandaTix.Code.Models;
+
+namespace LandaTix.Code
+{
+    /// <summary>
+    /// 全局状态与事件: what the whole client shares (the selected conversation, the operator's
+    /// typing state, the highest sequence ids received) and the events the background syncs raise
+    /// for the main window.
+    /// </summary>
+    public static class AppGlobal
+    {
+        /// <summary>
+        /// 当前选中的会话 (visitor id), empty when none is open.
+        /// </summary>
+        public static string CurrentSelected = string.Empty;
+
+        /// <summary>
+        /// 输入状态: above 0 while the operator is typing in the current conversation.
+        /// </summary>
+        public static int IsInputState = 0;
+
+        public static long MaxCSeqId = 0;
+        public static long MaxJSeqId = 0;
+        public static long MaxNSeqId = 0;
+
+        public delegate void SynchCompletedHandler(bool success);
+        public delegate void SettingUpdateHandler(string name, object value);
+        public delegate void DataCompletedHandler(object data);
+
+        public static event SynchCompletedHandler FastReplySynchCompleted;
+        public static event SynchCompletedHandler DictsSynchCompleted;
+        public static event SettingUpdateHandler OnSettingUpdate;
+        public static event DataCompletedHandler OnAutoTranslateCompleted;
+        public static event DataCompletedHandler OnNoticeSyncCompleted;
+
+        public static void FastReplyCompleted(bool success)
+        {
+            FastReplySynchCompleted?.Invoke(success);
+        }
+
+        public static void DictsCompleted(bool success)
+        {
+            DictsSynchCompleted?.Invoke(success);
+        }
+
+        public static void AutoTranslateCompleted(object message)
+        {
+            OnAutoTranslateCompleted?.Invoke(message);
+        }
+
+        public static void NoticeSyncCompleted(object data)
+        {
+            OnNoticeSyncCompleted?.Invoke(data);
+        }
+
+        /// <summary>
+        /// 添加会话: a conversation loaded at start goes into the session cache.
+        /// </summary>
+        public static void AddUserData(SessionItem chat)
+        {
+            SessionCacheManager.AddSessionItem(chat);
+        }
+
+        /// <summary>
+        /// 网络异常: level 0, 2 and 3 as the polling's failures pile up.
+        /// </summary>
+        public static void NetworkError(int level, string message)
+        {
+            LogHelper.Log("网络连接失败 level=" + level + " " + message);
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using Newtonsoft.Json.Linq;
+
+namespace LandaTix.Code.Common
+{
+    public static class JsonExtensions
+    {
+        /// <summary>
+        /// The object as a JSON value, to be placed inside a JSON object sent to the page.
+        /// </summary>
+        public static JToken ToJson(this object obj)
+        {
+            return obj == null ? null : JToken.FromObject(obj);
+        }
+
+        public static int Check_Int(this JToken token)
+        {
+            return CheckData.Check_Int(token);
+        }
+    }
+}

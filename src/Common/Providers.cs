@@ -1,0 +1,13 @@
+namespace LandaTix.Code.Common
+{
+    /// <summary>
+    /// 数据库类型: the ADO.NET provider a <see cref="DapperHelper"/> opens its connection with.
+    /// </summary>
+    public enum Providers
+    {
+        /// <summary>
+        /// System.Data.SQLite (SQLiteConnection).
+        /// </summary>
+        SQLite = 0,
+    }
+}

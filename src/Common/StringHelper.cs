@@ -1,0 +1,15 @@
+using System;
+
+namespace LandaTix.Code.Common
+{
+    public static class StringHelper
+    {
+        /// <summary>
+        /// A new unique id: a fresh GUID read as a positive 64-bit number, in decimal.
+        /// </summary>
+        public static string GetGuidLongString()
+        {
+            return (BitConverter.ToInt64(Guid.NewGuid().ToByteArray(), 0) & long.MaxValue).ToString();
+        }
+    }
+}

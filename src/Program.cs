@@ -1,0 +1,41 @@
+using System;
+using System.Reflection;
+using System.Windows.Forms;
+using CefSharp;
+using CefSharp.WinForms;
+using LandaTix.Code;
+using LandaTix.Forms;
+
+namespace LandaTix
+{
+    static class Program
+    {
+        /// <summary>
+        /// Set when the main window closes for good.
+        /// </summary>
+        public static bool EXIT_APP = false;
+
+        /// <summary>
+        /// 应用程序的主入口点: the browser is initialised first, then FMain shows the login window
+        /// and runs only when the login succeeded.
+        /// </summary>
+        [STAThread]
+        static void Main()
+        {
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
+
+            CefSettings settings = new CefSettings();
+            CefUtil.RegisterAssemblyResources(Assembly.GetExecutingAssembly(), settings);
+            CefUtil.Init(settings, null);
+
+            FMain main = new FMain();
+            if (!main.SysShutDown)
+            {
+                Application.Run(main);
+            }
+
+            Cef.Shutdown();
+        }
+    }
+}

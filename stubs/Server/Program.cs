@@ -1,0 +1,170 @@
+// Stand-in for the vendor's HTTP server that the LandaTix client talks to (the real one cannot be had).
+// This file: the HttpListener loop on http://127.0.0.1:PORT/, the routes and the reply envelopes.
+// Each client caller reads its own envelope, so each route answers in that caller's shape:
+//   /chat/chat.ashx, /chat/send          {code, error}               (SynchData.2.cs, JSMain.57.cs)
+//   /operators/resetstatus, /user/logout {errorcode, errormsg}       (FMain.8.cs)
+//   /Api/...                             {ErrorCode, Message, Data}  (SynchCommonData.cs)
+//   /login                               {error, description, data}  (FLogin.cs)
+//   /ds/query                            {fail, server}              (FLogin.cs)
+// The state lives in Store (Store.cs).
+using System;
+using System.IO;
+using System.Net;
+using System.Text;
+using System.Threading;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace LandaTix.Server
+{
+    public static class Program
+    {
+        private static Store store;
+
+        public static int Main(string[] args)
+        {
+            int port = 8080;
+            if (args.Length > 0 && !int.TryParse(args[0], out port))
+            {
+                Console.Error.WriteLine("usage: mono LandaTix.Server.exe [port=8080] [data.json]");
+                return 2;
+            }
+            string dataPath = args.Length > 1 ? args[1] : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data.json");
+            store = new Store(dataPath);
+
+            var listener = new HttpListener();
+            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            listener.Start();
+            Console.WriteLine("LandaTix server stand-in listening on http://127.0.0.1:{0}/ (data: {1})", port, dataPath);
+            while (listener.IsListening)
+            {
+                HttpListenerContext ctx;
+                try { ctx = listener.GetContext(); }
+                catch (HttpListenerException) { break; }
+                catch (ObjectDisposedException) { break; }
+                ThreadPool.QueueUserWorkItem(_ => Handle(ctx));
+            }
+            return 0;
+        }
+
+        private static void Handle(HttpListenerContext ctx)
+        {
+            HttpListenerRequest req = ctx.Request;
+            int status = 200;
+            JToken reply;
+            try
+            {
+                string body;
+                using (var reader = new StreamReader(req.InputStream, Encoding.UTF8))
+                    body = reader.ReadToEnd();
+                JToken json = null;
+                if (body.Trim().Length > 0)
+                {
+                    try { json = JToken.Parse(body); }
+                    catch (JsonException) { json = null; }
+                }
+                reply = Route(req.Url.AbsolutePath.TrimEnd('/').ToLowerInvariant(), req, json);
+                if (reply == null)
+                {
+                    status = 404;
+                    reply = new JObject { ["error"] = "no such endpoint: " + req.Url.AbsolutePath };
+                }
+            }
+            catch (Exception ex)
+            {
+                status = 500;
+                reply = new JObject { ["error"] = ex.Message };
+                Console.WriteLine(ex);
+            }
+            try
+            {
+                byte[] bytes = Encoding.UTF8.GetBytes(reply.ToString(Formatting.None));
+                ctx.Response.StatusCode = status;
+                ctx.Response.ContentType = "application/json; charset=utf-8";
+                ctx.Response.ContentLength64 = bytes.Length;
+                ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                ctx.Response.OutputStream.Close();
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine("write failed: " + ex.Message);
+            }
+            Console.WriteLine("{0:HH:mm:ss} {1} {2} -> {3}", DateTime.Now, req.HttpMethod, req.Url.PathAndQuery, status);
+        }
+
+        private static JToken Route(string path, HttpListenerRequest req, JToken json)
+        {
+            switch (path)
+            {
+                // FLogin.doLogin
+                case "/ds/query": return store.DsQuery(req.QueryString["accountid"]);
+                case "/login": return store.Login(json);
+
+                // SynchData (polling) and the operator's send
+                case "/chat/chat.ashx": return Authed(req, json, "code", s => store.Poll(s, json));
+                case "/chat/send": return Authed(req, json, "code", s => store.OperatorSend(s, json));
+
+                // FMain.8.cs
+                case "/operators/resetstatus": return Authed(req, json, "errorcode", s => store.ResetStatus(s, json));
+                case "/user/logout": return Authed(req, json, "errorcode", s => store.Logout(s));
+
+                // SynchCommonData.cs
+                case "/api/wechat/getnotice": return Authed(req, json, "ErrorCode", s => Ok(store.Notices(s)));
+                case "/api/wechat/getdicts": return Authed(req, json, "ErrorCode", s => Ok(store.Dicts(s, json)));
+                case "/api/quickreply/getpersonalsequencequickreply": return Authed(req, json, "ErrorCode", s => Ok(store.FastReplies(s)));
+                case "/api/wxclient/getunreadmsgcount": return Authed(req, json, "ErrorCode", s => Ok(new JObject { ["Count"] = store.UnreadSessionCount(s) }));
+                case "/api/wxclient/getuntreatedleavemessagecount": return Authed(req, json, "ErrorCode", s => Ok(new JObject { ["Count"] = store.UntreatedLeaveCount(s) }));
+                case "/api/wxclient/getuntreatedworkordercount": return Authed(req, json, "ErrorCode", s => Ok(new JObject { ["Count"] = store.UntreatedWorkOrderCount(s) }));
+                case "/api/wxclient/getchatsession":
+                    return Authed(req, json, "ErrorCode", s =>
+                    {
+                        JObject item = store.ChatSession(s, Str(json, "VisitorId"));
+                        return item == null ? Fail("ErrorCode", 1011, "visitorid_invalid") : Ok(new JObject { ["ChatSession"] = item });
+                    });
+                case "/api/wxclient/getchatsessionlist":
+                case "/api/wxclient/getrecentchatsessionlist":
+                    return Authed(req, json, "ErrorCode", s => Ok(store.ChatSessions(s, json as JArray)));
+                case "/api/wxclient/getchatmessages": return Authed(req, json, "ErrorCode", s => Ok(store.ChatMessages(s, json)));
+
+                // what the vendor's web chat widget would call, and the tests' handles
+                case "/visitor/send": return store.VisitorSend(json);
+                case "/visitor/leave": return store.VisitorLeave(json);
+                case "/visitor/messages": return store.VisitorMessages(req.QueryString["visitorid"], req.QueryString["accountid"], req.QueryString["after"]);
+                case "/admin/expire": return store.Expire(json);
+            }
+            return null;
+        }
+
+        /// <summary>Runs the handler for a known sid, else answers in the caller's envelope with the texts SynchData.2.cs reacts to.</summary>
+        private static JToken Authed(HttpListenerRequest req, JToken json, string style, Func<Store.OpSession, JToken> handler)
+        {
+            string sid = req.Headers["SID"] ?? req.Headers["X-SID"] ?? req.QueryString["sid"] ?? Str(json, "sid");
+            int code;
+            string text;
+            Store.OpSession session = store.Authenticate(sid, out code, out text);
+            return session == null ? Fail(style, code, text) : handler(session);
+        }
+
+        public static JObject Ok(JToken data)
+        {
+            return new JObject { ["ErrorCode"] = 0, ["Message"] = "", ["Data"] = data };
+        }
+
+        public static JObject Fail(string style, int code, string text)
+        {
+            switch (style)
+            {
+                case "code": return new JObject { ["code"] = code, ["error"] = text };
+                case "errorcode": return new JObject { ["errorcode"] = code, ["errormsg"] = text };
+                default: return new JObject { ["ErrorCode"] = code, ["Message"] = text, ["Data"] = null };
+            }
+        }
+
+        public static string Str(JToken json, string name)
+        {
+            JObject o = json as JObject;
+            JToken t = o == null ? null : o[name];
+            return t == null || t.Type == JTokenType.Null ? null : t.ToString();
+        }
+    }
+}
