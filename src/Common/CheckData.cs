@@ -147,6 +147,24 @@ namespace LandaTix.Code.Common
         }
 
         /// <summary>
+        /// A hotkey saved as "modifiers|key" (e.g. "3|65") as the page shows it ("Alt+Ctrl+A"); an
+        /// empty or unreadable value gives an empty string.
+        /// </summary>
+        public static string HotKeyString(string hotkey)
+        {
+            string[] parts = (hotkey ?? string.Empty).Split('|');
+            if (parts.Length < 2 || Check_Int(parts[1]) <= 0)
+                return string.Empty;
+            int mod = Check_Int(parts[0]);
+            string text = string.Empty;
+            if ((mod & 1) != 0) text += "Alt+";
+            if ((mod & 2) != 0) text += "Ctrl+";
+            if ((mod & 4) != 0) text += "Shift+";
+            if ((mod & 8) != 0) text += "Win+";
+            return text + ((System.Windows.Forms.Keys)Check_Int(parts[1])).ToString();
+        }
+
+        /// <summary>
         /// Opens the address in the system's browser.
         /// </summary>
         public static void OpenBrowser(string url)

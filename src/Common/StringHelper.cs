@@ -11,5 +11,10 @@ namespace LandaTix.Code.Common
         {
             return (BitConverter.ToInt64(Guid.NewGuid().ToByteArray(), 0) & long.MaxValue).ToString();
         }
+
+        public static bool IsNullOrWhiteSpace(this string value)
+        {
+            return string.IsNullOrWhiteSpace(value);
+        }
     }
 }

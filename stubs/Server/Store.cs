@@ -650,7 +650,7 @@ namespace LandaTix.Server
             lock (gate)
             {
                 var kinds = (body as JArray)?.Select(t => (int?)t ?? 0).ToList();
-                var list = Arr("dicts").Where(d => InAccount(d, s.AccountId) && (kinds == null || kinds.Contains((int?)d["kind"] ?? 0))).ToList();
+                var list = Arr("dicts").Where(d => InAccount(d, s.AccountId) && (kinds == null || kinds.Contains((int?)d["pid"] ?? 0))).ToList();
                 return new JObject { ["Dicts"] = new JArray(list.Select(d => d.DeepClone())) };
             }
         }

@@ -2,7 +2,6 @@ using CefSharp;
 using CefSharp.WinForms.Internals;
 using Dapper;
 using LandaTix.Code.Common;
-using LandaTix.Code.Database;
 using LandaTix.Code.Enums;
 using LandaTix.Code.Models;
 using LandaTix.Forms;
@@ -86,7 +85,7 @@ namespace LandaTix.Code.JSObjects.Main
                 {
                     bool success = false;
                     string avatarurl = string.Empty;
-                    string requestUrl = Config.ServerURL + "upload.ashx";
+                    string requestUrl = Config.ServerURL + "/upload.ashx";
                     List<FormItem> list = new List<FormItem>();
                     FormItem formItemFile = new FormItem();
                     formItemFile.Value = filename;
@@ -117,11 +116,11 @@ namespace LandaTix.Code.JSObjects.Main
                     {
                         if (success == false)
                         {
-                            parentForm.ExecuteJavascript(MessageJsHelper.CreateMessageBox(MiCache.Resource.String(EnumLangField.UploadFileFailed), "确定", "window.mi.view($m.alert,'close');"));
+                            parentForm.ExecuteJavascript(MessageJsHelper.CreateMessageBox(Res.Main.UploadFileFailed, "确定", "window.mi.view($m.alert,'close');"));
                         }
                         else
                         {
-                            parentForm.ExecuteJavascript(JsFuncHelper.CreateFunc_uploadFileComplete(avatarurl));
+                            parentForm.ExecuteJavascript(MessageJsHelper.CreateFunc_uploadFileComplete(avatarurl));
                         }
                     }));
                 }
@@ -129,7 +128,7 @@ namespace LandaTix.Code.JSObjects.Main
                 {
                     // An exception here is only logged, so the page gets neither the failure box
                     // nor the completion callback.
-                    LogHelper.Log(MiCache.Resource.String(EnumLangField.UploadFileFailed) + ex.ToString());
+                    LogHelper.Log(Res.Main.UploadFileFailed + ex.ToString());
                 }
             }).Start();
             return "";
@@ -184,7 +183,7 @@ namespace LandaTix.Code.JSObjects.Main
         {
             // The list is loaded and filtered on the calling thread. Only the script call is
             // marshalled to the UI thread.
-            var list = FastReplyDBHelper.GetFastReplyList(MiCache.UserData.User.userid);
+            var list = FastReplyCacheManager.GetFastreplyList(a => a.ownerid == Config.OperatorID);
             if (!key.IsNullOrWhiteSpace())
             {
                 // With a non-blank key, a reply matches on its title, and its content is searched

@@ -4,20 +4,12 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using CefSharp;
 using LandaTix.Code.Common;
-using LandaTix.Code.Message;
-using LandaTix.Code.Config;
-using LandaTix.Code.Operation;
 using LandaTix.Forms;
-using LandaTix.Forms.Main;
-using LandaTix.HttpApi;
 using LandaTix.Code.Enums;
 using LandaTix.Res;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using LandaTix.Plugin.PlugInterface;
-using Mi.Localization;
 using LandaTix;
-using static LandaTix.Forms.FMsgBox;
 using System.Runtime.CompilerServices;
 
 namespace LandaTix.Code.JSObjects.Main
@@ -47,48 +39,48 @@ namespace LandaTix.Code.JSObjects.Main
                             // CheckData.HotKeyString; the other hotkey strings go out as stored.
                             dynamic setting = new
                             {
-                                fontsize = Config.Config.GetLocalSettingValue<int>("fontsize"),
-                                sendkey = Config.Config.GetLocalSettingValue<int>("sendkey"),
-                                soundsource = Config.Config.GetLocalSettingValue<string>("soundsource"),
-                                enablenewchat = Config.Config.GetLocalSettingValue<int>("enablenewchat"),
-                                enablenewvisitor = Config.Config.GetLocalSettingValue<int>("enablenewvisitor"),
-                                enablemyvisitor = Config.Config.GetLocalSettingValue<int>("enablemyvisitor"),
-                                newchathotkeystring = CheckData.HotKeyString(Config.Config.GetLocalSettingValue<string>("newchathotkey")),
-                                newchathotkeyModValue = Config.Config.GetLocalSettingValue<int>("newchathotkeyModValue"),
-                                newchathotkeyKeyValue = Config.Config.GetLocalSettingValue<int>("newchathotkeyKeyValue"),
-                                enablenewmsg = Config.Config.GetLocalSettingValue<int>("enablenewmsg"),
-                                newchathotkeyaction = Config.Config.GetLocalSettingValue<string>("newchathotkeyaction"),
-                                newmsghotkeyModValue = Config.Config.GetLocalSettingValue<int>("newmsghotkeyModValue"),
-                                newmsghotkey = Config.Config.GetLocalSettingValue<string>("newmsghotkey"),
-                                newmsghotkeyKeyValue = Config.Config.GetLocalSettingValue<int>("newmsghotkeyKeyValue"),
-                                newmsghotkeyaction = Config.Config.GetLocalSettingValue<string>("newmsghotkeyaction"),
-                                newchatsound = Config.Config.GetLocalSettingValue<int>("newchatsound"),
-                                newchatflash = Config.Config.GetLocalSettingValue<int>("newchatflash"),
-                                newchatpopup = Config.Config.GetLocalSettingValue<int>("newchatpopup"),
-                                soundfile_newchat = Config.Config.GetSoundFile(EnumRemindKind.NewChat),
-                                newchatsoundtimes = Config.Config.GetLocalSettingValue<int>("newchatsoundtimes"),
-                                newmsgsound = Config.Config.GetLocalSettingValue<int>("newmsgsound"),
-                                newmsgflash = Config.Config.GetLocalSettingValue<int>("newmsgflash"),
-                                newmsgpopup = Config.Config.GetLocalSettingValue<int>("newmsgpopup"),
-                                soundfile_newmsg = Config.Config.GetSoundFile(EnumRemindKind.NewMsg),
-                                newmsgsoundtimes = Config.Config.GetLocalSettingValue<int>("newmsgsoundtimes"),
-                                enablenewwait = Config.Config.GetLocalSettingValue<int>("enablenewwait"),
-                                newwaitsound = Config.Config.GetLocalSettingValue<int>("newwaitsound"),
-                                newwaitflash = Config.Config.GetLocalSettingValue<int>("newwaitflash"),
-                                newwaitpopup = Config.Config.GetLocalSettingValue<int>("newwaitpopup"),
-                                soundfile_newwait = Config.Config.GetSoundFile(EnumRemindKind.NewWait),
-                                newwaitsoundtimes = Config.Config.GetLocalSettingValue<int>("newwaitsoundtimes"),
-                                newvisitorsound = Config.Config.GetLocalSettingValue<int>("newvisitorsound"),
-                                newvisitorflash = Config.Config.GetLocalSettingValue<int>("newvisitorflash"),
-                                newvisitorpopup = Config.Config.GetLocalSettingValue<int>("newvisitorpopup"),
-                                soundfile_newvisitor = Config.Config.GetSoundFile(EnumRemindKind.NewVisitor),
-                                newvisitorsoundtimes = Config.Config.GetLocalSettingValue<int>("newvisitorsoundtimes"),
-                                settinghotkeyModValue = Config.Config.GetLocalSettingValue<int>("settinghotkeyModValue"),
-                                newwaithotkey = Config.Config.GetLocalSettingValue<string>("newwaithotkey"),
-                                newwaithotkeyaction = Config.Config.GetLocalSettingValue<string>("newwaithotkeyaction"),
-                                newvisitorhotkey = Config.Config.GetLocalSettingValue<string>("newvisitorhotkey"),
-                                newvisitorhotkeyaction = Config.Config.GetLocalSettingValue<string>("newvisitorhotkeyaction"),
-                                settinghotkeyaction = Config.Config.GetLocalSettingValue<string>("settinghotkeyaction")
+                                fontsize = Config.GetLocalSettingValue<int>("fontsize"),
+                                sendkey = Config.GetLocalSettingValue<int>("sendkey"),
+                                soundsource = Config.GetLocalSettingValue<string>("soundsource"),
+                                enablenewchat = Config.GetLocalSettingValue<int>("enablenewchat"),
+                                enablenewvisitor = Config.GetLocalSettingValue<int>("enablenewvisitor"),
+                                enablemyvisitor = Config.GetLocalSettingValue<int>("enablemyvisitor"),
+                                newchathotkeystring = CheckData.HotKeyString(Config.GetLocalSettingValue<string>("newchathotkey")),
+                                newchathotkeyModValue = Config.GetLocalSettingValue<int>("newchathotkeyModValue"),
+                                newchathotkeyKeyValue = Config.GetLocalSettingValue<int>("newchathotkeyKeyValue"),
+                                enablenewmsg = Config.GetLocalSettingValue<int>("enablenewmsg"),
+                                newchathotkeyaction = Config.GetLocalSettingValue<string>("newchathotkeyaction"),
+                                newmsghotkeyModValue = Config.GetLocalSettingValue<int>("newmsghotkeyModValue"),
+                                newmsghotkey = Config.GetLocalSettingValue<string>("newmsghotkey"),
+                                newmsghotkeyKeyValue = Config.GetLocalSettingValue<int>("newmsghotkeyKeyValue"),
+                                newmsghotkeyaction = Config.GetLocalSettingValue<string>("newmsghotkeyaction"),
+                                newchatsound = Config.GetLocalSettingValue<int>("newchatsound"),
+                                newchatflash = Config.GetLocalSettingValue<int>("newchatflash"),
+                                newchatpopup = Config.GetLocalSettingValue<int>("newchatpopup"),
+                                soundfile_newchat = Config.GetSoundFile(EnumRemindKind.NewChat),
+                                newchatsoundtimes = Config.GetLocalSettingValue<int>("newchatsoundtimes"),
+                                newmsgsound = Config.GetLocalSettingValue<int>("newmsgsound"),
+                                newmsgflash = Config.GetLocalSettingValue<int>("newmsgflash"),
+                                newmsgpopup = Config.GetLocalSettingValue<int>("newmsgpopup"),
+                                soundfile_newmsg = Config.GetSoundFile(EnumRemindKind.NewMsg),
+                                newmsgsoundtimes = Config.GetLocalSettingValue<int>("newmsgsoundtimes"),
+                                enablenewwait = Config.GetLocalSettingValue<int>("enablenewwait"),
+                                newwaitsound = Config.GetLocalSettingValue<int>("newwaitsound"),
+                                newwaitflash = Config.GetLocalSettingValue<int>("newwaitflash"),
+                                newwaitpopup = Config.GetLocalSettingValue<int>("newwaitpopup"),
+                                soundfile_newwait = Config.GetSoundFile(EnumRemindKind.NewWait),
+                                newwaitsoundtimes = Config.GetLocalSettingValue<int>("newwaitsoundtimes"),
+                                newvisitorsound = Config.GetLocalSettingValue<int>("newvisitorsound"),
+                                newvisitorflash = Config.GetLocalSettingValue<int>("newvisitorflash"),
+                                newvisitorpopup = Config.GetLocalSettingValue<int>("newvisitorpopup"),
+                                soundfile_newvisitor = Config.GetSoundFile(EnumRemindKind.NewVisitor),
+                                newvisitorsoundtimes = Config.GetLocalSettingValue<int>("newvisitorsoundtimes"),
+                                settinghotkeyModValue = Config.GetLocalSettingValue<int>("settinghotkeyModValue"),
+                                newwaithotkey = Config.GetLocalSettingValue<string>("newwaithotkey"),
+                                newwaithotkeyaction = Config.GetLocalSettingValue<string>("newwaithotkeyaction"),
+                                newvisitorhotkey = Config.GetLocalSettingValue<string>("newvisitorhotkey"),
+                                newvisitorhotkeyaction = Config.GetLocalSettingValue<string>("newvisitorhotkeyaction"),
+                                settinghotkeyaction = Config.GetLocalSettingValue<string>("settinghotkeyaction")
                             };
                             // The page's callback gets a single JSON string, not an object, so the
                             // page must parse it. The returned response is never used.

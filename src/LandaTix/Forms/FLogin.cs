@@ -195,7 +195,7 @@ namespace LandaTix.Forms
 						dsitem = (DSItem)dsdata.GetDSItem(loginitem.accountid);
 						if (dsitem == null)
 						{
-							string dsurl = Res.Editon.DSServer + "?name=" + HttpUtility.UrlEncode(Config.OperatorName) + "&clientid=" + HttpUtility.UrlEncode(Config.ClientID) + "&accountid=" + loginitem.accountid.ToString() + "&t=" + DateTime.Now.Ticks.ToString();
+							string dsurl = Res.Editon.DSServer + "?name=" + HttpUtility.UrlEncode(loginitem.name) + "&clientid=" + HttpUtility.UrlEncode(Config.ClientID) + "&accountid=" + loginitem.accountid.ToString() + "&t=" + DateTime.Now.Ticks.ToString();
 							HttpResult dsresult = HttpModule.HttpGet(dsurl);
 							if (dsresult.StatusCode != HttpStatusCode.OK)
 							{

@@ -257,7 +257,7 @@ namespace LandaTix.Forms
             // icon is not changed here.
             new Action(() =>
             {
-                ExecuteJavascript($"wmcIntranet.Operator.SetStatus('{status}')");
+                ReSetOperatorStatus(status);
             }).BeginInvoke(null, null);
         }
 
@@ -311,7 +311,7 @@ namespace LandaTix.Forms
                 // in every case.
                 if (LandaTix.Code.Config.CallType == 0)
                 {
-                    ExecuteJavascript("wmcIntranet.Account.Logout()");
+                    GotoLogon(true);
                 }
             }
             catch (Exception ex)

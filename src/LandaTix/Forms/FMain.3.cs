@@ -269,6 +269,7 @@ namespace LandaTix.Forms
         {
             Invoker.Exec(delegate
             {
+                CheckTimeoutSessions();
             });
 
         }

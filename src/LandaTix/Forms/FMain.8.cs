@@ -48,7 +48,7 @@ namespace LandaTix.Forms
                             {
                                 success = true;
                                 Config.LoginStatus = (int)status;
-                                new LocalSettingData().UpdateLocalLoginItem(Config.AccountID, new Dictionary<string, object>() { { "loginstatus", Config.LoginStatus } });
+                                new LocalSettingData().UpdateLocalLoginItem(Config.AccountID, new Dictionary<string, object>() { { "status", Config.LoginStatus } });
                             }
                         }
                     }
@@ -62,6 +62,7 @@ namespace LandaTix.Forms
                             // keeps showing the previous one.
                             if (success)
                             {
+                                this.SetLoginStatus();
                                 this.ExecuteJavascript("login(" + JsonConvert.SerializeObject(Config.LoginStatus, new JsonSerializerSettings()
                                 {
                                     NullValueHandling = NullValueHandling.Ignore,
@@ -164,6 +165,12 @@ namespace LandaTix.Forms
                         {
                             if (switchlogin)
                             {
+                                // The old session's polling, timers and events stop before the
+                                // new login; the page's next InitSystem starts them again.
+                                if (_SynchData != null) _SynchData.Stop();
+                                timerTask.Stop();
+                                timerGeneral.Stop();
+                                LiberayResource();
                                 // The window, title and tray icon are cleared before LoginCheck so
                                 // nothing of the old account shows during the new login.
                                 this.Hide();
@@ -185,13 +192,13 @@ namespace LandaTix.Forms
                                 {
                                     // Cancelling the new login ends the whole application rather
                                     // than returning to the old account.
-                                    Application.Exit();
+                                    this.Exit();
                                 }
                             }
                             else
                             {
                                 // 这里把应用程序退出。
-                                Application.Exit();
+                                this.Exit();
                             }
                         }));
                     }

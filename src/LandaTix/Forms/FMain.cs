@@ -92,7 +92,7 @@ namespace LandaTix.Forms
             InitializeComponent();
 
               webBrowser =
-                new ChromiumWebBrowser(string.Format(@"{0}index.html", Application.StartupPath))
+                new ChromiumWebBrowser(Path.Combine(Application.StartupPath, "index.html"))
                 {
                     Dock = DockStyle.Fill
                 };
@@ -168,11 +168,12 @@ namespace LandaTix.Forms
 
                 SetNotifyIcon();
 
-                // Example: account 1001 and operator op1 give "小K客户端 (1001/op1)".
-                this.Text = string.Format("小K客户端 ({0}/{1})", Config.AccountID, Config.OperatorName);
+                // Example: account 1001 and operator op1 give "小K客户端 (1001/op1)", the title the
+                // login's duplicate check looks for.
+                this.Text = string.Format(Res.Main.String8, Res.Editon.AppTitle, Config.AccountID, Config.OperatorName);
                 // NotifyIcon.Text allows at most 63 characters; a longer title throws and ends in
                 // the catch below.
-                this.notifyIconMain.Text= string.Format("小K客户端 ({0}/{1})", Config.AccountID, Config.OperatorName);
+                this.notifyIconMain.Text= string.Format(Res.Main.String26, Res.Editon.AppTitle, Config.AccountID, Config.OperatorName);
 
             }
             catch (Exception ex)
@@ -195,6 +196,7 @@ namespace LandaTix.Forms
                     // reset the sequence IDs.
                     _SynchData = new SynchData();
                     _SynchData.OnSuccess += SynchData_OnSuccess;
+                    _SynchData.OnSuccess += OnReceived_SynchDataSuccess;
                     _SynchData.OnError += SynchData_OnError;                    
                 }
                 _SynchData.CSeqId = maxcseqid;
@@ -236,6 +238,9 @@ namespace LandaTix.Forms
                 AppGlobal.OnSettingUpdate += AppGlobal_OnSettingUpdate;
                 AppGlobal.OnAutoTranslateCompleted += AppGlobal_OnAutoTranslateCompleted;
                 AppGlobal.OnNoticeSyncCompleted += AppGlobal_OnNoticeSyncCompleted;
+
+                //同步消息队列, then the polling starts
+                SynchQueueMessages();
             }
             catch (Exception ex)
             {

@@ -625,6 +625,13 @@ namespace LandaTix.Res
                 return ResourceManager.GetString("tsmiLogoutf", Culture);
             }
         }
+        internal static string UploadFileFailed
+        {
+            get
+            {
+                return ResourceManager.GetString("UploadFileFailed", Culture);
+            }
+        }
     }
 
 }

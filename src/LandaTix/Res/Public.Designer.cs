@@ -180,6 +180,24 @@ namespace LandaTix.Res {
         }
         
         /// <summary>
+        ///   查找类似 保存失败 的本地化字符串。
+        /// </summary>
+        internal static string String33 {
+            get {
+                return ResourceManager.GetString("String33");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 保存成功 的本地化字符串。
+        /// </summary>
+        internal static string String34 {
+            get {
+                return ResourceManager.GetString("String34");
+            }
+        }
+        
+        /// <summary>
         ///   查找类似 zh-CN 的本地化字符串。
         /// </summary>
         internal static string String47 {

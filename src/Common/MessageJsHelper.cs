@@ -1,0 +1,45 @@
+using Newtonsoft.Json;
+
+namespace LandaTix.Code.Common
+{
+    /// <summary>
+    /// 页面脚本: builds the calls of the main page's functions (miconn.callfun, as JsCommand).
+    /// </summary>
+    public static class MessageJsHelper
+    {
+        private static string Call(string function, string json)
+        {
+            return "miconn.callfun('" + function + "'," + json + ");";
+        }
+
+        public static string CreateInitSystem(string json)
+        {
+            return Call("initSystem", json);
+        }
+
+        public static string CreateMessageBox(string json)
+        {
+            return Call("messageBox", json);
+        }
+
+        public static string CreateMessageBox(string content, string button, string callback)
+        {
+            return Call("messageBox", JsonConvert.SerializeObject(new { content, button, callback }));
+        }
+
+        public static string CreateBusinessFilesChange(string state)
+        {
+            return Call("businessFilesChange", JsonConvert.SerializeObject(state));
+        }
+
+        public static string CreateFastReplyChange(string json)
+        {
+            return Call("fastReplyChange", json);
+        }
+
+        public static string CreateFunc_uploadFileComplete(string url)
+        {
+            return Call("uploadFileComplete", JsonConvert.SerializeObject(url));
+        }
+    }
+}
