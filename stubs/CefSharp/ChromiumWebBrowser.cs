@@ -236,6 +236,9 @@ namespace CefSharp.WinForms
 
         private void WriteVisibleLog(string line)
         {
+            // Very long scripts are cut in the visible log (ScriptLog keeps them whole): a text box
+            // under Mono slows to a crawl on lines of hundreds of kilobytes.
+            if (line.Length > 2000) line = line.Substring(0, 2000) + " …";
             bool live;
             lock (logLock)
             {

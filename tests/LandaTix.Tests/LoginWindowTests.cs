@@ -15,7 +15,7 @@ namespace LandaTix.Tests
     [Collection("ui")]
     public class LoginWindowTests : IDisposable
     {
-        private readonly UiThread ui = new UiThread();
+        private readonly UiThread ui = UiThread.Shared;
         private readonly FLogin login;
         private readonly ChromiumWebBrowser browser;
 
@@ -29,7 +29,6 @@ namespace LandaTix.Tests
         public void Dispose()
         {
             ui.Run(() => { if (!login.IsDisposed) login.Close(); });
-            ui.Dispose();
         }
 
         [Fact]
@@ -70,7 +69,10 @@ namespace LandaTix.Tests
             browser.CallFromPage("ipc.saveProxy({\"UseProxy\":\"0\",\"ProxyURLHost\":\"127.0.0.9\"})");
             Assert.Equal("1", Config.GetLocalSettingValue("UseProxy"));
             Assert.Equal("127.0.0.1", Config.GetLocalSettingValue("ProxyURLHost"));
-            WebRequest.DefaultWebProxy = null;
+
+            browser.CallFromPage("ipc.saveProxy({\"UseProxy\":\"0\",\"ProxyURLHost\":\"\",\"ProxyPort\":\"0\",\"ProxyUser\":\"\",\"ProxyPassword\":\"\"})");
+            Config.SetProxy();
+            Assert.Null(WebRequest.DefaultWebProxy);
         }
     }
 }

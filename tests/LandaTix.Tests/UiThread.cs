@@ -6,16 +6,21 @@ using System.Windows.Forms;
 namespace LandaTix.Tests
 {
     /// <summary>
-    /// A WinForms UI thread (STA, with a message loop) for the program's forms, as the program's
-    /// own Main gives them.
+    /// The WinForms UI thread (STA, with a message loop) for the program's forms, as the program's
+    /// own Main gives them. The program has one UI thread, and so do the tests: the background
+    /// workers post their completion to the thread that started them.
     /// </summary>
-    public sealed class UiThread : IDisposable
+    public sealed class UiThread
     {
+        private static readonly Lazy<UiThread> shared = new Lazy<UiThread>(() => new UiThread());
+
+        public static UiThread Shared => shared.Value;
+
         private readonly Thread thread;
         private Control invoker;
         private readonly ManualResetEventSlim ready = new ManualResetEventSlim();
 
-        public UiThread()
+        private UiThread()
         {
             thread = new Thread(() =>
             {
@@ -32,12 +37,25 @@ namespace LandaTix.Tests
 
         public T Run<T>(Func<T> func)
         {
-            return (T)invoker.Invoke(func);
+            if (!invoker.InvokeRequired)
+                return func();
+            IAsyncResult call = invoker.BeginInvoke(func);
+            if (!call.AsyncWaitHandle.WaitOne(TimeSpan.FromSeconds(30)))
+                throw new TimeoutException("The UI thread did not answer");
+            return (T)invoker.EndInvoke(call);
         }
 
         public void Run(Action action)
         {
-            invoker.Invoke(action);
+            Run<object>(() => { action(); return null; });
+        }
+
+        /// <summary>
+        /// Queues the action on the UI thread without waiting (for calls that open a modal window).
+        /// </summary>
+        public void Post(Action action)
+        {
+            invoker.BeginInvoke(action);
         }
 
         /// <summary>
@@ -52,12 +70,6 @@ namespace LandaTix.Tests
                     throw new TimeoutException("Timed out waiting for " + what);
                 Thread.Sleep(50);
             }
-        }
-
-        public void Dispose()
-        {
-            invoker.Invoke(new Action(Application.ExitThread));
-            thread.Join(5000);
         }
     }
 }

@@ -54,7 +54,7 @@ namespace LandaTix.Controls
 
         public SystemHotkey()
         {
-            CreateHandle(new CreateParams());
+            CreateHandle(new CreateParams { Caption = string.Empty });
         }
 
         private void Register()

@@ -1,0 +1,62 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using CefSharp.WinForms;
+using LandaTix.Forms;
+
+namespace LandaTix.Tests
+{
+    /// <summary>
+    /// The program as Main starts it: FMain, whose constructor shows the login window; the login
+    /// is typed into the login page and the main page's init call follows.
+    /// </summary>
+    public sealed class Session : IDisposable
+    {
+        public readonly UiThread Ui = UiThread.Shared;
+        public FMain Main;
+        public ChromiumWebBrowser Page;
+
+        public Session(string name = "admin", string password = "123456", bool init = true)
+        {
+            Ui.Run(() => Ui.Post(() => { var m = new FMain(); if (!m.SysShutDown) { m.Show(); Main = m; } }));
+            LogIn(name, password);
+            Ui.WaitFor(() => Main != null && Main.IsHandleCreated, "main window");
+            Page = Ui.Run(() => Main.Controls.OfType<ChromiumWebBrowser>().Single());
+            if (init)
+            {
+                Page.CallFromPage("JSCSharp.InitSystem({\"code\":0,\"chatset\":[],\"recentchatset\":[],\"maxcseqid\":0,\"maxjseqid\":0,\"maxnseqid\":0})");
+                WaitScript("loadNoticeCount");
+            }
+        }
+
+        /// <summary>
+        /// Types the login into the login window that is open now.
+        /// </summary>
+        public void LogIn(string name, string password)
+        {
+            Ui.WaitFor(() => Application.OpenForms.OfType<FLogin>().Any(f => f.Visible), "login window");
+            ChromiumWebBrowser login = Ui.Run(() => Application.OpenForms.OfType<FLogin>().Single(f => f.Visible).Controls.OfType<ChromiumWebBrowser>().Single());
+            login.CallFromPage("ipc.login({\"accountid\":100100,\"name\":\"" + name + "\",\"password\":\"" + password + "\",\"status\":1})");
+        }
+
+        public string WaitScript(string part)
+        {
+            string found = null;
+            Ui.WaitFor(() => (found = Page.ScriptLog.LastOrDefault(s => s.Contains(part))) != null, part + " in " + string.Join("\n", Page.ScriptLog));
+            return found;
+        }
+
+        public T Field<T>(string name)
+        {
+            return Ui.Run(() => (T)typeof(FMain).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Main));
+        }
+
+        public void Dispose()
+        {
+            // SystemStop stops the polling and timers and closes the window, as Exit does before it
+            // ends the whole application.
+            Ui.Run(() => { if (Main != null && !Main.IsDisposed) typeof(FMain).GetMethod("SystemStop", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Main, null); });
+        }
+    }
+}
