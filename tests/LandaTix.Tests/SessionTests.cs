@@ -145,14 +145,17 @@ namespace LandaTix.Tests
         }
 
         [Fact]
-        public void Exit_StopsAndCloses()
+        public void TrayLogOutThenCloseLogin_StopsAndExits()
         {
             using (var s = new Session())
             {
                 // A window that refuses to close keeps Application.Exit from ending the tests'
                 // own UI thread; the program's window closes all the same.
                 Form guard = s.Ui.Run(() => { var f = new Form(); f.FormClosing += (o, e) => e.Cancel = true; f.Show(); return f; });
-                s.Ui.Run(() => s.Main.Exit());
+                // Log out from the tray, then close the login window instead of logging in.
+                s.Ui.Post(() => s.Field<ToolStripMenuItem>("tsmiLogout").PerformClick());
+                s.Ui.WaitFor(() => Application.OpenForms.OfType<FLogin>().Any(f => f.Visible), "login window");
+                s.Ui.Run(() => Application.OpenForms.OfType<FLogin>().Single(f => f.Visible).Controls.OfType<ChromiumWebBrowser>().Single()).CallFromPage("ipc.close()");
                 s.Ui.WaitFor(() => s.Main.IsDisposed, "closed");
                 Assert.True(s.Main.SysShutDown);
                 s.Ui.Run(() => guard.Dispose());

@@ -67,7 +67,7 @@ namespace LandaTix.Forms
                 // Only setting the flag to true refreshes the tray; setting it false just records
                 // the state.
                 if (!_IsActivated) return;
-                notifyIconMain.Text = null;
+                notifyIconMain.Text = string.Empty;
                 SetNotifyIcon(); // 切换托盘图片
             }
         }
