@@ -253,8 +253,8 @@ namespace LandaTix.Forms
 
         public void ChangeStatus(Code.Enums.EnumOperatorStatus status)
         {
-            // The script runs on a thread-pool thread, so the menu click returns at once. The tray
-            // icon is not changed here.
+            // The change runs on a thread-pool thread, so the menu click returns at once; the
+            // server's answer decides the status, the tray icon and what the page is told.
             new Action(() =>
             {
                 ReSetOperatorStatus(status);
@@ -307,8 +307,8 @@ namespace LandaTix.Forms
             try
             {
                 ShowMain();
-                // The script logout runs only when CallType is 0. The main window is shown first
-                // in every case.
+                // The logout runs only when CallType is 0. The main window is shown first in every
+                // case.
                 if (LandaTix.Code.Config.CallType == 0)
                 {
                     GotoLogon(true);

@@ -86,7 +86,7 @@ namespace LandaTix.Forms
                 int minutes = Config.GetLocalSettingValue<int>("CacheTimeoutMinute") < 30 ? 30 : Config.GetLocalSettingValue<int>("CacheTimeoutMinute");//至少保留最近30分钟的会话
 
                 // && binds tighter than ||, so every Chat session is counted, plus other sessions
-                // with status not -1 and a set updateTime.
+                // with status not -1 and a set lastaccesstime.
                 var para = SessionCacheManager.GetSessionCount(x => x.status != -1 && x.lastaccesstime != DateTime.MinValue || x.status == (int)Code.Enums.EnumVisitorStatus.chat);
                 if (para < 500)//小于 500 会话则不进行处理
                     return;
