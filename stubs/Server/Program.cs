@@ -132,6 +132,11 @@ namespace LandaTix.Server
                 case "/visitor/messages": return store.VisitorMessages(req.QueryString["visitorid"], req.QueryString["accountid"], req.QueryString["after"]);
                 case "/admin/expire": return store.Expire(json);
             }
+            // Issue 4, opening and inviting (JSMain.cs, FMain.Invite.cs): {code, error}
+            switch (path)
+            {
+                case "/chat/invitecolleague": return Authed(req, json, "code", s => store.InviteColleague(s, json));
+            }
             return null;
         }
 

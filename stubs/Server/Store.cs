@@ -728,5 +728,35 @@ namespace LandaTix.Server
                 };
             }
         }
+
+        // ---------------------------------------------------------------- issue 4: opening and inviting (JSMain.cs, FMain.Invite.cs)
+
+        const int InviteColleagueMsg = 56;   // EnumMsgType.invitecolleague
+
+        /// <summary>POST /chat/invitecolleague {visitorid, sessionid, sender, receiver, nickname} (an InviteColleagueMessage) — FMain.InviteColleagueChat reads {code}.
+        /// The colleague (receiver, an operator of the account other than the sender) joins the chat's inviteoperatorids, which every operator gets
+        /// as a visitor status, and the invitation goes into his chat queue.</summary>
+        public JObject InviteColleague(OpSession s, JToken body)
+        {
+            lock (gate)
+            {
+                JObject b = body as JObject;
+                Chat chat = FindChat(s.AccountId, Program.Str(b, "visitorid"));
+                if (chat == null) return new JObject { ["code"] = VisitorIdInvalid, ["error"] = "visitorid_invalid" };
+                int colleague;
+                int.TryParse(Program.Str(b, "receiver"), out colleague);
+                JObject op = OperatorById(colleague);
+                if (op == null || (int?)op["accountid"] != s.AccountId || colleague == s.OperatorId)
+                    return new JObject { ["code"] = ParamError, ["error"] = "receiver must be another operator of the account" };
+                var ids = ((string)chat.Item["inviteoperatorids"] ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).ToList();
+                if (!ids.Contains(colleague.ToString())) ids.Add(colleague.ToString());
+                chat.Item["inviteoperatorids"] = string.Join(",", ids);
+                string nickname = (string)s.Operator["friendlyname"] ?? (string)s.Operator["operatorname"];
+                Queued m = Enqueue(chatQ, ref cseq, s.AccountId, colleague, s.OperatorId, chat.VisitorId, InviteColleagueMsg,
+                    ChatContent(b, chat, s.OperatorId.ToString(), colleague.ToString(), nickname, null, 0));
+                QueueVisitorStatus(chat);
+                return new JObject { ["code"] = 0, ["msgid"] = m.Model["msgid"], ["seqid"] = m.Seq, ["inviteoperatorids"] = chat.Item["inviteoperatorids"] };
+            }
+        }
     }
 }
