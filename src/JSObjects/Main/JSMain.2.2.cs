@@ -15,11 +15,6 @@ namespace LandaTix.Code.JSObjects.Main
 	public partial class JSMain
 	{
 		/// <summary>
-		/// 对话会话窗体
-		/// </summary>
-		private FMain parentForm;
-
-		/// <summary>
 		/// 页面加载完成回调
 		/// </summary>
 		public JSMain(FMain parent)

@@ -40,20 +40,20 @@ namespace LandaTix.Code.JSObjects.Main
                 AppGlobal.CurrentSelected = id;
                 MessageArr = null;
 
-                Session = (SessionItem)SessionCacheManager.GetSession(id);
+                Session = (SessionItem)SessionCacheManager.GetSessionItem(id);
 
                 if (Session != null)
                 {
                     // Unread counts are cleared only when the session actually has some, so
                     // opening a read session writes nothing.
-                    BottomArr = SessionCacheManager.GetUnReadNumber(Session) > 0;
+                    BottomArr = Session.unread > 0;
 
                     if (BottomArr)
                     {
-                        SessionCacheManager.ClearNumberByID(Session.ID, 0);
+                        SessionCacheManager.UpdateSessionItem(Session.visitorid, new Dictionary<string, object>() { { "unread", 0 } });
                     }
 
-                    MessageArr = MessageCacheManager.GetMessageList(o => o.SESS_ID == id, false);
+                    MessageArr = MessageCacheManager.GetMessageList(o => o.visitorid == id, false);
                 }
                 else
                 {
@@ -88,7 +88,7 @@ namespace LandaTix.Code.JSObjects.Main
                 // Opening an operator profile leaves no conversation selected.
                 AppGlobal.CurrentSelected = string.Empty;
 
-                Opt = (OperatorItem)SettingCacheManager.GetOperator(id.ToString());
+                Opt = (OperatorItem)SettingCacheManager.GetOperatorItem(Convert.ToInt32(id));
 
                 Data = (string)Jsonify(Opt);
             }
@@ -122,9 +122,10 @@ namespace LandaTix.Code.JSObjects.Main
             try
             {
                 JObject jData = new JObject();
-                // Operators with status "deleted" are left out here, while refreshChatList sends
-                // all operators.
-                List<OperatorItem> oList = SettingCacheManager.GetOperatorList(o => o.OPT_STATUS != "deleted");
+                // Deleted operators are left out here: SettingCacheManager.RemoveOperatorItem takes
+                // them out of the cache, which holds no deleted status, so every cached operator is
+                // listed, as refreshChatList sends them.
+                List<OperatorItem> oList = SettingCacheManager.GetOperatorList();
                 List<OperatorGroupItem> groupList = SettingCacheManager.GetGroupList();
 
                 jData["operatorArr"] = Jsonify(oList);
@@ -159,15 +160,15 @@ namespace LandaTix.Code.JSObjects.Main
                     {
                         if (string.IsNullOrEmpty(key))
                         {
-                            return o.ID != currentopid;
+                            return o.id != currentopid;
                         }
-                        if (UpperLower.IsExistIgnoreCase(o.OPT_NICK_CN, key))
+                        if (UpperLower.IsExistIgnoreCase(o.friendlyname, key))
                         {
-                            return o.ID != currentopid;
+                            return o.id != currentopid;
                         }
-                        else if (UpperLower.IsExistIgnoreCase(o.ALIAS_CN, key))
+                        else if (UpperLower.IsExistIgnoreCase(o.operatorname, key))
                         {
-                            return o.ID != currentopid;
+                            return o.id != currentopid;
                         }
                         else
                         {
@@ -216,8 +217,8 @@ namespace LandaTix.Code.JSObjects.Main
                 data["GroupArr"] = Jsonify(SettingCacheManager.GetGroupList());
                 data["Friends"] = Config.GetLocalSettingValue<string>("Friednds");
                 SessionArr = SessionCacheManager.GetSessionList(null, false);
-                // Sessions are sent oldest first, ordered by SESS_TIME ascending.
-                data["SessionArr"] = SessionArr == null ? null : Jsonify(SessionArr.OrderBy(o => o.SESS_TIME));
+                // Sessions are sent oldest first, ordered by createtime ascending.
+                data["SessionArr"] = SessionArr == null ? null : Jsonify(SessionArr.OrderBy(o => o.createtime));
                 this.parentForm.Invoke((Action)(() => { parentForm.OnJSEvent(AppConsts.JSRefreshChatList, data); }));
             }
             catch (Exception ex)
@@ -237,7 +238,7 @@ namespace LandaTix.Code.JSObjects.Main
                 // contains the key, ignoring case.
                 List<FastreplyItem> FastreplyArr = string.IsNullOrEmpty(key)
                     ? FastReplyCacheManager.GetFastreplyList()
-                    : FastReplyCacheManager.GetFastreplyList(o => UpperLower.IsExistIgnoreCase(o.Text, key));
+                    : FastReplyCacheManager.GetFastreplyList(o => UpperLower.IsExistIgnoreCase(o.content, key));
                 data["FastreplyArr"] = FastreplyArr == null ? null : Jsonify(FastreplyArr);
                 data["group"] = FastreplyGroupArr == null ? null : Jsonify(FastreplyGroupArr);
                 this.parentForm.Invoke((Action)(() => { parentForm.OnJSEvent(AppConsts.JSLoadFastreply, data); }));
@@ -250,24 +251,14 @@ namespace LandaTix.Code.JSObjects.Main
 
         public void searchFastreply(IJavascriptCallback javascriptCallback,string key)
         {
-            // Runs the socket request off the calling thread and returns at once. The JS side gets
-            // the result only through the callback: the list on success, otherwise Failure with
-            // the numeric reply code and message.
+            // Runs the search off the calling thread and returns at once. The JS side gets the
+            // result only through the callback. There is no socket server and no search endpoint
+            // here: the cached quick replies are searched, as fastreplySearch does.
             Task.Run(async ()=>{
-                FastreplySearch param = new FastreplySearch()
-                {
-                    Key = key
-                };
-                ResultModel result = SocketProxy.Request(SocketCmd.fastreplySearch, param);
-                if (result.ReplyCode == ReplyCode.ok)
-                {
-                    List<FastreplyItem> data = Jsonify<List<FastreplyItem>>(result.Data);
-                    javascriptCallback.ExecuteAsync(Jsonify(data));
-                }
-                else
-                {
-                    javascriptCallback.Failure((int)result.ReplyCode, result.Message);
-                }
+                List<FastreplyItem> data = string.IsNullOrEmpty(key)
+                    ? FastReplyCacheManager.GetFastreplyList()
+                    : FastReplyCacheManager.GetFastreplyList(o => UpperLower.IsExistIgnoreCase(o.content, key));
+                javascriptCallback.ExecuteAsync(Jsonify(data));
             });
         }
 
@@ -277,7 +268,7 @@ namespace LandaTix.Code.JSObjects.Main
 
             try
             {
-                FastreplyItem replyitem = (FastreplyItem)FastReplyCacheManager.GetFastreply(replyid);
+                FastreplyItem replyitem = (FastreplyItem)FastReplyCacheManager.GetFastreplyItem(Convert.ToInt32(replyid));
                 // A missing reply gives an empty string, not a serialised null.
                 Data = replyitem == null ? string.Empty : (string)Jsonify(replyitem);
             }
