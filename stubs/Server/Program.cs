@@ -2,6 +2,7 @@
 // This file: the HttpListener loop on http://127.0.0.1:PORT/, the routes and the reply envelopes.
 // Each client caller reads its own envelope, so each route answers in that caller's shape:
 //   /chat/chat.ashx, /chat/send          {code, error}               (SynchData.2.cs, JSMain.57.cs)
+//   /InterfaceForChat/SendText.ashx      {code, error}               (JSMain.38.cs)
 //   /operators/resetstatus, /user/logout {errorcode, errormsg}       (FMain.8.cs)
 //   /Api/...                             {ErrorCode, Message, Data}  (SynchCommonData.cs)
 //   /login                               {error, description, data}  (FLogin.cs)
@@ -102,7 +103,8 @@ namespace LandaTix.Server
 
                 // SynchData (polling) and the operator's send
                 case "/chat/chat.ashx": return Authed(req, json, "code", s => store.Poll(s, json));
-                case "/chat/send": return Authed(req, json, "code", s => store.OperatorSend(s, json));
+                case "/chat/send":
+                case "/interfaceforchat/sendtext.ashx": return Authed(req, json, "code", s => store.OperatorSend(s, json));
 
                 // FMain.8.cs
                 case "/operators/resetstatus": return Authed(req, json, "errorcode", s => store.ResetStatus(s, json));

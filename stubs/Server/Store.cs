@@ -539,13 +539,13 @@ namespace LandaTix.Server
             }
         }
 
-        /// <summary>POST /chat/send {visitorid, clientmsgid, content|text, contenttype, ...} — the operator's message to a visitor; JSMain reads {code}.</summary>
+        /// <summary>POST /chat/send {visitorid, clientmsgid, content|text, contenttype, ...}, and /InterfaceForChat/SendText.ashx which names the visitor taskid — the operator's message to a visitor; JSMain reads {code}.</summary>
         public JObject OperatorSend(OpSession s, JToken body)
         {
             lock (gate)
             {
                 JObject b = body as JObject;
-                Chat chat = FindChat(s.AccountId, Program.Str(b, "visitorid"));
+                Chat chat = FindChat(s.AccountId, Program.Str(b, "visitorid") ?? Program.Str(b, "taskid"));
                 if (chat == null) return new JObject { ["code"] = VisitorIdInvalid, ["error"] = "visitorid_invalid" };
                 string text = Program.Str(b, "content") ?? Program.Str(b, "text");
                 int contenttype = b == null ? 0 : (int?)b["contenttype"] ?? (b["url"] != null ? 2 : 0);
