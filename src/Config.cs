@@ -272,6 +272,8 @@ namespace LandaTix.Code
         public static string WebURL = string.Empty;
         //接口URL
         public static string APIURL = string.Empty;
+        //敏感词过滤接口
+        public static string FilterArgotAPI = string.Empty;
         //网站URL
         public static string FaceURL = string.Empty;
         //客户端升级URL

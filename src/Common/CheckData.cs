@@ -99,6 +99,15 @@ namespace LandaTix.Code.Common
             return HttpUtility.HtmlDecode(text);
         }
 
+        /// <summary>
+        /// Text the filter/translation service takes: not blank, and no longer than it translates
+        /// (a longer text would come back cut short).
+        /// </summary>
+        public static bool SupportTranslate(string text)
+        {
+            return !string.IsNullOrWhiteSpace(text) && text.Length <= Config.TranslateText_Length_Max;
+        }
+
         public static T ConvertToModel<T>(Dictionary<string, object> dic)
         {
             return JObject.FromObject(dic).ToObject<T>();

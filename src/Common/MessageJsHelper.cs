@@ -41,5 +41,10 @@ namespace LandaTix.Code.Common
         {
             return Call("uploadFileComplete", JsonConvert.SerializeObject(url));
         }
+
+        public static string CreateUpdateMessageStatus(string json)
+        {
+            return Call("updateMessageStatus", json);
+        }
     }
 }

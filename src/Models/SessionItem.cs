@@ -52,6 +52,7 @@ namespace LandaTix.Code.Models
         public int accessway { get; set; }   // 用户访问方式：0单独访问；1共享访问，复制粘贴链接进行访问
         public int receivecptid { get; set; }   // 用户最近一次访问你的网站SID
         public int chatdevice { get; set; }   // 聊天端类型 0网页聊天 1APP聊天 2微信聊天 3 QQ聊天
+        public int source { get; set; }   // 访客来源渠道（快捷回复按渠道决定可发的内容类型）
         public DateTime chatstarttime { get; set; }   // 用户发起会话时间
         public int visitpages { get; set; }   // 访问页面数量
         public string os { get; set; }   // 操作系统

@@ -1,7 +1,6 @@
 using LandaTix.Code.Common;
 using LandaTix.Code.Enums;
 using LandaTix.Code.JSObjects;
-using LandaTix.Code.Manager;
 using LandaTix.Code.Models;
 using LandaTix.Forms;
 using Newtonsoft.Json;
@@ -27,12 +26,12 @@ namespace LandaTix.Code.JSObjects.Main
             try
             {
                 // Find returns the first reply with this id; an unknown id returns silently.
-                FastreplyItem item = AppGlobal.FastreplyList.Find(a => a.fastreplyid == replyid);//查找快捷回复
+                FastreplyItem item = FastReplyCacheManager.GetFastreplyList().Find(a => a.id.ToString() == replyid);//查找快捷回复
                 if (item == null)
                 {
                     return;
                 }
-                SessionItem session = SessionCacheManager.GetSession(visitorid);//获取会话
+                SessionItem session = SessionCacheManager.GetSessionItem(visitorid);//获取会话
                 if (session == null)
                 {
                     return;
@@ -46,33 +45,33 @@ namespace LandaTix.Code.JSObjects.Main
                     || session.source == 6 || session.source == 8 || session.source == 10;
                 // Plain-text replies (type 0) go out on every channel. An unknown type, or a type
                 // the session's channel does not accept, returns without sending.
-                if (item.fastreplytype == 0)
+                if (item.contenttype == 0)
                 {
                     result = fastSend(session, item.content, "");
                 }
-                else if (item.fastreplytype == 1 && (session.source == 1 || session.source == 2))
+                else if (item.contenttype == 1 && (session.source == 1 || session.source == 2))
                 {
                     result = fastSend(session, item.content, "");
                 }
-                else if (item.fastreplytype == 2)
+                else if (item.contenttype == 2)
                 {
                     // Malformed JSON in the reply content throws here, so nothing is sent and the
                     // catch below logs it.
                     result = fastSend(session, JsonConvert.DeserializeObject<ImageContentModel>(item.content), "");
                 }
-                else if (item.fastreplytype == 3 && isAllSource)
+                else if (item.contenttype == 3 && isAllSource)
                 {
                     result = fastSend(session, JsonConvert.DeserializeObject<FileContentModel>(item.content), "");
                 }
-                else if (item.fastreplytype == 4 && (session.source == 1 || session.source == 2 || session.source == 8 || session.source == 10))
+                else if (item.contenttype == 4 && (session.source == 1 || session.source == 2 || session.source == 8 || session.source == 10))
                 {
                     result = fastSend(session, JsonConvert.DeserializeObject<ImgTxtLinkContentModel>(item.content), "");
                 }
-                else if (item.fastreplytype == 5 && isAllSource)
+                else if (item.contenttype == 5 && isAllSource)
                 {
                     result = fastSend(session, JsonConvert.DeserializeObject<VoiceContentModel>(item.content), "");
                 }
-                else if (item.fastreplytype == 6 && isAllSource)
+                else if (item.contenttype == 6 && isAllSource)
                 {
                     result = fastSend(session, JsonConvert.DeserializeObject<AppCardContentModel>(item.content), "");
                 }
@@ -85,12 +84,12 @@ namespace LandaTix.Code.JSObjects.Main
                 bool isSuccess = result.StatusCode == HttpStatusCode.OK;
                 if (isSuccess)
                 {
-                    obj = result.Data as Newtonsoft.Json.Linq.JObject;
+                    obj = result.JsonToObject<Newtonsoft.Json.Linq.JObject>();
                     if (obj != null)
                     {
                         // A missing or non-numeric field throws on the int cast and ends in the
                         // catch below.
-                        errorCode = (EnumErrorCode)(int)obj[LangModelCs.GetValueByKey(11262)];
+                        errorCode = (EnumErrorCode)(int)obj[EncodedStrings.Get(11262)];
                     }
                 }
                 // Invoke blocks this thread until the form's UI thread has run the delegate.
@@ -100,7 +99,7 @@ namespace LandaTix.Code.JSObjects.Main
             }
             catch (Exception ex)
             {
-                LogManager.LogErr(LangModelCs.GetValueByKey(50946) + ex);
+                LogHelper.Log(EncodedStrings.Get(50946) + ex);
             }
         }
 
@@ -112,7 +111,7 @@ namespace LandaTix.Code.JSObjects.Main
         {
             try
             {
-                FastreplyItem item = AppGlobal.FastreplyList.Find(a => a.fastreplyid == replyid);
+                FastreplyItem item = FastReplyCacheManager.GetFastreplyList().Find(a => a.id.ToString() == replyid);
                 if (item == null)
                 {
                     return;
@@ -123,7 +122,7 @@ namespace LandaTix.Code.JSObjects.Main
             }
             catch (Exception ex)
             {
-                LogManager.LogErr(LangModelCs.GetValueByKey(50992) + ex);
+                LogHelper.Log(EncodedStrings.Get(50992) + ex);
             }
         }
 
@@ -135,7 +134,7 @@ namespace LandaTix.Code.JSObjects.Main
         {
             try
             {
-                FastreplyItem item = AppGlobal.FastreplyList.Find(a => a.fastreplyid == replyid);//查找快捷回复
+                FastreplyItem item = FastReplyCacheManager.GetFastreplyList().Find(a => a.id.ToString() == replyid);//查找快捷回复
                 if (item == null)
                 {
                     return;
@@ -146,7 +145,7 @@ namespace LandaTix.Code.JSObjects.Main
             }
             catch (Exception ex)
             {
-                LogManager.LogErr(LangModelCs.GetValueByKey(51038) + ex);
+                LogHelper.Log(EncodedStrings.Get(51038) + ex);
             }
         }
 
@@ -161,40 +160,40 @@ namespace LandaTix.Code.JSObjects.Main
             try
             {
                 Newtonsoft.Json.Linq.JObject data = new Newtonsoft.Json.Linq.JObject();
-                data[LangModelCs.GetValueByKey(34616)] = key;
+                data[EncodedStrings.Get(34616)] = key;
 
                 List<SessionItem> sessions = null;
                 List<OperatorItem> operators = null;
                 bool hasOperatorPermission = false, hasSearchByContent = false;
                 // An empty key runs no search, so both lists reach the page as JSON null, not as
                 // empty arrays.
-                hasSearchByContent = !key.IsEmpty();
+                hasSearchByContent = !string.IsNullOrEmpty(key);
                 if (hasSearchByContent)
                 {
                     // With permission k9 sessions must match the address exactly; without it, any
                     // session whose last message contains the key matches.
-                    hasOperatorPermission = Config.RolePermission.HasPermission(EnumOperatorPermission.k9);
+                    hasOperatorPermission = PermissionHelper.CheckPermission(Config.RolePermission, EnumOperatorPermission.k9);
                     if (hasOperatorPermission)
                     {
                         sessions = SessionCacheManager.GetSessionList(s => s.address.Equals(key), false);
                     }
                     else
                     {
-                        sessions = SessionCacheManager.GetSessionList(s => s.lastmsgcontent.Contains(key), false);
+                        sessions = SessionCacheManager.GetSessionList(s => s.lastmsg.Contains(key), false);
                     }
                     // Colleagues always need an exact user-code match, whatever the permission.
-                    operators = SettingCacheManager.GetOperatorList(o => o.usercode.Equals(key));
+                    operators = SettingCacheManager.GetOperatorList(o => o.jobnum.Equals(key));
                 }
 
-                data[LangModelCs.GetValueByKey(42770)] = sessions == null ? null : JArray.FromObject(sessions);
-                data[LangModelCs.GetValueByKey(50536)] = operators == null ? null : JArray.FromObject(operators);
+                data[EncodedStrings.Get(42770)] = sessions == null ? null : JArray.FromObject(sessions);
+                data[EncodedStrings.Get(50536)] = operators == null ? null : JArray.FromObject(operators);
                 parentForm.Invoke(new System.Action(() =>
                 {
                 }));
             }
             catch (Exception ex)
             {
-                LogManager.LogErr(LangModelCs.GetValueByKey(51084) + ex);
+                LogHelper.Log(EncodedStrings.Get(51084) + ex);
             }
         }
 
@@ -220,15 +219,15 @@ namespace LandaTix.Code.JSObjects.Main
             string imgbase64 = string.Empty;
             try
             {
-                bool isExitFile = imgpath.IsExitFile();
+                bool isExitFile = System.IO.File.Exists(imgpath);
                 if (isExitFile)
                 {
-                    imgbase64 = imgpath.ToMd5();
+                    imgbase64 = Encryption.GetMD5(imgpath);
                 }
             }
             catch (Exception ex)
             {
-                LogManager.LogErr(LangModelCs.GetValueByKey(51128) + ex);
+                LogHelper.Log(EncodedStrings.Get(51128) + ex);
             }
             return imgbase64;
         }
@@ -243,9 +242,9 @@ namespace LandaTix.Code.JSObjects.Main
             int timeSpan = 0;
             try
             {
-                DateTime dtnow = SynchData.Ticks.ToDateTime();
+                DateTime dtnow = new DateTime(SynchData.Ticks);
                 // A non-numeric timestamp throws a FormatException and yields 0 through the catch.
-                DateTime dt = Convert.ToInt64(timestamp).ToDateTime();
+                DateTime dt = CheckData.ConvertToTime(Convert.ToInt64(timestamp));
                 bool eq = dtnow.Equals(dt);
                 if (!eq)
                 {
@@ -257,7 +256,7 @@ namespace LandaTix.Code.JSObjects.Main
             }
             catch (Exception ex)
             {
-                LogManager.LogErr(LangModelCs.GetValueByKey(51166) + ex);
+                LogHelper.Log(EncodedStrings.Get(51166) + ex);
                 timeSpan = 0;
             }
             return timeSpan;

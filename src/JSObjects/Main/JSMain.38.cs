@@ -1,6 +1,5 @@
 using CefSharp.WinForms;
 using LandaTix.Code.Common;
-using LandaTix.Code.Controls;
 using LandaTix.Code.Enums;
 using LandaTix.Code.Models;
 using LandaTix.Code.Models.Message;
@@ -62,7 +61,7 @@ namespace LandaTix.Code.JSObjects.Main
                                 if (!string.IsNullOrEmpty(translated)) { textMessage.content = translated; }
                             }
 
-                            api = Config.ServerURL + "InterfaceForChat/SendText.ashx?";
+                            api = Config.ServerURL + "/InterfaceForChat/SendText.ashx?";
                             result = HttpModule.HttpPost_WithAuth(api, new { operatorid = Config.OperatorID.ToString(), clientmsgid = message.clientmsgid, content = textMessage.content, accessway = session.accessway, taskid = message.visitorid, isnote = textMessage.isnote });
                             break;
 
@@ -70,7 +69,7 @@ namespace LandaTix.Code.JSObjects.Main
                             ImageMessage imageMessage = JsonConvert.DeserializeObject<ImageMessage>(message.content);
                             if (imageMessage == null) { return; }
 
-                            api = Config.ServerURL + "InterfaceForChat/SendImage.ashx?";
+                            api = Config.ServerURL + "/InterfaceForChat/SendImage.ashx?";
                             result = HttpModule.HttpPost_WithAuth(api, new { operatorid = Config.OperatorID.ToString(), clientmsgid = message.clientmsgid, url = imageMessage.url, thumburl = imageMessage.thumburl, accessway = session.accessway, taskid = message.visitorid });
                             break;
 
@@ -78,7 +77,7 @@ namespace LandaTix.Code.JSObjects.Main
                             FileMessage fileMessage = JsonConvert.DeserializeObject<FileMessage>(message.content);
                             if (fileMessage == null) { return; }
 
-                            api = Config.ServerURL + "InterfaceForChat/SendFile.ashx?";
+                            api = Config.ServerURL + "/InterfaceForChat/SendFile.ashx?";
                             result = HttpModule.HttpPost_WithAuth(api, new { operatorid = Config.OperatorID.ToString(), clientmsgid = message.clientmsgid, url = fileMessage.url, name = fileMessage.name, savename = fileMessage.savename, length = fileMessage.length, accessway = session.accessway, taskid = session.visitorid });
                             break;
 
@@ -86,7 +85,7 @@ namespace LandaTix.Code.JSObjects.Main
                             VoiceMessage voiceMessage = JsonConvert.DeserializeObject<VoiceMessage>(message.content);
                             if (voiceMessage == null) { return; }
 
-                            api = Config.ServerURL + "InterfaceForChat/SendVoice.ashx?";
+                            api = Config.ServerURL + "/InterfaceForChat/SendVoice.ashx?";
                             result = HttpModule.HttpPost_WithAuth(api, new { operatorid = Config.OperatorID.ToString(), clientmsgid = message.clientmsgid, url = voiceMessage.url, playlength = voiceMessage.playlength, length = voiceMessage.length, accessway = session.accessway, taskid = session.visitorid });
                             break;
 
@@ -94,7 +93,7 @@ namespace LandaTix.Code.JSObjects.Main
                             ImgTxtLinkMessage imgTxtLinkMessage = JsonConvert.DeserializeObject<ImgTxtLinkMessage>(message.content);
                             if (imgTxtLinkMessage == null) { return; }
 
-                            api = Config.ServerURL + "InterfaceForChat/SendImgTxtLink.ashx";
+                            api = Config.ServerURL + "/InterfaceForChat/SendImgTxtLink.ashx";
                             result = HttpModule.HttpPost_WithAuth(api, new { operatorid = Config.OperatorID.ToString(), clientmsgid = message.clientmsgid, linkurl = imgTxtLinkMessage.linkurl, imgurl = imgTxtLinkMessage.imgurl, title = imgTxtLinkMessage.title, description = imgTxtLinkMessage.description, accessway = session.accessway, taskid = message.visitorid });
                             break;
 
@@ -102,7 +101,7 @@ namespace LandaTix.Code.JSObjects.Main
                             AppCardMessage tMessage = JsonConvert.DeserializeObject<AppCardMessage>(message.content);
                             if (tMessage == null) { return; }
 
-                            api = Config.ServerURL + "InterfaceForChat/SendTransferTask.ashx?";
+                            api = Config.ServerURL + "/InterfaceForChat/SendTransferTask.ashx?";
                             // This endpoint takes visitorid instead of taskid, and pagepath is
                             // sent as url while the card's url goes as sourceurl.
                             result = HttpModule.HttpPost_WithAuth(api, new { operatorid = Config.OperatorID.ToString(), clientmsgid = message.clientmsgid, title = tMessage.title, url = tMessage.pagepath, imgurl = tMessage.imgurl, filename = tMessage.filename, sourceurl = tMessage.url, accessway = session.accessway, visitorid = session.visitorid });
@@ -121,15 +120,15 @@ namespace LandaTix.Code.JSObjects.Main
                     JObject jSend = null;
                     if (result != null && result.StatusCode == System.Net.HttpStatusCode.OK)
                     {
-                        jSend = JsonConvert.DeserializeObject(result.Content) as JObject;
+                        jSend = JsonConvert.DeserializeObject(result.Html) as JObject;
                         // A code value that cannot convert to int throws into the catch after the
                         // message is cached, so no status is stored or sent to the page.
                         if (jSend != null) { code = (EnumErrorCode)Convert.ToInt32(jSend["code"]); }
                     }
-                    // 3 unless the server code equals error. A null result, a non-OK status or a
-                    // body that is not a JSON object all keep the default error and give 4.
-                    int status = code != EnumErrorCode.error ? 3 : 4;
-                    MessageCacheManager.UpdateMessageItem(message.msgid, new Dictionary<string, object>() { { "status", status } });
+                    // 4 when the server answers success, as on the other send paths; a null result, a
+                    // non-OK status, a body that is not a JSON object or any other code give 3.
+                    int status = code != EnumErrorCode.success ? 3 : 4;
+                    MessageCacheManager.UpdateMessageItem(message.msgid, new Dictionary<string, object>() { { "state", status } });
 
                     JObject data = new JObject();
                     // The page reads the server message id under "zh" and the client id under
@@ -142,7 +141,7 @@ namespace LandaTix.Code.JSObjects.Main
                 catch (Exception ex)
                 {
                     // The chat page gets no status for a message that fails here.
-                    LogFileHelper.SaveLog("发送本地消息报错" + ex);
+                    LogHelper.Log("发送本地消息报错" + ex);
                 }
             });
         }
