@@ -271,6 +271,7 @@ namespace LandaTix.Code.JSObjects.Main
             // Runs on the thread pool so the call from the page returns at once.
             Task.Run(new System.Action(() =>
             {
+                AddLocalMessageAndSendMessage(json);
             }));
         }
 
@@ -282,6 +283,7 @@ namespace LandaTix.Code.JSObjects.Main
         {
             Task.Run(new System.Action(() =>
             {
+                AddLocalMessageAndSendMessage(json);
             }));
         }
 
