@@ -261,6 +261,7 @@ namespace LandaTix.Code
         public static string ServiceURL = "http://webim.chat.example";
         //服务器URL
         public static string ServerURL = string.Empty;
+        public static string Compress = "0";                           //发送文件时压缩：1压缩（ConstString.OPT_COMPRESS_ON）
         //文件下载URL
         public static string DownloadURL { get { return ServerURL + "/download"; } }
         //文件本地URL

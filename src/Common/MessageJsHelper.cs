@@ -46,5 +46,25 @@ namespace LandaTix.Code.Common
         {
             return Call("updateMessageStatus", json);
         }
+
+        public static string CreateUpdateSessionItem(string json)
+        {
+            return Call("updateSessionItem", json);
+        }
+
+        public static string CreateUndoMessage(string json)
+        {
+            return Call("undoMessage", json);
+        }
+
+        public static string CreatePageLoading(bool loading)
+        {
+            return Call("setPageLoading", loading ? "true" : "false");
+        }
+
+        public static string CreateLoadTransferOutObjects(string json)
+        {
+            return Call("loadTransferOutObjects", string.IsNullOrEmpty(json) ? "null" : json);
+        }
     }
 }

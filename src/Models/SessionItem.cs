@@ -119,6 +119,7 @@ namespace LandaTix.Code.Models
         /// This is declared as long, and nothing here limits it to 0 or 1.
         /// </summary>
         public long istop { get; set; }   // [自定义]置顶 0或1
+        public int linetypeid { get; set; }   // 接入线路类型（会话评价信息）
 
     }
 }

@@ -1,4 +1,5 @@
 using CefSharp;
+using LandaTix.Code.Common;
 using LandaTix.Code.HTMLGUI;
 using LandaTix.Code.Models;
 using LandaTix.Forms;
@@ -114,7 +115,7 @@ namespace LandaTix.Code.JSObjects.Main
             {
                 // Only failures from Invoke and the screenshot call are logged here. The caller
                 // gets nothing back.
-                MiLogHelper.Error(ChatColligate.SEND_PICTURE_FAILURE_TIP + e.ToString());
+                LogHelper.Log(ChatColligate.SEND_PICTURE_FAILURE_TIP + e.ToString());
             }
         }
 
@@ -350,20 +351,20 @@ namespace LandaTix.Code.JSObjects.Main
             var json = string.Empty;
             try
             {
-                var session = ManagerAPI.GetExistSessionById(visitorid);
+                var session = SessionCacheManager.GetSessionItem(visitorid);
                 if (session != null)
                 {
                     // Only linetypeid and opid are returned, for example {"linetypeid":…,"opid":…}
                     // using the ChatColligate key names.
                     JObject body = new JObject();
                     body.Add(ChatColligate.LINETYPEID, session.linetypeid);
-                    body.Add(ChatColligate.OPID, session.opid);
-                    json = JSON.stringify(body);
+                    body.Add(ChatColligate.OPID, session.currentoperatorid);
+                    json = Jsonify(body);
                 }
             }
             catch (Exception e)
             {
-                MiLogHelper.Error(ChatColligate.GET_CHAT_ASSESSMENT_TIP + e.ToString());
+                LogHelper.Log(ChatColligate.GET_CHAT_ASSESSMENT_TIP + e.ToString());
             }
             return json;
         }

@@ -2,12 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using LandaTix.Code;
-using LandaTix.Code.Object;
+using LandaTix.Code.Common;
 using Mi;
 using System.Windows.Forms;
-using Mi.Json;
-using Mi.Configuration;
-using Mi.Controls;
 using LandaTix.Code.Statics;
 using LandaTix.Code.Converter;
 using Mi.Extensions;
@@ -31,7 +28,7 @@ namespace LandaTix.Code.JSObjects.Main {
             // CefSharp calls bound methods off the form's thread, so the request and the loading
             // state are applied through Invoke. Invoke blocks this call until the form's thread
             // has run them.
-            MainForm.Instance.Invoke(new Action(() => {
+            parentForm.Invoke(new Action(() => {
                 var param = new {
                     visitorid = visitorid,
                     sid = sid
@@ -39,7 +36,7 @@ namespace LandaTix.Code.JSObjects.Main {
                 ClientConfiguration.Instance.ReceiveData(MethodType.MessageHistroyGet.ToDescriptionString(), param);
                 //回调前端方法
                 this.callback = callback;
-                MainForm.Instance.SetPageLoadingStatus(true);
+                parentForm.SetPageLoadingStatus(true);
             }));
         }
 
@@ -47,9 +44,9 @@ namespace LandaTix.Code.JSObjects.Main {
         /// 设置用户黑名单
         /// </summary>
         public void setBlackInfo(string json) {
-            MainForm.Instance.Invoke(new Action(() => {
+            parentForm.Invoke(new Action(() => {
                 this.json = json;
-                MainForm.Instance.SetPageLoadingStatus(true);
+                parentForm.SetPageLoadingStatus(true);
             }));
         }
 
@@ -67,7 +64,7 @@ namespace LandaTix.Code.JSObjects.Main {
                 string text = Converter2.ToString(obj.context);
                 // The translation request starts only after the bind delay has passed.
                 await Task.Delay(ClientConstant.LoadingTimeDelayBind);
-                string result = ClientHelper.TranslateText(text);
+                string result = Translate.TextTranslate(text, "auto", Config.GetLocalSettingValue<string>("TranslateLanguage"));
                 this.javascriptCallback.ExecuteAsync(result);
             });
         }
@@ -146,11 +143,11 @@ namespace LandaTix.Code.JSObjects.Main {
         /// <param name="msgid">已阅的消息id</param>
         public void setMsgReaded(string msgid) {
             try {
-                // Writes state 1 into the cached message with this id.
-                MessageCacheManager.UpdateMessageItem(msgid, new Dictionary<string, object>() { { Message_Field.state.ToString(), 1 } });
+                // Writes read 1 into the cached message with this id.
+                MessageCacheManager.UpdateMessageItem(msgid, new Dictionary<string, object>() { { Message_Field.read.ToString(), 1 } });
             }
             catch (Exception ex) {
-                SetFormCaptionLog("【errror】更新消息已读状态异常：" + ex.ToString());
+                LogHelper.Log("【errror】更新消息已读状态异常：" + ex.ToString());
             }
         }
 
@@ -161,9 +158,9 @@ namespace LandaTix.Code.JSObjects.Main {
         public void crmReady(string param) {
             // CRM dispose setup runs before resource loading, both on the form's thread, and both
             // finish before this call returns.
-            MainForm.Instance.Invoke(new Action(() => {
+            parentForm.Invoke(new Action(() => {
                 this.param = param;
-                MainForm.Instance.InitCrmDispose();
+                parentForm.InitCrmDispose();
                 CrmResourceMgt.LoadCrmResource();
             }));
         }
@@ -173,9 +170,9 @@ namespace LandaTix.Code.JSObjects.Main {
         /// </summary>
         /// <param name="param"></param>
         public void crmGetCustomers(string param) {
-            MainForm.Instance.Invoke(new Action(() => {
+            parentForm.Invoke(new Action(() => {
                 this.param = param;
-                MainForm.Instance.crmCustomerDispose.Init();
+                parentForm.crmCustomerDispose.Init();
             }));
         }
 
@@ -187,10 +184,10 @@ namespace LandaTix.Code.JSObjects.Main {
             // If the callback cannot execute or the param is blank, nothing is stored or sent and
             // the page gets no reply.
             if (jscb.CanExecute && !string.IsNullOrWhiteSpace(param)) {
-                MainForm.Instance.Invoke(new Action(() => {
+                parentForm.Invoke(new Action(() => {
                     this.param = param;
                     this.jscb = jscb;
-                    MainForm.Instance.crmCustomerDispose.BathUpdate(jscb, param);
+                    parentForm.crmCustomerDispose.BathUpdate(jscb, param);
                 }));
             }
         }
@@ -203,10 +200,10 @@ namespace LandaTix.Code.JSObjects.Main {
             // Same guard as the batch update: no live callback or a blank param means no update
             // and no reply.
             if (jscb.CanExecute && !string.IsNullOrWhiteSpace(param)) {
-                MainForm.Instance.Invoke(new Action(() => {
+                parentForm.Invoke(new Action(() => {
                     this.param = param;
                     this.jscb = jscb;
-                    MainForm.Instance.crmDetailDispose.SingleUpdate(jscb, param);
+                    parentForm.crmDetailDispose.SingleUpdate(jscb, param);
                 }));
             }
         }
@@ -218,10 +215,10 @@ namespace LandaTix.Code.JSObjects.Main {
         public void crmAddCustomer(IJavascriptCallback jscb, string param) {
             // Same guard as the batch update, so a blank param never creates a customer.
             if (jscb.CanExecute && !string.IsNullOrWhiteSpace(param)) {
-                MainForm.Instance.Invoke(new Action(() => {
+                parentForm.Invoke(new Action(() => {
                     this.param = param;
                     this.jscb = jscb;
-                    MainForm.Instance.crmCustomerDispose.AddCustomer(jscb, param);
+                    parentForm.crmCustomerDispose.AddCustomer(jscb, param);
                 }));
             }
         }
@@ -231,9 +228,9 @@ namespace LandaTix.Code.JSObjects.Main {
         /// </summary>
         /// <param name="param"></param>
         public void crmGetSingleCustomer(string param) {
-            MainForm.Instance.Invoke(new Action(() => {
+            parentForm.Invoke(new Action(() => {
                 this.param = param;
-                MainForm.Instance.crmFollowDispose.Init(param);
+                parentForm.crmFollowDispose.Init(param);
             }));
         }
 
@@ -242,9 +239,9 @@ namespace LandaTix.Code.JSObjects.Main {
         /// </summary>
         /// <param name="param"></param>
         public void crmAddFollow(string param) {
-            MainForm.Instance.Invoke(new Action(() => {
+            parentForm.Invoke(new Action(() => {
                 this.param = param;
-                MainForm.Instance.crmFollowRecordDispose.AddFollow(param);
+                parentForm.crmFollowRecordDispose.AddFollow(param);
             }));
         }
 
@@ -255,10 +252,10 @@ namespace LandaTix.Code.JSObjects.Main {
             // The null check comes first so CanExecute is never read on a null callback. A failed
             // check drops the rating without a reply.
             if (callback != null && callback.CanExecute) {
-                MainForm.Instance.Invoke(new Action(() => {
+                parentForm.Invoke(new Action(() => {
                     this.callback = callback;
                     this.json = json;
-                    MainForm.Instance.chatEvaluateDispose.Send(json, callback);
+                    parentForm.chatEvaluateDispose.Send(json, callback);
                 }));
             }
         }
@@ -268,10 +265,10 @@ namespace LandaTix.Code.JSObjects.Main {
         /// </summary>
         /// <param name="param"></param>
         public void historySetTableHeader(string param, IJavascriptCallback callback) {
-            MainForm.Instance.Invoke(new Action(() => {
+            parentForm.Invoke(new Action(() => {
                 this.param = param;
                 this.callback = callback;
-                MainForm.Instance.hiswinDispose.SetHeader(param, callback);
+                parentForm.hiswinDispose.SetHeader(param, callback);
             }));
         }
 
@@ -281,9 +278,9 @@ namespace LandaTix.Code.JSObjects.Main {
         /// <param name="callback"></param>
         /// <param name="json"></param>
         public void getsessionlist(string callback, string json) {
-            MainForm.Instance.Invoke(new Action(() => {
+            parentForm.Invoke(new Action(() => {
                 this.json = json;
-                MainForm.Instance.exphisDispose.GetList(callback, json);
+                parentForm.exphisDispose.GetList(callback, json);
             }));
         }
 
@@ -296,7 +293,7 @@ namespace LandaTix.Code.JSObjects.Main {
             // Export runs on the thread pool without Invoke, so ExportHistory is called off the
             // form's thread.
             Task.Run(() => {
-                MainForm.Instance.exphisDispose.ExportHistory(json, callback);
+                parentForm.exphisDispose.ExportHistory(json, callback);
             });
         }
 
@@ -308,7 +305,7 @@ namespace LandaTix.Code.JSObjects.Main {
         public void exportstatus(IJavascriptCallback callback, string json) {
             // Like export, the status query runs on the thread pool and not on the form's thread.
             Task.Run(() => {
-                MainForm.Instance.exphisDispose.ExportStatus(json, callback);
+                parentForm.exphisDispose.ExportStatus(json, callback);
             });
         }
 
@@ -320,7 +317,7 @@ namespace LandaTix.Code.JSObjects.Main {
         public void getstatus(IJavascriptCallback callback, string json) {
             // The history status query also runs on the thread pool without Invoke.
             Task.Run(() => {
-                MainForm.Instance.hiswinDispose.GetStatus(json, callback);
+                parentForm.hiswinDispose.GetStatus(json, callback);
             });
         }
 
@@ -330,9 +327,9 @@ namespace LandaTix.Code.JSObjects.Main {
         /// <param name="callback"></param>
         /// <param name="json"></param>
         public void delstatus(string callback, string json) {
-            MainForm.Instance.Invoke(new Action(() => {
+            parentForm.Invoke(new Action(() => {
                 this.json = json;
-                MainForm.Instance.exphisDispose.DelExpRecord(callback, json);
+                parentForm.exphisDispose.DelExpRecord(callback, json);
             }));
         }
 
@@ -345,10 +342,10 @@ namespace LandaTix.Code.JSObjects.Main {
             // Same callback guard as the rating, so a leave-message request without a live
             // callback is ignored.
             if (callback != null && callback.CanExecute) {
-                MainForm.Instance.Invoke(new Action(() => {
+                parentForm.Invoke(new Action(() => {
                     this.callback = callback;
                     this.param = param;
-                    MainForm.Instance.leavemsgDispose.GetLeaveMsg(param, callback);
+                    parentForm.leavemsgDispose.GetLeaveMsg(param, callback);
                 }));
             }
         }
@@ -360,10 +357,10 @@ namespace LandaTix.Code.JSObjects.Main {
         /// <param name="param"></param>
         public void leaveUpdateLeaveMsg(IJavascriptCallback callback, string param) {
             if (callback != null && callback.CanExecute) {
-                MainForm.Instance.Invoke(new Action(() => {
+                parentForm.Invoke(new Action(() => {
                     this.callback = callback;
                     this.param = param;
-                    MainForm.Instance.leavemsgDispose.UpdateLeaveMsg(param, callback);
+                    parentForm.leavemsgDispose.UpdateLeaveMsg(param, callback);
                 }));
             }
         }
@@ -375,10 +372,10 @@ namespace LandaTix.Code.JSObjects.Main {
         /// <param name="param"></param>
         public void leaveMarkAllDispose(IJavascriptCallback callback, string param) {
             if (callback != null && callback.CanExecute) {
-                MainForm.Instance.Invoke(new Action(() => {
+                parentForm.Invoke(new Action(() => {
                     this.callback = callback;
                     this.param = param;
-                    MainForm.Instance.leavemsgDispose.UpdateAllLeaveMsg(param, callback);
+                    parentForm.leavemsgDispose.UpdateAllLeaveMsg(param, callback);
                 }));
             }
         }

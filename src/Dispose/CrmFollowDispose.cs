@@ -1,0 +1,16 @@
+using CefSharp;
+using LandaTix.Forms;
+
+namespace LandaTix.Code.Dispose
+{
+    /// <summary>
+    /// CRM单个客户
+    /// </summary>
+    public class CrmFollowDispose : PageDispose
+    {
+        public void Init(string param)
+        {
+            Post("/crm/getcustomer", param);
+        }
+    }
+}

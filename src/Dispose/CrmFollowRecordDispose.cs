@@ -1,0 +1,16 @@
+using CefSharp;
+using LandaTix.Forms;
+
+namespace LandaTix.Code.Dispose
+{
+    /// <summary>
+    /// CRM跟进记录
+    /// </summary>
+    public class CrmFollowRecordDispose : PageDispose
+    {
+        public void AddFollow(string param)
+        {
+            Post("/crm/addfollow", param);
+        }
+    }
+}

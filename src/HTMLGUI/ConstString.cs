@@ -1,0 +1,13 @@
+namespace LandaTix.Code
+{
+    /// <summary>
+    /// 选项取值
+    /// </summary>
+    public static class ConstString
+    {
+        /// <summary>
+        /// 发送文件时压缩
+        /// </summary>
+        public const string OPT_COMPRESS_ON = "1";
+    }
+}

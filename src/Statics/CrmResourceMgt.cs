@@ -1,0 +1,20 @@
+using LandaTix.Code.Common;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace LandaTix.Code
+{
+    /// <summary>
+    /// CRM资源: the CRM field definitions from the server, kept for the run.
+    /// </summary>
+    public static class CrmResourceMgt
+    {
+        public static JObject Resource { get; private set; }
+
+        public static void LoadCrmResource()
+        {
+            HttpResult result = HttpModule.HttpPost_WithAuth(Config.ServerURL + "/crm/resource");
+            Resource = JsonConvert.DeserializeObject<JObject>(result.Html);
+        }
+    }
+}
