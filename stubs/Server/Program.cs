@@ -139,6 +139,18 @@ namespace LandaTix.Server
             {
                 case "/chat/invitecolleague": return Authed(req, json, "code", s => store.InviteColleague(s, json));
             }
+            // Issue 4, chat actions (JSMain.3.cs, JSMain.4.cs: ChatAction, ChatAPI, ClientConfiguration): {code, error}
+            switch (path)
+            {
+                case "/chat/accept":
+                case "/chat/direct": return Authed(req, json, "code", s => store.TakeChat(s, json));
+                case "/chat/reject": return Authed(req, json, "code", s => store.RejectChat(s, json));
+                case "/chat/close": return Authed(req, json, "code", s => store.CloseChat(s, json));
+                case "/chat/blacklist": return Authed(req, json, "code", s => store.Blacklist(s, json));
+                case "/chat/undo": return Authed(req, json, "code", s => store.UndoMessage(s, json));
+                case "/chat/resend": return Authed(req, json, "code", s => store.ResendMessage(s, json));
+                case "/chat/messagehistory": return Authed(req, json, "code", s => store.MessageHistory(s, json));
+            }
             return null;
         }
 

@@ -758,5 +758,116 @@ namespace LandaTix.Server
                 return new JObject { ["code"] = 0, ["msgid"] = m.Model["msgid"], ["seqid"] = m.Seq, ["inviteoperatorids"] = chat.Item["inviteoperatorids"] };
             }
         }
+
+        // ---------------------------------------------------------------- issue 4: chat actions (JSMain.3.cs, JSMain.4.cs: ChatAction, ChatAPI, ClientConfiguration)
+
+        /// <summary>{code, session}: ChatAction.Post writes the session into the client's cache.</summary>
+        JObject ChatReply(Chat chat)
+        {
+            return new JObject { ["code"] = 0, ["session"] = chat.Item.DeepClone() };
+        }
+
+        /// <summary>POST /chat/accept and /chat/direct {visitorid}: the operator takes the chat (status 3, chat); every operator gets the visitor status.</summary>
+        public JObject TakeChat(OpSession s, JToken body)
+        {
+            lock (gate)
+            {
+                Chat chat = FindChat(s.AccountId, Program.Str(body, "visitorid"));
+                if (chat == null) return new JObject { ["code"] = VisitorIdInvalid, ["error"] = "visitorid_invalid" };
+                Assign(chat, s.OperatorId);
+                QueueVisitorStatus(chat);
+                return ChatReply(chat);
+            }
+        }
+
+        /// <summary>POST /chat/reject {visitorid}: the operator gives the chat back (status 2, wait; refusetimes counted).</summary>
+        public JObject RejectChat(OpSession s, JToken body)
+        {
+            lock (gate)
+            {
+                Chat chat = FindChat(s.AccountId, Program.Str(body, "visitorid"));
+                if (chat == null) return new JObject { ["code"] = VisitorIdInvalid, ["error"] = "visitorid_invalid" };
+                Assign(chat, 0);
+                chat.Item["refusetimes"] = ((int?)chat.Item["refusetimes"] ?? 0) + 1;
+                QueueVisitorStatus(chat);
+                return ChatReply(chat);
+            }
+        }
+
+        /// <summary>POST /chat/close {visitorid}: the chat ends (status 0, leave); the visitor sees it as ended.</summary>
+        public JObject CloseChat(OpSession s, JToken body)
+        {
+            lock (gate)
+            {
+                Chat chat = FindChat(s.AccountId, Program.Str(body, "visitorid"));
+                if (chat == null) return new JObject { ["code"] = VisitorIdInvalid, ["error"] = "visitorid_invalid" };
+                chat.Item["status"] = 0;
+                chat.Item["currentoperatorid"] = 0;
+                chat.Item["closedby"] = s.OperatorId;
+                QueueVisitorStatus(chat);
+                return ChatReply(chat);
+            }
+        }
+
+        /// <summary>POST /chat/blacklist {visitorid, isblack}: the visitor's blacklist mark.</summary>
+        public JObject Blacklist(OpSession s, JToken body)
+        {
+            lock (gate)
+            {
+                Chat chat = FindChat(s.AccountId, Program.Str(body, "visitorid"));
+                if (chat == null) return new JObject { ["code"] = VisitorIdInvalid, ["error"] = "visitorid_invalid" };
+                int isblack;
+                chat.Item["isblack"] = int.TryParse(Program.Str(body, "isblack"), out isblack) ? isblack : 1;
+                return ChatReply(chat);
+            }
+        }
+
+        Queued FindMessage(OpSession s, string id)
+        {
+            return chatQ.FirstOrDefault(m => m.AccountId == s.AccountId && ((string)m.Model["msgid"] == id || (string)m.Model["clientmsgid"] == id));
+        }
+
+        /// <summary>POST /chat/undo {visitorid, msgid}: the operator's own message is recalled (kept, marked undo, left out of /chat/messagehistory).</summary>
+        public JObject UndoMessage(OpSession s, JToken body)
+        {
+            lock (gate)
+            {
+                Queued m = FindMessage(s, Program.Str(body, "msgid"));
+                if (m == null || m.FromOp != s.OperatorId) return new JObject { ["code"] = ParamError, ["error"] = "no such message of this operator" };
+                m.Model["undo"] = 1;
+                return new JObject { ["code"] = 0, ["msgid"] = m.Model["msgid"] };
+            }
+        }
+
+        /// <summary>POST /chat/resend {visitorid, msgid, clientmsgid, content, contenttype}: a message already stored (same clientmsgid) is answered as sent, else it is sent as new.</summary>
+        public JObject ResendMessage(OpSession s, JToken body)
+        {
+            lock (gate)
+            {
+                Queued m = FindMessage(s, Program.Str(body, "clientmsgid"));
+                if (m != null) return new JObject { ["code"] = 0, ["msgid"] = m.Model["msgid"], ["clientmsgid"] = m.Model["clientmsgid"], ["seqid"] = m.Seq };
+                JObject b = (JObject)body.DeepClone();
+                JObject c = null;
+                try { c = JObject.Parse(Program.Str(b, "content") ?? ""); } catch (Newtonsoft.Json.JsonException) { }
+                if (c != null && c["content"] != null) b["content"] = c["content"];
+                return OperatorSend(s, b);
+            }
+        }
+
+        /// <summary>POST /chat/messagehistory {visitorid, sid}: the chat's stored messages (MessageModel), oldest first, recalled ones left out; sid (a seqid) pages back: only those before it.</summary>
+        public JObject MessageHistory(OpSession s, JToken body)
+        {
+            lock (gate)
+            {
+                Chat chat = FindChat(s.AccountId, Program.Str(body, "visitorid"));
+                if (chat == null) return new JObject { ["code"] = VisitorIdInvalid, ["error"] = "visitorid_invalid" };
+                long before;
+                if (!long.TryParse(Program.Str(body, "sid"), out before) || before <= 0) before = long.MaxValue;
+                var list = chatQ.Where(m => m.AccountId == s.AccountId && m.VisitorId == chat.VisitorId && m.Seq < before && m.Model["undo"] == null
+                        && ((int)m.Model["msgtype"] == VisitorMsg || (int)m.Model["msgtype"] == OperatorMsg))
+                    .Reverse().Take(20).Reverse();
+                return new JObject { ["code"] = 0, ["data"] = new JArray(list.Select(m => m.Model.DeepClone())) };
+            }
+        }
     }
 }
