@@ -1,4 +1,4 @@
-namespace MiChatResources.Resources.Language
+namespace LandaTix.Code.HTMLGUI
 {
     /// <summary>
     /// 会话字段名和提示

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace MiChatResources.Resources.Provider
+namespace LandaTix.Code.HTMLGUI
 {
     /// <summary>
     /// 支持的文件类型

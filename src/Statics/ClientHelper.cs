@@ -5,7 +5,7 @@ using LandaTix.Code.Models.Message;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
-namespace MiChatWindow.Code
+namespace LandaTix.Code.Statics
 {
     /// <summary>
     /// 客户端帮助

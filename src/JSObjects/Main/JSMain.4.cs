@@ -8,7 +8,7 @@ using System.Windows.Forms;
 using LandaTix.Code.Statics;
 using LandaTix.Code.Converter;
 using Mi.Extensions;
-using MiChatWindow.Code;
+using LandaTix.Code.Statics;
 using LandaTix.Code.GlobalVar;
 using Mi.Media;
 using CefSharp;
