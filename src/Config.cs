@@ -31,6 +31,7 @@ namespace LandaTix.Code
         public static long Poster_Size_Max = 614400;                //分享海报-大小限制
         public static long App_Size_Max = 2097152;                  //应用图片-大小限制
         public static long Sound_Size_Max = 512000;                 //声音文件-大小限制
+        public static byte[] ReceiveMsgSound = null;                //收到消息的提示音
 
         public static int TranslateText_Length_Max = 1000;
 

@@ -29,5 +29,23 @@ namespace LandaTix.Code.Models
         /// 描述
         /// </summary>
         public string description { get; set; }
+        /// <summary>
+        /// 第一条图文(大图)
+        /// </summary>
+        public ImgTxtLinkItem img1 { get; set; }
+        /// <summary>
+        /// 第二条图文
+        /// </summary>
+        public ImgTxtLinkItem imgs { get; set; }
+    }
+
+    /// <summary>
+    /// 图文链接中的一条: 图片地址、标题、链接
+    /// </summary>
+    public class ImgTxtLinkItem
+    {
+        public string url { get; set; }
+        public string title { get; set; }
+        public string link { get; set; }
     }
 }

@@ -4,11 +4,10 @@ using CefSharp;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using JNotify;
-using MiChatClient.UC;
 using LandaTix.Forms;
 using LandaTix.Code.Models;
 using LandaTix.Code.Common;
-using LandaTix.Code.Res;
+using LandaTix.Res;
 using System.Collections.Generic;
 
 namespace LandaTix.Code.JSObjects.Main
@@ -75,7 +74,7 @@ namespace LandaTix.Code.JSObjects.Main
                     data = new JObject();
                     // On success the page gets the full current settings under "dest". On failure
                     // data stays null and serializes to the string "null".
-                    data["dest"] = Config.LocalSettings;
+                    data["dest"] = JToken.FromObject(Config.LocalSettings);
                 }
                 parentForm.Invoke(new Action(() =>
                 {
@@ -105,7 +104,7 @@ namespace LandaTix.Code.JSObjects.Main
                 if (success)
                 {
                     data = new JObject();
-                    data["dest"] = Config.LocalSettings;
+                    data["dest"] = JToken.FromObject(Config.LocalSettings);
                 }
                 parentForm.Invoke(new Action(() =>
                 {
@@ -140,7 +139,7 @@ namespace LandaTix.Code.JSObjects.Main
                     {
                         // The proxy is refreshed only after a successful save, and before the form
                         // is notified.
-                        FMain.UpdateProxySetting();
+                        Config.SetProxy();
                     }
                     parentForm.Invoke(new Action(() =>
                     {
@@ -204,16 +203,16 @@ namespace LandaTix.Code.JSObjects.Main
                 int c = 0, v = 0;
                 if (!string.IsNullOrEmpty(shortcut))
                 {
-                    // A valid shortcut is stored as its two parsed numbers joined by "--", so 2
-                    // and 65 become "2--65". An empty or unparsed value is stored exactly as
-                    // given.
-                    bool rt = Code.Common.CheckData.Check_ShortCut(shortcut, ref c, ref v);
+                    // A valid shortcut is stored as its two parsed numbers joined by "|", so 2
+                    // and 65 become "2|65", under the name HotKeyScreenShot_Reg reads. An empty or
+                    // unparsed value is stored exactly as given.
+                    bool rt = Check_ShortCut(shortcut, ref c, ref v);
                     if (rt)
                     {
-                        shortcut = c + "--" + v;
+                        shortcut = c + "|" + v;
                     }
                 }
-                o["ScreenShot"] = shortcut;
+                o["HotKeyScreenShot"] = shortcut;
                 bool success = Config.UpdateLocalSetting(o, Config.AccountID);
 
                 this.parentForm.Invoke(new Action(
@@ -238,8 +237,8 @@ namespace LandaTix.Code.JSObjects.Main
             // The keys v and name are the JSON field names the page receives.
             return JsonConvert.SerializeObject(new
             {
-                v = Config.ClientVersion,
-                name = Config.SoftName
+                v = Config.AppVersion,
+                name = LandaTix.Res.Editon.AppTitle
             });
         }
 
@@ -310,10 +309,8 @@ namespace LandaTix.Code.JSObjects.Main
                 }
                 parentForm.Invoke(new Action(() =>
                 {
-                    // Each call opens a new viewer window.
-                    FViewer viewer = new FViewer();
-                    viewer.SetData(data);
-                    viewer.ShowViewer();
+                    // The one viewer window is shown again with the new items.
+                    FViewer.Instance.ShowViewer(data);
                 }));
 
             }
@@ -348,7 +345,7 @@ namespace LandaTix.Code.JSObjects.Main
                 string target = uri.AbsoluteUri;
                 parentForm.Invoke(new Action(() =>
                 {
-                    Tool.OpenUrl(target);
+                    CheckData.OpenBrowser(target);
                 }));
             }
             catch (Exception e)
@@ -392,7 +389,7 @@ namespace LandaTix.Code.JSObjects.Main
                         }
                         else
                         {
-                            Tool.SetHtmlToClipboard(content);
+                            CopyHtmlToClipBoard(content);
                         }
                     }
                     else
@@ -455,7 +452,7 @@ namespace LandaTix.Code.JSObjects.Main
                     bool istextok = html.Length < 50000;
                     if (istextok)
                     {
-                        Tool.SetHtmlToClipboard(html);
+                        CopyHtmlToClipBoard(html);
                     }
                     else
                     {

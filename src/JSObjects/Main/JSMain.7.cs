@@ -1,7 +1,6 @@
 using CefSharp;
 using LandaTix.Code.Common;
 using LandaTix.Code.Models;
-using LandaTix.Code.Models.PostModels;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -14,15 +13,12 @@ using System.Net;
 using System.Runtime.Serialization.Json;
 using System.Text;
 using System.Web;
-using System.Web.Helpers;
 using System.Windows.Forms;
 
 namespace LandaTix.Code.JSObjects.Main
 {
-    public class JSMain
+    public partial class JSMain
     {
-        private LandaTix.Forms.FMain parentForm;
-
         #region 共用接口
 
         /// <summary>
@@ -39,7 +35,7 @@ namespace LandaTix.Code.JSObjects.Main
                 }
                 else
                 {
-                    url = InitData.ServerURL + url;
+                    url = Config.ServerURL + url;
                     Clipboard.SetImage(ImageHelper.GetImageFromUrl(url));
                 }
             })));
@@ -142,7 +138,7 @@ EndFragment:{3:0000000000}
                         if (url.Contains(@"//"))
                         {
                             WebClient web = new WebClient();
-                            web.DownloadFile(InitData.ServerURL + url, SaveFiledialog.FileName);
+                            web.DownloadFile(Config.ServerURL + url, SaveFiledialog.FileName);
                         }
                         else
                         {
@@ -153,7 +149,7 @@ EndFragment:{3:0000000000}
             }
             catch (Exception e)
             {
-                this.parentForm.ShowTipBox("保存文件失败:" + e.ToString());
+                this.parentForm.LoadTip("保存文件失败:" + e.ToString());
             }
         }
 
@@ -166,17 +162,17 @@ EndFragment:{3:0000000000}
             try
             {
                 string url = param;
-                string action = HttpModule.GetQueryString(url, "action");
+                string action = HttpUtility.ParseQueryString(new Uri(url).Query)["action"] ?? "";
                 bool isFunction = action.IndexOf("open_fun:") == 0;
                 string action_url = "open_fun:" + HttpUtility.UrlDecode(action);
                 if (isFunction)
                 {
                     if (this.parentForm.GetLoginCpts().Count > 0)
                     {
-                        url = url + StringHelper.NewURLDataString(new List<string>() {
-                            "__jsessionid=" + InitData.Jsessionid,
-                            "userId=" + InitData.AccountID,
-                            "userName=" + InitData.OperatorName
+                        url = url + "&" + string.Join("&", new List<string>() {
+                            "__jsessionid=" + Config.SID,
+                            "userId=" + Config.AccountID,
+                            "userName=" + Config.OperatorName
                         });
                     }
                     Cef.UIThreadTaskFactory.StartNew(delegate
@@ -192,140 +188,10 @@ EndFragment:{3:0000000000}
             }
             catch (Exception e)
             {
-                this.parentForm.ShowTipBox("打开功能项出现了错误" + e.ToString());
+                this.parentForm.LoadTip("打开功能项出现了错误" + e.ToString());
             }
         }
         #endregion
-        #region 发文本新消息
-
-        /// <summary>
-        /// 快速发送文本消息
-        /// </summary>
-        /// <param name="session"></param>
-        /// <param name="content"></param>
-        private HttpResult fastSend(SessionItem session, string content, string clientmsgid = "")
-        {
-
-            string url = Config.ServerURL + "/message/send_txt";
-            return HttpModule.HttpPost_WithAuth(url, new
-            {
-                content = content,
-                acceptid = session.id,
-                sessionType = session.sessionType,
-                clientmsgid = clientmsgid,
-                sessionsender = session.sender
-            });
-        }
-
-        /// <summary>
-        /// 快速发送图片消息
-        /// </summary>
-        /// <param name="session"></param>
-        /// <param name="model"></param>
-        private HttpResult fastSend(SessionItem session, Models.ImageContentModel model, string clientmsgid = "")
-        {
-            string url = Config.ServerURL + "/message/send_image";
-            return HttpModule.HttpPost_WithAuth(url, new
-            {
-                url = model.ImgUrl,
-                filename = model.ImgName,
-                acceptid = session.id,
-                sessionType = session.sessionType,
-                clientmsgid = clientmsgid,
-                sessionsender = session.sender
-            });
-        }
-
-        /// <summary>
-        /// 快速发送文件消息
-        /// </summary>
-        /// <param name="session"></param>
-        /// <param name="model"></param>
-        private HttpResult fastSend(SessionItem session, Models.FileContentModel model, string clientmsgid = "")
-        {
-            string url = Config.ServerURL + "/message/send_file";
-            return HttpModule.HttpPost_WithAuth(url, new
-            {
-                url = model.FileUrl,
-                filename = model.FileName,
-                breviary = model.FileBreviary,
-                size = model.FileSize,
-                acceptid = session.id,
-                sessionType = session.sessionType,
-                clientmsgid = clientmsgid,
-                sessionsender = session.sender
-            });
-        }
-
-        /// <summary>
-        /// 快速发送图文链接消息
-        /// </summary>
-        /// <param name="session"></param>
-        /// <param name="model"></param>
-        private HttpResult fastSend(SessionItem session, Models.ImgTxtLinkContentModel model, string clientmsgid = "")
-        {
-            string url = Config.ServerURL + "/message/send_image_txt_link";
-            return HttpModule.HttpPost_WithAuth(url, new
-            {
-                z1url = model.img1.url,
-                z1title = model.img1.title,
-                z1link = model.img1.link,
-                z2url = model.imgs.url,
-                z2title = model.imgs.title,
-                z2link = model.imgs.link,
-                acceptid = session.id,
-                sessionType = session.sessionType,
-                clientmsgid = clientmsgid,
-                sessionsender = session.sender
-            });
-        }
-
-        /// <summary>
-        /// 快速发送语音消息
-        /// </summary>
-        /// <param name="session"></param>
-        /// <param name="model"></param>
-        private HttpResult fastSend(SessionItem session, Models.VoiceContentModel model, string clientmsgid = "")
-        {
-            string url = Config.ServerURL + "/message/send_phonetic";
-            return HttpModule.HttpPost_WithAuth(url, new
-            {
-                url = model.Url,
-                duration = model.Second,
-                size = model.Size,
-                acceptid = session.id,
-                sessionType = session.sessionType,
-                clientmsgid = clientmsgid,
-                sessionsender = session.sender
-            });
-        }
-
-        /// <summary>
-        /// 快速发送应用卡片消息
-        /// </summary>
-        /// <param name="session"></param>
-        /// <param name="model"></param>
-        private HttpResult fastSend(SessionItem session, Models.AppCardContentModel model, string clientmsgid = "")
-        {
-            string url = Config.ServerURL + "/message/send_appcard";
-            return HttpModule.HttpPost_WithAuth(url, new
-            {
-                AppID = model.AppID,
-                SessionID = model.SessionID,
-                SessionType = model.SessionType,
-                AppIcon = model.AppIcon,
-                AppName = model.AppName,
-                AppText = model.AppText,
-                acceptid = session.id,
-                sessionType = session.sessionType,
-                clientmsgid = clientmsgid,
-                sessionsender = session.sender
-            });
-        }
-
-
-        #endregion
-
         #region 个人留言回复
         /// <summary>
         /// 获取个人留言回复
@@ -334,7 +200,7 @@ EndFragment:{3:0000000000}
         {
             this.parentForm.Invoke(new Action(() =>
             {
-                this.parentForm.mainCefBrowser.ExecuteScriptAsync("loadPersonalAutoReply()");
+                this.parentForm.ExecuteJavascript("loadPersonalAutoReply()");
             }));
         }
 
@@ -346,7 +212,7 @@ EndFragment:{3:0000000000}
         {
             this.parentForm.Invoke(new Action(() =>
             {
-                this.parentForm.mainCefBrowser.ExecuteScriptAsync("updatePersonalAutoReply('" + json + "')");
+                this.parentForm.ExecuteJavascript("updatePersonalAutoReply('" + json + "')");
             }));
         }
 
@@ -381,7 +247,7 @@ EndFragment:{3:0000000000}
                 MySqlHelper hp = new MySqlHelper();
                 string sql = "select * From Chat_CustomFace Where Sender={0} order By AddTime";
                 var store = hp.Find<Models.CustomFaceModel>(sql, new Dictionary<string, object>() {
-                { "Sender", InitData.AccountID},
+                { "Sender", Config.AccountID},
                 }).ToList();
                 this.parentForm.ShowWaitting("正在拉取自定义表情...");
                 new Action(() =>
@@ -390,21 +256,21 @@ EndFragment:{3:0000000000}
                     {
                         if (!string.IsNullOrEmpty(store[i].ID))
                         {
-                            store[i].ImgAddress = InitData.ServerURL + "/Store/Face/" + store[i].ID + ".gif";
+                            store[i].ImgAddress = Config.ServerURL + "/Store/Face/" + store[i].ID + ".gif";
                         }
                         //没有文件了就保存一次
-                        if (store[i].ImgAddress.IndexOf(InitData.ServerURL) == 0
-                            && (!System.IO.File.Exists(InitData.AppFileLocalPath + "\\Face\\" + store[i].ID + ".gif")))
+                        if (store[i].ImgAddress.IndexOf(Config.ServerURL) == 0
+                            && (!System.IO.File.Exists(Config.CacheFileDir + "\\Face\\" + store[i].ID + ".gif")))
                         {
-                            var data = ImageHelper.GetImageBytesFromUrl(store[i].ImgAddress);
+                            var data = DownLoadFile.DownloadFile(store[i].ImgAddress);
                             if (data != null)
                             {
-                                var facefilepath = InitData.AppFileLocalPath + "\\Face\\" + store[i].ID + ".gif";
+                                var facefilepath = Config.CacheFileDir + "\\Face\\" + store[i].ID + ".gif";
                                 System.IO.File.WriteAllBytes(facefilepath, data);
                             }
                         }
                     }
-                    var result = System.Web.Helpers.Json.Encode(store);
+                    var result = JsonConvert.SerializeObject(store);
                     var execResult = callback.ExecuteAsync(result);
                     do
                     {
@@ -452,28 +318,28 @@ EndFragment:{3:0000000000}
                             msg = "表情已存在！",
                             data = "{}"
                         };
-                        var serInfo = Json.Encode(n);
+                        var serInfo = JsonConvert.SerializeObject(n);
                         callback.ExecuteAsync(serInfo);
                         return;
                     }
-                    this.parentForm.UploadData(InitData.DataSql.SelectSingleRowData("select * from System_Config", "ServerURL").ToString() + "/message/send_image", null, data, "D.gif", new
+                    this.parentForm.UploadData(Config.ServerURL + "/message/send_image", null, data, "D.gif", new
                     {
-                        AccountID = InitData.AccountID,
-                        Jsessionid = InitData.Jsessionid,
+                        AccountID = Config.AccountID,
+                        Jsessionid = Config.SID,
                         MessageImagePath = ""
                     }, (obj) =>
                        {
                            Models.CustomFaceModel param = new Models.CustomFaceModel();
-                           var uploadData = Json.Decode(obj.ToString());
+                           var uploadData = JsonConvert.DeserializeObject<dynamic>(obj.ToString());
                            param.ID = uploadData.Obj;
-                           param.ImgAddress = InitData.DataSql.SelectSingleRowData("select * from System_Config", "ServerURL").ToString() + "/" + uploadData.Obj;
+                           param.ImgAddress = Config.ServerURL + "/" + uploadData.Obj;
 
                            //发送成功之后 保存数据
                            string sql = "insert into Chat_CustomFace VALUES({0},{1},{2},{3})";
                            hp.Find<Models.CustomFaceModel>(sql, new Dictionary<string, object>() {
                                 { "ID", param.ID},
                                 { "ImgAddress", param.ImgAddress},
-                                { "Sender", InitData.AccountID},
+                                { "Sender", Config.AccountID},
                                 { "AddTime", DateTime.Now}
                            });
                            callback.ExecuteAsync(JsonConvert.SerializeObject(param));
@@ -508,12 +374,12 @@ EndFragment:{3:0000000000}
                 MySqlHelper hp = new MySqlHelper();
                 string sql = "select * From Chat_RecentlyImgTxtLink Where Sender={0} order By CreateDate desc";
                 var store = hp.Find<Models.ImgTxtLinkContentModel>(sql, new Dictionary<string, object>() {
-                { "Sender", InitData.AccountID}
+                { "Sender", Config.AccountID}
                 }).ToList();
                 this.parentForm.ShowWaitting("正在拉取图文链接消息...");
                 new Action(() =>
                 {
-                    var result = System.Web.Helpers.Json.Encode(store);
+                    var result = JsonConvert.SerializeObject(store);
                     var execResult = callback.ExecuteAsync(result);
                     do
                     {
@@ -560,7 +426,7 @@ EndFragment:{3:0000000000}
                     {"img2URL",param.imgs.url},
                     {"img2Title", param.imgs.title},
                     {"img2Link", param.imgs.link},
-                    {"Sender", InitData.AccountID}
+                    {"Sender", Config.AccountID}
                 });
                 callback.ExecuteAsync("");
             }));
