@@ -12,6 +12,7 @@ namespace LandaTix.Code
     public static class MainApp
     {
         private static FWebView _mainWebViewForm;
+        private static readonly object _lock = new object();
 
         /// <summary>
         /// The one function-page window, made on the first open form's UI thread.
@@ -20,13 +21,16 @@ namespace LandaTix.Code
         {
             get
             {
-                if (_mainWebViewForm == null || _mainWebViewForm.IsDisposed)
+                lock (_lock)
                 {
-                    Func<FWebView> create = () => { var f = new FWebView(); var h = f.Handle; return f; };
-                    Form owner = Application.OpenForms.Count > 0 ? Application.OpenForms[0] : null;
-                    _mainWebViewForm = owner != null && owner.InvokeRequired ? (FWebView)owner.Invoke(create) : create();
+                    if (_mainWebViewForm == null || _mainWebViewForm.IsDisposed)
+                    {
+                        Func<FWebView> create = () => { var f = new FWebView(); var h = f.Handle; return f; };
+                        Form owner = Application.OpenForms.Count > 0 ? Application.OpenForms[0] : null;
+                        _mainWebViewForm = owner != null && owner.InvokeRequired ? (FWebView)owner.Invoke(create) : create();
+                    }
+                    return _mainWebViewForm;
                 }
-                return _mainWebViewForm;
             }
         }
 

@@ -16,18 +16,22 @@ namespace JNotify
     public class frm_notify : Form
     {
         private static frm_notify _instance;
+        private static readonly object _lock = new object();
 
         internal readonly List<JObject> Items = new List<JObject>();
 
         public static frm_notify GetInstance()
         {
-            if (_instance == null || _instance.IsDisposed)
+            lock (_lock)
             {
-                Func<frm_notify> create = () => { var f = new frm_notify(); var h = f.Handle; return f; };
-                Form owner = Application.OpenForms.Count > 0 ? Application.OpenForms[0] : null;
-                _instance = owner != null && owner.InvokeRequired ? (frm_notify)owner.Invoke(create) : create();
+                if (_instance == null || _instance.IsDisposed)
+                {
+                    Func<frm_notify> create = () => { var f = new frm_notify(); var h = f.Handle; return f; };
+                    Form owner = Application.OpenForms.Count > 0 ? Application.OpenForms[0] : null;
+                    _instance = owner != null && owner.InvokeRequired ? (frm_notify)owner.Invoke(create) : create();
+                }
+                return _instance;
             }
-            return _instance;
         }
 
         public frm_notify()
