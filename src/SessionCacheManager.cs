@@ -302,8 +302,8 @@ namespace LandaTix.Code
         /// <returns></returns>
         public static bool CacheHistorySessions(string visitorid, List<ChatSessionItem> sessions, int expiry = 30)
         {
-            // A null or empty list returns false and leaves the cache as it was.
-            if (sessions == null || sessions.Count == 0) return false;
+            // A null list returns false and leaves the cache as it was; an empty one is cached as empty.
+            if (sessions == null) return false;
 
             try
             {
@@ -322,8 +322,8 @@ namespace LandaTix.Code
                     //添加没有的会话
                     foreach (ChatSessionItem item in sessions)
                     {
-                        // Entries are matched by sessionid. Only session ids not cached yet are
-                        // appended.
+                        // Entries are matched by sessionid: new ones are appended, cached ones
+                        // replaced.
                         ChatSessionItem existitem = items.Find(m => m.sessionid == item.sessionid);
                         if (existitem == null)
                         {
@@ -331,7 +331,7 @@ namespace LandaTix.Code
                         }
                         else
                         {
-                            existitem = item;
+                            items[items.IndexOf(existitem)] = item;
                         }
                     }
                 }

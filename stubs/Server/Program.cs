@@ -139,6 +139,21 @@ namespace LandaTix.Server
             {
                 case "/chat/invitecolleague": return Authed(req, json, "code", s => store.InviteColleague(s, json));
             }
+            // Issue 4, chat history (JSMain.8.cs, JSMain.23.cs, JSMain.71.cs, SynchCommonData.SynchHistory*)
+            switch (path)
+            {
+                case "/api/wxclient/gethistorysessionlist": return Authed(req, json, "ErrorCode", s => Ok(store.HistorySessions(s, json)));
+                case "/api/wxclient/gethistorysession":
+                    return Authed(req, json, "ErrorCode", s =>
+                    {
+                        JObject item = store.HistorySession(s, Str(json, "VisitorId"), Str(json, "ChatId"));
+                        return item == null ? Fail("ErrorCode", 1011, "visitorid_invalid") : Ok(item);
+                    });
+                case "/api/wxclient/getcombinemessagerecords": return Authed(req, json, "ErrorCode", s => Ok(store.HistoryMessages(s, json)));
+                case "/api/wxclient/gettrackrecords": return Authed(req, json, "ErrorCode", s => Ok(store.HistoryTracks(s, json)));
+                case "/chathistory/endsession": return Authed(req, json, "code", s => store.EndSession(s, json));
+                case "/sessionlist/deletesession": return Authed(req, json, "code", s => store.DeleteSession(s, json));
+            }
             return null;
         }
 

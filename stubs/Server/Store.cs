@@ -758,5 +758,103 @@ namespace LandaTix.Server
                 return new JObject { ["code"] = 0, ["msgid"] = m.Model["msgid"], ["seqid"] = m.Seq, ["inviteoperatorids"] = chat.Item["inviteoperatorids"] };
             }
         }
+
+        // ---------------------------------------------------------------- issue 4: chat history (JSMain.8.cs, JSMain.23.cs, JSMain.71.cs)
+
+        /// <summary>A ChatSessionItem (src/Models/ChatSessionItem.cs) for a stored chat.</summary>
+        static JObject HistoryItem(Chat c)
+        {
+            JObject i = c.Item;
+            return new JObject
+            {
+                ["visitorid"] = c.VisitorId, ["sessionid"] = c.SessionId, ["createtime"] = i["chatstarttime"] ?? i["createtime"],
+                ["evaluateid"] = i["evaluateid"] ?? 0, ["evaluateremark"] = i["evaluateremark"] ?? ""
+            };
+        }
+
+        /// <summary>{VisitorId, PageIndex, PageSize} → {TotalCount, Data}: this page; SynchCommonData asks for the next page while TotalCount reaches PageSize.</summary>
+        static JObject Page<T>(List<T> all, JToken body, Func<T, JToken> map)
+        {
+            JObject b = body as JObject;
+            int index = Math.Max(1, b == null ? 1 : (int?)b["PageIndex"] ?? 1);
+            int size = b == null ? 50 : (int?)b["PageSize"] ?? 50;
+            if (size <= 0) size = 50;
+            var page = all.Skip((index - 1) * size).Take(size).ToList();
+            return new JObject { ["TotalCount"] = page.Count, ["Data"] = new JArray(page.Select(map)) };
+        }
+
+        List<Chat> VisitorChats(OpSession s, string vid)
+        {
+            return chats.Values.Where(c => c.AccountId == s.AccountId && c.VisitorId == vid).ToList();
+        }
+
+        public JObject HistorySessions(OpSession s, JToken body)
+        {
+            lock (gate)
+                return Page(VisitorChats(s, Program.Str(body, "VisitorId")), body, HistoryItem);
+        }
+
+        public JObject HistorySession(OpSession s, string vid, string sessionid)
+        {
+            lock (gate)
+            {
+                Chat c = VisitorChats(s, vid).FirstOrDefault(x => x.SessionId == sessionid);
+                return c == null ? null : HistoryItem(c);
+            }
+        }
+
+        /// <summary>ChatMessageItems (src/Models/ChatMessageItem.cs): what the visitor and the operators said in the visitor's chats.</summary>
+        public JObject HistoryMessages(OpSession s, JToken body)
+        {
+            lock (gate)
+            {
+                string vid = Program.Str(body, "VisitorId");
+                var list = chatQ.Where(m => m.AccountId == s.AccountId && m.VisitorId == vid && ((int)m.Model["msgtype"] == VisitorMsg || (int)m.Model["msgtype"] == OperatorMsg))
+                    .GroupBy(m => (string)m.Model["msgid"]).Select(g => g.First()).ToList();
+                return Page(list, body, m =>
+                {
+                    JObject c = JObject.Parse((string)m.Model["content"]);
+                    return new JObject
+                    {
+                        ["id"] = m.Seq, ["sessionid"] = c["sessionid"], ["visitorid"] = vid, ["msgid"] = m.Model["msgid"],
+                        ["content"] = m.Model["content"], ["msgtype"] = m.Model["msgtype"], ["contenttype"] = m.Model["contenttype"],
+                        ["createtime"] = Now(new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddMilliseconds((long)m.Model["timestamp"]).ToLocalTime()),
+                        ["sender"] = c["sender"], ["receiver"] = c["receiver"]
+                    };
+                });
+            }
+        }
+
+        /// <summary>Page visits are not kept: an empty list.</summary>
+        public JObject HistoryTracks(OpSession s, JToken body)
+        {
+            return Page(new List<JObject>(), body, t => t);
+        }
+
+        /// <summary>POST /chathistory/EndSession {visitorid, sessionid, evaluateid, evaluateremark} → {code, data: the session}.</summary>
+        public JObject EndSession(OpSession s, JToken body)
+        {
+            lock (gate)
+            {
+                Chat c = VisitorChats(s, Program.Str(body, "visitorid")).FirstOrDefault(x => x.SessionId == Program.Str(body, "sessionid"));
+                if (c == null) return new JObject { ["code"] = VisitorIdInvalid, ["error"] = "visitorid_invalid" };
+                c.Item["evaluateid"] = (int?)body["evaluateid"] ?? 0;
+                c.Item["evaluateremark"] = Program.Str(body, "evaluateremark") ?? "";
+                return new JObject { ["code"] = 0, ["data"] = HistoryItem(c) };
+            }
+        }
+
+        /// <summary>POST /sessionlist/DeleteSession {visitorid} → {code, data: {visitorid, sessionid}}: the chat is forgotten.</summary>
+        public JObject DeleteSession(OpSession s, JToken body)
+        {
+            lock (gate)
+            {
+                string vid = Program.Str(body, "visitorid");
+                Chat c = VisitorChats(s, vid).FirstOrDefault();
+                if (c == null) return new JObject { ["code"] = VisitorIdInvalid, ["error"] = "visitorid_invalid" };
+                chats.Remove(chats.First(kv => kv.Value == c).Key);
+                return new JObject { ["code"] = 0, ["data"] = new JObject { ["visitorid"] = vid, ["sessionid"] = c.SessionId } };
+            }
+        }
     }
 }

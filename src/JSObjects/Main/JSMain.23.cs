@@ -1,8 +1,7 @@
 using CefSharp;
+using CefSharp.WinForms.Internals;
 using LandaTix.Code.Common;
 using LandaTix.Code.Models;
-using LandaTix.Code.THHP;
-using LandaTix.Code.THHR;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -59,7 +58,7 @@ namespace LandaTix.Code.JSObjects.Main
                 {
                     // Sessions are sent oldest first, and each session's messages and tracks are
                     // sent the same way.
-                    var sessionList = sessions.OrderBy(a => a.createdtime).ToList();
+                    var sessionList = sessions.OrderBy(a => a.createtime).ToList();
 
                     foreach (var session in sessionList)
                     {
@@ -72,13 +71,13 @@ namespace LandaTix.Code.JSObjects.Main
                         // item's default.
                         if (messageList != null && messageList.Count > 0)
                         {
-                            historyItem.messages = messageList.OrderBy(a => a.createdtime).ToList();
+                            historyItem.messages = messageList.OrderBy(a => a.createtime).ToList();
                         }
 
                         var trackList = MessageCacheManager.GetHistoryTrackMessages(visitorid, session.sessionid);
                         if (trackList != null && trackList.Count > 0)
                         {
-                            historyItem.tracks = trackList.OrderBy(a => a.createdtime).ToList();
+                            historyItem.tracks = trackList.OrderBy(a => a.createtime).ToList();
                         }
 
                         datalist.Add(historyItem);
@@ -139,7 +138,7 @@ namespace LandaTix.Code.JSObjects.Main
                 List<HistoryChatItem> datalist = new List<HistoryChatItem>();
                 if (sessions != null && sessions.Count > 0)
                 {
-                    var sessionList = sessions.OrderBy(a => a.createdtime).ToList();
+                    var sessionList = sessions.OrderBy(a => a.createtime).ToList();
 
                     foreach (var session in sessionList)
                     {
@@ -150,7 +149,7 @@ namespace LandaTix.Code.JSObjects.Main
                         var messageList = MessageCacheManager.GetHistoryChatMessages(visitorid, session.sessionid);
                         if (messageList != null && messageList.Count > 0)
                         {
-                            historyItem.messages = messageList.OrderBy(a => a.createdtime).ToList();
+                            historyItem.messages = messageList.OrderBy(a => a.createtime).ToList();
                         }
 
                         datalist.Add(historyItem);

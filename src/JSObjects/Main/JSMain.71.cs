@@ -24,7 +24,7 @@ namespace LandaTix.Code.JSObjects.Main
 			{
 				try
 				{
-					string serverURL = Config.ServerURL + "sessionlist/DeleteSession";
+					string serverURL = Config.ServerURL + "/sessionlist/DeleteSession";
 					HttpResult httpResult = HttpModule.HttpPost_WithAuth(serverURL, JsonConvert.DeserializeObject(param));
 					// Starts as error, so a non-OK status or a body that is not a JSON object ends
 					// in the alert branch.
@@ -87,7 +87,7 @@ namespace LandaTix.Code.JSObjects.Main
 					string evaluateremark = (string)CheckData.Check_String(jObject["evaluateremark"]);
 					int evaluateid = CheckData.Check_Int(jObject["evaluateid"]);
 					string param = (string)CheckData.Check_String(jObject["sessionid"]);
-					string serverURL = Config.ServerURL + "chathistory/EndSession";
+					string serverURL = Config.ServerURL + "/chathistory/EndSession";
 					// The page's JSON is forwarded whole, including the fields read above.
 					HttpResult httpResult = HttpModule.HttpPost_WithAuth(serverURL, JsonConvert.DeserializeObject(json));
 					bool flag = httpResult.StatusCode != System.Net.HttpStatusCode.OK;

@@ -54,6 +54,15 @@ namespace LandaTix.Res {
         }
         
         /// <summary>
+        ///   查找类似 操作失败，请稍后重试。 的本地化字符串。
+        /// </summary>
+        internal static string String52 {
+            get {
+                return ResourceManager.GetString("String52");
+            }
+        }
+        
+        /// <summary>
         ///   查找类似 所有文件(*.*)|*.* 的本地化字符串。
         /// </summary>
         internal static string String54 {
