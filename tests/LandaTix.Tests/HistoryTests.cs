@@ -44,6 +44,14 @@ namespace LandaTix.Tests
             Assert.Contains("history hello", found);
             Assert.Single(MessageCacheManager.GetHistoryChatMessages("vhist", sid));
 
+            // The history page's other calls answer from the same caches.
+            s.Page.CallFromPage("JSCSharp.loadHistoryList(callback,\"vhist\")");
+            Assert.Contains(sid, s.WaitScript("\\\"data\\\":[{\\\"visitorid\\\":\\\"vhist\\\""));
+            s.Page.CallFromPage("JSCSharp.loadSessionInfo(callback,\"vhist\",\"" + sid + "\")");
+            s.WaitScript("\\\"sessionid\\\":\\\"" + sid + "\\\",\\\"errno\\\":0");
+            s.Page.CallFromPage("JSCSharp.loadHistoryInfo(callback,\"vhist\")");
+            Assert.Contains("Hana", s.WaitScript("\\\"sessioncount\\\":1"));
+
             s.Page.CallFromPage("JSCSharp.historyMessages(callback,{\"visitorid\":\"nobody\"})");
             Assert.Contains("\\\"data\\\":[]", s.WaitScript("\\\"visitorid\\\":\\\"nobody\\\""));
             Assert.Empty(SessionCacheManager.GetHistorySessions("nobody"));
