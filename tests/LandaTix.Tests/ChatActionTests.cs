@@ -18,8 +18,6 @@ namespace LandaTix.Tests
 
         public ChatActionTests()
         {
-            // Only this login is online, so the visitors' chats are routed to it.
-            ServerFixture.Post("/admin/expire", new { accountid = 100100, name = "op2" });
             s = new Session();
         }
 

@@ -14,8 +14,6 @@ namespace LandaTix.Tests
 
         public HistoryTests()
         {
-            // Only this login is online, so the visitor's chat is routed to it.
-            ServerFixture.Post("/admin/expire", new { accountid = 100100, name = "op2" });
             s = new Session();
         }
 

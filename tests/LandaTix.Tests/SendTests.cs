@@ -19,8 +19,6 @@ namespace LandaTix.Tests
 
         public SendTests()
         {
-            // Only this login is online, so the visitor's chat is routed to it.
-            ServerFixture.Post("/admin/expire", new { accountid = 100100, name = "op2" });
             s = new Session();
         }
 

@@ -9,14 +9,17 @@ using Xunit;
 
 namespace LandaTix.Tests
 {
+    /// <summary>
+    /// The tests that drive the program's windows run one at a time on the one UI thread.
+    /// </summary>
     [CollectionDefinition("ui")]
-    public class UiCollection : ICollectionFixture<ServerFixture>
+    public class UiCollection
     {
     }
 
     /// <summary>
     /// The server stand-in (stubs/Server) on 127.0.0.1:8080, the port the client builds every
-    /// server address with.
+    /// server address with; each session gets a fresh one, so no test sees another's chats.
     /// </summary>
     public sealed class ServerFixture : IDisposable
     {
@@ -68,6 +71,7 @@ namespace LandaTix.Tests
         {
             if (!process.HasExited)
                 process.Kill();
+            process.WaitForExit(5000);
         }
     }
 }

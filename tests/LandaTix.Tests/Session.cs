@@ -3,6 +3,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using CefSharp.WinForms;
+using LandaTix.Code;
 using LandaTix.Forms;
 
 namespace LandaTix.Tests
@@ -14,6 +15,7 @@ namespace LandaTix.Tests
     public sealed class Session : IDisposable
     {
         public readonly UiThread Ui = UiThread.Shared;
+        private readonly ServerFixture server = new ServerFixture();
         public FMain Main;
         public ChromiumWebBrowser Page;
 
@@ -57,6 +59,10 @@ namespace LandaTix.Tests
             // SystemStop stops the polling and timers and closes the window, as Exit does before it
             // ends the whole application.
             Ui.Run(() => { if (Main != null && !Main.IsDisposed) typeof(FMain).GetMethod("SystemStop", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Main, null); });
+            Ui.Run(() => { foreach (var f in Application.OpenForms.OfType<RemindWindow>().ToList()) f.Close(); });
+            SessionCacheManager.Clear();
+            MessageCacheManager.Clear();
+            server.Dispose();
         }
     }
 }

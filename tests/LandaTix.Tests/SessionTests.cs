@@ -24,8 +24,6 @@ namespace LandaTix.Tests
         public void Dispose()
         {
             s.Dispose();
-            SessionCacheManager.Clear();
-            MessageCacheManager.Clear();
         }
 
         [Fact]
