@@ -142,23 +142,6 @@ namespace CefSharp
             return new ResourceHandler(mimeType ?? DefaultMimeType, new MemoryStream(data, false)) { ResponseLength = data.Length };
         }
 
-        /// <summary>UTF-8 text, with the mime type of <paramref name="fileExtension"/> (e.g. ".js").</summary>
-        public static ResourceHandler FromString(string text, string fileExtension)
-        {
-            return FromString(text, Encoding.UTF8, true, GetMimeType(fileExtension));
-        }
-
-        public static ResourceHandler FromString(string text, Encoding encoding = null, bool includePreamble = true, string mimeType = DefaultMimeType)
-        {
-            encoding = encoding ?? Encoding.UTF8;
-            var preamble = includePreamble ? encoding.GetPreamble() : new byte[0];
-            var body = encoding.GetBytes(text ?? string.Empty);
-            var data = new byte[preamble.Length + body.Length];
-            Buffer.BlockCopy(preamble, 0, data, 0, preamble.Length);
-            Buffer.BlockCopy(body, 0, data, preamble.Length, body.Length);
-            return FromByteArray(data, mimeType);
-        }
-
         /// <summary>
         /// The mime type for a file extension, with or without its leading dot ("png" or ".png");
         /// an unknown or empty extension gives application/octet-stream.
