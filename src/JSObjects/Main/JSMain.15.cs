@@ -1,12 +1,8 @@
 using CefSharp.WinForms.Internals;
-using LandaTix.Code.Class;
 using LandaTix.Code.Common;
-using LandaTix.Code.Common.Helper;
 using LandaTix.Code.Enums;
 using LandaTix.Code.Models;
-using LandaTix.Code.Socket;
 using LandaTix.Forms;
-using MiChatResources;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

@@ -1,24 +1,17 @@
 namespace LandaTix.Code.JSObjects.Main
 {
     using CefSharp;
-    using tlibUI;
     using Newtonsoft.Json;
     using Newtonsoft.Json.Linq;
     using System;
-using LandaTix.Code.Domain;
 using LandaTix.Code.Enums;
 using LandaTix.Code.Helper;
 using LandaTix.Code.Common;
 using LandaTix.Code.Models;
-using LandaTix.Code.CoreModule;
-using LandaTix.Code.JSObjects.Control;
-using LandaTix.Code.Configuration;
 using LandaTix.Forms;
 using System.Collections.Generic;
-using AlteTraResources;
 using NPOI.HSSF.Util;
 using NPOI.HSSF.UserModel;
-using LandaTix.Code.MiDB;
 using CefSharp.WinForms.Internals;
     using NPOI.SS.UserModel;
     using System.Threading.Tasks;

@@ -5,7 +5,6 @@ using LandaTix.Code.Enums;
 using LandaTix.Code.Models;
 using LandaTix.Forms;
 using LandaTix.Res;
-using Mi.IM.Search;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

@@ -1,7 +1,6 @@
 using Mi.UI.Utils;
 using LandaTix.Code.Common;
 using LandaTix.Code.Enums;
-using LandaTix.Code.Keywords;
 using LandaTix.Code.Models;
 using LandaTix.Code.Models.Message;
 using LandaTix.Code.Models.Message.Chat;
@@ -15,12 +14,9 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using CefSharp.WinForms.Internals;
-using LandaTix.Code.Methods;
 using AppContext = LandaTix.Code.AppContext;
-using LandaTix.Code.Enums.Chat;
 using System.Net;
 using System.Threading;
-using AlteTraResources;
 
 namespace LandaTix.Code.JSObjects.Main
 {

@@ -9,12 +9,7 @@ using CefSharp.WinForms.Internals;
 using LandaTix.Code.Common;
 using LandaTix.Code.Enums;
 using LandaTix.Code.Models;
-using LandaTix.Code.Models.Custom;
-using LandaTix.Code.Models.Custom.NTalker;
-using LandaTix.Code.Models.Responses;
 using LandaTix.Forms;
-using LandaTix.Forms.FileSender;
-using MiChatResources;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 

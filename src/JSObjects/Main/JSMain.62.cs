@@ -7,7 +7,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Threading.Tasks;
-using static LandaTix.Code.JSObjects.Main.JSOBJ;
 using System.Windows.Forms;
 using CefSharp.WinForms.Internals;
 using System.Net;

@@ -2,11 +2,10 @@ using System;
 using CefSharp;
 using Newtonsoft.Json;
 
-using MiChatClient.Properties;
+using LandaTix.Properties;
 using LandaTix.Code.Common;
 using System.Threading.Tasks;
 using LandaTix.Forms;
-using Mi.ComDlg;
 using System.Windows.Forms;
 using System.Management;
 using LandaTix.Code.Models;

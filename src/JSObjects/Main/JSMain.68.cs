@@ -5,8 +5,6 @@ using System.Windows.Forms;
 using CefSharp;
 using LandaTix.Code.Cache;
 using LandaTix.Code.Common;
-using LandaTix.Code.Forms;
-using LandaTix.Code.Helpers;
 using LandaTix.Code.Models;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -1,13 +1,9 @@
 using CefSharp;
 using CefSharp.WinForms.Internals;
-using MiChatBase.Behaviors;
 using LandaTix.Code.Common;
-using LandaTix.Code.Database;
 using LandaTix.Code.Enums;
 using LandaTix.Code.Models;
 using LandaTix.Code.Models.Message;
-using LandaTix.Code.Socket;
-using MiChatClient.UI.Forms.Main;
 using Mi.UI;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
