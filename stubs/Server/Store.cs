@@ -14,7 +14,7 @@ using Newtonsoft.Json.Linq;
 
 namespace LandaTix.Server
 {
-    public class Store
+    public partial class Store
     {
         // EnumMsgType values (src/Enums/EnumMsgType.cs)
         const int VisitorMsg = 2, OperatorMsg = 3, OperatorStatus = 6, VisitorStatus = 7, NewSession = 8;
