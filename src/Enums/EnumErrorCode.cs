@@ -72,5 +72,11 @@ namespace LandaTix.Code.Enums
         applet_app_error = 6005,
         applet_token_failed = 6006,
         applet_sessionkey_error = 6007,
+
+        /// <summary>
+        /// Client-side results, never sent by the server: no answer read yet, and no reply (network).
+        /// </summary>
+        DefaultError = -1,
+        BadNetWork = -2,
     }
 }

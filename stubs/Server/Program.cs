@@ -167,6 +167,11 @@ namespace LandaTix.Server
                 case "/chathistory/endsession": return Authed(req, json, "code", s => store.EndSession(s, json));
                 case "/sessionlist/deletesession": return Authed(req, json, "code", s => store.DeleteSession(s, json));
             }
+            // Issue 4, chat history "more" (JSMain.16.cs ChathistoryMoreClick): {code, data: {message}}
+            switch (path)
+            {
+                case "/chathistory/messageparse": return Authed(req, json, "code", s => store.MessageParse(s, json));
+            }
             return null;
         }
 

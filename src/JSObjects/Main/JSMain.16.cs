@@ -21,15 +21,6 @@ namespace LandaTix.Code.JSObjects.Main
 {
     public partial class JSMain
     {
-        //复制html
-        public void CopyHtmlToClipBoard(string html)
-        {
-            var task = Task.Run(() =>
-            {
-                Clipboard.SetDataObject(StringHelper.HtmlToTxt(html));
-            });
-        }
-
         //复制图片到文件夹
         public void CopyImgToFile(int contenttype, string url, string name)
         {
@@ -72,7 +63,7 @@ namespace LandaTix.Code.JSObjects.Main
             }
             sf.Title = Res.Public.String18;
             sf.FileName = filename;
-            if (sf.ShowDialog() == DialogResult.OK)
+            if ((DialogResult)parentForm.Invoke(new Func<DialogResult>(sf.ShowDialog)) == DialogResult.OK)
             {
                 // Read the chosen path on the calling thread so the background task never touches
                 // the dialog.
@@ -115,7 +106,7 @@ namespace LandaTix.Code.JSObjects.Main
                 }
                 else
                 {
-                    var bs = (byte[])DownLoadFile.DownloadFile(url);
+                    var bs = System.IO.File.Exists(url) ? System.IO.File.ReadAllBytes(url) : (byte[])DownLoadFile.DownloadFile(url);
                     image = Image.FromStream(new System.IO.MemoryStream(bs)); 
                 }
                 // The clipboard is set on the form's UI thread. Decoding or downloading runs on
@@ -138,8 +129,8 @@ namespace LandaTix.Code.JSObjects.Main
         /// <param name="item"></param>
         public void FastreplyCopyClick(FastreplyItem item)
         {
-            Task.Run(() => {
-                Clipboard.SetDataObject(StringHelper.HtmlToTxt(item.content));
+            parentForm.InvokeOnUiThreadIfRequired(() => {
+                Clipboard.SetDataObject(CheckData.HtmlToText(item.content));
             });
         }
 

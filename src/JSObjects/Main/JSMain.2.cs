@@ -118,6 +118,7 @@ namespace LandaTix.Code.JSObjects.Main
                 }
                 parentForm.Invoke(new System.Action(() =>
                 {
+                    FastreplyCopyClick(item);
                 }));
             }
             catch (Exception ex)

@@ -46,39 +46,10 @@ namespace LandaTix.Code.JSObjects.Main
         #region 图片复制功能
 
         /// <summary>
-        /// SetImageToClipbord
-        /// </summary>
-        /// <param name="p_File"></param>
-        private void SetImageToClipbord(string p_File)
-        {
-            int pathLength = Encoding.UTF8.GetByteCount(p_File);
-            int endHTML = 342 + pathLength;
-            int endFragment = 306 + pathLength;
-            StringBuilder sb = new StringBuilder();
-            sb.Append("Version:0.9\r\n");
-            sb.Append("StartHTML:0000000157\r\n");
-            sb.Append("EndHTML:" + endHTML.ToString("0000000000"));
-            sb.Append("\r\nStartFragment:0000000279\r\n");
-            sb.Append("EndFragment:" + endFragment.ToString("0000000000"));
-            sb.Append("\r\nStartSelection:0000000279\r\n");
-            sb.Append("EndSelection:" + endFragment.ToString("0000000000"));
-            sb.Append("\r\n<html>\r\n<head>\r\n<meta http-equiv=\"Content-Type\" content=\"text/html; charset=utf-8\">");
-            sb.Append("\r\n</head>\r\n<body>\r\n");
-            sb.Append("");
-            sb.Append("<!--StartFragment-->");
-            sb.Append("");
-            sb.Append("<img src=\"file:///" + p_File + "\" alt=\"\">");
-            sb.Append("<!--EndFragment-->\r\n</body>\r\n</html>");
-
-            System.IO.MemoryStream stream = new System.IO.MemoryStream(Encoding.UTF8.GetBytes(sb.ToString()));
-            Clipboard.SetData(DataFormats.Html, stream);
-        }
-
-        /// <summary>
         /// 拷贝内容到剪切板 - CopyHtmlToClipBoard
         /// </summary>
         /// <param name="htmlFragment"></param>
-        private void CopyHtmlToClipBoard(string htmlFragment)
+        public void CopyHtmlToClipBoard(string htmlFragment)
         {
             string task = @"Version:0.9
 StartHTML:{0:0000000000}
@@ -116,7 +87,7 @@ EndFragment:{3:0000000000}
             DataObject cAndCHtmlDataObject = new DataObject();
             cAndCHtmlDataObject.SetData(DataFormats.Html, new System.IO.MemoryStream(enc.GetBytes(htmlHeader1)));
             cAndCHtmlDataObject.SetData(true);
-            Clipboard.SetDataObject(cAndCHtmlDataObject);
+            this.parentForm.Invoke(new Action(() => Clipboard.SetDataObject(cAndCHtmlDataObject)));
         }
 
         /// <summary>

@@ -99,6 +99,24 @@ namespace LandaTix.Res {
         }
         
         /// <summary>
+        ///   查找类似 文件(*.*)|*.* 的本地化字符串。
+        /// </summary>
+        internal static string String12 {
+            get {
+                return ResourceManager.GetString("String12");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 保存文件失败: 的本地化字符串。
+        /// </summary>
+        internal static string String16 {
+            get {
+                return ResourceManager.GetString("String16");
+            }
+        }
+        
+        /// <summary>
         ///   查找类似 查看 的本地化字符串。
         /// </summary>
         internal static string String14 {
@@ -149,6 +167,15 @@ namespace LandaTix.Res {
         internal static string String24 {
             get {
                 return ResourceManager.GetString("String24");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 视频文件(*.mp4)|*.mp4 的本地化字符串。
+        /// </summary>
+        internal static string String29 {
+            get {
+                return ResourceManager.GetString("String29");
             }
         }
         

@@ -1,0 +1,9 @@
+namespace LandaTix.Forms
+{
+    /// <summary>
+    /// 下载窗口 (JSMain.15.cs DownLoadRadarsatImage): shown as a dialog.
+    /// </summary>
+    public class FDownLoad : Mi.UI.UIForm
+    {
+    }
+}
