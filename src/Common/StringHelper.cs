@@ -16,5 +16,10 @@ namespace LandaTix.Code.Common
         {
             return string.IsNullOrWhiteSpace(value);
         }
+
+        public static bool IsEmpty(this string value)
+        {
+            return string.IsNullOrEmpty(value);
+        }
     }
 }

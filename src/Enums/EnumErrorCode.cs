@@ -7,6 +7,7 @@ namespace LandaTix.Code.Enums
     public enum EnumErrorCode
     {
         success = 0,
+        warn = 1,
         /// <summary>
         /// Generic failure. The specific codes follow from 1001 upward in steps of one, through
         /// 1043.

@@ -47,7 +47,7 @@ namespace LandaTix.Code.JSObjects.Main
 
                                 if (code == EnumErrorCode.success)
                                 {
-                                    var filename = CheckData.Check_String(json[""][LandaTix.Res.Main.String68]);
+                                    var filename = CheckData.Check_String(json["data"][LandaTix.Res.Main.String68]);
                                     if (!filename.IsEmpty())
                                     {
                                         string postURL = string.Format(LandaTix.Res.Chat.String196, Config.ServerURL, Config.AccountID, Config.SID, filename);

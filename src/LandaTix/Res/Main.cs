@@ -555,6 +555,34 @@ namespace LandaTix.Res
                 return ResourceManager.GetString("String69", Culture);
             }
         }
+        internal static string String71
+        {
+            get
+            {
+                return ResourceManager.GetString("String71", Culture);
+            }
+        }
+        internal static string String72
+        {
+            get
+            {
+                return ResourceManager.GetString("String72", Culture);
+            }
+        }
+        internal static string String73
+        {
+            get
+            {
+                return ResourceManager.GetString("String73", Culture);
+            }
+        }
+        internal static string String74
+        {
+            get
+            {
+                return ResourceManager.GetString("String74", Culture);
+            }
+        }
         internal static string String7
         {
             get

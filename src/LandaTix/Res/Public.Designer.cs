@@ -198,6 +198,15 @@ namespace LandaTix.Res {
         }
         
         /// <summary>
+        ///   查找类似 下载完成 的本地化字符串。
+        /// </summary>
+        internal static string String38 {
+            get {
+                return ResourceManager.GetString("String38");
+            }
+        }
+        
+        /// <summary>
         ///   查找类似 zh-CN 的本地化字符串。
         /// </summary>
         internal static string String47 {
@@ -212,6 +221,15 @@ namespace LandaTix.Res {
         internal static string String48 {
             get {
                 return ResourceManager.GetString("String48");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 所有文件(*.*)|*.* 的本地化字符串。
+        /// </summary>
+        internal static string String49 {
+            get {
+                return ResourceManager.GetString("String49");
             }
         }
         

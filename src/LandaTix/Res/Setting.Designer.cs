@@ -70,5 +70,23 @@ namespace LandaTix.Res {
                 return ResourceManager.GetString("String54");
             }
         }
+        
+        /// <summary>
+        ///   查找类似 正在导出… 的本地化字符串。
+        /// </summary>
+        internal static string String42 {
+            get {
+                return ResourceManager.GetString("String42");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 所有文件(*.*)|*.* 的本地化字符串。
+        /// </summary>
+        internal static string String84 {
+            get {
+                return ResourceManager.GetString("String84");
+            }
+        }
     }
 }
