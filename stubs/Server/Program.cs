@@ -79,9 +79,10 @@ namespace LandaTix.Server
             }
             try
             {
-                byte[] bytes = Encoding.UTF8.GetBytes(reply.ToString(Formatting.None));
+                bool file = reply.Type == JTokenType.Bytes;
+                byte[] bytes = file ? (byte[])((JValue)reply).Value : Encoding.UTF8.GetBytes(reply.ToString(Formatting.None));
                 ctx.Response.StatusCode = status;
-                ctx.Response.ContentType = "application/json; charset=utf-8";
+                ctx.Response.ContentType = file ? "application/octet-stream" : "application/json; charset=utf-8";
                 ctx.Response.ContentLength64 = bytes.Length;
                 ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
                 ctx.Response.OutputStream.Close();
@@ -166,6 +167,20 @@ namespace LandaTix.Server
                 case "/api/wxclient/gettrackrecords": return Authed(req, json, "ErrorCode", s => Ok(store.HistoryTracks(s, json)));
                 case "/chathistory/endsession": return Authed(req, json, "code", s => store.EndSession(s, json));
                 case "/sessionlist/deletesession": return Authed(req, json, "code", s => store.DeleteSession(s, json));
+            }
+            // Issue 4, export and save (ExphisDispose, JSMain.45.cs, JSMain.54.cs, JSMain.55.cs): {code, error}, files as bytes
+            switch (path)
+            {
+                case "/history/export": return Authed(req, json, "code", s => store.ExportHistory(s, json));
+                case "/history/exportstatus": return Authed(req, json, "code", s => store.ExportStatus(s, json));
+                case "/history/exportlist": return Authed(req, json, "code", s => store.ExportList(s));
+                case "/history/exportdelete": return Authed(req, json, "code", s => store.ExportDelete(s, json));
+                case "/chat/export": return Authed(req, json, "code", s => store.ExportChatList(s));
+                case "/video/check": return Authed(req, json, "code", s => store.VideoCheck(s, json));
+                case "/history/download":
+                case "/chat/download":
+                case "/video/download": return Authed(req, json, "code", s => store.Download(s, req.QueryString["filename"]));
+                case "/visitor/upload": return store.VisitorUpload(json);
             }
             return null;
         }
