@@ -120,6 +120,8 @@ namespace LandaTix.Code.Models
         /// </summary>
         public long istop { get; set; }   // [自定义]置顶 0或1
         public int linetypeid { get; set; }   // 接入线路类型（会话评价信息）
+        public int oido { get; set; }   // 会话在线时值机客服的OID (ChangeState)
+        public int state { get; set; }   // 会话状态 0离线 1在线 (ChangeState)
 
     }
 }

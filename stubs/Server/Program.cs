@@ -152,6 +152,18 @@ namespace LandaTix.Server
                 case "/chat/messagehistory": return Authed(req, json, "code", s => store.MessageHistory(s, json));
             }
 
+            // Issue 4, joining, inviting, online/offline (JSMain.61.cs, ChatAPI, InvitePublicChatEvent, JSMain.66.cs): {code, session}
+            switch (path)
+            {
+                case "/chat/fetchsession":
+                case "/chat/fetchsession_new": return Authed(req, json, "code", s => store.FetchSession(s, json));
+                case "/chat/invite":
+                case "/chat/fastinvite":
+                case "/chat/invitepublicchat": return Authed(req, json, "code", s => store.Invite(s, json));
+                case "/api/session/online": return Authed(req, json, "code", s => store.SessionState(s, json, 1));
+                case "/api/session/offline": return Authed(req, json, "code", s => store.SessionState(s, json, 0));
+            }
+
             // Issue 4, chat history (JSMain.8.cs, JSMain.23.cs, JSMain.71.cs, SynchCommonData.SynchHistory*)
             switch (path)
             {

@@ -129,7 +129,13 @@ namespace LandaTix.Code.JSObjects.Main
 						code = EnumErrorCode.error;
 					}
 
-					parentForm.InvokeOnUiThreadIfRequired(() => { });
+					parentForm.InvokeOnUiThreadIfRequired(() =>
+					{
+						if (code != EnumErrorCode.error)
+						{
+							parentForm.ExecuteJavascript(R.common.function_channel.api_frontconnect + JsonConvert.SerializeObject(session, Formatting.None, Consts.DateTimeConverter) + ")");
+						}
+					});
 				}
 				catch (Exception ex)
 				{

@@ -51,7 +51,7 @@ namespace LandaTix.Code.JSObjects.Main
                     // A missing or non-numeric state throws. The catch logs it, and the callback
                     // is never run, just as with the early returns.
                     state = (int)param["state"];
-                    session = SessionCacheManager.GetSession(visitorid);
+                    session = SessionCacheManager.GetSessionItem(visitorid);
                     if (session == null)
                     {
                         return;
