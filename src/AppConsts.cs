@@ -12,5 +12,7 @@ namespace LandaTix.Code
         public const string JSRefreshChatList = "refreshChatList";
         //快捷回复（搜索结果）和分组
         public const string JSLoadFastreply = "loadFastreply";
+        //全局搜索：会话和同事
+        public const string JSDialogSearch = "dialogSearch";
     }
 }

@@ -10,5 +10,6 @@ namespace LandaTix.Code.Models
         public int pid { get; set; }
         public int seq { get; set; }
         public string op { get; set; }
+        public int istop { get; set; }
     }
 }

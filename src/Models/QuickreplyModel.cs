@@ -40,6 +40,7 @@ namespace LandaTix.Code.Models
         public int contenttype { get; set; }        //内容类型 1text 2富文本
         public string content { get; set; }         //条目内容
         public int seq { get; set; }                //排序
+        public int istop { get; set; }              //置顶
     }
     #endregion
 }

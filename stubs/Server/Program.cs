@@ -167,6 +167,15 @@ namespace LandaTix.Server
                 case "/chathistory/endsession": return Authed(req, json, "code", s => store.EndSession(s, json));
                 case "/sessionlist/deletesession": return Authed(req, json, "code", s => store.DeleteSession(s, json));
             }
+
+            // Issue 4, session list and search (JSMain.29.cs, JSMain.50.cs): {code, data}. GetServerSessionList
+            // posts to Config.ServerURL + Res.Public.String298, a hidden string (empty): the root.
+            switch (path)
+            {
+                case "/user/searchusers": return Authed(req, json, "code", s => store.SearchUsers(s, json));
+                case "/chat/searchchatlogs": return Authed(req, json, "code", s => store.SearchChatLogs(s, json));
+                case "": return Authed(req, json, "code", s => store.ServerSessionList(s, json));
+            }
             return null;
         }
 

@@ -510,7 +510,7 @@ namespace LandaTix.Server
                         ["chatstarttime"] = Now(now), ["accessway"] = 1, ["chatdevice"] = 0, ["initiator"] = 1, ["receiver"] = 2,
                         ["ip"] = "127.0.0.1", ["status"] = 2, ["currentoperatorid"] = 0, ["currentoperatorgid"] = 0,
                         ["lastchatoid"] = 0, ["lastchatgid"] = 0, ["chatoperatorids"] = "", ["inviteoperatorids"] = "",
-                        ["evaluateid"] = -1, ["vcount"] = 0, ["ocount"] = 0, ["waitreply"] = 0, ["unread"] = 0, ["istop"] = 0
+                        ["evaluateid"] = -1, ["vcount"] = 0, ["ocount"] = 0, ["waitreply"] = 0, ["unread"] = 0, ["istop"] = 0, ["address"] = ""
                     };
                     Assign(chat, Route(acc));
                     chats[acc + "/" + vid] = chat;

@@ -189,6 +189,7 @@ namespace LandaTix.Code.JSObjects.Main
                 data[EncodedStrings.Get(50536)] = operators == null ? null : JArray.FromObject(operators);
                 parentForm.Invoke(new System.Action(() =>
                 {
+                    parentForm.OnJSEvent(AppConsts.JSDialogSearch, data);
                 }));
             }
             catch (Exception ex)

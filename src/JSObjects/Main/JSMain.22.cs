@@ -88,7 +88,7 @@ namespace LandaTix.Code.JSObjects.Main
 
 				Predicate<OperatorItem> action = new Predicate<OperatorItem>(a => a.operatorname.Contains(key));
 				
-				List<OperatorItem> items = SessionCacheManager.GetOperatorList().FindAll(action);
+				List<OperatorItem> items = SettingCacheManager.GetOperatorList().FindAll(action);
 				result.Add("operatorlist", items != null ? JToken.FromObject(items) : null);
 	
 				this.parentForm.Invoke(new Action(()=>
@@ -134,9 +134,9 @@ namespace LandaTix.Code.JSObjects.Main
 
 				JObject result = new JObject();
 
-				result.Add(Str(18680), visitorid);
-				result.Add(Str(18702), 0);
-				result.Add(Str(11286), workorders == null ? null : JToken.FromObject(workorders));
+				result.Add(EncodedStrings.Get(18680), visitorid);
+				result.Add(EncodedStrings.Get(18702), 0);
+				result.Add(EncodedStrings.Get(11286), workorders == null ? null : JToken.FromObject(workorders));
 
 				// The callback runs on the UI thread.
 				parentForm.InvokeOnUiThreadIfRequired(new Action(()=>

@@ -22,7 +22,7 @@ namespace LandaTix.Code.JSObjects.Main
         {
             // When no main form instance exists, nothing is sent and the page gets neither a
             // callback nor a warning.
-            Forms.FMain _fmain = Forms.FMain.Instance;
+            Forms.FMain _fmain = HTMLGUI.ChatAction.MainForm;
             if (_fmain != null)
             {
                 // Invoke blocks the calling thread until the request and result check finish on
@@ -57,9 +57,8 @@ namespace LandaTix.Code.JSObjects.Main
                         {
                             if (code == EnumErrorCode.success)
                             {
-                                // The page is told only that the search succeeded, with no
-                                // arguments.
-                                callback.ExecuteAsync(new object[] { });
+                                // The page is given the server's reply as it came.
+                                callback.ExecuteAsync(result.Html);
                             }
                             else
                             {
@@ -81,7 +80,7 @@ namespace LandaTix.Code.JSObjects.Main
         /// </summary>
         public void Main_SearchChatLogs(string param, IJavascriptCallback callback)
         {
-            Forms.FMain _fmain = Forms.FMain.Instance;
+            Forms.FMain _fmain = HTMLGUI.ChatAction.MainForm;
             if (_fmain != null)
             {
                 _fmain.Invoke(new Action(() =>
@@ -110,7 +109,7 @@ namespace LandaTix.Code.JSObjects.Main
                         {
                             if (code == EnumErrorCode.success)
                             {
-                                callback.ExecuteAsync(new object[] { });
+                                callback.ExecuteAsync(result.Html);
                             }
                             else
                             {

@@ -106,7 +106,7 @@ namespace LandaTix.Code.JSObjects.Main
                 SessionItem session = (SessionItem)SessionCacheManager.GetSessionItem(CheckData.Check_String(data[Res.Public.String9498]));
                 this.parentForm.InvokeOnUiThreadIfRequired(() =>
                 {
-                    callback.ExecuteAsync(jData.ToJSON());
+                    callback.ExecuteAsync(JsonConvert.SerializeObject(jData, Formatting.None));
                 });
             }
             catch (Exception e)

@@ -250,5 +250,32 @@ namespace LandaTix.Res {
                 return ResourceManager.GetString("String55");
             }
         }
+        
+        /// <summary>
+        ///   隐藏的字符串 (hidden string, not decoded): 空。
+        /// </summary>
+        internal static string String298 {
+            get {
+                return ResourceManager.GetString("String298");
+            }
+        }
+        
+        /// <summary>
+        ///   隐藏的字符串 (hidden string, not decoded): 空。
+        /// </summary>
+        internal static string String9498 {
+            get {
+                return ResourceManager.GetString("String9498");
+            }
+        }
+        
+        /// <summary>
+        ///   隐藏的字符串 (hidden string, not decoded): 空。
+        /// </summary>
+        internal static string String11262 {
+            get {
+                return ResourceManager.GetString("String11262");
+            }
+        }
     }
 }

@@ -70,5 +70,23 @@ namespace LandaTix.Res {
                 return ResourceManager.GetString("String54");
             }
         }
+        
+        /// <summary>
+        ///   隐藏的字符串 (hidden string, not decoded): 空。
+        /// </summary>
+        internal static string String55 {
+            get {
+                return ResourceManager.GetString("String55");
+            }
+        }
+        
+        /// <summary>
+        ///   隐藏的字符串 (hidden string, not decoded): 空。
+        /// </summary>
+        internal static string String19316 {
+            get {
+                return ResourceManager.GetString("String19316");
+            }
+        }
     }
 }
