@@ -199,6 +199,15 @@ namespace LandaTix.Server
                 case "/video/download": return Authed(req, json, "code", s => store.Download(s, req.QueryString["filename"]));
                 case "/visitor/upload": return store.VisitorUpload(json);
             }
+
+            // Issue 4, session list and search (JSMain.29.cs, JSMain.50.cs): {code, data}. GetServerSessionList
+            // posts to Config.ServerURL + Res.Public.String298, a hidden string (empty): the root.
+            switch (path)
+            {
+                case "/user/searchusers": return Authed(req, json, "code", s => store.SearchUsers(s, json));
+                case "/chat/searchchatlogs": return Authed(req, json, "code", s => store.SearchChatLogs(s, json));
+                case "": return Authed(req, json, "code", s => store.ServerSessionList(s, json));
+            }
             return null;
         }
 

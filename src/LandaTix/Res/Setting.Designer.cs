@@ -81,11 +81,29 @@ namespace LandaTix.Res {
         }
         
         /// <summary>
+        ///   隐藏的字符串 (hidden string, not decoded): 空。
+        /// </summary>
+        internal static string String55 {
+            get {
+                return ResourceManager.GetString("String55");
+            }
+        }
+        
+        /// <summary>
         ///   查找类似 所有文件(*.*)|*.* 的本地化字符串。
         /// </summary>
         internal static string String84 {
             get {
                 return ResourceManager.GetString("String84");
+            }
+        }
+        
+        /// <summary>
+        ///   隐藏的字符串 (hidden string, not decoded): 空。
+        /// </summary>
+        internal static string String19316 {
+            get {
+                return ResourceManager.GetString("String19316");
             }
         }
     }
