@@ -152,6 +152,13 @@ namespace LandaTix.Server
                 case "/chat/messagehistory": return Authed(req, json, "code", s => store.MessageHistory(s, json));
             }
 
+            // Issue 4, service evaluation (JSMain.3.cs: ChatAPI; JSMain.4.cs: ChatEvaluateDispose): {code, session}
+            switch (path)
+            {
+                case "/chat/invitescore": return Authed(req, json, "code", s => store.InviteScore(s, json));
+                case "/chat/evaluate": return Authed(req, json, "code", s => store.Evaluate(s, json));
+            }
+
             // Issue 4, chat history (JSMain.8.cs, JSMain.23.cs, JSMain.71.cs, SynchCommonData.SynchHistory*)
             switch (path)
             {

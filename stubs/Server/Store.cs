@@ -499,6 +499,8 @@ namespace LandaTix.Server
 
                 DateTime now = DateTime.Now;
                 Chat chat = FindChat(acc, vid);
+                if (chat != null && (int?)chat.Item["isblack"] == 1)
+                    return new JObject { ["ok"] = false, ["error"] = "visitor " + vid + " is blacklisted" };
                 bool isNew = chat == null;
                 if (isNew)
                 {
@@ -809,7 +811,7 @@ namespace LandaTix.Server
             }
         }
 
-        /// <summary>POST /chat/blacklist {visitorid, isblack}: the visitor's blacklist mark.</summary>
+        /// <summary>POST /chat/blacklist {visitorid, isblack}: the visitor's blacklist mark; while it is 1, /visitor/send refuses the visitor.</summary>
         public JObject Blacklist(OpSession s, JToken body)
         {
             lock (gate)

@@ -12,6 +12,8 @@ using LandaTix.Code.Statics;
 using LandaTix.Code.GlobalVar;
 using Mi.Media;
 using CefSharp;
+using LandaTix.Code.HTMLGUI;
+using Newtonsoft.Json.Linq;
 
 namespace LandaTix.Code.JSObjects.Main {
     /// <summary>
@@ -48,6 +50,10 @@ namespace LandaTix.Code.JSObjects.Main {
                 this.json = json;
                 parentForm.SetPageLoadingStatus(true);
             }));
+            ChatAPI.MultipleChatExecute(() => {
+                ChatAction.Post("blacklist", JObject.Parse(json));
+                parentForm.SetPageLoadingStatus(false);
+            });
         }
 
         /// <summary>
