@@ -164,6 +164,12 @@ namespace LandaTix.Server
                 case "/api/session/online": return Authed(req, json, "code", s => store.SessionState(s, json, 1));
                 case "/api/session/offline": return Authed(req, json, "code", s => store.SessionState(s, json, 0));
             }
+            // Issue 4, service evaluation (JSMain.3.cs: ChatAPI; JSMain.4.cs: ChatEvaluateDispose): {code, session}
+            switch (path)
+            {
+                case "/chat/invitescore": return Authed(req, json, "code", s => store.InviteScore(s, json));
+                case "/chat/evaluate": return Authed(req, json, "code", s => store.Evaluate(s, json));
+            }
 
             // Issue 4, chat history (JSMain.8.cs, JSMain.23.cs, JSMain.71.cs, SynchCommonData.SynchHistory*)
             switch (path)
