@@ -246,7 +246,7 @@ namespace LandaTix.Code.Common
                 // The sign is the MD5 of appid, the raw text, salt and secret key joined in this
                 // order. The text is URL-encoded only in the query, never in the signed string.
                 string sign = EncryptString(appid + text + salt + secretkey);
-                string url = @"https://fanyi-api.baidu.com/api/trans/vip/translate";
+                string url = LandaTix.Res.Editon.TranslateServer;
                 url += "?q=" + HttpUtility.UrlEncode(text);
                 url += "&from=" + from;
                 url += "&to=" + to;
@@ -256,8 +256,10 @@ namespace LandaTix.Code.Common
 
                 HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(url);
 
-                // All parameters travel in the query string; the POST has no body.
+                // All parameters travel in the query string; the POST has no body, so its length
+                // is given as 0 (Mono sends no Content-Length for an unwritten body otherwise).
                 httpWebRequest.Method = "POST";
+                httpWebRequest.ContentLength = 0;
                 httpWebRequest.ContentType = "application/x-www-form-urlencoded;charset=UTF-8";
 
                 httpWebRequest.UserAgent = null;

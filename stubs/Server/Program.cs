@@ -167,6 +167,11 @@ namespace LandaTix.Server
                 case "/chathistory/endsession": return Authed(req, json, "code", s => store.EndSession(s, json));
                 case "/sessionlist/deletesession": return Authed(req, json, "code", s => store.DeleteSession(s, json));
             }
+            // Issue 4, translation (Translate.BaiDuTranslate, at Res.Editon.TranslateServer): the service's own reply
+            switch (path)
+            {
+                case "/api/trans/vip/translate": return store.Translate(req.QueryString["q"], req.QueryString["from"], req.QueryString["to"]);
+            }
             return null;
         }
 

@@ -49,11 +49,11 @@ namespace LandaTix.Code.JSObjects.Main
                             var messageItem = MessageCacheManager.GetMessageItem(msgId);
                             if (messageItem != null)
                             {
-                                MessageCacheManager.UpdateMessageItem(msgId, new Dictionary<string, object> { { "translateContent", result } });
+                                MessageCacheManager.UpdateMessageItem(msgId, new Dictionary<string, object> { { "translate", result } });
                             }
                             else
                             {
-                                MessageCacheManager.UpdateHistoryMessageItem(visitorId, msgId, new Dictionary<string, object> { { "translateContent", result } }, 30);
+                                MessageCacheManager.UpdateHistoryMessageItem(visitorId, msgId, new Dictionary<string, object> { { "translate", result } }, 30);
                             }
                         }
                     }
@@ -103,14 +103,14 @@ namespace LandaTix.Code.JSObjects.Main
                     }
                     else
                     {
-                        sessionItem.istop = CheckData.ConvertToJSMilliseconds(DateTime.Now);
+                        sessionItem.istop = CheckData.GetTimeStamp(DateTime.Now);
                         ChatTopCacheManager.SetChatTop(sessionItem.visitorid, sessionItem.istop, Config.OperatorID);
                     }
 
 
                     SessionCacheManager.UpdateSessionItem(visitorid, new Dictionary<string, object>
                     {
-                        {"isTop", sessionItem.istop}
+                        {"istop", sessionItem.istop}
                     });
 
                     // The whole session item is returned so the page can re-sort by istop.

@@ -61,6 +61,8 @@ namespace LandaTix.Forms
                     }
                     MessageCacheManager.AddMessageItem(item);
                     msglist.Add(item);
+                    //访客的文字消息交给自动翻译队列（未开启自动翻译时 AddToQueue 清空队列）
+                    if (model.msgtype == (int)EnumMsgType.visitormsg && model.contenttype == (int)EnumContentType.txt) Translate.AddToQueue(item);
 
                     session = SessionCacheManager.GetSessionItem(item.visitorid);
                     if (session == null)

@@ -142,6 +142,13 @@ namespace LandaTix.Res {
             }
         }
         
+        internal static string TranslateServer {
+            [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            get {
+                return ResourceManager.GetString("TranslateServer", resourceCulture);
+            }
+        }
+        
         internal static string Version {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {
