@@ -214,6 +214,11 @@ namespace LandaTix.Server
                 case "/chat/searchchatlogs": return Authed(req, json, "code", s => store.SearchChatLogs(s, json));
                 case "": return Authed(req, json, "code", s => store.ServerSessionList(s, json));
             }
+            // Issue 4, translation (Translate.BaiDuTranslate, at Res.Editon.TranslateServer): the service's own reply
+            switch (path)
+            {
+                case "/api/trans/vip/translate": return store.Translate(req.QueryString["q"], req.QueryString["from"], req.QueryString["to"]);
+            }
             return null;
         }
 
