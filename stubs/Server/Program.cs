@@ -7,6 +7,7 @@
 //   /Api/...                             {ErrorCode, Message, Data}  (SynchCommonData.cs)
 //   /login                               {error, description, data}  (FLogin.cs)
 //   /ds/query                            {fail, server}              (FLogin.cs)
+//   /chatopt/GetDownloadUrl              {errcode, errmsg, data}     (JSMain.69.cs)
 // The state lives in Store (Store.cs).
 using System;
 using System.IO;
@@ -167,6 +168,17 @@ namespace LandaTix.Server
                 case "/chathistory/endsession": return Authed(req, json, "code", s => store.EndSession(s, json));
                 case "/sessionlist/deletesession": return Authed(req, json, "code", s => store.DeleteSession(s, json));
             }
+            // Issue 4, transfer and join (JSMain.3.cs: ChatAction, CEFMgr; JSMain.62.cs, JSMain.69.cs)
+            switch (path)
+            {
+                case "/chat/transfer":
+                case "/chat/turnout":
+                case "/smsg/transfersession": return Authed(req, json, "code", s => store.Transfer(s, json));
+                case "/chat/transferoutobjects": return Authed(req, json, "code", s => store.TransferOutObjects(s, json));
+                case "/smsg/joinsession": return Authed(req, json, "code", s => store.TakeChat(s, json));
+                case "/smsg/gethistory": return Authed(req, json, "code", s => store.SessionHistory(s, json));
+                case "/chatopt/getdownloadurl": return Authed(req, json, "errcode", s => store.DownloadUrl(s, json));
+            }
             return null;
         }
 
@@ -191,6 +203,7 @@ namespace LandaTix.Server
             {
                 case "code": return new JObject { ["code"] = code, ["error"] = text };
                 case "errorcode": return new JObject { ["errorcode"] = code, ["errormsg"] = text };
+                case "errcode": return new JObject { ["errcode"] = code, ["errmsg"] = text };
                 default: return new JObject { ["ErrorCode"] = code, ["Message"] = text, ["Data"] = null };
             }
         }

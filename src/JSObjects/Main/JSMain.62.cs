@@ -59,12 +59,9 @@ namespace LandaTix.Code.JSObjects.Main
                             // worker thread.
                             parentForm.InvokeOnUiThreadIfRequired(() =>
                             {
-                                if (code != EnumErrorCode.success)
-                                {
                                     // The cached session is sent back, with dates written by the
                                     // shared converter.
                                     parentForm.ExecuteJavascript($"OnSessionJoinRet({JsonConvert.SerializeObject(session, Formatting.None, Consts.DateTimeConverter)})");
-                                }
                             });
                         }
                     }

@@ -134,7 +134,7 @@ namespace LandaTix.Code.JSObjects.Main
                         WebSocketManager.Current.Stop();
 
                         // 清理缓存
-                        SessionCacheManager.ClearAll();
+                        SessionCacheManager.Clear();
 
                         // 处理用户界面
                         parentForm.Close();
@@ -163,10 +163,10 @@ namespace LandaTix.Code.JSObjects.Main
                 EnumErrorCode code = EnumErrorCode.error;
 
                 string key = param;
-                int currentopid = MiChatBase.Behaviors.LoginedUser.OperatorInfo.id;
+                int currentopid = Config.OperatorID;
                 // An empty or null key lists every colleague other than the current one with
                 // status 1, 2 or 3; Contains matches case-sensitively.
-                var operators = OperatorManager.GetAll().Where(a => a.id != currentopid
+                var operators = SettingCacheManager.GetOperatorList().Where(a => a.id != currentopid
                     && (a.status == 1 || a.status == 3 || a.status == 2)
                     && (string.IsNullOrEmpty(key) || a.operatorname.Contains(key)));
 

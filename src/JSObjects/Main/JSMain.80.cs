@@ -40,6 +40,7 @@ namespace LandaTix.Code.JSObjects.Main
                 maxcseqid = (long)data["maxcseqid"];//long
                 maxjseqid = (long)data["maxjseqid"];//long
                 maxnseqid = (long)data["maxnseqid"];//long
+                SettingCacheManager.AddOperators(data["Operators"]?.ToObject<List<OperatorItem>>());//添加本地已有联系人缓存
             }
             parentForm.InvokeOnUiThreadIfRequired(() =>
             {

@@ -45,6 +45,15 @@ namespace LandaTix.Res {
         }
         
         /// <summary>
+        ///   查找类似 请求失败，请稍后重试。 的本地化字符串。
+        /// </summary>
+        internal static string String1 {
+            get {
+                return ResourceManager.GetString("String1");
+            }
+        }
+        
+        /// <summary>
         ///   查找类似 图片文件(*.jpg;*.png;*.gif)|*.jpg;*.png;*.gif 的本地化字符串。
         /// </summary>
         internal static string String17 {

@@ -1,0 +1,14 @@
+namespace LandaTix.Code
+{
+  public partial class Consts
+  {
+    /// <summary>
+    /// Field names of the session requests' JSON (JSMain.62.cs: join, transfer, history).
+    /// </summary>
+    public const string CODE = "code";
+    public const string DATA = "data";
+    public const string HISTORY = "history";
+    public const string TARGETID = "targetid";
+    public const string TYPE = "type";
+  }
+}
