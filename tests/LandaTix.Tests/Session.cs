@@ -21,6 +21,9 @@ namespace LandaTix.Tests
 
         public Session(string name = "admin", string password = "123456", bool init = true)
         {
+            // A program's exit (SessionEndTests) disposes the viewer singleton; the next program starts without it.
+            FieldInfo viewer = typeof(FViewer).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static);
+            if (((Form)viewer.GetValue(null))?.IsDisposed == true) viewer.SetValue(null, null);
             Ui.Run(() => Ui.Post(() => { var m = new FMain(); if (!m.SysShutDown) { m.Show(); Main = m; } }));
             LogIn(name, password);
             Ui.WaitFor(() => Main != null && Main.IsHandleCreated, "main window");
