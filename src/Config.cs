@@ -262,6 +262,11 @@ namespace LandaTix.Code
         public static string ServiceURL = "http://webim.chat.example";
         //服务器URL
         public static string ServerURL = string.Empty;
+        //页面回调
+        public static class JsCallbackSiteOp
+        {
+            public const string upload_success = "upload_success";
+        }
         public static string Compress = "0";                           //发送文件时压缩：1压缩（ConstString.OPT_COMPRESS_ON）
         //文件下载URL
         public static string DownloadURL { get { return ServerURL + "/download"; } }

@@ -16,5 +16,10 @@ namespace LandaTix.Code.Common
         {
             return CheckData.Check_Int(token);
         }
+
+        public static string Check_String(this JToken token)
+        {
+            return CheckData.Check_String(token);
+        }
     }
 }

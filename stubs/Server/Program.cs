@@ -21,6 +21,7 @@ namespace LandaTix.Server
     public static class Program
     {
         private static Store store;
+        [ThreadStatic] private static byte[] RawBody;
 
         public static int Main(string[] args)
         {
@@ -55,9 +56,10 @@ namespace LandaTix.Server
             JToken reply;
             try
             {
-                string body;
-                using (var reader = new StreamReader(req.InputStream, Encoding.UTF8))
-                    body = reader.ReadToEnd();
+                var ms = new MemoryStream();
+                req.InputStream.CopyTo(ms);
+                RawBody = ms.ToArray();
+                string body = Encoding.UTF8.GetString(RawBody);
                 JToken json = null;
                 if (body.Trim().Length > 0)
                 {
@@ -166,6 +168,24 @@ namespace LandaTix.Server
                 case "/api/wxclient/gettrackrecords": return Authed(req, json, "ErrorCode", s => Ok(store.HistoryTracks(s, json)));
                 case "/chathistory/endsession": return Authed(req, json, "code", s => store.EndSession(s, json));
                 case "/sessionlist/deletesession": return Authed(req, json, "code", s => store.DeleteSession(s, json));
+            }
+            switch (path)
+            {
+                // media uploads (multipart), each in its caller's shape (JSMain.53, .57, .58, .59, SendAPI)
+                case "/file/upload/chat": return Authed(req, json, "code", s => store.UploadReply(req, RawBody, "data", f => new JObject { ["src"] = f["url"], ["thumb"] = f["url"] }));
+                case "/upload": return Authed(req, json, "code", s => store.UploadReply(req, RawBody, "info", f => f));
+                case "/upload/upvoice": return Authed(req, json, "code", s => store.UploadReply(req, RawBody, "data", f => new JObject { ["url"] = f["url"], ["playlength"] = int.Parse(req.QueryString["playlength"] ?? "0"), ["length"] = f["length"] }));
+                case "/interfaceforchat/upload.ashx": return Authed(req, json, "code", s => store.UploadReply(req, RawBody, null, f => f));
+                // JSMain.58 uploads and sends on the one address: a JSON body is the send
+                case "/customer/uploadimg": return Authed(req, json, "code", s => json is JObject ? store.MediaSend(s, json, 5) : store.UploadReply(req, RawBody, "msg", f => new JObject { ["url"] = f["url"], ["thumburl"] = f["url"], ["playlength"] = 0, ["length"] = f["length"] }));
+                // media sends: the operator's message to the visitor
+                case "/msggateway/sendasyncmsg": return Authed(req, json, "code", s => store.MediaSend(s, json, 1, "visitorid", "accountid", "clientmsgid", "msg"));
+                case "/msg/sendvoice": return Authed(req, json, "code", s => store.MediaSend(s, json, 4, "url", "msg", "playlength", "size"));
+                case "/interfaceforchat/sendimage.ashx": return Authed(req, json, "code", s => store.MediaSend(s, json, 1));
+                case "/interfaceforchat/sendfile.ashx": return Authed(req, json, "code", s => store.MediaSend(s, json, 2));
+                case "/interfaceforchat/sendvoice.ashx": return Authed(req, json, "code", s => store.MediaSend(s, json, 4));
+                case "/interfaceforchat/sendimgtxtlink.ashx": return Authed(req, json, "code", s => store.MediaSend(s, json, 6));
+                case "/interfaceforchat/sendtransfertask.ashx": return Authed(req, json, "code", s => store.MediaSend(s, json, 8));
             }
             return null;
         }

@@ -295,6 +295,7 @@ namespace LandaTix.Code.JSObjects.Main
         {
             Task.Run(new System.Action(() =>
             {
+                HTMLGUI.SendAPI.UploadFilesFromJson(json, (session, file) => sendSinglePhoto(session, file));
             }));
         }
 
@@ -306,6 +307,7 @@ namespace LandaTix.Code.JSObjects.Main
         {
             Task.Run(new System.Action(() =>
             {
+                HTMLGUI.SendAPI.UploadFilesFromJson(json, (session, file) => sendSinglePhoto(session, file, isnote));
             }));
         }
 
@@ -319,6 +321,7 @@ namespace LandaTix.Code.JSObjects.Main
             // and gets no result back.
             new System.Action(() =>
             {
+                Send_Image(session, file, isnote);
             }).BeginInvoke(null, null);
         }
     }

@@ -70,7 +70,7 @@ namespace LandaTix.Code.JSObjects.Main
                 else
                 {
                     //发送文件
-                    SendAPI.SendFile(file, session, null, isnote);
+                    OnSendFile(file, session, isnote);
                 }
             };
             SendAPI.ChatExecute(action_sf, null, null);
@@ -82,7 +82,7 @@ namespace LandaTix.Code.JSObjects.Main
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void sendSingleVideo(SessionItem session, string file, int isnote = 0)
         {
-            System.Action action_ssv = () => SendAPI.SendFile(file, session, null, isnote);
+            System.Action action_ssv = () => UploadVideo(file, session, isnote);
             SendAPI.ChatExecute(action_ssv, null, null);
         }
 
@@ -150,17 +150,6 @@ namespace LandaTix.Code.JSObjects.Main
             #endregion
 
             ChatAPI.MultipleChatExecute(action);
-        }
-
-        /// <summary>
-        /// 发送单个语音文件
-        /// </summary>
-        [MethodImpl(MethodImplOptions.NoInlining)]
-        private void sendSingleVoice(SessionItem session, string file, int playlength = 0, int isnote = 0)
-        {
-            //发送文件
-            System.Action action_ssv = () => SendAPI.SendFile(file, session, playlength, isnote);
-            SendAPI.ChatExecute(action_ssv, null, null);
         }
 
         /// <summary>

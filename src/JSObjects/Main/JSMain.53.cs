@@ -133,7 +133,7 @@ namespace LandaTix.Code.JSObjects.Main
 
 					// 4 only when the gateway reports success, otherwise 3.
 					int status = code == EnumErrorCode.success ? 4 : 3;
-					MessageCacheManager.UpdateMessageItem(msg.msgid, new Dictionary<string, object> { { "status", status } });
+					MessageCacheManager.UpdateMessageItem(msg.msgid, new Dictionary<string, object> { { "state", status } });
 
 					var data = new JObject();
 					data.Add("msgid", msg.msgid);

@@ -1,7 +1,6 @@
 using CefSharp;
 using LandaTix.Code.Common;
 using LandaTix.Code.Enums;
-using LandaTix.Code.Message;
 using LandaTix.Code.Models;
 using LandaTix.Code.Models.Message;
 using LandaTix.Code.Models.Message.Chat;
@@ -102,7 +101,7 @@ namespace LandaTix.Code.JSObjects.Main
                     // and the page so they stay in step.
                     int status = code == EnumErrorCode.success ? 4 : 3;
 
-                    MessageCacheManager.UpdateMessageItem(msg.msgid, new Dictionary<string, object> { { "status", status } });
+                    MessageCacheManager.UpdateMessageItem(msg.msgid, new Dictionary<string, object> { { "state", status } });
 
                     JObject data = new JObject();
                     data.Add("msgid", msg.msgid);

@@ -9,7 +9,6 @@ using CefSharp.WinForms.Internals;
 using LandaTix.Code.Common;
 using LandaTix.Code.Enums;
 using LandaTix.Code.Models;
-using LandaTix.Code.Models.Account;
 using LandaTix.Code.Models.Message;
 using LandaTix.Code.Models.Message.Chat;
 using LandaTix.Forms;
@@ -105,7 +104,7 @@ namespace LandaTix.Code.JSObjects.Main
                     // the page, keyed by msgid and clientmsgid.
                     int status = code == EnumErrorCode.success ? 4 : 3;
                     MessageCacheManager.UpdateMessageItem(msg.msgid, new Dictionary<string, object> {
-                        {"status", status }
+                        {"state", status }
                     });
 
                     JObject data = new JObject();

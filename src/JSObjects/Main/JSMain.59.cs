@@ -1,4 +1,3 @@
-using Mi.UI.Utils;
 using LandaTix.Code.Common;
 using LandaTix.Code.Enums;
 using LandaTix.Code.Models;
@@ -14,7 +13,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using CefSharp.WinForms.Internals;
-using AppContext = LandaTix.Code.AppContext;
+using AppContext = LandaTix.Code.HTMLGUI.ChatAction;
 using System.Net;
 using System.Threading;
 
@@ -84,7 +83,7 @@ namespace LandaTix.Code.JSObjects.Main
                     // rounded up, e.g. 2.1 s becomes 3.
                     if (playlength == 0)
                         playlength = (int)Math.Ceiling(vAFile.Duration.TotalSeconds);
-                    string url = Config.ServerURL + "upload/upvoice?playlength=" + playlength.ToString();
+                    string url = Config.ServerURL + "/upload/upvoice?playlength=" + playlength.ToString();
                     List<FormItem> formArr = new List<FormItem>();
                     formArr.Add(new FormItem() { Value = file, IsFile = true });
                     msg = null;
@@ -122,20 +121,20 @@ namespace LandaTix.Code.JSObjects.Main
                     // updated afterwards.
                     parentForm.InvokeOnUiThreadIfRequired(delegate
                     {
-                        AppHost.MainFormHost.sendMyVoice(session, JsonConvert.SerializeObject(msg));
+                        AppContext.MainForm.sendMyVoice(session, JsonConvert.SerializeObject(msg));
                     });
                     MessageCacheManager.AddMessageItem(msg);
                     //走系统接口发送
                     errorCode = EnumErrorCode.error;
-                    url = Config.ServerURL + "msg/sendvoice";
+                    url = Config.ServerURL + "/msg/sendvoice";
                     HttpResult sendHttpResult = HttpModule.HttpPost_WithAuth(url, new
                     {
                         OperatorID = Config.OperatorID.ToString(),
-                        sessionid = msg.msg,
+                        sessionid = msg.sessionid,
                         msg = chat.url,
                         size = chat.playlength,
                         length = chat.length,
-                        operatorid = session.operatorid,
+                        operatorid = session.currentoperatorid,
                         visitorid = session.visitorid,
                         isnote = isnote
                     });
@@ -149,10 +148,10 @@ namespace LandaTix.Code.JSObjects.Main
                     // an unparsable body or any other code gives 3.
                     int Status = errorCode == 0 ? 4 : 3;
                     //更新数据库
-                    MessageCacheManager.UpdateMessageItem(msg.msgid, new Dictionary<string, object>() { { "Status", Status } });
+                    MessageCacheManager.UpdateMessageItem(msg.msgid, new Dictionary<string, object>() { { "state", Status } });
                     DataObj = new JObject();
                     DataObj["msgid"] = msg.msgid;
-                    DataObj["fileurl"] = msg.msg;
+                    DataObj["fileurl"] = chat.url;
                     DataObj["Status"] = Status;
                     parentForm.InvokeOnUiThreadIfRequired(delegate
                     {

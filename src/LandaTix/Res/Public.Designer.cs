@@ -198,6 +198,24 @@ namespace LandaTix.Res {
         }
         
         /// <summary>
+        ///   查找类似 文件上传失败：{0} 的本地化字符串。
+        /// </summary>
+        internal static string String42 {
+            get {
+                return ResourceManager.GetString("String42");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 语音发送失败 的本地化字符串。
+        /// </summary>
+        internal static string String43 {
+            get {
+                return ResourceManager.GetString("String43");
+            }
+        }
+        
+        /// <summary>
         ///   查找类似 zh-CN 的本地化字符串。
         /// </summary>
         internal static string String47 {

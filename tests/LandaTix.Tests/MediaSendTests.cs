@@ -1,0 +1,106 @@
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using LandaTix.Code;
+using LandaTix.Code.Enums;
+using LandaTix.Code.Models.Message;
+using LandaTix.Code.Models.Message.Chat;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace LandaTix.Tests
+{
+    /// <summary>
+    /// Images, files, videos, voices, links and app cards: uploaded (multipart) to the server
+    /// stand-in, sent to the visitor, the state back to the page.
+    /// </summary>
+    [Collection("ui")]
+    public class MediaSendTests : System.IDisposable
+    {
+        private readonly Session s;
+
+        public MediaSendTests()
+        {
+            s = new Session();
+        }
+
+        public void Dispose()
+        {
+            s.Dispose();
+            SessionCacheManager.Clear();
+            MessageCacheManager.Clear();
+        }
+
+        private string Visitor(string vid)
+        {
+            ServerFixture.Post("/visitor/send", new { visitorid = vid, name = "Ann", text = "hi" });
+            s.Ui.WaitFor(() => SessionCacheManager.GetSessionItem(vid) != null, "session");
+            return vid;
+        }
+
+        private JToken Received(string vid, int contenttype)
+        {
+            JToken m = null;
+            s.Ui.WaitFor(() => (m = ServerFixture.Get("/visitor/messages?visitorid=" + vid)["messages"].FirstOrDefault(x => (int)x["contenttype"] == contenttype)) != null, "visitor receives " + contenttype);
+            return m;
+        }
+
+        private static string TempFile(string ext, int size)
+        {
+            string file = Path.Combine(Path.GetTempPath(), System.Guid.NewGuid().ToString("N") + ext);
+            File.WriteAllBytes(file, new byte[size]);
+            return file;
+        }
+
+        [Fact]
+        public void SendPhoto_UploadsAndSendsTheImage()
+        {
+            string vid = Visitor("vimg");
+            string file = Path.Combine(Path.GetTempPath(), System.Guid.NewGuid().ToString("N") + ".png");
+            using (var bmp = new Bitmap(20, 10)) bmp.Save(file);
+            s.Page.CallFromPage("JSCSharp.sendPhoto(" + JsonConvert.SerializeObject(new { visitorid = vid, files = new[] { file } }) + ")");
+
+            Assert.StartsWith("http://127.0.0.1:8080/files/", (string)Received(vid, 1)["content"]["url"]);
+            Assert.Contains("\"status\":4", s.WaitScript("miconn.callfun('upload_success',"));
+        }
+
+        [Fact]
+        public void SendFile_SendsAFileAndAVideo()
+        {
+            string vid = Visitor("vfile");
+            s.Page.CallFromPage("JSCSharp.sendFile(" + JsonConvert.SerializeObject(new { visitorid = vid, files = new[] { TempFile(".txt", 300) } }) + ")");
+            Assert.Equal(300, (int)Received(vid, 2)["content"]["length"]);
+            Assert.Contains("\"status\":4", s.WaitScript("fnUpdateLocalMsg("));
+
+            s.Page.CallFromPage("JSCSharp.sendFile(" + JsonConvert.SerializeObject(new { visitorid = vid, files = new[] { TempFile(".mp4", 500) } }) + ")");
+            Assert.Equal(500, (int)Received(vid, 5)["content"]["length"]);
+            Assert.Contains("\"status\":4", s.WaitScript("MC.session.sendImageMsgSuccess("));
+        }
+
+        [Fact]
+        public void SendVoice_UploadsAndSendsTheClip()
+        {
+            string vid = Visitor("vvoice");
+            s.Page.CallFromPage("JSCSharp.sendVoice(" + JsonConvert.SerializeObject(new { visitorid = vid, files = new[] { new { path = TempFile(".amr", 400), playlength = 3 } } }) + ")");
+
+            Assert.Equal(3, (int)Received(vid, 4)["content"]["playlength"]);
+            s.WaitScript("miconn.callfun('sendMyVoice',");
+            Assert.Contains("\\\"Status\\\":4", s.WaitScript("stopVoice("));
+        }
+
+        [Fact]
+        public void SendMsg_SendsALinkAndAnAppCard()
+        {
+            string vid = Visitor("vlink");
+            MessageItem link = Conversation.BuildMessageItem(EnumMsgType.operatormsg, new ImgTxtLinkMessage { contenttype = 6, visitorid = vid, linkurl = "http://example.com/a", title = "A" });
+            MessageItem card = Conversation.BuildMessageItem(EnumMsgType.operatormsg, new AppCardMessage { contenttype = 8, visitorid = vid, title = "Card", pagepath = "pages/index" });
+            s.Page.CallFromPage("JSCSharp.sendMsg(" + JsonConvert.SerializeObject(link) + ")");
+            s.Page.CallFromPage("JSCSharp.sendMsg(" + JsonConvert.SerializeObject(card) + ")");
+
+            Assert.Equal("http://example.com/a", (string)Received(vid, 6)["content"]["linkurl"]);
+            Assert.Equal("pages/index", (string)Received(vid, 8)["content"]["url"]);
+            s.Ui.WaitFor(() => MessageCacheManager.GetMessageItem(card.msgid)?.state == 4 && MessageCacheManager.GetMessageItem(link.msgid)?.state == 4, "cached as sent");
+        }
+    }
+}
