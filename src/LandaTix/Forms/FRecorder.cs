@@ -35,9 +35,17 @@ namespace LandaTix.Forms
             Controls.Add(cancel);
             Shown += (s, e) =>
             {
-                mciSendString("open new type waveaudio alias rec", null, 0, IntPtr.Zero);
-                mciSendString("record rec", null, 0, IntPtr.Zero);
-                watch.Start();
+                try
+                {
+                    mciSendString("open new type waveaudio alias rec", null, 0, IntPtr.Zero);
+                    mciSendString("record rec", null, 0, IntPtr.Zero);
+                    watch.Start();
+                }
+                catch (Exception ex)
+                {
+                    LandaTix.Code.Common.LogHelper.Log("录音失败:" + ex.ToString());
+                    DialogResult = DialogResult.Cancel;
+                }
             };
         }
 
