@@ -187,5 +187,21 @@ namespace LandaTix.Code.Common
                 LogHelper.Log("OpenBrowser:" + url + " " + ex.ToString());
             }
         }
+
+        /// <summary>
+        /// 是否图片扩展名 (".jpg" …, any case)
+        /// </summary>
+        public static bool IsImage(string extension)
+        {
+            return Array.IndexOf(new[] { ".jpg", ".jpeg", ".png", ".gif", ".bmp" }, (extension ?? "").ToLower()) >= 0;
+        }
+
+        /// <summary>
+        /// 是否MP4扩展名
+        /// </summary>
+        public static bool IsMP4(string extension)
+        {
+            return string.Equals(extension, ".mp4", StringComparison.OrdinalIgnoreCase);
+        }
     }
 }

@@ -1,6 +1,9 @@
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
+using System.Windows.Forms;
 using LandaTix.Code;
 using LandaTix.Code.Enums;
 using LandaTix.Code.Models.Message;
@@ -101,6 +104,28 @@ namespace LandaTix.Tests
             Assert.Equal("http://example.com/a", (string)Received(vid, 6)["content"]["linkurl"]);
             Assert.Equal("pages/index", (string)Received(vid, 8)["content"]["url"]);
             s.Ui.WaitFor(() => MessageCacheManager.GetMessageItem(card.msgid)?.state == 4 && MessageCacheManager.GetMessageItem(link.msgid)?.state == 4, "cached as sent");
+        }
+
+        [Fact]
+        public void ShowSingleFileDialog_AFileOverTheLimitIsRefusedWithATip()
+        {
+            string vid = Visitor("vbig");
+            string file = TempFile(".txt", (int)Config.Send_File_Size_Max + 1);
+            Task call = Task.Run(() => s.Page.CallFromPage("JSCSharp.showSingleFileDialog(" + JsonConvert.SerializeObject(JsonConvert.SerializeObject(new { sessionID = vid })) + ",0)"));
+
+            // The operator picks the file in the open-file dialog (Mono's: its DialogForm's owner).
+            Form dlg = null;
+            s.Ui.WaitFor(() => (dlg = s.Ui.Run(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "DialogForm" && f.Visible))) != null, "file dialog");
+            s.Ui.Run(() =>
+            {
+                object fd = dlg.GetType().GetField("owner", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dlg);
+                ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(fd)).Text = file;
+                ((Button)typeof(FileDialog).GetField("openSaveButton", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(fd)).PerformClick();
+            });
+            call.Wait(10000);
+
+            Assert.Contains("App.showTip('文件大小超过限制')", s.WaitScript("App.showTip("));
+            Assert.DoesNotContain(ServerFixture.Get("/visitor/messages?visitorid=" + vid)["messages"], m => (int)m["contenttype"] == 2);
         }
     }
 }

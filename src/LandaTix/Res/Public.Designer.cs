@@ -198,6 +198,42 @@ namespace LandaTix.Res {
         }
         
         /// <summary>
+        ///   查找类似 图片、视频和文件|*.* 的本地化字符串。
+        /// </summary>
+        internal static string String12 {
+            get {
+                return ResourceManager.GetString("String12");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 图片大小超过限制 的本地化字符串。
+        /// </summary>
+        internal static string String13 {
+            get {
+                return ResourceManager.GetString("String13");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 一次最多发送5个文件 的本地化字符串。
+        /// </summary>
+        internal static string String40 {
+            get {
+                return ResourceManager.GetString("String40");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 文件大小超过限制 的本地化字符串。
+        /// </summary>
+        internal static string String41 {
+            get {
+                return ResourceManager.GetString("String41");
+            }
+        }
+        
+        /// <summary>
         ///   查找类似 文件上传失败：{0} 的本地化字符串。
         /// </summary>
         internal static string String42 {
