@@ -7,6 +7,7 @@ namespace LandaTix.Code.Enums
     public enum EnumErrorCode
     {
         success = 0,
+        warn = 1,
         /// <summary>
         /// Generic failure. The specific codes follow from 1001 upward in steps of one, through
         /// 1043.
@@ -72,5 +73,11 @@ namespace LandaTix.Code.Enums
         applet_app_error = 6005,
         applet_token_failed = 6006,
         applet_sessionkey_error = 6007,
+
+        /// <summary>
+        /// Client-side results, never sent by the server: no answer read yet, and no reply (network).
+        /// </summary>
+        DefaultError = -1,
+        BadNetWork = -2,
     }
 }

@@ -81,9 +81,10 @@ namespace LandaTix.Server
             }
             try
             {
-                byte[] bytes = Encoding.UTF8.GetBytes(reply.ToString(Formatting.None));
+                bool file = reply.Type == JTokenType.Bytes;
+                byte[] bytes = file ? (byte[])((JValue)reply).Value : Encoding.UTF8.GetBytes(reply.ToString(Formatting.None));
                 ctx.Response.StatusCode = status;
-                ctx.Response.ContentType = "application/json; charset=utf-8";
+                ctx.Response.ContentType = file ? "application/octet-stream" : "application/json; charset=utf-8";
                 ctx.Response.ContentLength64 = bytes.Length;
                 ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
                 ctx.Response.OutputStream.Close();
@@ -154,6 +155,24 @@ namespace LandaTix.Server
                 case "/chat/messagehistory": return Authed(req, json, "code", s => store.MessageHistory(s, json));
             }
 
+            // Issue 4, joining, inviting, online/offline (JSMain.61.cs, ChatAPI, InvitePublicChatEvent, JSMain.66.cs): {code, session}
+            switch (path)
+            {
+                case "/chat/fetchsession":
+                case "/chat/fetchsession_new": return Authed(req, json, "code", s => store.FetchSession(s, json));
+                case "/chat/invite":
+                case "/chat/fastinvite":
+                case "/chat/invitepublicchat": return Authed(req, json, "code", s => store.Invite(s, json));
+                case "/api/session/online": return Authed(req, json, "code", s => store.SessionState(s, json, 1));
+                case "/api/session/offline": return Authed(req, json, "code", s => store.SessionState(s, json, 0));
+            }
+            // Issue 4, service evaluation (JSMain.3.cs: ChatAPI; JSMain.4.cs: ChatEvaluateDispose): {code, session}
+            switch (path)
+            {
+                case "/chat/invitescore": return Authed(req, json, "code", s => store.InviteScore(s, json));
+                case "/chat/evaluate": return Authed(req, json, "code", s => store.Evaluate(s, json));
+            }
+
             // Issue 4, chat history (JSMain.8.cs, JSMain.23.cs, JSMain.71.cs, SynchCommonData.SynchHistory*)
             switch (path)
             {
@@ -186,6 +205,39 @@ namespace LandaTix.Server
                 case "/interfaceforchat/sendvoice.ashx": return Authed(req, json, "code", s => store.MediaSend(s, json, 4));
                 case "/interfaceforchat/sendimgtxtlink.ashx": return Authed(req, json, "code", s => store.MediaSend(s, json, 6));
                 case "/interfaceforchat/sendtransfertask.ashx": return Authed(req, json, "code", s => store.MediaSend(s, json, 8));
+            }
+            // Issue 4, chat history "more" (JSMain.16.cs ChathistoryMoreClick): {code, data: {message}}
+            switch (path)
+            {
+                case "/chathistory/messageparse": return Authed(req, json, "code", s => store.MessageParse(s, json));
+            }
+            // Issue 4, export and save (ExphisDispose, JSMain.45.cs, JSMain.54.cs, JSMain.55.cs): {code, error}, files as bytes
+            switch (path)
+            {
+                case "/history/export": return Authed(req, json, "code", s => store.ExportHistory(s, json));
+                case "/history/exportstatus": return Authed(req, json, "code", s => store.ExportStatus(s, json));
+                case "/history/exportlist": return Authed(req, json, "code", s => store.ExportList(s));
+                case "/history/exportdelete": return Authed(req, json, "code", s => store.ExportDelete(s, json));
+                case "/chat/export": return Authed(req, json, "code", s => store.ExportChatList(s));
+                case "/video/check": return Authed(req, json, "code", s => store.VideoCheck(s, json));
+                case "/history/download":
+                case "/chat/download":
+                case "/video/download": return Authed(req, json, "code", s => store.Download(s, req.QueryString["filename"]));
+                case "/visitor/upload": return store.VisitorUpload(json);
+            }
+
+            // Issue 4, session list and search (JSMain.29.cs, JSMain.50.cs): {code, data}. GetServerSessionList
+            // posts to Config.ServerURL + Res.Public.String298, a hidden string (empty): the root.
+            switch (path)
+            {
+                case "/user/searchusers": return Authed(req, json, "code", s => store.SearchUsers(s, json));
+                case "/chat/searchchatlogs": return Authed(req, json, "code", s => store.SearchChatLogs(s, json));
+                case "": return Authed(req, json, "code", s => store.ServerSessionList(s, json));
+            }
+            // Issue 4, translation (Translate.BaiDuTranslate, at Res.Editon.TranslateServer): the service's own reply
+            switch (path)
+            {
+                case "/api/trans/vip/translate": return store.Translate(req.QueryString["q"], req.QueryString["from"], req.QueryString["to"]);
             }
             return null;
         }

@@ -499,6 +499,8 @@ namespace LandaTix.Server
 
                 DateTime now = DateTime.Now;
                 Chat chat = FindChat(acc, vid);
+                if (chat != null && (int?)chat.Item["isblack"] == 1)
+                    return new JObject { ["ok"] = false, ["error"] = "visitor " + vid + " is blacklisted" };
                 bool isNew = chat == null;
                 if (isNew)
                 {
@@ -510,7 +512,7 @@ namespace LandaTix.Server
                         ["chatstarttime"] = Now(now), ["accessway"] = 1, ["chatdevice"] = 0, ["initiator"] = 1, ["receiver"] = 2,
                         ["ip"] = "127.0.0.1", ["status"] = 2, ["currentoperatorid"] = 0, ["currentoperatorgid"] = 0,
                         ["lastchatoid"] = 0, ["lastchatgid"] = 0, ["chatoperatorids"] = "", ["inviteoperatorids"] = "",
-                        ["evaluateid"] = -1, ["vcount"] = 0, ["ocount"] = 0, ["waitreply"] = 0, ["unread"] = 0, ["istop"] = 0
+                        ["evaluateid"] = -1, ["vcount"] = 0, ["ocount"] = 0, ["waitreply"] = 0, ["unread"] = 0, ["istop"] = 0, ["address"] = ""
                     };
                     Assign(chat, Route(acc));
                     chats[acc + "/" + vid] = chat;
@@ -809,7 +811,7 @@ namespace LandaTix.Server
             }
         }
 
-        /// <summary>POST /chat/blacklist {visitorid, isblack}: the visitor's blacklist mark.</summary>
+        /// <summary>POST /chat/blacklist {visitorid, isblack}: the visitor's blacklist mark; while it is 1, /visitor/send refuses the visitor.</summary>
         public JObject Blacklist(OpSession s, JToken body)
         {
             lock (gate)

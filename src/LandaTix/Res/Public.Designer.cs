@@ -99,6 +99,24 @@ namespace LandaTix.Res {
         }
         
         /// <summary>
+        ///   查找类似 文件(*.*)|*.* 的本地化字符串。
+        /// </summary>
+        internal static string String12 {
+            get {
+                return ResourceManager.GetString("String12");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 保存文件失败: 的本地化字符串。
+        /// </summary>
+        internal static string String16 {
+            get {
+                return ResourceManager.GetString("String16");
+            }
+        }
+        
+        /// <summary>
         ///   查找类似 查看 的本地化字符串。
         /// </summary>
         internal static string String14 {
@@ -153,6 +171,15 @@ namespace LandaTix.Res {
         }
         
         /// <summary>
+        ///   查找类似 视频文件(*.mp4)|*.mp4 的本地化字符串。
+        /// </summary>
+        internal static string String29 {
+            get {
+                return ResourceManager.GetString("String29");
+            }
+        }
+        
+        /// <summary>
         ///   查找类似 zh-TW 的本地化字符串。
         /// </summary>
         internal static string String25 {
@@ -194,15 +221,6 @@ namespace LandaTix.Res {
         internal static string String34 {
             get {
                 return ResourceManager.GetString("String34");
-            }
-        }
-        
-        /// <summary>
-        ///   查找类似 图片、视频和文件|*.* 的本地化字符串。
-        /// </summary>
-        internal static string String12 {
-            get {
-                return ResourceManager.GetString("String12");
             }
         }
         
@@ -252,6 +270,15 @@ namespace LandaTix.Res {
         }
         
         /// <summary>
+        ///   查找类似 下载完成 的本地化字符串。
+        /// </summary>
+        internal static string String38 {
+            get {
+                return ResourceManager.GetString("String38");
+            }
+        }
+        
+        /// <summary>
         ///   查找类似 zh-CN 的本地化字符串。
         /// </summary>
         internal static string String47 {
@@ -266,6 +293,15 @@ namespace LandaTix.Res {
         internal static string String48 {
             get {
                 return ResourceManager.GetString("String48");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 所有文件(*.*)|*.* 的本地化字符串。
+        /// </summary>
+        internal static string String49 {
+            get {
+                return ResourceManager.GetString("String49");
             }
         }
         
@@ -302,6 +338,33 @@ namespace LandaTix.Res {
         internal static string String55 {
             get {
                 return ResourceManager.GetString("String55");
+            }
+        }
+        
+        /// <summary>
+        ///   隐藏的字符串 (hidden string, not decoded): 空。
+        /// </summary>
+        internal static string String298 {
+            get {
+                return ResourceManager.GetString("String298");
+            }
+        }
+        
+        /// <summary>
+        ///   隐藏的字符串 (hidden string, not decoded): 空。
+        /// </summary>
+        internal static string String9498 {
+            get {
+                return ResourceManager.GetString("String9498");
+            }
+        }
+        
+        /// <summary>
+        ///   隐藏的字符串 (hidden string, not decoded): 空。
+        /// </summary>
+        internal static string String11262 {
+            get {
+                return ResourceManager.GetString("String11262");
             }
         }
     }
