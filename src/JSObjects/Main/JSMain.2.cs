@@ -297,6 +297,7 @@ namespace LandaTix.Code.JSObjects.Main
         {
             Task.Run(new System.Action(() =>
             {
+                HTMLGUI.SendAPI.UploadFilesFromJson(json, (session, file) => sendSinglePhoto(session, file));
             }));
         }
 
@@ -308,6 +309,7 @@ namespace LandaTix.Code.JSObjects.Main
         {
             Task.Run(new System.Action(() =>
             {
+                HTMLGUI.SendAPI.UploadFilesFromJson(json, (session, file) => sendSinglePhoto(session, file, isnote));
             }));
         }
 
@@ -321,6 +323,7 @@ namespace LandaTix.Code.JSObjects.Main
             // and gets no result back.
             new System.Action(() =>
             {
+                Send_Image(session, file, isnote);
             }).BeginInvoke(null, null);
         }
     }
