@@ -1,7 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using Mi.JavascriptEngine.Interop;
-using AIO;
 
 using LandaTix.Res;
 using LandaTix.Forms;

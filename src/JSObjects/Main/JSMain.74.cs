@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using Mi.CefWapper;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using LandaTix.Code.Common;
