@@ -37,7 +37,7 @@ namespace LandaTix.Tests
         {
             string sid = Visit("vhist", "history hello");
             s.Page.CallFromPage("JSCSharp.historyChats(callback,{\"visitorid\":\"vhist\"})");
-            string found = s.WaitScript("\\\"visitorid\\\":\\\"vhist\\\"");
+            string found = s.WaitScript("\\\"visitorid\\\":\\\"vhist\\\"", "callback(");
             Assert.Contains(sid, found);
             Assert.Contains("history hello", found);
             Assert.Single(MessageCacheManager.GetHistoryChatMessages("vhist", sid));
@@ -60,7 +60,7 @@ namespace LandaTix.Tests
         {
             string sid = Visit("vend", "bye soon");
             s.Page.CallFromPage("JSCSharp.historyChats(callback,{\"visitorid\":\"vend\"})");
-            s.WaitScript("\\\"visitorid\\\":\\\"vend\\\"");
+            s.WaitScript("\\\"visitorid\\\":\\\"vend\\\"", "callback(");
 
             s.Page.CallFromPage("JSCSharp.endChatSession({\"visitorid\":\"vend\",\"sessionid\":\"" + sid + "\",\"evaluateid\":2,\"evaluateremark\":\"well served\"},callback)");
             Assert.Contains("well served", s.WaitScript("well served"));

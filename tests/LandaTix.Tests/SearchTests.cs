@@ -26,7 +26,7 @@ namespace LandaTix.Tests
             ServerFixture.Post("/visitor/send", new { visitorid = "vsearch", name = "Alice Search", text = "hello-search" });
             s.Ui.WaitFor(() => SessionCacheManager.GetSessionItem("vsearch") != null, "session of vsearch");
 
-            // The colleague cache is filled by JSMain.13.cs LoadInitConfig, which is not in the build yet.
+            // The colleague cache is filled from the page's InitSystem data; this session's init has none.
             SettingCacheManager.AddOperators(new List<OperatorItem> { new OperatorItem { id = 2, operatorname = "op2", jobnum = "A002" } });
 
             s.Page.CallFromPage("JSCSharp.SearchSession(\"Alice\")");
@@ -38,11 +38,11 @@ namespace LandaTix.Tests
             Assert.Contains("\"operatorname\":\"op2\"", s.WaitScript("miconn.callfun('dialogSearch',"));
 
             s.Page.CallFromPage("JSCSharp.Main_SearchChatLogs(\"{\\\"key\\\":\\\"HELLO-SEARCH\\\"}\",callback)");
-            Assert.StartsWith("callback(", s.WaitScript("hello-search"));
+            s.WaitScript("hello-search", "callback(");
             s.Page.CallFromPage("JSCSharp.Main_SearchUsers(\"{\\\"key\\\":\\\"two\\\"}\",callback)");
-            Assert.StartsWith("callback(", s.WaitScript("Operator Two"));
+            s.WaitScript("Operator Two", "callback(");
             s.Page.CallFromPage("JSCSharp.GetServerSessionList(callback,\"{\\\"nickname\\\":\\\"alice\\\"}\")");
-            Assert.StartsWith("callback(", s.WaitScript("\\\"nickname\\\":\\\"Alice Search\\\""));
+            s.WaitScript("\\\"nickname\\\":\\\"Alice Search\\\"", "callback(");
         }
     }
 }

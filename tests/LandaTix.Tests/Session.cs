@@ -45,10 +45,10 @@ namespace LandaTix.Tests
             login.CallFromPage("ipc.login({\"accountid\":100100,\"name\":\"" + name + "\",\"password\":\"" + password + "\",\"status\":1})");
         }
 
-        public string WaitScript(string part)
+        public string WaitScript(string part, string start = "")
         {
             string found = null;
-            Ui.WaitFor(() => (found = Page.ScriptLog.LastOrDefault(s => s.Contains(part))) != null, part + " in " + string.Join("\n", Page.ScriptLog));
+            Ui.WaitFor(() => (found = Page.ScriptLog.LastOrDefault(s => s.StartsWith(start) && s.Contains(part))) != null, part + " in " + string.Join("\n", Page.ScriptLog));
             return found;
         }
 

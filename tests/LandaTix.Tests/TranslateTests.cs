@@ -61,7 +61,7 @@ namespace LandaTix.Tests
             VisitorWrites("vpin", "hello-pin");
             s.Page.CallFromPage("JSCSharp.ChatTop(\"vpin\",callback)");
             s.Ui.WaitFor(() => SessionCacheManager.GetSessionItem("vpin").istop != 0, "pinned");
-            Assert.Contains("\\\"istop\\\":" + SessionCacheManager.GetSessionItem("vpin").istop, s.WaitScript("\\\"visitorid\\\":\\\"vpin\\\""));
+            Assert.Contains("\\\"istop\\\":" + SessionCacheManager.GetSessionItem("vpin").istop, s.WaitScript("\\\"visitorid\\\":\\\"vpin\\\"", "callback("));
             s.Page.CallFromPage("JSCSharp.ChatTop(\"vpin\",callback)");
             s.Ui.WaitFor(() => SessionCacheManager.GetSessionItem("vpin").istop == 0, "unpinned");
         }
