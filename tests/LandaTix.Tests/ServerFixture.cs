@@ -28,6 +28,9 @@ namespace LandaTix.Tests
 
         public ServerFixture()
         {
+            // A stand-in left running by another process would answer in this one's place.
+            try { Get("/ds/query?accountid=100100"); throw new InvalidOperationException("port 8080 is held by another process"); }
+            catch (WebException) { }
             string dir = AppDomain.CurrentDomain.BaseDirectory;
             string exe = Path.GetFullPath(Path.Combine(dir, "..", "..", "..", "..", "stubs", "Server", "bin", "Debug", "LandaTix.Server.exe"));
             process = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" 8080")
