@@ -10,5 +10,8 @@ namespace LandaTix.Code
     public const string HISTORY = "history";
     public const string TARGETID = "targetid";
     public const string TYPE = "type";
+    /// <summary>Field names of the upload replies (JSMain.63.cs).</summary>
+    public const string E_ret = "ret";
+    public const string E_id = "id";
   }
 }

@@ -38,7 +38,7 @@ namespace LandaTix.Code.JSObjects.Main
                     return;
                 }
 
-                SessionItem sessionItem = (SessionItem)Code.Common.SessionCacheManager.GetSessionItem(item.visitorid);
+                SessionItem sessionItem = (SessionItem)SessionCacheManager.GetSessionItem(item.visitorid);
                 if (sessionItem == null)
                 {
                     return;
@@ -153,12 +153,12 @@ namespace LandaTix.Code.JSObjects.Main
                 }
 
                 parentForm.InvokeOnUiThreadIfRequired(new Action(() => {
-                    parentForm.ExecuteJavascript(callback.ToString(),
+                    parentForm.ExecuteJavascript(callback.ToString() +
                         Newtonsoft.Json.JsonConvert.SerializeObject(new
                         {
                             code = code,
                             data = jData
-                        }, new Newtonsoft.Json.JsonConverter[] { Consts.DateTimeConverter }),
+                        }, new Newtonsoft.Json.JsonConverter[] { Consts.DateTimeConverter }) +
                         "png"
                         );
                 }));

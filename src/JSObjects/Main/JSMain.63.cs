@@ -5,13 +5,9 @@ using CefSharp.WinForms.Internals;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using LandaTix.Code.Common;
-using LandaTix.Code.ConnectionManager;
 using LandaTix.Code.Models;
 using LandaTix.Forms;
-using Mi.UI.Forms;
 using LandaTix.Code.Enums;
-using ThoughtWorks.QRCode.Codec;
-using ThoughtWorks.QRCode.Codec.Data;
 
 namespace LandaTix.Code.JSObjects.Main
 {

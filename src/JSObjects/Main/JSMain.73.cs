@@ -1,16 +1,11 @@
 using CefSharp;
-using Microsoft.DirectX.DirectSound;
 using LandaTix.Code.Common;
-using Mi.UI.Manger;
 using LandaTix.Code.Enums;
-using LandaTix.Code.JSObjects.Main.JSResponses;
-using LandaTix.Code.JSObjects.Main.JSRequests;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Net;
 using System.Threading.Tasks;
-using ThoughtWorks.QRCode.Codec;
 
 namespace LandaTix.Code.JSObjects.Main
 {

@@ -10,15 +10,9 @@ using Newtonsoft.Json.Linq;
 using LandaTix.Forms;
 using LandaTix.Code.Client;
 using LandaTix.Code.Common;
-using LandaTix.Code.Controls;
-using LandaTix.Code.Controls.Base;
-using LandaTix.Code.Entities.ClientModel;
 
 using System.Windows.Forms;
 using System.Net.Sockets;
-using LandaTix.Code.Entities.SQLModel;
-using LandaTix.Code.Utilities;
-using LandaTix.Code.Entities.ServerModel;
 using System.Management;
 using ICSharpCode.SharpZipLib.BZip2;
 using ICSharpCode.SharpZipLib.Core;

@@ -367,5 +367,41 @@ namespace LandaTix.Res {
                 return ResourceManager.GetString("String11262");
             }
         }
+        
+        /// <summary>
+        ///   隐藏的字符串 (hidden string, not decoded): 空。
+        /// </summary>
+        internal static string String39 {
+            get {
+                return ResourceManager.GetString("String39");
+            }
+        }
+        
+        /// <summary>
+        ///   隐藏的字符串 (hidden string, not decoded): 空。
+        /// </summary>
+        internal static string String180 {
+            get {
+                return ResourceManager.GetString("String180");
+            }
+        }
+        
+        /// <summary>
+        ///   隐藏的字符串 (hidden string, not decoded): 空。
+        /// </summary>
+        internal static string String35 {
+            get {
+                return ResourceManager.GetString("String35");
+            }
+        }
+        
+        /// <summary>
+        ///   隐藏的字符串 (hidden string, not decoded): 空。
+        /// </summary>
+        internal static string String36 {
+            get {
+                return ResourceManager.GetString("String36");
+            }
+        }
     }
 }

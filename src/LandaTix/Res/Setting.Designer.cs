@@ -115,5 +115,50 @@ namespace LandaTix.Res {
                 return ResourceManager.GetString("String19316");
             }
         }
+        
+        /// <summary>
+        ///   隐藏的字符串 (hidden string, not decoded): 空。
+        /// </summary>
+        internal static string String43 {
+            get {
+                return ResourceManager.GetString("String43");
+            }
+        }
+        
+        /// <summary>
+        ///   隐藏的字符串 (hidden string, not decoded): 空。
+        /// </summary>
+        internal static string String32 {
+            get {
+                return ResourceManager.GetString("String32");
+            }
+        }
+        
+        /// <summary>
+        ///   隐藏的字符串 (hidden string, not decoded): 空。
+        /// </summary>
+        internal static string String31 {
+            get {
+                return ResourceManager.GetString("String31");
+            }
+        }
+        
+        /// <summary>
+        ///   隐藏的字符串 (hidden string, not decoded): 空。
+        /// </summary>
+        internal static string String76 {
+            get {
+                return ResourceManager.GetString("String76");
+            }
+        }
+        
+        /// <summary>
+        ///   隐藏的字符串 (hidden string, not decoded): 空。
+        /// </summary>
+        internal static string String64 {
+            get {
+                return ResourceManager.GetString("String64");
+            }
+        }
     }
 }
