@@ -23,6 +23,7 @@ namespace LandaTix.Server
     {
         private static Store store;
         [ThreadStatic] private static byte[] RawBody;
+        [ThreadStatic] private static string FileType;
 
         public static int Main(string[] args)
         {
@@ -60,6 +61,7 @@ namespace LandaTix.Server
                 var ms = new MemoryStream();
                 req.InputStream.CopyTo(ms);
                 RawBody = ms.ToArray();
+                FileType = null;
                 string body = Encoding.UTF8.GetString(RawBody);
                 JToken json = null;
                 if (body.Trim().Length > 0)
@@ -85,7 +87,7 @@ namespace LandaTix.Server
                 bool file = reply.Type == JTokenType.Bytes;
                 byte[] bytes = file ? (byte[])((JValue)reply).Value : Encoding.UTF8.GetBytes(reply.ToString(Formatting.None));
                 ctx.Response.StatusCode = status;
-                ctx.Response.ContentType = file ? "application/octet-stream" : "application/json; charset=utf-8";
+                ctx.Response.ContentType = file ? FileType ?? "application/octet-stream" : "application/json; charset=utf-8";
                 ctx.Response.ContentLength64 = bytes.Length;
                 ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
                 ctx.Response.OutputStream.Close();
@@ -99,6 +101,8 @@ namespace LandaTix.Server
 
         private static JToken Route(string path, HttpListenerRequest req, JToken json)
         {
+            // the stored uploads, at the address Store.Upload hands out
+            if (path.StartsWith("/files/")) return store.StoredFile(Path.GetFileName(req.Url.AbsolutePath), out FileType);
             switch (path)
             {
                 // FLogin.doLogin
@@ -250,6 +254,14 @@ namespace LandaTix.Server
                 case "/smsg/joinsession": return Authed(req, json, "code", s => store.TakeChat(s, json));
                 case "/smsg/gethistory": return Authed(req, json, "code", s => store.SessionHistory(s, json));
                 case "/chatopt/getdownloadurl": return Authed(req, json, "errcode", s => store.DownloadUrl(s, json));
+            }
+            // Issue 11, the settings window (JSSettingsController, JSSettings.38.cs): {code, message, body}, {code, error}
+            switch (path)
+            {
+                case "/cmdsyssettings/getsystemsetting": return Authed(req, json, "code", s => store.SystemSetting(s, json));
+                case "/user/password/modify/complete": return Authed(req, json, "code", s => store.ModifyPassword(s, json));
+                case "/user/phone/modify/complete": return Authed(req, json, "code", s => store.ModifyContact(s, json, "phone"));
+                case "/user/email/modify/complete": return Authed(req, json, "code", s => store.ModifyContact(s, json, "email"));
             }
             return null;
         }

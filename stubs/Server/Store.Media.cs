@@ -49,6 +49,16 @@ namespace LandaTix.Server
             return null;
         }
 
+        /// <summary>GET /files/{savename}: the stored upload's bytes and a content type from its extension, null when there is none.</summary>
+        public JToken StoredFile(string savename, out string type)
+        {
+            string ext = Path.GetExtension(savename).ToLowerInvariant();
+            type = ext == ".png" ? "image/png" : ext == ".jpg" || ext == ".jpeg" ? "image/jpeg" : ext == ".gif" ? "image/gif" : ext == ".bmp" ? "image/bmp"
+                : ext == ".mp4" ? "video/mp4" : ext == ".amr" ? "audio/amr" : ext == ".mp3" ? "audio/mpeg" : ext == ".txt" ? "text/plain" : "application/octet-stream";
+            string file = Path.Combine(uploadDir, savename);
+            return savename.Length > 0 && File.Exists(file) ? new JValue(File.ReadAllBytes(file)) : null;
+        }
+
         /// <summary>An upload answered as {code, key: the file} (key null: the file's fields beside code), or {code: ParamError}.</summary>
         public JObject UploadReply(HttpListenerRequest req, byte[] raw, string key, Func<JObject, JObject> shape)
         {

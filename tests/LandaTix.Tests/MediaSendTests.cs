@@ -64,8 +64,16 @@ namespace LandaTix.Tests
             using (var bmp = new Bitmap(20, 10)) bmp.Save(file);
             s.Page.CallFromPage("JSCSharp.sendPhoto(" + JsonConvert.SerializeObject(new { visitorid = vid, files = new[] { file } }) + ")");
 
-            Assert.StartsWith("http://127.0.0.1:8080/files/", (string)Received(vid, 1)["content"]["url"]);
+            string url = (string)Received(vid, 1)["content"]["url"];
+            Assert.StartsWith("http://127.0.0.1:8080/files/", url);
             Assert.Contains("\"status\":4", s.WaitScript("miconn.callfun('upload_success',"));
+            using (var web = new System.Net.WebClient())
+            {
+                Assert.Equal(File.ReadAllBytes(file), web.DownloadData(url));
+                Assert.Equal("image/png", web.ResponseHeaders["Content-Type"]);
+                var missing = Assert.Throws<System.Net.WebException>(() => web.DownloadData("http://127.0.0.1:8080/files/nosuchid.png"));
+                Assert.Equal(System.Net.HttpStatusCode.NotFound, ((System.Net.HttpWebResponse)missing.Response).StatusCode);
+            }
         }
 
         [Fact]

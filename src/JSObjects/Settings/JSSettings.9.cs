@@ -10,15 +10,9 @@ using Newtonsoft.Json;
 
 using LandaTix.Code.Common;
 using LandaTix.Code.DbTools.Module;
-using LandaTix.Code.DbTools.Common;
 using LandaTix.Code.Helper;
 using LandaTix.Code.ModuleControllers;
-using LandaTix.Code.DbTools;
 using LandaTix.Forms;
-using LandaTix.Code.LanguageTools;
-using Mi.UI.MiMsgBox;
-
-using Tools = LandaTix.Code.Common.Tools;
 
 using CefSharp;
 

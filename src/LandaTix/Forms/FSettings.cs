@@ -14,7 +14,7 @@ namespace LandaTix.Forms
     /// Settings window whose whole client area is an embedded page with a script bridge back to
     /// this form.
     /// </summary>
-    public class FSettings : UIForm
+    public partial class FSettings : UIForm
     {
         internal ChromiumWebBrowser webBrowser;
         private System.ComponentModel.IContainer components = null;
@@ -29,9 +29,8 @@ namespace LandaTix.Forms
             ShowRect = true;
             ShowDragStretch = true;
             Style = UIStyle.Blue;
-            // The page path is built from the current working directory, not the executable's
-            // folder, and the language setting reaches the page only as the query string.
-            this.webBrowser = new ChromiumWebBrowser("file://" + System.IO.Directory.GetCurrentDirectory() + "/Html/setting/setting.html?language=" + LandaTix.Properties.Settings.Default.Language);
+            // The language setting reaches the page only as the query string.
+            this.webBrowser = new ChromiumWebBrowser("file://" + Application.StartupPath + "/Html/setting/setting.html?language=" + LandaTix.Properties.Settings.Default.Language);
             this.webBrowser.Dock = DockStyle.Fill;
             this.webBrowser.MenuHandler = new LandaTix.Code.Handlers.MenuHandler();
             // Page scripts must use the name "JSInterface"; false registers it as a synchronous

@@ -160,5 +160,32 @@ namespace LandaTix.Res {
                 return ResourceManager.GetString("String64");
             }
         }
+        
+        /// <summary>
+        ///   查找类似 设置 的本地化字符串。
+        /// </summary>
+        internal static string String28 {
+            get {
+                return ResourceManager.GetString("String28");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 修改失败，请稍后重试。 的本地化字符串。
+        /// </summary>
+        internal static string String3 {
+            get {
+                return ResourceManager.GetString("String3");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 修改失败，请检查输入后重试。 的本地化字符串。
+        /// </summary>
+        internal static string String7 {
+            get {
+                return ResourceManager.GetString("String7");
+            }
+        }
     }
 }

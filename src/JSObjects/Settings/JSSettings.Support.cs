@@ -1,0 +1,23 @@
+using System;
+using System.Threading.Tasks;
+using LandaTix.Code.Common;
+
+namespace LandaTix.Code.JSObjects.Settings {
+    public partial class JSSettings {
+        // 当前对象
+        private JSSettings currentObject;
+
+        /// <summary>
+        /// 后台执行: the page's call returns at once; the action runs on a worker thread, its error logged.
+        /// </summary>
+        private void BeginInvoke(Action act) {
+            Task.Run(() => {
+                try {
+                    act();
+                } catch (Exception ex) {
+                    LogHelper.Log("JSSettings.BeginInvoke:" + ex.ToString());
+                }
+            });
+        }
+    }
+}

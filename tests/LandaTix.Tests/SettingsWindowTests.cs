@@ -1,0 +1,71 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Windows.Forms;
+using CefSharp.WinForms;
+using LandaTix.Forms;
+using Xunit;
+
+namespace LandaTix.Tests
+{
+    /// <summary>
+    /// The settings window, opened from the main page as a user opens it, and the settings page's
+    /// calls on its bridge (JSInterface) against the server stand-in.
+    /// </summary>
+    [Collection("ui")]
+    public class SettingsWindowTests : IDisposable
+    {
+        private readonly Session s = new Session();
+        private ChromiumWebBrowser page;
+
+        public void Dispose()
+        {
+            s.Ui.Run(() => { foreach (FSettings f in Application.OpenForms.OfType<FSettings>().ToList()) f.Close(); });
+            s.Dispose();
+        }
+
+        private ChromiumWebBrowser Open()
+        {
+            s.Page.CallFromPage("JSCSharp.MainLoad(\"FSettings\")");
+            s.Ui.WaitFor(() => s.Ui.Run(() => Application.OpenForms.OfType<FSettings>().Any(f => f.Visible)), "settings window");
+            return page = s.Ui.Run(() => Application.OpenForms.OfType<FSettings>().Single().Controls.OfType<ChromiumWebBrowser>().Single());
+        }
+
+        private string Wait(string part)
+        {
+            string found = null;
+            s.Ui.WaitFor(() => (found = page.ScriptLog.LastOrDefault(x => x.Contains(part))) != null, part + " in " + string.Join("\n", page.ScriptLog));
+            return found;
+        }
+
+        [Fact]
+        public void MainLoad_OpensTheSettingsPage_AndGetParameterGivesTheServerTime()
+        {
+            Open();
+            Assert.Contains("/Html/setting/setting.html?language=", s.Ui.Run(() => page.Address));
+            Assert.StartsWith("file://" + Application.StartupPath, s.Ui.Run(() => page.Address));
+
+            page.CallFromPage("JSInterface.getParameter(callback,\"__time__\")");
+            string time = Wait("callback(").Substring("callback(\"".Length, 19);
+            Assert.True((DateTime.Now - DateTime.ParseExact(time, "MM/dd/yyyy HH:mm:ss", CultureInfo.CurrentCulture)).Duration() < TimeSpan.FromMinutes(1));
+
+            s.Ui.Run(() => Application.OpenForms.OfType<FSettings>().Single().Close());
+            Open();
+        }
+
+        [Fact]
+        public void ModifyPasswordSave_ChangesThePassword_TheNextLoginUsesIt_AndAWrongOldOneIsRefused()
+        {
+            Open();
+            page.CallFromPage("JSInterface.modifyPasswordSave(\"{\\\"oldpassword\\\":\\\"wrong\\\",\\\"newpassword\\\":\\\"n1\\\"}\")");
+            Assert.StartsWith("modifyPasswordSave(0,", Wait("modifyPasswordSave("));
+            page.CallFromPage("JSInterface.modifyPasswordSave(\"{\\\"oldpassword\\\":\\\"123456\\\",\\\"newpassword\\\":\\\"n1\\\"}\")");
+            Wait("modifyPasswordSave(1);");
+
+            // log out from the tray and in again with the new password
+            s.Ui.Post(() => s.Field<ToolStripMenuItem>("tsmiLogout").PerformClick());
+            s.LogIn("admin", "n1");
+            s.Ui.WaitFor(() => s.Main.Visible && LandaTix.Code.Config.OperatorName == "admin" && s.Ui.Run(() => !Application.OpenForms.OfType<FLogin>().Any(f => f.Visible)), "logged in with the new password");
+        }
+    }
+}
