@@ -10,7 +10,7 @@ using System.Windows.Forms;
 
 namespace LandaTix.Code
 {
-    public class Config
+    public partial class Config
     {
         #region "系统参数"
 

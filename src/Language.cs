@@ -7,5 +7,13 @@ namespace LandaTix.Code
     {
         public const string StrCode = "code";
         public const string StrData = "data";
+
+        /// <summary>
+        /// 隐藏的字符串: strings looked up by number are not decoded; each reads as empty.
+        /// </summary>
+        public static string strvalue(int id)
+        {
+            return string.Empty;
+        }
     }
 }

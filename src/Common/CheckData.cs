@@ -203,5 +203,22 @@ namespace LandaTix.Code.Common
         {
             return string.Equals(extension, ".mp4", StringComparison.OrdinalIgnoreCase);
         }
-    }
+    
+        /// <summary>
+        /// 日期时间; DateTime.MinValue when the value is not one
+        /// </summary>
+        public static DateTime Check_DateTime(object obj)
+        {
+            DateTime time;
+            return obj != null && DateTime.TryParse(obj.ToString(), out time) ? time : DateTime.MinValue;
+        }
+
+        /// <summary>
+        /// 是否文本或网页文件 (.txt, .htm, .html, any case)
+        /// </summary>
+        public static bool IsTxtOrHtml(string fileName)
+        {
+            return Array.IndexOf(new[] { ".txt", ".htm", ".html" }, (System.IO.Path.GetExtension(fileName) ?? "").ToLower()) >= 0;
+        }
+}
 }

@@ -17,6 +17,14 @@ namespace LandaTix.Code.Common
             return CheckData.Check_Int(token);
         }
 
+        /// <summary>
+        /// The JSON text as a value (object, array, string …).
+        /// </summary>
+        public static object fromJson(this string json)
+        {
+            return Newtonsoft.Json.JsonConvert.DeserializeObject(json);
+        }
+
         public static string Check_String(this JToken token)
         {
             return CheckData.Check_String(token);

@@ -13,6 +13,7 @@ namespace LandaTix.Code.Enums
         /// 1043.
         /// </summary>
         error = 1000,
+        fail = error,
 
         param_error = 1001,
         server_error = 1002,

@@ -9,5 +9,10 @@ namespace LandaTix.Code
         /// 发送文件时压缩
         /// </summary>
         public const string OPT_COMPRESS_ON = "1";
+
+        /// <summary>
+        /// 回复的状态码
+        /// </summary>
+        public const string code = "code";
     }
 }

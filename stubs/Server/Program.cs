@@ -262,6 +262,8 @@ namespace LandaTix.Server
                 case "/user/password/modify/complete": return Authed(req, json, "code", s => store.ModifyPassword(s, json));
                 case "/user/phone/modify/complete": return Authed(req, json, "code", s => store.ModifyContact(s, json, "phone"));
                 case "/user/email/modify/complete": return Authed(req, json, "code", s => store.ModifyContact(s, json, "email"));
+                case "/weixin/bind": return Authed(req, json, "code", s => store.WeixinBind(s, json));
+                case "/weixin/logout": return Authed(req, json, "code", s => store.WeixinLogout(s));
             }
             return null;
         }

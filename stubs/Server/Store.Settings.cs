@@ -50,5 +50,26 @@ namespace LandaTix.Server
                 return new JObject { ["code"] = 0 };
             }
         }
-    }
+    
+        /// <summary>POST /weixin/bind {openid, …} → {code}: the operator's personal WeChat account bound.</summary>
+        public JObject WeixinBind(OpSession s, JToken body)
+        {
+            lock (gate)
+            {
+                if (string.IsNullOrEmpty(Program.Str(body, "openid"))) return new JObject { ["code"] = ParamError, ["error"] = "openid is required" };
+                s.Operator["weixin"] = body.DeepClone();
+                return new JObject { ["code"] = 0 };
+            }
+        }
+
+        /// <summary>POST /weixin/logout → {code}: the operator's WeChat account unbound (none bound is no error).</summary>
+        public JObject WeixinLogout(OpSession s)
+        {
+            lock (gate)
+            {
+                s.Operator.Remove("weixin");
+                return new JObject { ["code"] = 0 };
+            }
+        }
+}
 }

@@ -67,5 +67,29 @@ namespace LandaTix.Tests
             s.LogIn("admin", "n1");
             s.Ui.WaitFor(() => s.Main.Visible && LandaTix.Code.Config.OperatorName == "admin" && s.Ui.Run(() => !Application.OpenForms.OfType<FLogin>().Any(f => f.Visible)), "logged in with the new password");
         }
-    }
+    
+        [Fact]
+        public void BindWeiXin_BindsAndLogoutWeiXin_Unbinds_AnEmptyBindIsRefused()
+        {
+            Open();
+            page.CallFromPage("JSInterface.BindWeiXin(\"{}\")");
+            Wait("BindOrLogoutResult('Error','绑定失败");
+            page.CallFromPage("JSInterface.BindWeiXin(\"{\\\"openid\\\":\\\"o-1\\\"}\")");
+            Wait("BindOrLogoutResult('OK','绑定成功");
+            page.CallFromPage("JSInterface.LogoutWeiXin(\"{}\")");
+            Wait("BindOrLogoutResult('OK','操作成功");
+        }
+
+        [Fact]
+        public void LogoutMiChat_EndsTheSessionAndShowsTheLogin()
+        {
+            Open();
+            string sid = LandaTix.Code.Config.SID;
+            page.CallFromPage("JSInterface.LogoutMiChat(\"{}\")");
+            Wait("viewModel.LogoutMiChatResult('OK');");
+            s.LogIn("op2", "op2pass");
+            s.Ui.WaitFor(() => s.Main.Visible && LandaTix.Code.Config.OperatorName == "op2", "logged in again");
+            Assert.NotEqual(sid, LandaTix.Code.Config.SID);
+        }
+}
 }

@@ -2,14 +2,12 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using LandaTix.Code;
 using LandaTix.Code.Common;
-using LandaTix.Code.Entity;
 using LandaTix.Code.Enums;
 using LandaTix.Forms;
 using LandaTix.Res;
 using System;
 using System.Net;
 using System.Threading.Tasks;
-using LandaTix.Code.JSObjects.FriendInfo;
 using CefSharp;
 using CefSharp.WinForms.Internals;
 

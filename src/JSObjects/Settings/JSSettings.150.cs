@@ -10,11 +10,11 @@ using LandaTix.Code.Common;
 using LandaTix.Code.Enums;
 using LandaTix.Forms;
 using LandaTix.Res;
-using HttpModule = LandaTix.Code.Common.HttpModule;
+using HttpModule = LandaTix.Code.HttpModule;
 
 namespace LandaTix.Code.JSObjects.Settings
 {
-    public partial class JSSettings : ChatBaseJSObject
+    public partial class JSSettings
     {
         /// <summary>
         /// 修改密码

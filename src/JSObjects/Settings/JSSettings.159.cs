@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using CefSharp.WinForms.Internals;
 using LandaTix.Code.Common;
 using LandaTix.Code.Enums;
-using MiChatResources;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 

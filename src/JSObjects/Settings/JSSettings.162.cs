@@ -2,10 +2,7 @@ using System;
 using CefSharp;
 using CefSharp.WinForms.Internals;
 using LandaTix.Code.Common;
-using LandaTix.Code.Controls;
 using LandaTix.Code.Enums;
-using LandaTix.Code.Sys;
-using LandaTix.Code.WebShare;
 using
     LandaTix.Forms
     ;

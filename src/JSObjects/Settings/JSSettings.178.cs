@@ -1,7 +1,6 @@
 using CefSharp.WinForms.Internals;
 using System;
 using System.Net;
-using Mi.UI.CefSharp;
 using LandaTix.Code.Common;
 using LandaTix.Code.Enums;
 using LandaTix.Forms;

@@ -1,9 +1,7 @@
 using LandaTix.Code.Common;
-using LandaTix.Code.DataSource;
 using LandaTix.Code.Enums;
-using LandaTix.Code.Extensions;
+using CefSharp.WinForms.Internals;
 using LandaTix.Forms;
-using MiChatClient.Models;
 using LandaTix.Res;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -7,6 +7,7 @@ using LandaTix.Res;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
+using System.Linq;
 using System.Net;
 using System.Windows.Forms;
 
@@ -47,6 +48,8 @@ namespace LandaTix.Code.JSObjects.Settings
                         if (code == EnumErrorCode.success)
                         {
                             ((FSettings)parentForm).ExecuteJavascript("viewModel.LogoutMiChatResult('OK');");
+                            // 返回登录: the main form ends the session at the server and shows the login
+                            System.Windows.Forms.Application.OpenForms.OfType<FMain>().FirstOrDefault()?.GotoLogon(true);
                         }
                         else
                         {

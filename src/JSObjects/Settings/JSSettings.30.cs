@@ -16,54 +16,6 @@ namespace LandaTix.Code.JSObjects.Settings
     public partial class JSSettings
     {
         /// <summary>
-        /// 修改密码
-        /// </summary>
-        public void ChangePassword(string param)
-        {
-            // Posts the page's JSON to the server and reports the result only through the page's
-            // notice(); nothing is returned to the caller.
-            try
-            {
-                string url = Config.ServerURL + "/api/Setting/ChangePassword";
-
-                HttpResult hr = HttpModule.HttpPost_WithAuth(url, JsonConvert.DeserializeObject(param));
-
-                // Starts as error so that a non-200 status or a body that is not a JSON object
-                // both end in the failure notice.
-                EnumErrorCode code = EnumErrorCode.error;
-
-                JObject res = null;
-
-                // A body that parses to an array or a plain value gives null from the as-cast and
-                // keeps the error code.
-                if (hr.StatusCode == HttpStatusCode.OK)
-                    res = JsonConvert.DeserializeObject(hr.Html) as JObject;
-
-                if (res != null)
-                    code = (EnumErrorCode)CheckData.Check_Int(res["data"]);
-
-                // The script runs on the form's UI thread, since this method may be called from
-                // another thread.
-                parentForm.InvokeOnUiThreadIfRequired(() =>
-                {
-                    if (code == EnumErrorCode.success)
-                    {
-                        parentForm.ExecuteJavascript("notice(true, '修改密码成功');");
-                    }
-                    else
-                    {
-                        parentForm.ExecuteJavascript("notice(false, '" + Setting.String52 + "');");
-                    }
-                });
-            }
-            catch(Exception ex)
-            {
-                // Any exception ends here with only a log entry, so the page is shown no notice.
-                LogHelper.Log("ChangePassword: " + ex.ToString());
-            }
-        }
-
-        /// <summary>
         /// 删除帐号
         /// </summary>
         public void DeleteAccount(string param)

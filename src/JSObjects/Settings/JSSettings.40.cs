@@ -1,9 +1,7 @@
 using CefSharp;
 using CefSharp.WinForms.Internals;
 using LandaTix.Code.Common;
-using LandaTix.Code.Consts;
 using LandaTix.Code.Enums;
-using LandaTix.Code.Middleware;
 using LandaTix.Code.Models;
 using LandaTix.Forms;
 using LandaTix.Res;
@@ -64,7 +62,7 @@ namespace LandaTix.Code.JSObjects.Settings
                                 {
                                     var pSetting = jData[ApiDataKeys.Setting].ToObject<List<ParamItem>>();
 
-                                    data[ApiDataKeys.Setting] = Consts.Consts.ParamsToJObject(pSetting);
+                                    data[ApiDataKeys.Setting] = Consts.ParamsToJObject(pSetting);
                                 }
                                 else
                                 {

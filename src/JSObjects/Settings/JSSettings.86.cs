@@ -25,7 +25,7 @@ namespace LandaTix.Code.JSObjects.Settings {
                     // error.
                     jData = JsonConvert.DeserializeObject(result.Html) as JObject;
                     if (jData != null) {
-                        code = (Enums.EnumErrorCode)Common.CheckData.Check_Int(jData["code"]);
+                        code = (Enums.EnumErrorCode)Code.Common.CheckData.Check_Int(jData["code"]);
                     }
                 }
 
@@ -60,7 +60,7 @@ namespace LandaTix.Code.JSObjects.Settings {
                 if (analysis_success) {
                     jData = JsonConvert.DeserializeObject(result.Html) as JObject;
                     if (jData != null) {
-                        code = (Enums.EnumErrorCode)Common.CheckData.Check_Int(jData["code"]);
+                        code = (Enums.EnumErrorCode)Code.Common.CheckData.Check_Int(jData["code"]);
                     }
                 }
 

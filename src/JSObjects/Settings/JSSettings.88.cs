@@ -8,8 +8,6 @@ using System.Web;
 using System.Threading.Tasks;
 using CefSharp.WinForms.Internals;
 using LandaTix.Code.Common;
-using LandaTix.Code.APIs;
-using MiChatResources;
 using CefSharp;
 using System.Windows.Forms;
 using LandaTix.Code.Enums;

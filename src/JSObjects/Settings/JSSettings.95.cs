@@ -1,8 +1,6 @@
 using CefSharp.WinForms.Internals;
 using LandaTix.Code.Common;
 using LandaTix.Code.Enums;
-using MiChatData;
-using MiChatUtils;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

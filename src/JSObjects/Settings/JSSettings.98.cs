@@ -1,6 +1,5 @@
 using CefSharp;
 using CefSharp.WinForms.Internals;
-using Mi.Common;
 using LandaTix.Code.Common;
 using LandaTix.Code.Enums;
 using LandaTix.Forms;

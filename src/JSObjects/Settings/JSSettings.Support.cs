@@ -1,11 +1,14 @@
 using System;
 using System.Threading.Tasks;
+using CefSharp;
 using LandaTix.Code.Common;
 
 namespace LandaTix.Code.JSObjects.Settings {
     public partial class JSSettings {
         // 当前对象
         private JSSettings currentObject;
+        // 页面回调 (read by pieces that never set it)
+        private IJavascriptCallback callback;
 
         /// <summary>
         /// 后台执行: the page's call returns at once; the action runs on a worker thread, its error logged.

@@ -16,6 +16,9 @@ namespace LandaTix.Forms
     /// </summary>
     public partial class FSettings
     {
+        // 选中的文件 (the file the page's upload reads)
+        internal string sFilePath;
+
         /// <summary>
         /// 角色权限: the role's JSON goes to the role endpoints; the cached roles follow the reply and the page's role list is told.
         /// </summary>

@@ -403,5 +403,77 @@ namespace LandaTix.Res {
                 return ResourceManager.GetString("String36");
             }
         }
+        
+        /// <summary>
+        ///   查找类似 操作失败，请稍后重试。 的本地化字符串。
+        /// </summary>
+        internal static string String19 {
+            get {
+                return ResourceManager.GetString("String19");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 保存头像 的本地化字符串。
+        /// </summary>
+        internal static string String30 {
+            get {
+                return ResourceManager.GetString("String30");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 。 的本地化字符串。
+        /// </summary>
+        internal static string String32 {
+            get {
+                return ResourceManager.GetString("String32");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 &amp;thumb= 的本地化字符串。
+        /// </summary>
+        internal static string String79 {
+            get {
+                return ResourceManager.GetString("String79");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 /upload?istmp= 的本地化字符串。
+        /// </summary>
+        internal static string String80 {
+            get {
+                return ResourceManager.GetString("String80");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 code 的本地化字符串。
+        /// </summary>
+        internal static string String102 {
+            get {
+                return ResourceManager.GetString("String102");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 info 的本地化字符串。
+        /// </summary>
+        internal static string String107 {
+            get {
+                return ResourceManager.GetString("String107");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 上传图片错误: 的本地化字符串。
+        /// </summary>
+        internal static string String116 {
+            get {
+                return ResourceManager.GetString("String116");
+            }
+        }
     }
 }

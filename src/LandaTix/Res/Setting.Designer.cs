@@ -187,5 +187,347 @@ namespace LandaTix.Res {
                 return ResourceManager.GetString("String7");
             }
         }
+        
+        /// <summary>
+        ///   查找类似 jsSettingEditData 错误: 的本地化字符串。
+        /// </summary>
+        internal static string String0 {
+            get {
+                return ResourceManager.GetString("String0");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 修改成功 的本地化字符串。
+        /// </summary>
+        internal static string String2 {
+            get {
+                return ResourceManager.GetString("String2");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 UpdateUserInfo 错误: 的本地化字符串。
+        /// </summary>
+        internal static string String4 {
+            get {
+                return ResourceManager.GetString("String4");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 /user/qrcode 的本地化字符串。
+        /// </summary>
+        internal static string String5 {
+            get {
+                return ResourceManager.GetString("String5");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 /qrcode?uid= 的本地化字符串。
+        /// </summary>
+        internal static string String6 {
+            get {
+                return ResourceManager.GetString("String6");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 data 的本地化字符串。
+        /// </summary>
+        internal static string String8 {
+            get {
+                return ResourceManager.GetString("String8");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 JSSettings 错误: 的本地化字符串。
+        /// </summary>
+        internal static string String9 {
+            get {
+                return ResourceManager.GetString("String9");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 操作失败，请稍后重试。 的本地化字符串。
+        /// </summary>
+        internal static string String10 {
+            get {
+                return ResourceManager.GetString("String10");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 图片文件(*.jpg;*.png;*.gif;*.bmp)|*.jpg;*.png;*.gif;*.bmp 的本地化字符串。
+        /// </summary>
+        internal static string String12 {
+            get {
+                return ResourceManager.GetString("String12");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 Sett_PersonSign 错误: 的本地化字符串。
+        /// </summary>
+        internal static string String13 {
+            get {
+                return ResourceManager.GetString("String13");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 /user/telsarenid 的本地化字符串。
+        /// </summary>
+        internal static string String14 {
+            get {
+                return ResourceManager.GetString("String14");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 保存失败: 的本地化字符串。
+        /// </summary>
+        internal static string String15 {
+            get {
+                return ResourceManager.GetString("String15");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 修改密码失败， 的本地化字符串。
+        /// </summary>
+        internal static string String19 {
+            get {
+                return ResourceManager.GetString("String19");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 密码修改成功 的本地化字符串。
+        /// </summary>
+        internal static string String23 {
+            get {
+                return ResourceManager.GetString("String23");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 原密码错误 的本地化字符串。
+        /// </summary>
+        internal static string String24 {
+            get {
+                return ResourceManager.GetString("String24");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 修改密码失败 的本地化字符串。
+        /// </summary>
+        internal static string String25 {
+            get {
+                return ResourceManager.GetString("String25");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 设置成功 的本地化字符串。
+        /// </summary>
+        internal static string String29 {
+            get {
+                return ResourceManager.GetString("String29");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 Sett_TelsaRenID 错误: 的本地化字符串。
+        /// </summary>
+        internal static string String33 {
+            get {
+                return ResourceManager.GetString("String33");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 密码修改成功 的本地化字符串。
+        /// </summary>
+        internal static string String37 {
+            get {
+                return ResourceManager.GetString("String37");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 操作成功 的本地化字符串。
+        /// </summary>
+        internal static string String48 {
+            get {
+                return ResourceManager.GetString("String48");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 绑定成功 的本地化字符串。
+        /// </summary>
+        internal static string String49 {
+            get {
+                return ResourceManager.GetString("String49");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 绑定失败，请稍后重试。 的本地化字符串。
+        /// </summary>
+        internal static string String50 {
+            get {
+                return ResourceManager.GetString("String50");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 操作失败，请稍后重试。 的本地化字符串。
+        /// </summary>
+        internal static string String51 {
+            get {
+                return ResourceManager.GetString("String51");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 请稍后重试。 的本地化字符串。
+        /// </summary>
+        internal static string String53 {
+            get {
+                return ResourceManager.GetString("String53");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 修改密码 的本地化字符串。
+        /// </summary>
+        internal static string String57 {
+            get {
+                return ResourceManager.GetString("String57");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 图片文件(*.jpg)|*.jpg 的本地化字符串。
+        /// </summary>
+        internal static string String66 {
+            get {
+                return ResourceManager.GetString("String66");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 头像已保存 的本地化字符串。
+        /// </summary>
+        internal static string String67 {
+            get {
+                return ResourceManager.GetString("String67");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 Logout 错误: 的本地化字符串。
+        /// </summary>
+        internal static string String69 {
+            get {
+                return ResourceManager.GetString("String69");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 MiTip.error(&#x27;下载头像失败&#x27;); 的本地化字符串。
+        /// </summary>
+        internal static string String70 {
+            get {
+                return ResourceManager.GetString("String70");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 保存头像失败 的本地化字符串。
+        /// </summary>
+        internal static string String71 {
+            get {
+                return ResourceManager.GetString("String71");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 上传头像错误: 的本地化字符串。
+        /// </summary>
+        internal static string String72 {
+            get {
+                return ResourceManager.GetString("String72");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 上传失败，请稍后重试。 的本地化字符串。
+        /// </summary>
+        internal static string String73 {
+            get {
+                return ResourceManager.GetString("String73");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 图片文件(*.jpg;*.png)|*.jpg;*.png 的本地化字符串。
+        /// </summary>
+        internal static string String75 {
+            get {
+                return ResourceManager.GetString("String75");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 保存失败，请稍后重试。 的本地化字符串。
+        /// </summary>
+        internal static string String77 {
+            get {
+                return ResourceManager.GetString("String77");
+            }
+        }
+        
+        /// <summary>
+        ///   隐藏的字符串 (hidden string, not decoded): 空。
+        /// </summary>
+        internal static string String9840 {
+            get {
+                return ResourceManager.GetString("String9840");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 Sett_TelsaRenIDResult( 的本地化字符串。
+        /// </summary>
+        internal static string String26 {
+            get {
+                return ResourceManager.GetString("String26");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 /weixin/bind 的本地化字符串。
+        /// </summary>
+        internal static string URL_bind_weixin {
+            get {
+                return ResourceManager.GetString("URL_bind_weixin");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 /weixin/logout 的本地化字符串。
+        /// </summary>
+        internal static string URL_haved_login_out {
+            get {
+                return ResourceManager.GetString("URL_haved_login_out");
+            }
+        }
     }
 }
