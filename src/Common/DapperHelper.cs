@@ -48,6 +48,9 @@ namespace LandaTix.Code.Common
                 case Providers.SQLite:
                     _Connection = new SQLiteConnection(connectionString);
                     break;
+                case Providers.MySql:
+                    _Connection = new MySqlConnector.MySqlConnection(connectionString);
+                    break;
                 default:
                     throw new ArgumentOutOfRangeException("provider", provider, "不支持的数据库类型");
             }

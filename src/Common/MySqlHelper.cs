@@ -1,29 +1,21 @@
 using System;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
-using LandaTix.Code.Data;
 
 namespace LandaTix.Code.Common
 {
     /// <summary>
-    /// 本地数据库查询: runs sql on the operator's local database (LocalSetting.db); a "{i}" in the
-    /// text stands for the i-th entry of the parameters, in order. Without the database (its key
-    /// is a hidden string) it logs and returns an empty list.
+    /// MySQL 数据库查询: runs sql on the MySQL/MariaDB database that the setting
+    /// Res.Editon.MySqlConnectionString names (its tables: MySqlHelper.sql beside this file); a
+    /// "{i}" in the text stands for the i-th entry of the parameters, in order. A statement that
+    /// fails is logged and gives an empty list.
     /// </summary>
-    public class MySqlHelper : BaseData
+    public class MySqlHelper
     {
-        public MySqlHelper()
-        {
-            _ConnectionString = GetSQLiteConnectionString(GetSqliteFile("LocalSetting.db", "LocalSetting.db", Config.AllCacheDir + "\\"));
-        }
+        private readonly string _ConnectionString = LandaTix.Res.Editon.MySqlConnectionString;
 
         public IEnumerable<T> Find<T>(string sql, Dictionary<string, object> parameters)
         {
-            if (string.IsNullOrEmpty(_ConnectionString))
-            {
-                LogHelper.Log("本地缓存数据库初始化失败");
-                return new List<T>();
-            }
             try
             {
                 var names = new List<string>(parameters.Keys);
@@ -34,7 +26,7 @@ namespace LandaTix.Code.Common
                     args["p" + i] = parameters[names[i]];
                     return "@p" + i;
                 });
-                DapperHelper dh = new DapperHelper(_ConnectionString, Providers.SQLite);
+                DapperHelper dh = new DapperHelper(_ConnectionString, Providers.MySql);
                 try
                 {
                     return dh.QueryList<T>(text, args);
@@ -49,6 +41,16 @@ namespace LandaTix.Code.Common
                 LogHelper.Log("MySqlHelper.Find:" + ex.ToString());
                 return new List<T>();
             }
+        }
+
+        /// <summary>
+        /// 读取首行的一列: the value of column in the first row that sql gives, or null.
+        /// </summary>
+        public object SelectSingleRowData(string sql, string column)
+        {
+            foreach (IDictionary<string, object> row in Find<dynamic>(sql, new Dictionary<string, object>()))
+                return row[column];
+            return null;
         }
     }
 }

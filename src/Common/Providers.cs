@@ -9,5 +9,9 @@ namespace LandaTix.Code.Common
         /// System.Data.SQLite (SQLiteConnection).
         /// </summary>
         SQLite = 0,
+        /// <summary>
+        /// MySQL / MariaDB (MySqlConnector's MySqlConnection).
+        /// </summary>
+        MySql = 1,
     }
 }

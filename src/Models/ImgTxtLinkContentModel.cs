@@ -37,6 +37,17 @@ namespace LandaTix.Code.Models
         /// 第二条图文
         /// </summary>
         public ImgTxtLinkItem imgs { get; set; }
+
+        /// <summary>
+        /// 最近图文链接的记录ID (Chat_RecentlyImgTxtLink); its columns are read into img1 and imgs
+        /// </summary>
+        public int ID { get; set; }
+        public string img1URL { set { (img1 = img1 ?? new ImgTxtLinkItem()).url = value; } }
+        public string img1Title { set { (img1 = img1 ?? new ImgTxtLinkItem()).title = value; } }
+        public string img1Link { set { (img1 = img1 ?? new ImgTxtLinkItem()).link = value; } }
+        public string img2URL { set { (imgs = imgs ?? new ImgTxtLinkItem()).url = value; } }
+        public string img2Title { set { (imgs = imgs ?? new ImgTxtLinkItem()).title = value; } }
+        public string img2Link { set { (imgs = imgs ?? new ImgTxtLinkItem()).link = value; } }
     }
 
     /// <summary>

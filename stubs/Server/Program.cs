@@ -251,6 +251,13 @@ namespace LandaTix.Server
                 case "/smsg/gethistory": return Authed(req, json, "code", s => store.SessionHistory(s, json));
                 case "/chatopt/getdownloadurl": return Authed(req, json, "errcode", s => store.DownloadUrl(s, json));
             }
+            // Issue 9, custom faces (JSMain.7.cs addCustomFace through FMain.UploadData, loadCustomFace) and stickers (JSMain.20.cs UploadStiker)
+            if (path.StartsWith("/store/face/")) return store.Face(path);
+            switch (path)
+            {
+                case "/message/send_image": return Authed(req, json, "code", s => store.FaceUpload(req, RawBody));
+                case "/mapp/appapi.aspx": return Authed(req, json, "code", s => store.UploadReply(req, RawBody, "data", f => f));
+            }
             return null;
         }
 

@@ -193,6 +193,15 @@ namespace LandaTix.Code.JSObjects.Main
 
                 string filejson=string.Empty;
 
+                // The file is uploaded as the settings' image upload does; its reply's data is the page's file.
+                HttpResult result = HttpModule.HttpFormPost_WithAuth(Config.ServerURL + "/mapp/appapi.aspx?action=sendpic2files&istmp=" + istmp + "&isthumb=" + thumb, new List<FormItem>() { new FormItem() { Value = filename, IsFile = true } });
+                JObject json = result.StatusCode == HttpStatusCode.OK ? JsonConvert.DeserializeObject(result.Html) as JObject : null;
+                if (json != null)
+                {
+                    code = (EnumErrorCode)CheckData.Check_Int(json["code"]);
+                    filejson = JsonConvert.SerializeObject(json["data"], Formatting.None);
+                }
+
                 callback.ExecuteAsync(filejson, (int)code);
 
             }

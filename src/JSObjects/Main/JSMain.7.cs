@@ -218,7 +218,7 @@ EndFragment:{3:0000000000}
                 MySqlHelper hp = new MySqlHelper();
                 string sql = "select * From Chat_CustomFace Where Sender={0} order By AddTime";
                 var store = hp.Find<Models.CustomFaceModel>(sql, new Dictionary<string, object>() {
-                { "Sender", Config.AccountID},
+                { "Sender", InitData.AccountID},
                 }).ToList();
                 this.parentForm.ShowWaitting("正在拉取自定义表情...");
                 new Action(() =>
@@ -227,16 +227,16 @@ EndFragment:{3:0000000000}
                     {
                         if (!string.IsNullOrEmpty(store[i].ID))
                         {
-                            store[i].ImgAddress = Config.ServerURL + "/Store/Face/" + store[i].ID + ".gif";
+                            store[i].ImgAddress = InitData.ServerURL + "/Store/Face/" + store[i].ID + ".gif";
                         }
                         //没有文件了就保存一次
-                        if (store[i].ImgAddress.IndexOf(Config.ServerURL) == 0
-                            && (!System.IO.File.Exists(Config.CacheFileDir + "\\Face\\" + store[i].ID + ".gif")))
+                        if (store[i].ImgAddress.IndexOf(InitData.ServerURL) == 0
+                            && (!System.IO.File.Exists(InitData.AppFileLocalPath + "\\Face\\" + store[i].ID + ".gif")))
                         {
                             var data = DownLoadFile.DownloadFile(store[i].ImgAddress);
                             if (data != null)
                             {
-                                var facefilepath = Config.CacheFileDir + "\\Face\\" + store[i].ID + ".gif";
+                                var facefilepath = InitData.AppFileLocalPath + "\\Face\\" + store[i].ID + ".gif";
                                 System.IO.File.WriteAllBytes(facefilepath, data);
                             }
                         }
@@ -293,24 +293,24 @@ EndFragment:{3:0000000000}
                         callback.ExecuteAsync(serInfo);
                         return;
                     }
-                    this.parentForm.UploadData(Config.ServerURL + "/message/send_image", null, data, "D.gif", new
+                    this.parentForm.UploadData(InitData.DataSql.SelectSingleRowData("select * from System_Config", "ServerURL").ToString() + "/message/send_image", null, data, "D.gif", new
                     {
-                        AccountID = Config.AccountID,
-                        Jsessionid = Config.SID,
+                        AccountID = InitData.AccountID,
+                        Jsessionid = InitData.Jsessionid,
                         MessageImagePath = ""
                     }, (obj) =>
                        {
                            Models.CustomFaceModel param = new Models.CustomFaceModel();
                            var uploadData = JsonConvert.DeserializeObject<dynamic>(obj.ToString());
                            param.ID = uploadData.Obj;
-                           param.ImgAddress = Config.ServerURL + "/" + uploadData.Obj;
+                           param.ImgAddress = InitData.DataSql.SelectSingleRowData("select * from System_Config", "ServerURL").ToString() + "/" + uploadData.Obj;
 
                            //发送成功之后 保存数据
                            string sql = "insert into Chat_CustomFace VALUES({0},{1},{2},{3})";
                            hp.Find<Models.CustomFaceModel>(sql, new Dictionary<string, object>() {
                                 { "ID", param.ID},
                                 { "ImgAddress", param.ImgAddress},
-                                { "Sender", Config.AccountID},
+                                { "Sender", InitData.AccountID},
                                 { "AddTime", DateTime.Now}
                            });
                            callback.ExecuteAsync(JsonConvert.SerializeObject(param));
@@ -345,7 +345,7 @@ EndFragment:{3:0000000000}
                 MySqlHelper hp = new MySqlHelper();
                 string sql = "select * From Chat_RecentlyImgTxtLink Where Sender={0} order By CreateDate desc";
                 var store = hp.Find<Models.ImgTxtLinkContentModel>(sql, new Dictionary<string, object>() {
-                { "Sender", Config.AccountID}
+                { "Sender", InitData.AccountID}
                 }).ToList();
                 this.parentForm.ShowWaitting("正在拉取图文链接消息...");
                 new Action(() =>
@@ -397,7 +397,7 @@ EndFragment:{3:0000000000}
                     {"img2URL",param.imgs.url},
                     {"img2Title", param.imgs.title},
                     {"img2Link", param.imgs.link},
-                    {"Sender", Config.AccountID}
+                    {"Sender", InitData.AccountID}
                 });
                 callback.ExecuteAsync("");
             }));

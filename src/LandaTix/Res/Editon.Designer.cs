@@ -74,6 +74,13 @@ namespace LandaTix.Res {
             }
         }
         
+        internal static string MySqlConnectionString {
+            [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            get {
+                return ResourceManager.GetString("MySqlConnectionString", resourceCulture);
+            }
+        }
+        
         internal static string ForgetPassword {
             [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
             get {

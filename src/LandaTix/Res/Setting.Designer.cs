@@ -62,6 +62,36 @@ namespace LandaTix.Res {
             }
         }
         
+        internal static string String18 {
+            get {
+                return ResourceManager.GetString("String18");
+            }
+        }
+        
+        internal static string DownloadSystemSkinTheme {
+            get {
+                return ResourceManager.GetString("DownloadSystemSkinTheme");
+            }
+        }
+        
+        internal static string Favorites {
+            get {
+                return ResourceManager.GetString("Favorites");
+            }
+        }
+        
+        internal static string SaveSystemStickers {
+            get {
+                return ResourceManager.GetString("SaveSystemStickers");
+            }
+        }
+        
+        internal static string UploadStiker {
+            get {
+                return ResourceManager.GetString("UploadStiker");
+            }
+        }
+        
         /// <summary>
         ///   查找类似 操作失败，请稍后重试。 的本地化字符串。
         /// </summary>
