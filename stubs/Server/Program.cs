@@ -265,6 +265,13 @@ namespace LandaTix.Server
                 case "/weixin/bind": return Authed(req, json, "code", s => store.WeixinBind(s, json));
                 case "/weixin/logout": return Authed(req, json, "code", s => store.WeixinLogout(s));
             }
+            // Issue 9, custom faces (JSMain.7.cs addCustomFace through FMain.UploadData, loadCustomFace) and stickers (JSMain.20.cs UploadStiker)
+            if (path.StartsWith("/store/face/")) return store.Face(path);
+            switch (path)
+            {
+                case "/message/send_image": return Authed(req, json, "code", s => store.FaceUpload(req, RawBody));
+                case "/mapp/appapi.aspx": return Authed(req, json, "code", s => store.UploadReply(req, RawBody, "data", f => f));
+            }
             return null;
         }
 
