@@ -113,6 +113,15 @@ namespace LandaTix.Code
         }
 
         /// <summary>
+        /// 上传图片: the page's {path} (a local image) form-posted as the file
+        /// </summary>
+        public static HttpResult HttpUploadAmtImg(string url, string json)
+        {
+            string path = CheckData.Check_String(Newtonsoft.Json.Linq.JObject.Parse(json)["path"]);
+            return HttpFormPost_WithAuth(url, new List<FormItem> { new FormItem { Key = "file", Value = path, IsFile = true } });
+        }
+
+        /// <summary>
         /// HttpGet
         /// </summary>
         /// <param name="url"></param>

@@ -29,3 +29,24 @@ namespace LandaTix.Code
         public const string System = "系统提示";
     }
 }
+
+namespace LandaTix.Code.JSObjects.Settings
+{
+    /// <summary>
+    /// 回复中的键名 (JSSettings.179.cs)
+    /// </summary>
+    public static class Data
+    {
+        public const string state = "state";
+        public const string msg = "msg";
+    }
+
+    /// <summary>
+    /// 回复中的键名 (JSSettings.129.cs)
+    /// </summary>
+    public static class Dictionary
+    {
+        public const string ErrorCode = "code";
+        public const string Data = "data";
+    }
+}

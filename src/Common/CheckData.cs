@@ -220,5 +220,15 @@ namespace LandaTix.Code.Common
         {
             return Array.IndexOf(new[] { ".txt", ".htm", ".html" }, (System.IO.Path.GetExtension(fileName) ?? "").ToLower()) >= 0;
         }
+
+        /// <summary>
+        /// 域名: the host of the address (with its port when asked), empty when it is not one
+        /// </summary>
+        public static string GetDomain(string url, bool withPort)
+        {
+            Uri uri;
+            if (!Uri.TryCreate(url, UriKind.Absolute, out uri)) return string.Empty;
+            return withPort ? uri.Authority : uri.Host;
+        }
 }
 }

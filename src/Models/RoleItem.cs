@@ -7,5 +7,7 @@ namespace LandaTix.Code.Models
     {
         public int id { get; set; }
         public string name { get; set; }
+        public string rolename { get { return name; } }
+        public long permission { get; set; }
     }
 }

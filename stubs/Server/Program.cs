@@ -264,6 +264,12 @@ namespace LandaTix.Server
                 case "/user/email/modify/complete": return Authed(req, json, "code", s => store.ModifyContact(s, json, "email"));
                 case "/weixin/bind": return Authed(req, json, "code", s => store.WeixinBind(s, json));
                 case "/weixin/logout": return Authed(req, json, "code", s => store.WeixinLogout(s));
+                case "/user/password/reset": return Authed(req, json, "code", s => store.ResetPassword(s, json));
+                case "/checkpassword": return Authed(req, json, "code", s => store.CheckPassword(s, json));
+                case "/profile/setpasswordpolicy": return Authed(req, json, "ErroCode", s => store.PasswordPolicy(s, json));
+                case "/user/set_profile": return Authed(req, json, "code", s => store.SetProfile(s, json));
+                case "/setting/setheadphoto": return Authed(req, json, "result", s => store.SetHeadPhoto(s, json));
+                case "/chatmobileapi/setting.ashx": return req.QueryString["action"] == "GetCode" ? Authed(req, json, "ret", s => store.SendCode(s, json)) : null;
             }
             // Issue 9, custom faces (JSMain.7.cs addCustomFace through FMain.UploadData, loadCustomFace) and stickers (JSMain.20.cs UploadStiker)
             if (path.StartsWith("/store/face/")) return store.Face(path);

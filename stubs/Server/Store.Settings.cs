@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using Newtonsoft.Json.Linq;
 
 namespace LandaTix.Server
@@ -69,6 +70,83 @@ namespace LandaTix.Server
             {
                 s.Operator.Remove("weixin");
                 return new JObject { ["code"] = 0 };
+            }
+        }
+
+        /// <summary>POST /user/password/reset {uid, newPassword} → {code, data: {uid}}: an operator of the account gets a new password.</summary>
+        public JObject ResetPassword(OpSession s, JToken body)
+        {
+            lock (gate)
+            {
+                int uid = (int?)(body as JObject)?["uid"] ?? 0;
+                string pwd = Program.Str(body, "newPassword");
+                JObject op = Arr("operators").FirstOrDefault(o => (int?)o["id"] == uid && InAccount(o, s.AccountId));
+                if (op == null || string.IsNullOrEmpty(pwd)) return new JObject { ["code"] = ParamError, ["error"] = "uid of this account and newPassword are required" };
+                op["password"] = pwd;
+                return new JObject { ["code"] = 0, ["data"] = new JObject { ["uid"] = uid } };
+            }
+        }
+
+        /// <summary>POST /checkpassword {password} → {code, data: {operatorid}}: whether it is the operator's password.</summary>
+        public JObject CheckPassword(OpSession s, JToken body)
+        {
+            lock (gate)
+            {
+                return Program.Str(body, "password") == (string)s.Operator["password"]
+                    ? new JObject { ["code"] = 0, ["data"] = new JObject { ["operatorid"] = s.OperatorId } }
+                    : new JObject { ["code"] = PasswordError, ["error"] = "wrong password" };
+            }
+        }
+
+        /// <summary>POST /Profile/SetPasswordPolicy {…} → {ErroCode, Data: the account's policy}: the fields sent are kept.</summary>
+        public JObject PasswordPolicy(OpSession s, JToken body)
+        {
+            lock (gate)
+            {
+                if (!(body is JObject) || !body.HasValues) return new JObject { ["ErroCode"] = ParamError, ["Data"] = null };
+                JObject account = Account(s.AccountId);
+                JObject policy = account["passwordpolicy"] as JObject ?? new JObject();
+                policy.Merge(body);
+                account["passwordpolicy"] = policy;
+                return new JObject { ["ErroCode"] = 0, ["Data"] = policy };
+            }
+        }
+
+        /// <summary>POST /user/set_profile {field: value, …} → {code, data: the operator}: the operator's own profile fields changed.</summary>
+        public JObject SetProfile(OpSession s, JToken body)
+        {
+            lock (gate)
+            {
+                JObject b = body as JObject;
+                if (b == null || !b.HasValues) return new JObject { ["code"] = ParamError, ["error"] = "no fields" };
+                foreach (JProperty p in b.Properties().Where(p => p.Name != "id" && p.Name != "password" && p.Name != "accountid"))
+                    s.Operator[p.Name] = p.Value;
+                return new JObject { ["code"] = 0, ["data"] = OperatorItem(s.Operator) };
+            }
+        }
+
+        /// <summary>POST /Setting/SetHeadPhoto {url} → {result, data: {avatar}}: the operator's avatar.</summary>
+        public JObject SetHeadPhoto(OpSession s, JToken body)
+        {
+            lock (gate)
+            {
+                string url = Program.Str(body, "url");
+                if (string.IsNullOrEmpty(url)) return new JObject { ["result"] = ParamError, ["data"] = null };
+                s.Operator["avatar"] = url;
+                return new JObject { ["result"] = 0, ["data"] = new JObject { ["avatar"] = url } };
+            }
+        }
+
+        readonly Dictionary<int, string> smsCodes = new Dictionary<int, string>();
+
+        /// <summary>POST /chatmobileapi/setting.ashx?action=GetCode {phone} → {ret}: a verification code made for the phone (there is no SMS here).</summary>
+        public JObject SendCode(OpSession s, JToken body)
+        {
+            lock (gate)
+            {
+                if (string.IsNullOrEmpty(Program.Str(body, "phone"))) return new JObject { ["ret"] = ParamError };
+                smsCodes[s.OperatorId] = new Random().Next(100000, 1000000).ToString(CultureInfo.InvariantCulture);
+                return new JObject { ["ret"] = 0 };
             }
         }
 }

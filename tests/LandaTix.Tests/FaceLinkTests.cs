@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Security.Cryptography;
-using System.Threading.Tasks;
 using System.Windows.Forms;
 using LandaTix.Code;
 using LandaTix.Code.Common;
@@ -28,24 +27,11 @@ namespace LandaTix.Tests
             s.Dispose();
         }
 
-        /// <summary>The operator picks the file in the open-file dialog (Mono's: its DialogForm's owner).</summary>
-        private void Pick(string file)
-        {
-            Form dlg = null;
-            s.Ui.WaitFor(() => (dlg = s.Ui.Run(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "DialogForm" && f.Visible))) != null, "file dialog");
-            s.Ui.Run(() =>
-            {
-                object fd = dlg.GetType().GetField("owner", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dlg);
-                ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(fd)).Text = file;
-                ((Button)typeof(FileDialog).GetField("openSaveButton", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(fd)).PerformClick();
-            });
-        }
-
+        /// <summary>The call typed into the page's input line (run on the UI thread, as the line's Call button does), then the file picked.</summary>
         private void CallAndPick(string call, string file)
         {
-            Task t = Task.Run(() => s.Page.CallFromPage(call));
-            Pick(file);
-            Assert.True(t.Wait(10000), call);
+            s.Ui.Post(() => s.Page.CallFromPage(call));
+            s.PickFile(file);
         }
 
         private static List<T> Rows<T>(string sql, object value)

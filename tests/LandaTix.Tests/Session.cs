@@ -52,6 +52,19 @@ namespace LandaTix.Tests
             return found;
         }
 
+        /// <summary>The operator picks the file in the open-file dialog (Mono's: its DialogForm's owner).</summary>
+        public void PickFile(string file)
+        {
+            Form dlg = null;
+            Ui.WaitFor(() => (dlg = Ui.Run(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "DialogForm" && f.Visible))) != null, "file dialog");
+            Ui.Run(() =>
+            {
+                object fd = dlg.GetType().GetField("owner", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dlg);
+                ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(fd)).Text = file;
+                ((Button)typeof(FileDialog).GetField("openSaveButton", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(fd)).PerformClick();
+            });
+        }
+
         public T Field<T>(string name)
         {
             return Ui.Run(() => (T)typeof(FMain).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Main));

@@ -91,5 +91,87 @@ namespace LandaTix.Tests
             s.Ui.WaitFor(() => s.Main.Visible && LandaTix.Code.Config.OperatorName == "op2", "logged in again");
             Assert.NotEqual(sid, LandaTix.Code.Config.SID);
         }
+
+        /// <summary>A page call whose argument is this JSON text (a string argument holding JSON).</summary>
+        private void Call(string method, string json, string rest = "")
+        {
+            page.CallFromPage("JSInterface." + method + "(" + Newtonsoft.Json.JsonConvert.SerializeObject(json) + rest + ")");
+        }
+
+        [Fact]
+        public void ResetPassword_GivesAnOperatorANewPassword_AnUnknownOneIsRefused()
+        {
+            Open();
+            Call("ResetPassword", "{\"uid\":99,\"newPassword\":\"x\"}");
+            Wait("_m.rsb(");
+            Call("ResetPassword", "{\"uid\":2,\"newPassword\":\"op2new\"}");
+            Assert.Contains("{\"uid\":2}", Wait("_m.rs('"));
+            Assert.Equal(0, (int)ServerFixture.Post("/login", new { accountid = 100100, name = "op2", password = Md5("op2new") })["error"]);
+        }
+
+        [Fact]
+        public void CheckPassword_AnswersTheRightPassword_AndRefusesAWrongOne()
+        {
+            Open();
+            Call("CheckPassword", "{\"password\":\"bad\"}", ",\"done\"");
+            Wait("MessageHelper(");
+            Call("CheckPassword", "{\"password\":\"123456\"}", ",\"done\"");
+            Assert.Contains("operatorid", Wait("done(1,"));
+        }
+
+        [Fact]
+        public void UpdatePasswordPolicy_KeepsThePolicy()
+        {
+            Open();
+            Call("UpdatePasswordPolicy", "{\"minlength\":8}", ",\"policyDone\"");
+            Call("UpdatePasswordPolicy", "{\"locktimes\":5}", ",\"policyDone\"");
+            s.Ui.WaitFor(() => page.ScriptLog.Any(x => x == "policyDone({\"minlength\":8,\"locktimes\":5})"), "policy kept: " + string.Join("\n", page.ScriptLog));
+            Call("UpdatePasswordPolicy", "{}", ",\"policyDone\"");
+            Wait("alert(");
+        }
+
+        [Fact]
+        public void SetProfile_ChangesTheOperatorsProfile()
+        {
+            Open();
+            Call("SetProfile", "{\"friendlyname\":\"Boss\",\"signature\":\"on duty\"}", ",callback");
+            string reply = Wait("callback(");
+            Assert.Contains("Boss", reply);
+            Assert.Contains("on duty", reply);
+        }
+
+        [Fact]
+        public void TailFileDialog_UploadsTheAvatar_AndSetHeadPhotoKeepsIt()
+        {
+            Open();
+            string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".png");
+            using (var bmp = new System.Drawing.Bitmap(8, 8)) bmp.Save(file);
+            s.Ui.Post(() => page.CallFromPage("JSInterface.TAILfileDialog(true,true,callback)"));
+            s.PickFile(file);
+            string reply = Wait("callback(");
+            string url = (string)Newtonsoft.Json.Linq.JObject.Parse((string)Newtonsoft.Json.Linq.JArray.Parse("[" + reply.Substring(9, reply.Length - 10) + "]")[0])["url"];
+            Assert.Equal(System.IO.File.ReadAllBytes(file), new System.Net.WebClient().DownloadData(url));
+
+            Call("SetHeadPhoto", "{\"url\":\"" + url + "\"}", ",\"headDone('x\"");
+            Assert.Contains(url, Wait("headDone('x',"));
+        }
+
+        [Fact]
+        public void SendCode_MakesACode_AndANumberIsRequired()
+        {
+            Open();
+            Call("SendCode", "{\"phone\":\"\"}", ",callback");
+            Wait("alert(");
+            Call("SendCode", "{\"phone\":\"13800000000\"}", ",callback");
+            Wait("callback()");
+            Call("modifyPhoneSave", "{\"phone\":\"13800000000\"}");
+            Wait("modifyPhoneSave(1);");
+        }
+
+        private static string Md5(string text)
+        {
+            using (var md5 = System.Security.Cryptography.MD5.Create())
+                return string.Concat(md5.ComputeHash(System.Text.Encoding.UTF8.GetBytes(text)).Select(b => b.ToString("x2")));
+        }
 }
 }

@@ -1,7 +1,6 @@
 using CefSharp;
 using CefSharp.WinForms.Internals;
 using LandaTix.Code.Common;
-using LandaTix.Code.Common.DB;
 using LandaTix.Code.Enums;
 using LandaTix.Forms;
 using LandaTix.Res;

@@ -3,7 +3,6 @@ using CefSharp.WinForms;
 using CefSharp.WinForms.Internals;
 using LandaTix.Code.Common;
 using LandaTix.Code.Enums;
-using LandaTix.Code.JSObjects.IndexObjs;
 using LandaTix.Forms;
 using LandaTix.Res;
 using Newtonsoft.Json;

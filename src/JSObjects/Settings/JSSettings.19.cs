@@ -16,8 +16,6 @@ namespace LandaTix.Code.JSObjects.Settings
     public partial class JSSettings
     {
 
-        private FSettings parentForm;
-
         /// <summary>
         /// 取得配置的數據
         /// </summary>
@@ -52,7 +50,7 @@ namespace LandaTix.Code.JSObjects.Settings
                 // Page calls must run on the form's UI thread, so the call is marshalled there
                 // when this runs on another thread.
                 parentForm.InvokeOnUiThreadIfRequired(() => {
-                    callback.ExecuteJavaScriptAsync("doSetContent", data, true);
+                    callback.ExecuteAsync("doSetContent", data, true);
                 });
             }
             catch (Exception ex)
@@ -99,7 +97,7 @@ namespace LandaTix.Code.JSObjects.Settings
                 parentForm.InvokeOnUiThreadIfRequired(() => {
                     // The page gets the reply whatever its errcode, and gets null when the status
                     // is not 200 OK.
-                    callback.ExecuteJavaScriptAsync("doGetAppInfo", jData);
+                    callback.ExecuteAsync("doGetAppInfo", jData);
                 });
             }
             catch(Exception ex)

@@ -6,13 +6,9 @@ using CefSharp.WinForms.Internals;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
-using MiMvvmOSWin;
 using LandaTix.Code.JSObjects.Main;
 using LandaTix.Code.Enums;
 using LandaTix.Code.Common;
-using MiChatClient.Config;
-using LandaTix.Code.Entity;
-using MiChatClient.Entity;
 
 namespace LandaTix.Code.JSObjects.Settings
 {
@@ -33,7 +29,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     string url = Config.ServerURL + "UpdateLocalPwd";
                     // The page's JSON string is parsed before sending, so invalid JSON throws here
                     // and ends in the catch below.
-                    Common.HttpResult httpResult = HttpModule.HttpPost_WithAuth(url, JsonConvert.DeserializeObject(param));
+                    Code.Common.HttpResult httpResult = HttpModule.HttpPost_WithAuth(url, JsonConvert.DeserializeObject(param));
                     if (httpResult.StatusCode == HttpStatusCode.OK)
                     {
                         // A body that parses but is not a JSON object becomes null through the
@@ -71,7 +67,7 @@ namespace LandaTix.Code.JSObjects.Settings
                 }
                 catch (Exception ex)
                 {
-                    Common.LogHelper.Log(string.Concat(Res.SysLog.JSSettings_UpdateLocalPwd_, ex.ToString()));
+                    Code.Common.LogHelper.Log(string.Concat(Res.SysLog.JSSettings_UpdateLocalPwd_, ex.ToString()));
                 }
             });
         }
@@ -90,7 +86,7 @@ namespace LandaTix.Code.JSObjects.Settings
                 {
                     EnumErrorCode code;
                     string url = Config.ServerURL + "UpdateLocalSign";
-                    Common.HttpResult httpResult = HttpModule.HttpPost_WithAuth(url, JsonConvert.DeserializeObject(param));
+                    Code.Common.HttpResult httpResult = HttpModule.HttpPost_WithAuth(url, JsonConvert.DeserializeObject(param));
                     if (httpResult.StatusCode == HttpStatusCode.OK)
                     {
                         JObject json = JsonConvert.DeserializeObject(httpResult.Html) as JObject;
@@ -122,7 +118,7 @@ namespace LandaTix.Code.JSObjects.Settings
                 }
                 catch (Exception ex)
                 {
-                    Common.LogHelper.Log(string.Concat(Res.SysLog.JSSettings_UpdateSign_, ex.ToString()));
+                    Code.Common.LogHelper.Log(string.Concat(Res.SysLog.JSSettings_UpdateSign_, ex.ToString()));
                 }
             });
         }

@@ -1,21 +1,17 @@
 using LandaTix.Forms;
 using Mi.Common;
-using Mi.Common.Addin;
-using Mi.Common.Transform;
 using LandaTix.Code.Helper;
 using LandaTix.Controls;
 using LandaTix.Forms;
 using Newtonsoft.Json.Linq;
 using System;
 using LandaTix.Code.Common;
-using LandaTix.Code.HttpModule;
 using Newtonsoft.Json;
 using CefSharp.WinForms.Internals;
 using LandaTix.Code.Enums;
 using CefSharp.WinForms;
 using CefSharp;
 using LandaTix.Res;
-using MiChatClient.Properties;
  
    
 namespace LandaTix.Code.JSObjects.Settings
@@ -35,7 +31,7 @@ namespace LandaTix.Code.JSObjects.Settings
                 string url = Config.ServerURL + "/user/updatePass/";
                 // The page's JSON is parsed and re-sent as the request body, so whatever fields
                 // the page sends are posted unchanged.
-                HttpResult httpResult = HttpModule.HttpModule.HttpPost_WithAuth(url, JsonConvert.DeserializeObject(param));
+                HttpResult httpResult = HttpModule.HttpPost_WithAuth(url, JsonConvert.DeserializeObject(param));
                 // Starts as success and changes only when the reply is a JSON object with a code,
                 // so a non-200 status or a body that is not a JSON object still reaches
                 // updatePassSuccess.
@@ -95,7 +91,7 @@ namespace LandaTix.Code.JSObjects.Settings
             try
             {
                 string url = Config.ServerURL + "/user/updateperinfo/";
-                HttpResult httpResult = HttpModule.HttpModule.HttpPost_WithAuth(url, JsonConvert.DeserializeObject(param));
+                HttpResult httpResult = HttpModule.HttpPost_WithAuth(url, JsonConvert.DeserializeObject(param));
                 // Same default as in UpdatePass: only a JSON object reply with a non-success code
                 // shows an error.
                 EnumErrorCode code = EnumErrorCode.success;
@@ -140,7 +136,7 @@ namespace LandaTix.Code.JSObjects.Settings
             try
             {
                 string url = Config.ServerURL + "/user/updateavatar/";
-                HttpResult httpResult = HttpModule.HttpModule.HttpPost_WithAuth(url, JsonConvert.DeserializeObject(param));
+                HttpResult httpResult = HttpModule.HttpPost_WithAuth(url, JsonConvert.DeserializeObject(param));
                 // Same default as in UpdatePass: only a JSON object reply with a non-success code
                 // shows an error.
                 EnumErrorCode code = EnumErrorCode.success;

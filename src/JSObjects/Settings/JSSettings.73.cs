@@ -18,7 +18,7 @@ namespace LandaTix.Code.JSObjects.Settings
             try
             {
                 //服务器地址
-                string url = Config.ServerURL + "Setting/SetHeadPhoto";
+                string url = Config.ServerURL + "/Setting/SetHeadPhoto";
 
                 //返回的信息
                 HttpResult hr = HttpModule.HttpPost_WithAuth(url, JsonConvert.DeserializeObject(json));

@@ -25,7 +25,7 @@ namespace LandaTix.Code.JSObjects.Settings
 
             try
             {
-                url = Config.ServerURL + "checkpassword";
+                url = Config.ServerURL + "/checkpassword";
                 result = HttpModule.HttpPost_WithAuth(url, JsonConvert.DeserializeObject(param));
                 // Starts as error, so a non-OK status or a body that is not a JSON object falls
                 // through to the String52 failure message.

@@ -8,12 +8,9 @@ using System.Net;
 using LandaTix.Code.Common;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using LandaTix.Code.Controls;
-using CefSharp.MiJS;
 using CefSharp.WinForms.Internals;
 using LandaTix.Code.Enums;
 using System.Threading.Tasks;
-using LandaTix.Code.UI;
 using System.Net.Http;
 #endregion using
 

@@ -2,6 +2,7 @@ using System;
 using System.Threading.Tasks;
 using CefSharp;
 using LandaTix.Code.Common;
+using LandaTix.Code.Enums;
 
 namespace LandaTix.Code.JSObjects.Settings {
     public partial class JSSettings {
@@ -22,5 +23,12 @@ namespace LandaTix.Code.JSObjects.Settings {
                 }
             });
         }
-    }
+    
+        /// <summary>
+        /// 提交设置的结果: the page's tip, saved or failed.
+        /// </summary>
+        private void ShowSubmitSettingResult(EnumErrorCode code) {
+            parentForm.ExecuteJavascript(code == EnumErrorCode.success ? Res.Lang.Js_SaveSetting_Success : "layer.msg('" + Res.Setting.String81 + "');");
+        }
+}
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using CefSharp;
+using CefSharp.WinForms;
 using LandaTix.Code;
 using LandaTix.Code.Common;
 using LandaTix.Code.Models;
@@ -18,6 +19,14 @@ namespace LandaTix.Forms
     {
         // 选中的文件 (the file the page's upload reads)
         internal string sFilePath;
+
+        /// <summary>
+        /// 当前页面的浏览器
+        /// </summary>
+        internal ChromiumWebBrowser GetCurrentBrowser()
+        {
+            return webBrowser;
+        }
 
         /// <summary>
         /// 角色权限: the role's JSON goes to the role endpoints; the cached roles follow the reply and the page's role list is told.

@@ -559,5 +559,311 @@ namespace LandaTix.Res {
                 return ResourceManager.GetString("URL_haved_login_out");
             }
         }
+        
+        /// <summary>
+        ///   查找类似 /user/verifycode/notify 的本地化字符串。
+        /// </summary>
+        internal static string String136 {
+            get {
+                return ResourceManager.GetString("String136");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 code 的本地化字符串。
+        /// </summary>
+        internal static string String136b {
+            get {
+                return ResourceManager.GetString("String136b");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 &#x27;); 的本地化字符串。
+        /// </summary>
+        internal static string String137 {
+            get {
+                return ResourceManager.GetString("String137");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 /user/verifycode/check 的本地化字符串。
+        /// </summary>
+        internal static string String138 {
+            get {
+                return ResourceManager.GetString("String138");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 验证码正确 的本地化字符串。
+        /// </summary>
+        internal static string String139 {
+            get {
+                return ResourceManager.GetString("String139");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 /user/verifycode/settings 的本地化字符串。
+        /// </summary>
+        internal static string String140 {
+            get {
+                return ResourceManager.GetString("String140");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 data 的本地化字符串。
+        /// </summary>
+        internal static string String142 {
+            get {
+                return ResourceManager.GetString("String142");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 alert(&#x27; 的本地化字符串。
+        /// </summary>
+        internal static string String143 {
+            get {
+                return ResourceManager.GetString("String143");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 NotifyCodeOnChange 错误: 的本地化字符串。
+        /// </summary>
+        internal static string String144 {
+            get {
+                return ResourceManager.GetString("String144");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 SendSettings 错误: 的本地化字符串。
+        /// </summary>
+        internal static string String145 {
+            get {
+                return ResourceManager.GetString("String145");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 NotifyVerifyCodeResult 错误: 的本地化字符串。
+        /// </summary>
+        internal static string String146 {
+            get {
+                return ResourceManager.GetString("String146");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 保存失败，请稍后重试。 的本地化字符串。
+        /// </summary>
+        internal static string String81 {
+            get {
+                return ResourceManager.GetString("String81");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 code 的本地化字符串。
+        /// </summary>
+        internal static string MODIFY_MOBIL_RESULT_CODE {
+            get {
+                return ResourceManager.GetString("MODIFY_MOBIL_RESULT_CODE");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 error 的本地化字符串。
+        /// </summary>
+        internal static string MODIFY_MOBIL_ERROR {
+            get {
+                return ResourceManager.GetString("MODIFY_MOBIL_ERROR");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 showTip(&#x27; 的本地化字符串。
+        /// </summary>
+        internal static string JS_MODIFY_MOBIL_S1 {
+            get {
+                return ResourceManager.GetString("JS_MODIFY_MOBIL_S1");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 ： 的本地化字符串。
+        /// </summary>
+        internal static string JS_MODIFY_MOBIL_S2 {
+            get {
+                return ResourceManager.GetString("JS_MODIFY_MOBIL_S2");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 &#x27;); 的本地化字符串。
+        /// </summary>
+        internal static string JS_MODIFY_MOBIL_S3 {
+            get {
+                return ResourceManager.GetString("JS_MODIFY_MOBIL_S3");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 登录已过期，请重新登录 的本地化字符串。
+        /// </summary>
+        internal static string ErrorCode_401 {
+            get {
+                return ResourceManager.GetString("ErrorCode_401");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 错误 的本地化字符串。
+        /// </summary>
+        internal static string Error {
+            get {
+                return ResourceManager.GetString("Error");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 showTip(&#x27;密码修改成功 的本地化字符串。
+        /// </summary>
+        internal static string JS_MODIFY_PASSWORD_S1 {
+            get {
+                return ResourceManager.GetString("JS_MODIFY_PASSWORD_S1");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 &#x27;); 的本地化字符串。
+        /// </summary>
+        internal static string JS_MODIFY_PASSWORD_S3 {
+            get {
+                return ResourceManager.GetString("JS_MODIFY_PASSWORD_S3");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 showTip(&#x27; 的本地化字符串。
+        /// </summary>
+        internal static string JS_SETTING_S1 {
+            get {
+                return ResourceManager.GetString("JS_SETTING_S1");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 ： 的本地化字符串。
+        /// </summary>
+        internal static string JS_SETTING_S2 {
+            get {
+                return ResourceManager.GetString("JS_SETTING_S2");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 &#x27;); 的本地化字符串。
+        /// </summary>
+        internal static string JS_SETTING_S3 {
+            get {
+                return ResourceManager.GetString("JS_SETTING_S3");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 JSSettings 错误: 的本地化字符串。
+        /// </summary>
+        internal static string NotifyMessage_S11 {
+            get {
+                return ResourceManager.GetString("NotifyMessage_S11");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 JSSettings 错误: 的本地化字符串。
+        /// </summary>
+        internal static string NotifyMessage_S12 {
+            get {
+                return ResourceManager.GetString("NotifyMessage_S12");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 JSSettings 错误: 的本地化字符串。
+        /// </summary>
+        internal static string NotifyMessage_S13 {
+            get {
+                return ResourceManager.GetString("NotifyMessage_S13");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 JSSettings 错误: 的本地化字符串。
+        /// </summary>
+        internal static string NotifyMessage_S14 {
+            get {
+                return ResourceManager.GetString("NotifyMessage_S14");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 /user/editpassword 的本地化字符串。
+        /// </summary>
+        internal static string JSWebURL34 {
+            get {
+                return ResourceManager.GetString("JSWebURL34");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 /user/editinfo 的本地化字符串。
+        /// </summary>
+        internal static string JSWebURL33 {
+            get {
+                return ResourceManager.GetString("JSWebURL33");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 /user/getinfo 的本地化字符串。
+        /// </summary>
+        internal static string JSWebURL32 {
+            get {
+                return ResourceManager.GetString("JSWebURL32");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 EditPassword 错误: 的本地化字符串。
+        /// </summary>
+        internal static string String03 {
+            get {
+                return ResourceManager.GetString("String03");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 EditUserInfo 错误: 的本地化字符串。
+        /// </summary>
+        internal static string String05 {
+            get {
+                return ResourceManager.GetString("String05");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 GetUserInfo 错误: 的本地化字符串。
+        /// </summary>
+        internal static string String08 {
+            get {
+                return ResourceManager.GetString("String08");
+            }
+        }
     }
 }
