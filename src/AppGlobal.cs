@@ -25,6 +25,14 @@ namespace LandaTix.Code
         public static long MaxJSeqId = 0;
         public static long MaxNSeqId = 0;
 
+        /// <summary>
+        /// 工单: the most orders one Excel export takes, and whether the work-order quick replies
+        /// are on for customers and for operators (JSMain.11.cs).
+        /// </summary>
+        public static int WorkOrderExcelExportCount = 10000;
+        public static bool IsOpenWorkorderFastReplyForCustomer = true;
+        public static bool IsOpenWorkorderFastReplyForService = true;
+
         public delegate void SynchCompletedHandler(bool success);
         public delegate void SettingUpdateHandler(string name, object value);
         public delegate void DataCompletedHandler(object data);

@@ -29,6 +29,19 @@ namespace LandaTix.Code.Common
             return obj;
         }
 
+        /// <summary>
+        /// 去除HTML标签 (JSMain.11.cs): the text without its tags, entities decoded; with
+        /// keepLineBreaks a br or a closing p becomes a new line first. Null gives an empty string.
+        /// </summary>
+        public static string ClearHtmlTags(string html, bool keepLineBreaks)
+        {
+            if (string.IsNullOrEmpty(html))
+                return string.Empty;
+            if (keepLineBreaks)
+                html = Regex.Replace(html, @"<br\s*/?>|</p>", "\n", RegexOptions.IgnoreCase);
+            return HttpUtility.HtmlDecode(Regex.Replace(html, "<[^>]*>", ""));
+        }
+
         public static string Check_String(object obj)
         {
             object v = Plain(obj);

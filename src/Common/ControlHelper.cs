@@ -26,5 +26,13 @@ namespace LandaTix.Code.Common
                 }
             });
         }
+
+        /// <summary>
+        /// 界面线程执行 (JSMain.11.cs): as SafeAction.
+        /// </summary>
+        public static void UIThread(this Control control, Action action)
+        {
+            control.SafeAction(action);
+        }
     }
 }

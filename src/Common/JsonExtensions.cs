@@ -12,6 +12,14 @@ namespace LandaTix.Code.Common
             return obj == null ? null : JToken.FromObject(obj);
         }
 
+        /// <summary>
+        /// Hands the object to the page's callback as one JSON string (JSMain.11.cs).
+        /// </summary>
+        public static void ExecuteAsyncJsonResult(this CefSharp.IJavascriptCallback callback, object obj)
+        {
+            callback.ExecuteAsync(Newtonsoft.Json.JsonConvert.SerializeObject(obj));
+        }
+
         public static int Check_Int(this JToken token)
         {
             return CheckData.Check_Int(token);

@@ -197,7 +197,7 @@ namespace LandaTix.Code.JSObjects.Main
             {
                 // Errors go to the text log only. The page gets no signal that the export did not
                 // happen.
-                TextLog.Error(string.Format("ClientHelper stsOnlinetimeExport--导出在线时长, exception:{0}", ex.ToString()));
+                Code.Common.LogHelper.Log(string.Format("ClientHelper stsOnlinetimeExport--导出在线时长, exception:{0}", ex.ToString()));
             }
         }
 

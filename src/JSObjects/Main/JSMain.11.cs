@@ -10,9 +10,7 @@ using System.Windows.Forms;
 using CefSharp;
 using LandaTix.Code.Common;
 using LandaTix.Code.Controls;
-using LandaTix.Code.JSObjects.Transaction;
 using LandaTix.Code.Models;
-using LandaTix.Code.Managers;
 using LandaTix.Code.Models.Custom;
 using LandaTix.Forms;
 using LandaTix.Code.UIHelpers;
@@ -21,7 +19,6 @@ using Newtonsoft.Json.Linq;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
 using NPOI.XSSF.UserModel;
-using ThoughtWorks.QRCode.Codec;
 
 namespace LandaTix.Code.JSObjects.Main
 {
@@ -67,13 +64,13 @@ namespace LandaTix.Code.JSObjects.Main
                     // reads the service-side switch.
                     if (key == "workorder.getlist")
                     {
-                        if (AppGlobals.IsOpenWorkorderFastReplyForCustomer == false)
+                        if (AppGlobal.IsOpenWorkorderFastReplyForCustomer == false)
                         {
                             sval = "0";
                         }
                     }
                     else {
-                        if (AppGlobals.IsOpenWorkorderFastReplyForService == false)
+                        if (AppGlobal.IsOpenWorkorderFastReplyForService == false)
                         {
                             sval = "0";
                         }
@@ -254,12 +251,12 @@ namespace LandaTix.Code.JSObjects.Main
 
                         // A count equal to the limit is still allowed; only a larger one shows the
                         // warning.
-                        if (jo.ordercount <= AppGlobals.WorkOrderExcelExportCount)
+                        if (jo.ordercount <= AppGlobal.WorkOrderExcelExportCount)
                         {
 
                             string title = GetString(64693);
                             SFD sfd = new SFD();
-                            CommonLib.ShowForm(sfd, MainForm);
+                            CommonLib.ShowForm(sfd, parentForm);
                             // Closing the save dialog without OK ends the export without any
                             // message.
                             if ((Operation)sfd.Result == Operation.OK)
@@ -274,20 +271,20 @@ namespace LandaTix.Code.JSObjects.Main
                                     // confirmation.
                                     if (CommonLib.ShowConfirmMsg(title, GetString(64787), true) != DialogResult.Cancel)
                                     {
-                                        XTCore.OpenFile(sfd.path);
+                                        FMain.StartProcess(sfd.path, "");
                                     }
                                 }
                             }
                         }
                         else
                         {
-                            CommonLib.ShowWarningMsg(Language.Instance.MsgTitle, GetString(62612), true);
+                            CommonLib.ShowWarningMsg(Res.Public.String1, GetString(62612), true);
                         }
                   
                 });
             }
             catch (Exception ex) {
-                DApi.DoAction(GetString(53998) + ex.ToString());
+                LogHelper.Log(GetString(53998) + ex.ToString());
             }
         }
 
@@ -302,12 +299,12 @@ namespace LandaTix.Code.JSObjects.Main
                     
                     var jo = Newtonsoft.Json.JsonConvert.DeserializeObject<FWorkOrderDetailsExportAPIResult>(param);
 
-                    if (jo.ordercount <= AppGlobals.WorkOrderExcelExportCount)
+                    if (jo.ordercount <= AppGlobal.WorkOrderExcelExportCount)
                     {
 
                         string title = GetString(64693);
                         SFD sfd = new SFD();
-                        CommonLib.ShowForm(sfd, MainForm);
+                        CommonLib.ShowForm(sfd, parentForm);
                         if ((Operation)sfd.Result == Operation.OK)
                         {
                             // The detail export passes no message list, so only order sheets are
@@ -320,21 +317,21 @@ namespace LandaTix.Code.JSObjects.Main
                             {
                                 if (CommonLib.ShowConfirmMsg(title, GetString(64787), true) != DialogResult.Cancel)
                                 {
-                                    XTCore.OpenFile(sfd.path);
+                                    FMain.StartProcess(sfd.path, "");
                                 }
                             }
                         }
                     }
                     else
                     {
-                        CommonLib.ShowWarningMsg(Language.Instance.MsgTitle, GetString(62612), true);
+                        CommonLib.ShowWarningMsg(Res.Public.String1, GetString(62612), true);
                     }
 
                 });
             }
             catch (Exception ex)
             {
-                DApi.DoAction(GetString(53998) + ex.ToString());
+                LogHelper.Log(GetString(53998) + ex.ToString());
             }
         }
 
@@ -536,7 +533,7 @@ namespace LandaTix.Code.JSObjects.Main
             }
             catch (Exception exception)
             {
-                DApi.DoAction(GetString(54664) + exception.ToString());
+                LogHelper.Log(GetString(54664) + exception.ToString());
             }
 
             return flag;
@@ -547,7 +544,7 @@ namespace LandaTix.Code.JSObjects.Main
         {
             // Find returns the first entry with a matching typeid, and an empty string comes back
             // when there is none.
-            var dictcts = list.Find(d => d.typeid == typeid);
+            var dictcts = list.Find(d => d.id == typeid);
             if (dictcts == null)
                 return "";
             return dictcts.name;

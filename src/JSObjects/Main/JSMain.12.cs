@@ -10,17 +10,10 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using Newtonsoft.Json.Linq;
 
-using Mi.Common;
-using Mi.Common.Models;
 using Mi.UI;
-using Mi.UI.Controls;
-using Mi.UI.Interfaces;
-using Mi.UI.Tables;
 
 using LandaTix.Code.Common;
 using LandaTix.Code.Models;
-using LandaTix.Code.JSObjects.Main.Models;
-using MiChatMainControls;
 
 namespace LandaTix.Code.JSObjects.Main
 {
@@ -240,10 +233,10 @@ namespace LandaTix.Code.JSObjects.Main
             // the cache. A nonzero id with no cached operator also gives an empty string.
             if (opid != 0)
             {
-                OperatorItem oItem = SettingCacheManager.GetOperatorItem(d => d.opid == opid);
+                OperatorItem oItem = SettingCacheManager.GetOperatorItem(d => d.id == opid);
                 if (oItem != null)
                 {
-                    name = oItem.name;
+                    name = oItem.operatorname;
                 }
             }
 
@@ -261,7 +254,7 @@ namespace LandaTix.Code.JSObjects.Main
             string name = "";
             // Unlike GetOperatorName there is no guard for 0, so every group id, including 0 and
             // negatives, goes to the cache. A null result gives an empty string.
-            OperatorGroupItem item = Sys.dbMainCustIDCache.Get(groupid);
+            OperatorGroupItem item = SettingCacheManager.GetOperatorGroupItem(groupid);
             if (item != null)
             {
                 name = item.name;
@@ -290,10 +283,10 @@ namespace LandaTix.Code.JSObjects.Main
                     // Matches on the string field id, not on opid as GetOperatorName does. Ids
                     // that find no operator are skipped, so the result can hold fewer names than
                     // the input.
-                    OperatorItem oItem = SettingCacheManager.GetOperatorItem(d => d.id == ccids[i]);
+                    OperatorItem oItem = SettingCacheManager.GetOperatorItem(d => d.id.ToString() == ccids[i]);
                     if (oItem != null)
                     {
-                        namelist.Add(oItem.name);
+                        namelist.Add(oItem.operatorname);
                     }
                 }
 

@@ -56,7 +56,7 @@ namespace LandaTix.Code.JSObjects.Main
                 }
                 catch (Exception ex)
                 {
-                    Common.LogHelper.Log("GetUserMain异常，错误信息：" + ex.ToString());
+                    Code.Common.LogHelper.Log("GetUserMain异常，错误信息：" + ex.ToString());
                 }
             });
         }
@@ -100,7 +100,7 @@ namespace LandaTix.Code.JSObjects.Main
                 }
                 catch (Exception ex)
                 {
-                    Common.LogHelper.Log("GetUserMain异常，错误信息：" + ex.ToString());
+                    Code.Common.LogHelper.Log("GetUserMain异常，错误信息：" + ex.ToString());
                 }
             });
         }
@@ -137,7 +137,7 @@ namespace LandaTix.Code.JSObjects.Main
                                 bool flag3 = workOrderItem != null;
                                 if (flag3)
                                 {
-                                    WorkOrderCacheManager.CacheHistoryWorkOrder(workOrderItem.OrderID, workOrderItem, 30);
+                                    WorkOrderCacheManager.CacheHistoryWorkOrder(workOrderItem.id.ToString(), workOrderItem, 30);
                                 }
                             });
                             callback.ExecuteAsync(new object[]
@@ -158,7 +158,7 @@ namespace LandaTix.Code.JSObjects.Main
                 }
                 catch (Exception ex)
                 {
-                    Common.LogHelper.Log("GetUserMainSimple异常，错误信息：" + ex.ToString());
+                    Code.Common.LogHelper.Log("GetUserMainSimple异常，错误信息：" + ex.ToString());
                 }
             });
         }

@@ -4,11 +4,8 @@ using LandaTix.Code.Cache;
 using LandaTix.Code.Common;
 using LandaTix.Code.Data;
 using LandaTix.Code.Enums;
-using LandaTix.Code.Modules.AsyncTask;
-using LandaTix.Code.Security;
-using LandaTix.Code.WebSocket;
 using LandaTix.Forms;
-using MiChatClient.Properties;
+using LandaTix.Properties;
 using LandaTix.Res;
 using MiChatResources;
 using Newtonsoft.Json;
@@ -135,7 +132,7 @@ namespace LandaTix.Code.JSObjects.Main
                     // 12 and 15.
                     string[] msgIds = CheckData.Check_String(param).Split(',');
                     foreach (string workorderid in msgIds)
-                        WorkOrderCacheManager.RemoveHistoryWorkOrders(Config.OperatorID, CheckData.Check_Int(workorderid));
+                        WorkOrderCacheManager.RemoveHistoryWorkOrders(workorderid, CheckData.Check_Int(workorderid));
 
                     // This runs only after every ID has been processed; an exception partway
                     // through skips the callback.
