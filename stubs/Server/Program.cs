@@ -251,6 +251,25 @@ namespace LandaTix.Server
                 case "/smsg/gethistory": return Authed(req, json, "code", s => store.SessionHistory(s, json));
                 case "/chatopt/getdownloadurl": return Authed(req, json, "errcode", s => store.DownloadUrl(s, json));
             }
+            // Issue 10, work orders (DataCache, CommonEvents, SynchCommonData.SynchWorkOrders): {ErrorCode, Message, Data};
+            // the order's detail (JSMain.47.cs GetWorkOrder): {code, Data | msg}
+            switch (path)
+            {
+                case "/api/wxclient/getworkorderlist": return Authed(req, json, "ErrorCode", s => store.WorkOrderList(s, json));
+                case "/api/wxclient/addworkorder": return Authed(req, json, "ErrorCode", s => store.WorkOrderAdd(s, json));
+                case "/api/wxclient/editworkorder": return Authed(req, json, "ErrorCode", s => store.WorkOrderEdit(s, json));
+                case "/api/wxclient/batcheditworkorder": return Authed(req, json, "ErrorCode", s => store.WorkOrderBatchEdit(s, json));
+                case "/api/wxclient/batchdelworkorder": return Authed(req, json, "ErrorCode", s => store.WorkOrderBatchDel(s, json));
+                case "/api/wxclient/getworkorderoperators": return Authed(req, json, "ErrorCode", s => Ok(store.WorkOrderOperators(s)));
+                case "/api/wxclient/getworkordertypes": return Authed(req, json, "ErrorCode", s => Ok(store.WorkOrderTypes(s)));
+                case "/api/wxclient/workorderinit": return Authed(req, json, "ErrorCode", s => store.WorkOrderInit(s));
+                case "/api/wxclient/getworkordercustomer": return Authed(req, json, "ErrorCode", s => store.WorkOrderCustomers(s, json, false));
+                case "/api/wxclient/editworkordercustomer": return Authed(req, json, "ErrorCode", s => store.WorkOrderCustomers(s, json, true));
+                case "/api/wxclient/editworkordercustomertags": return Authed(req, json, "ErrorCode", s => store.WorkOrderCustomerTags(s, json));
+                case "/api/wxclient/addworkordermessage": return Authed(req, json, "ErrorCode", s => store.WorkOrderAddMessage(s, json));
+                case "/api/wxclient/getworkorderreplies": return Authed(req, json, "ErrorCode", s => Ok(store.FastReplies(s)));
+                case "/chat/api/chat/getworkorder": return Authed(req, json, "code", s => store.WorkOrderDetail(s, json));
+            }
             return null;
         }
 

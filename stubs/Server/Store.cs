@@ -686,7 +686,7 @@ namespace LandaTix.Server
         public int UntreatedWorkOrderCount(OpSession s)
         {
             lock (gate)
-                return Arr("workorders").Count(w => (int?)w["accountid"] == s.AccountId && ((int?)w["status"] ?? 0) == 0
+                return Arr("workorders").Count(w => (int?)w["accountid"] == s.AccountId && ((int?)w["state"] ?? 0) == 0
                     && (((int?)w["owneroid"] ?? 0) == 0 || (int?)w["owneroid"] == s.OperatorId));
         }
 
