@@ -20,17 +20,22 @@ namespace LandaTix.Code
     /// </summary>
     public static class DataCache
     {
-        private static JObject Post(string path, string param)
+        /// <summary>
+        /// The request (data a JSON text or an object) and the server's reply, or ErrorCode error
+        /// when it fails; CommonEvents posts the same way.
+        /// </summary>
+        internal static JObject Post(string path, object data)
         {
             try
             {
                 var url = Config.ServerURL + path;
-                var response = HttpModule.HttpPost_WithAuth(url, string.IsNullOrEmpty(param) ? null : JToken.Parse(param));
+                var text = data as string;
+                var response = HttpModule.HttpPost_WithAuth(url, text == null ? data : text.Length == 0 ? null : JToken.Parse(text));
                 if (response.StatusCode == HttpStatusCode.OK)
                 {
-                    var data = JsonConvert.DeserializeObject(response.Html) as JObject;
-                    if (data != null)
-                        return data;
+                    var reply = JsonConvert.DeserializeObject(response.Html) as JObject;
+                    if (reply != null)
+                        return reply;
                 }
                 LogHelper.Log("请求失败：" + path + " " + response.Html);
             }

@@ -32,26 +32,6 @@ namespace LandaTix.Code.Common
     /// </summary>
     public static class CommonEvents
     {
-        private static JObject Post(string path, object data)
-        {
-            try
-            {
-                HttpResult result = HttpModule.HttpPost_WithAuth(Config.ServerURL + path, data);
-                if (result.StatusCode == HttpStatusCode.OK)
-                {
-                    JObject job = JsonConvert.DeserializeObject(result.Html) as JObject;
-                    if (job != null)
-                        return job;
-                }
-                LogHelper.Log("工单请求失败：" + path + " " + result.Html);
-            }
-            catch (Exception ex)
-            {
-                LogHelper.Log("工单请求失败：" + path + " " + ex.ToString());
-            }
-            return new JObject { ["ErrorCode"] = (int)EnumErrorCode.error, ["Message"] = "", ["Data"] = null };
-        }
-
         private static void Run(Action action)
         {
             Task.Run(() => Invoker.Exec(action));
@@ -67,7 +47,7 @@ namespace LandaTix.Code.Common
             {
                 string path = operate == Operate.reply ? "/Api/WxClient/GetWorkOrderReplies"
                     : operate == Operate.customertag ? "/Api/WxClient/EditWorkOrderCustomerTags" : "/Api/WxClient/AddWorkOrderMessage";
-                JObject reply = Post(path, string.IsNullOrEmpty(param) ? null : JToken.Parse(param));
+                JObject reply = DataCache.Post(path, param);
                 string js = string.Format("miconn.callfun('workOrderPage','{0}',{1});", operate, reply.ToString(Formatting.None));
                 main?.SafeAction(() => main.ExecuteJavascript(js));
             });
@@ -81,7 +61,7 @@ namespace LandaTix.Code.Common
             Run(() =>
             {
                 string[] ids = CheckData.Check_String(param).Split('_');
-                JObject reply = Post("/Api/WxClient/GetWorkOrderCustomer", new { StoreId = ids[0], OrderId = CheckData.Check_Int(ids.Last()) });
+                JObject reply = DataCache.Post("/Api/WxClient/GetWorkOrderCustomer", new { StoreId = ids[0], OrderId = CheckData.Check_Int(ids.Last()) });
                 callback.ExecuteAsync(reply.ToString(Formatting.None));
             });
         }
@@ -94,7 +74,7 @@ namespace LandaTix.Code.Common
             Run(() =>
             {
                 string[] ids = CheckData.Check_String(param).Split('_');
-                JObject reply = Post("/Api/WxClient/EditWorkOrderCustomer", new { StoreId = ids[0], CustomerId = ids[1], OrderId = CheckData.Check_Int(ids[2]) });
+                JObject reply = DataCache.Post("/Api/WxClient/EditWorkOrderCustomer", new { StoreId = ids[0], CustomerId = ids[1], OrderId = CheckData.Check_Int(ids[2]) });
                 callback.ExecuteAsync(reply.ToString(Formatting.None));
             });
         }
@@ -136,7 +116,7 @@ namespace LandaTix.Code.Common
             FMain main = Application.OpenForms.OfType<FMain>().FirstOrDefault();
             Run(() =>
             {
-                JObject reply = Post("/Api/WxClient/WorkOrderInit", null);
+                JObject reply = DataCache.Post("/Api/WxClient/WorkOrderInit", null);
                 string js = function + "(" + reply.ToString(Formatting.None) + ");";
                 main?.SafeAction(() => main.ExecuteJavascript(js));
                 callback.ExecuteAsync();
@@ -151,7 +131,7 @@ namespace LandaTix.Code.Common
         {
             Run(() =>
             {
-                JObject reply = Post("/Api/WxClient/GetWorkOrderList", JToken.Parse(param));
+                JObject reply = DataCache.Post("/Api/WxClient/GetWorkOrderList", param);
                 if (CheckData.Check_Int(reply["ErrorCode"]) == (int)EnumErrorCode.success)
                     callback.ExecuteAsync(JsonConvert.SerializeObject(reply["Data"], Formatting.None));
                 else if (errorCallback != null)

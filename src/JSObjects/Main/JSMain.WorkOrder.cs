@@ -13,17 +13,7 @@ namespace LandaTix.Code.JSObjects.Main
 		/// </summary>
 		private void BeginInvoke(Action action)
 		{
-			Task.Run(() =>
-			{
-				try
-				{
-					action();
-				}
-				catch (Exception ex)
-				{
-					LogHelper.Log("BeginInvoke异常：" + ex.ToString());
-				}
-			});
+			Task.Run(() => Invoker.Exec(action));
 		}
 
 		/// <summary>
