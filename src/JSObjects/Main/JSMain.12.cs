@@ -280,7 +280,7 @@ namespace LandaTix.Code.JSObjects.Main
                 List<string> namelist = new List<string>();
                 for (int i = 0; i < ccids.Length; i++)
                 {
-                    // Matches on the string field id, not on opid as GetOperatorName does. Ids
+                    // Matches on the operator id written as text. Ids
                     // that find no operator are skipped, so the result can hold fewer names than
                     // the input.
                     OperatorItem oItem = SettingCacheManager.GetOperatorItem(d => d.id.ToString() == ccids[i]);
