@@ -47,6 +47,9 @@ namespace LandaTix.Tests
             s.Page.CallFromPage("JSCSharp.editWorkOrder('{\"id\":5,\"title\":\"gone\"}',callback)");
             s.WaitScript("\\\"ErrorCode\\\":1001", "callback(");
 
+            s.Page.CallFromPage("JSCSharp.workOrderSetTableHeader('[\"wonum\",\"title\"]',callback)");
+            s.WaitScript("\\\"Data\\\":\\\"[\\\\\\\"wonum\\\\\\\",", "callback(");
+
             s.Page.CallFromPage("JSCSharp.GetWorkOrder('{\"id\":1}',callback)");
             s.WaitScript("Refund request", "callback(");
             s.Ui.WaitFor(() => WorkOrderCacheManager.GetHistoryWorkOrders("1")?.Count == 1, "order 1 cached");
