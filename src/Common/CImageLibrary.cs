@@ -9,6 +9,18 @@ namespace LandaTix.Code.Common
     public static class CImageLibrary
     {
         /// <summary>
+        /// 图片转为 base64 (PNG)
+        /// </summary>
+        public static string ToBase64(Image image)
+        {
+            using (var ms = new System.IO.MemoryStream())
+            {
+                image.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
+                return Convert.ToBase64String(ms.ToArray());
+            }
+        }
+
+        /// <summary>
         /// An image from base64 data, with or without a "data:image/...;base64," prefix.
         /// </summary>
         public static Image FromBase64(string data)

@@ -148,6 +148,11 @@ namespace LandaTix.Code.Common
         public string Html { get; set; } = string.Empty;
 
         /// <summary>
+        /// 请求的地址
+        /// </summary>
+        public string ResponseUrl { get; set; }
+
+        /// <summary>
         /// 同 StatusCode
         /// </summary>
         public HttpStatusCode Status { get { return StatusCode; } }
@@ -361,6 +366,16 @@ namespace LandaTix.Code.Common
     /// </summary>
     public class HttpHelper
     {
+        /// <summary>
+        /// POST 一段 JSON 文本 (不带认证头)
+        /// </summary>
+        public static HttpResult Post(string url, string json)
+        {
+            HttpResult result = HttpModule.HttpPost(url, Newtonsoft.Json.JsonConvert.DeserializeObject(json));
+            result.ResponseUrl = url;
+            return result;
+        }
+
         private readonly List<KeyValuePair<string, string>> postKeys = new List<KeyValuePair<string, string>>();
         private readonly List<PostFile> postFiles = new List<PostFile>();
 

@@ -37,7 +37,7 @@ namespace LandaTix.Code.JSObjects.Settings
                         bool bData = (jData != null);
                         if (bData)
                         {
-                            EnumErrorCode code = (EnumErrorCode)Common.CheckData.Check_Int(jData["nCode"]);
+                            EnumErrorCode code = (EnumErrorCode)Code.Common.CheckData.Check_Int(jData["nCode"]);
                             if (code == EnumErrorCode.success)
                             {
                                 success = true;
@@ -95,7 +95,7 @@ namespace LandaTix.Code.JSObjects.Settings
                         // Level M lets a reader recover roughly 15% of damaged modules.
                         qrCodeEncoder.QRCodeErrorCorrect = ThoughtWorks.QRCode.Codec.QRCodeEncoder.ERROR_CORRECTION.M;
                         System.Drawing.Image image = qrCodeEncoder.Encode(txtQR);
-                        show_url = Common.CImageLibrary.ToBase64(image);
+                        show_url = Code.Common.CImageLibrary.ToBase64(image);
 
                         parentForm.InvokeOnUiThreadIfRequired(new Action(() =>
                         {
@@ -113,52 +113,5 @@ namespace LandaTix.Code.JSObjects.Settings
 
         }
 
-        /// <summary>
-        /// Sends the password change and reports to the page the same way as UserLogout.
-        /// </summary>
-        public void UpdatePassword(string json,string callback)
-        {
-            bool success = false;
-            JObject jData = null;
-            Task.Factory.StartNew(() =>
-            {
-                try
-                {
-                    string url = Config.ServerURL + "/chat_client/setting/update_password";
-                    HttpResult result = HttpModule.HttpPost_WithAuth(url, JsonConvert.DeserializeObject(json));
-                    if (result.StatusCode == System.Net.HttpStatusCode.OK)
-                    {
-                        jData = JsonConvert.DeserializeObject(result.Html) as JObject;
-                        bool bData = (jData != null);
-                        if (bData)
-                        {
-                            EnumErrorCode code = (EnumErrorCode)Common.CheckData.Check_Int(jData["nCode"]);
-                            if (code == EnumErrorCode.success)
-                            {
-                                success = true;
-                            }
-                        }
-                    }
-                    else
-                    {
-                        success = false;
-                    }
-                    parentForm.InvokeOnUiThreadIfRequired(new Action(()=> {
-
-                        if (success)
-                        {
-                            parentForm.ExecuteJavascript(callback + "(0" + JsonConvert.SerializeObject(jData["data"], Formatting.None) + ");");
-                            return;
-                        }
-                        parentForm.ExecuteJavascript("alert('" + Setting.String52 + "');");
-                    }));
-                }
-                catch (Exception ex)
-                {
-                    LogHelper.Log("/chat_client/setting/update_password" + ex.ToString());
-                }
-            }, TaskCreationOptions.LongRunning);
-
-        }
     }
 }

@@ -2,10 +2,7 @@ using CefSharp;
 using CefSharp.WinForms;
 using CefSharp.WinForms.Internals;
 using LandaTix.Code.Common;
-using LandaTix.Code.JSObjects.FileObject;
-using MiChatClient.Entitys;
 using LandaTix.Forms;
-using MiChatClient.Utility;
 using Mi.Util;
 using MiChatResources;
 using Newtonsoft.Json;
@@ -16,7 +13,6 @@ using System.Net;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using System.Media;
-using LandaTix.Code.App.BLL;
 
 namespace LandaTix.Code.JSObjects.Settings
 {
@@ -33,7 +29,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     var dataJSON = JsonConvert.DeserializeObject(json) as JObject;
                     var oldpwd = CheckData.Check_String(dataJSON["oldpwd"]);
                     var newpwd = CheckData.Check_String(dataJSON["newpwd"]);
-                    if (oldpwd.Length != 16 || newpwd.Length != 16) Common.LogHelper.Log("old or new pwd length is not 16!");
+                    if (oldpwd.Length != 16 || newpwd.Length != 16) Code.Common.LogHelper.Log("old or new pwd length is not 16!");
                     string encryptNewPwd = Encryption.GetMD5(newpwd).ToLower();
                     var data = new JObject();
                     data["id"] = Global.Username;
