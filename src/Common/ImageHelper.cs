@@ -8,6 +8,14 @@ namespace LandaTix.Code.Common
         /// <summary>
         /// 下载网络图片: null when the download or the decoding fails.
         /// </summary>
+        /// <summary>
+        /// 生成缩略图 (at most width x height)
+        /// </summary>
+        public static bool makeThumbnail(string file, string thumbFile, int width, int height)
+        {
+            return CImageLibrary.GetThumbnail(file, thumbFile, width, height);
+        }
+
         public static Image GetImageFromUrl(string url)
         {
             byte[] data = DownLoadFile.DownloadFile(url);

@@ -30,5 +30,12 @@ namespace LandaTix.Code.JSObjects.Settings {
         private void ShowSubmitSettingResult(EnumErrorCode code) {
             parentForm.ExecuteJavascript(code == EnumErrorCode.success ? Res.Lang.Js_SaveSetting_Success : "layer.msg('" + Res.Setting.String81 + "');");
         }
+
+        /// <summary>
+        /// 调用页面函数: fn(data) on the window's page (data is a script value).
+        /// </summary>
+        private static void ExecuteScriptAsync(LandaTix.Forms.FSettings form, string fn, string data) {
+            form.ExecuteJavascript(fn + "(" + data + ");");
+        }
 }
 }

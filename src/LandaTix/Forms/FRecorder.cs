@@ -18,6 +18,11 @@ namespace LandaTix.Forms
 
         public string OutPutFile { get; set; }
 
+        /// <summary>确认按钮的文字</summary>
+        public string ConfirmTxt { get { return send.Text; } set { send.Text = value; } }
+
+        private readonly Button send;
+
         /// <summary>录音时长(秒)</summary>
         public int AudioLength { get; private set; }
 
@@ -27,7 +32,7 @@ namespace LandaTix.Forms
             Width = 240;
             Height = 110;
             StartPosition = FormStartPosition.CenterParent;
-            Button send = new Button { Text = "发送", Left = 20, Top = 20, Width = 80 };
+            send = new Button { Text = "发送", Left = 20, Top = 20, Width = 80 };
             Button cancel = new Button { Text = "取消", Left = 120, Top = 20, Width = 80, DialogResult = DialogResult.Cancel };
             send.Click += (s, e) => Stop(true);
             cancel.Click += (s, e) => Stop(false);

@@ -17,8 +17,24 @@ namespace LandaTix.Forms
     /// </summary>
     public partial class FSettings
     {
+        /// <summary>
+        /// 打开着的设置窗口
+        /// </summary>
+        internal static FSettings Instance
+        {
+            get { return Application.OpenForms.OfType<FSettings>().FirstOrDefault(); }
+        }
+
         // 选中的文件 (the file the page's upload reads)
         internal string sFilePath;
+
+        /// <summary>
+        /// 回调页面: the page's callback given the text.
+        /// </summary>
+        internal void ExecuteJavascript(IJavascriptCallback callback, string json)
+        {
+            callback.ExecuteAsync(json);
+        }
 
         /// <summary>
         /// 当前页面的浏览器

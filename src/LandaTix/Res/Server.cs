@@ -34,6 +34,28 @@ namespace LandaTix.Res
         }
 
         /// <summary>
+        ///   回复中的键名
+        /// </summary>
+        internal static string int_1
+        {
+            get { return ResourceManager.GetString("int_1"); }
+        }
+
+        internal static string data
+        {
+            get { return ResourceManager.GetString("data"); }
+        }
+
+        /// <summary>
+        ///   Numbered texts (table ids): hidden, not decoded; each is empty.
+        /// </summary>
+        internal static string int_102950 { get { return string.Empty; } }
+        internal static string int_19316 { get { return string.Empty; } }
+        internal static string int_112620 { get { return string.Empty; } }
+        internal static string int_112782 { get { return string.Empty; } }
+        internal static string int_82232 { get { return string.Empty; } }
+
+        /// <summary>
         ///   Texts looked up by number: hidden (DEVELOPERS.md), not decoded; each is empty.
         /// </summary>
         internal static class ServerObject

@@ -865,5 +865,14 @@ namespace LandaTix.Res {
                 return ResourceManager.GetString("String08");
             }
         }
+        
+        /// <summary>
+        ///   查找类似 完成 的本地化字符串。
+        /// </summary>
+        internal static string String79 {
+            get {
+                return ResourceManager.GetString("String79");
+            }
+        }
     }
 }
