@@ -4,6 +4,8 @@ using System.IO;
 using System.Net;
 using System.Text;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using MiChat.Model.API;
 
 namespace LandaTix.Code.Common
 {
@@ -530,6 +532,23 @@ namespace LandaTix.Code.Common
                 postKeys.Clear();
                 postFiles.Clear();
             }
+        }
+
+        /// <summary>
+        /// 接口调用: GETs the address (a path on Config.ServerURL, or a whole URL) with the login's
+        /// headers; the reply's ErrorCode 0 is isSuccess and its Data the data (as JSON text when
+        /// T is string).
+        /// </summary>
+        public APIResult<T> aPIResultCall<T>(string url)
+        {
+            APIResult<T> result = new APIResult<T>();
+            JObject reply = HttpModule.HttpGet_WithAuth(url.StartsWith("http") ? url : Config.ServerURL + url).JsonToObject<JObject>();
+            if (reply == null) return result;
+            result.isSuccess = (int?)reply["ErrorCode"] == 0;
+            JToken data = reply["Data"];
+            if (data == null || data.Type == JTokenType.Null) return result;
+            result.data = typeof(T) == typeof(string) ? (T)(object)data.ToString(Formatting.None) : data.ToObject<T>();
+            return result;
         }
 
         /// <summary>

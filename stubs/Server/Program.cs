@@ -251,6 +251,10 @@ namespace LandaTix.Server
                 case "/smsg/gethistory": return Authed(req, json, "code", s => store.SessionHistory(s, json));
                 case "/chatopt/getdownloadurl": return Authed(req, json, "errcode", s => store.DownloadUrl(s, json));
             }
+            // Issue 10, the robot (JSMain.8.cs's events, JSMain.9.cs's page-named GETs, the question lists, the
+            // test chat and the analysis): /Api/Robot/{action}, {ErrorCode, Message, Data} (Store.Robot.cs)
+            if (path.StartsWith("/api/robot/"))
+                return Authed(req, json, "ErrorCode", s => store.Robot(s, path.Substring("/api/robot/".Length), json, req.QueryString));
             return null;
         }
 

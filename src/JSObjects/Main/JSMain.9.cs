@@ -1,10 +1,7 @@
 using CefSharp;
-using HX.BaseLibrary.NetWork;
-using HX.BaseLibrary.SoundStuff;
+using LandaTix.Code.Common;
 using MiChat.BLL;
 using MiChat.Model.API;
-using MiChat.SDK;
-using LandaTix.Code.Controls;
 using LandaTix.Code.Instance;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;

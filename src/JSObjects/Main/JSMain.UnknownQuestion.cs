@@ -1,9 +1,5 @@
 using CefSharp;
-using LandaTix.DB;
-using LandaTix.Entity;
-using LandaTix.Enum;
 using LandaTix.Manager;
-using DraleLin.Code.Manager;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;

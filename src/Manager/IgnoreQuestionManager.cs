@@ -1,0 +1,28 @@
+using Newtonsoft.Json.Linq;
+
+namespace LandaTix.Manager
+{
+    /// <summary>
+    /// 机器人忽略问题
+    /// </summary>
+    public class IgnoreQuestionManager
+    {
+        private static readonly IgnoreQuestionManager instance = new IgnoreQuestionManager();
+
+        public static IgnoreQuestionManager GetInstance()
+        {
+            return instance;
+        }
+
+        /// <summary>
+        /// 忽略问题列表: the page's filter, one page of pageSize.
+        /// </summary>
+        public JObject GetIgnoreQuestionDetailsData(string pageNum, JObject param, out int recordCount, out int pageCount, ref int pageSize)
+        {
+            JObject body = (JObject)param.DeepClone();
+            body["PageNum"] = pageNum;
+            body["PageSize"] = pageSize;
+            return RobotRequest.Page("GetIgnoreList", body, out recordCount, out pageCount, out pageSize);
+        }
+    }
+}
