@@ -68,10 +68,7 @@ namespace LandaTix.Manager
         /// </summary>
         private List<CopyStandardQuestionManager.SessionData> getSession(int pageNum, JObject param, out int recordCount, out int pageCount, ref int pageSize)
         {
-            JObject body = (JObject)param.DeepClone();
-            body["PageNum"] = pageNum;
-            body["PageSize"] = pageSize;
-            JObject page = RobotRequest.Page("GetAnalysisSessions", body, out recordCount, out pageCount, out pageSize);
+            JObject page = RobotRequest.Page("GetAnalysisSessions", pageNum, param, out recordCount, out pageCount, ref pageSize);
             return page["data"].ToObject<List<CopyStandardQuestionManager.SessionData>>();
         }
     }

@@ -19,10 +19,7 @@ namespace LandaTix.Manager
         /// </summary>
         public JObject GetIgnoreQuestionDetailsData(string pageNum, JObject param, out int recordCount, out int pageCount, ref int pageSize)
         {
-            JObject body = (JObject)param.DeepClone();
-            body["PageNum"] = pageNum;
-            body["PageSize"] = pageSize;
-            return RobotRequest.Page("GetIgnoreList", body, out recordCount, out pageCount, out pageSize);
+            return RobotRequest.Page("GetIgnoreList", pageNum, param, out recordCount, out pageCount, ref pageSize);
         }
     }
 }

@@ -21,10 +21,14 @@ namespace LandaTix.Manager
         }
 
         /// <summary>
-        /// 分页列表: one page as {success, data}, with the server's counts.
+        /// 分页列表: page pageNum of the list the param filters, pageSize long (0: the server's size),
+        /// as {success, data}, with the server's counts.
         /// </summary>
-        public static JObject Page(string action, JObject body, out int recordCount, out int pageCount, out int pageSize)
+        public static JObject Page(string action, object pageNum, JObject param, out int recordCount, out int pageCount, ref int pageSize)
         {
+            JObject body = (JObject)param.DeepClone();
+            body["PageNum"] = JToken.FromObject(pageNum);
+            if (pageSize > 0) body["PageSize"] = pageSize;
             JToken data = Post(action, body);
             recordCount = CheckData.Check_Int(data["RecordCount"]);
             pageCount = CheckData.Check_Int(data["PageCount"]);

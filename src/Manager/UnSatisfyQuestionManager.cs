@@ -20,7 +20,8 @@ namespace LandaTix.Manager
         /// </summary>
         public JObject getNetWorkRobotDissatifactionQuestionList(string pageNum, out int recordCount, out int pageCount, out int pageSize)
         {
-            return RobotRequest.Page("GetUnsatisfyList", new JObject { ["PageNum"] = pageNum }, out recordCount, out pageCount, out pageSize);
+            pageSize = 0;
+            return RobotRequest.Page("GetUnsatisfyList", pageNum, new JObject(), out recordCount, out pageCount, ref pageSize);
         }
 
         /// <summary>

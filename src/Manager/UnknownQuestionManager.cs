@@ -20,10 +20,7 @@ namespace LandaTix.Manager
         /// </summary>
         public JObject GetUnknownQuestionDetailsData(string pageNum, JObject param, out int recordCount, out int pageCount, ref int pageSize)
         {
-            JObject body = (JObject)param.DeepClone();
-            body["PageNum"] = pageNum;
-            body["PageSize"] = pageSize;
-            return RobotRequest.Page("GetUnknownList", body, out recordCount, out pageCount, out pageSize);
+            return RobotRequest.Page("GetUnknownList", pageNum, param, out recordCount, out pageCount, ref pageSize);
         }
 
         /// <summary>

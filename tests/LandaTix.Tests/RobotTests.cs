@@ -102,6 +102,10 @@ namespace LandaTix.Tests
             JObject unknown = Reply("robotUnknownInit(callback,\"{}\")");
             Assert.Equal("Where is your shop", (string)unknown["data"].Single()["question"]);
             Assert.Equal(1, (int)unknown["PageCount"]);
+            // The bridge keeps the page: the next load asks for page 2, past the one there is.
+            Assert.Empty(Reply("robotGetUnknownList(callback,\"{}\")")["data"]);
+            Assert.True((bool)Reply("robotBatchUpdateUnknownQA(callback," + Js(new[] { (string)unknown["data"][0]["id"] }) + ")")["success"]);
+            Assert.Equal(1, (int)Reply("robotUnknownInit(callback,\"{}\")")["data"][0]["status"]);
             JObject toAnswer = Reply("robotUnknownToAnswer(callback," + Js(new { QAGroupId = "2", QuestionText = "Where is your shop", ResAnswer = "Online only" }) + ")");
             Assert.True((bool)toAnswer["success"]);
             Assert.Equal(0, (int)Reply("robotUnknownInit(callback,\"{}\")")["RecordCount"]);
