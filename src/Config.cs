@@ -258,6 +258,32 @@ namespace LandaTix.Code
         }
         public static string ToolsDir { get { return Path.Combine(AppStartPath, "tools"); } }
 
+        /// <summary>
+        /// 按路径键取缓存文件夹: files, images, voices, videos, sound; null for any other key.
+        /// </summary>
+        public static string GetPathForKey(string key)
+        {
+            switch (key)
+            {
+                case "files": return CacheFileDir;
+                case "images": return CacheImageDir;
+                case "voices": return CacheVoiceDir;
+                case "videos": return CacheVideoDir;
+                case "sound": return CustomSoundDir;
+                default: return null;
+            }
+        }
+
+        /// <summary>
+        /// 按路径键取用户文件夹: the key's folder under the operator's own cache folder.
+        /// </summary>
+        public static string GetUserPathForKey(string key)
+        {
+            return GetPathForKey(key) == null ? null : Path.Combine(OperatorCacheDir, key);
+        }
+
+        public static string LocalPath_User_Image { get { return GetUserPathForKey("images"); } }
+
         //服务器主URL
         public static string ServiceURL = "http://webim.chat.example";
         //服务器URL

@@ -37,6 +37,11 @@ namespace LandaTix.Code.Common
             return Call("fastReplyChange", json);
         }
 
+        public static string CreateFastreplySend(string json)
+        {
+            return Call("fastreplySend", json);
+        }
+
         public static string CreateFunc_uploadFileComplete(string url)
         {
             return Call("uploadFileComplete", JsonConvert.SerializeObject(url));

@@ -251,6 +251,16 @@ namespace LandaTix.Server
                 case "/smsg/gethistory": return Authed(req, json, "code", s => store.SessionHistory(s, json));
                 case "/chatopt/getdownloadurl": return Authed(req, json, "errcode", s => store.DownloadUrl(s, json));
             }
+            // Issue 9, favorites and skin themes (JSMain.18.cs, JSMain.19.cs, JSMain.37.cs): {code, data}
+            switch (path)
+            {
+                case "/favorite/add_favorite": return Authed(req, json, "code", s => store.AddFavoriteList(s, json));
+                case "/favorite/add_file_favorite": return Authed(req, json, "code", s => store.AddFileFavorite(s, json));
+                case "/favorite/upload/0": return Authed(req, json, "code", s => store.UploadReply(req, RawBody, "data", f => new JObject { ["url"] = f["url"] }));
+                case "/favorite/get_myfavorite": return Authed(req, json, "code", s => store.MyFavorites(s, json));
+                case "/favorite/update_status": return Authed(req, json, "code", s => store.UpdateFavoriteStatus(s, json));
+                case "/usr/getskininfolist": return Authed(req, json, "code", s => store.SkinInfoList(s, json));
+            }
             return null;
         }
 

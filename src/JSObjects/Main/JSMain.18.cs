@@ -1,20 +1,12 @@
 using CefSharp;
 using CefSharp.WinForms.Internals;
-using DirectX.Capture;
 using LandaTix.Code.Common;
 using LandaTix.Code.Database;
 using LandaTix.Code.Enums;
 using LandaTix.Code.Models;
 using LandaTix.Code.Protocol;
 using LandaTix.Code.Socket;
-using LandaTix.Code.UI.ChatCard;
-using LandaTix.Code.UI.Controls;
-using LandaTix.Code.UI.Forms;
-using LandaTix.Code.Update;
 using LandaTix.Res;
-using Mi.UI.Controls.Msg;
-using Mi.UI.Enums;
-using Mi.UI.Forms;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -24,7 +16,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Forms;
-using ThoughtWorks.QRCode.Codec;
 
 namespace LandaTix.Code.JSObjects.Main
 {

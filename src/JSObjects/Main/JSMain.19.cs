@@ -158,13 +158,14 @@ public partial class JSMain
                 {
                     string url = Config.ServerURL + "/favorite/update_status";
                     HttpResult httpResult = HttpModule.HttpPost_WithAuth(url, new int[] { id });
+                    EnumErrorCode code = EnumErrorCode.error;
 
                     if (httpResult.StatusCode == System.Net.HttpStatusCode.OK)
                     {
                         JObject jo = JsonConvert.DeserializeObject(httpResult.Html) as JObject;
                         if (jo != null)
                         {
-                            EnumErrorCode code = (EnumErrorCode)CheckData.Check_Int(jo[Language.StrCode]);
+                            code = (EnumErrorCode)CheckData.Check_Int(jo[Language.StrCode]);
                             // A parsed response that is not success empties ids. A non-OK status
                             // or a body that is not a JSON object leaves ids as the requested id.
                             ids = code == EnumErrorCode.success? ids:"";
@@ -172,7 +173,7 @@ public partial class JSMain
                     }
                     this.parentForm.InvokeOnUiThreadIfRequired(()=> 
                     {
-                        callback.ExecuteAsync(ids,(int)EnumErrorCode.error);
+                        callback.ExecuteAsync(ids,(int)code);
                     });
 
                 });

@@ -95,6 +95,7 @@ namespace LandaTix.Code.JSObjects.Main
                 // Invoke blocks this thread until the form's UI thread has run the delegate.
                 parentForm.Invoke(new System.Action(() =>
                 {
+                    parentForm.ExecuteJavascript(MessageJsHelper.CreateFastreplySend(JsonConvert.SerializeObject(new { visitorid, replyid, success = isSuccess && errorCode == EnumErrorCode.success, code = (int)errorCode })));
                 }));
             }
             catch (Exception ex)
@@ -142,6 +143,7 @@ namespace LandaTix.Code.JSObjects.Main
                 }
                 parentForm.Invoke(new System.Action(() =>
                 {
+                    openFile(item);
                 }));
             }
             catch (Exception ex)

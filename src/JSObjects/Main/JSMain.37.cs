@@ -1,19 +1,8 @@
 using CefSharp;
 using CefSharp.WinForms.Internals;
-using EOSProject.JSBridge;
 using Mi;
-using AlteTra.Http.Api;
-using LandaTix.Code.Call;
 using LandaTix.Code.Common;
-using LandaTix.Code.DataStorage;
-using LandaTix.Code.Download;
 using LandaTix.Code.Enums;
-using LandaTix.Code.Interface;
-using LandaTix.Code.Message;
-using LandaTix.Code.Screen;
-using LandaTix.Code.Security;
-using LandaTix.Code.Users;
-using LandaTix.Code.Utils;
 using LandaTix.Forms;
 using LandaTix.Res;
 using Newtonsoft.Json;
@@ -32,7 +21,7 @@ namespace LandaTix.Code.JSObjects.Main
             {
                 try
                 {
-                    string url = $"{Config.ServerURL}usr/GetSkinInfoList";
+                    string url = $"{Config.ServerURL}/usr/GetSkinInfoList";
                     HttpResult result = HttpModule.HttpPost_WithAuth(url, JObject.Parse(param));
                     // code starts as error, so a non-OK HTTP status falls through to the page's
                     // error handler instead of the callback.

@@ -171,7 +171,7 @@ EndFragment:{3:0000000000}
         {
             this.parentForm.Invoke(new Action(() =>
             {
-                this.parentForm.ExecuteJavascript("loadPersonalAutoReply()");
+                this.parentForm.mainCefBrowser.ExecuteScriptAsync("loadPersonalAutoReply()");
             }));
         }
 
@@ -183,7 +183,7 @@ EndFragment:{3:0000000000}
         {
             this.parentForm.Invoke(new Action(() =>
             {
-                this.parentForm.ExecuteJavascript("updatePersonalAutoReply('" + json + "')");
+                this.parentForm.mainCefBrowser.ExecuteScriptAsync("updatePersonalAutoReply('" + json + "')");
             }));
         }
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Mi.JavaScription.Dynamic;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using LandaTix.Code.Common;
@@ -10,35 +9,16 @@ using CefSharp.WinForms.Internals;
 using LandaTix.Code.Models;
 using System.Media;
 using System.Net;
-using LandaTix.Code.Models.Config;
 using ICSharpCode.SharpZipLib.Zip;
-using LandaTix.Code.OSS;
-using Mi.Controls.ImageCropControl;
 using LandaTix.Forms;
 using System.Drawing.Imaging;
-using LandaTix.Net;
 using LandaTix.Code.Enums;
 using System.Web;
-using LandaTix.Code.Configs;
-using ThoughtWorks.QRCode.Codec;
-using static LandaTix.Code.Common.LocalDbManager;
-using Mi.Video.Recorder;
-using Mi.Video.Recorder.FileIO;
-using Mi.Video.Recorder.Preview;
-using LandaTix.Code.CustomProtocolHandler;
 using System.Windows.Input;
-using LandaTix.Code.Server.API.Entities;
-using LandaTix.Code.Server.API.Enums;
 using NPOI.SS.UserModel;
-using LandaTix.Code.Server;
 using NPOI.XSSF.UserModel;
-using LandaTix.Code.Server.API;
 using System.Diagnostics.CodeAnalysis;
 using System.Runtime.CompilerServices;
-using Mi.Common;
-using Microsoft.DirectX;
-using Microsoft.DirectX.DirectSound;
-using KeyCode = System.Windows.Input.Key;
 
 namespace LandaTix.Code.JSObjects.Main
 {

@@ -2,6 +2,7 @@ using CefSharp;
 using CefSharp.WinForms.Internals;
 using Dapper;
 using LandaTix.Code.Common;
+using LandaTix.Code.Database;
 using LandaTix.Code.Enums;
 using LandaTix.Code.Models;
 using LandaTix.Forms;
@@ -184,7 +185,7 @@ namespace LandaTix.Code.JSObjects.Main
         {
             // The list is loaded and filtered on the calling thread. Only the script call is
             // marshalled to the UI thread.
-            var list = FastReplyCacheManager.GetFastreplyList(a => a.ownerid == Config.OperatorID);
+            var list = FastReplyDBHelper.GetFastReplyList(Config.OperatorID);
             if (!key.IsNullOrWhiteSpace())
             {
                 // With a non-blank key, a reply matches on its title, and its content is searched

@@ -12,5 +12,13 @@ namespace LandaTix.Code.JSObjects.Main
         {
             return JsonConvert.SerializeObject(obj, Formatting.None, Consts.DateTimeConverter);
         }
+
+        /// <summary>
+        /// 反序列化: a JSON text, or an object taken through its JSON, as T.
+        /// </summary>
+        private static T Jsonify<T>(object obj)
+        {
+            return JsonConvert.DeserializeObject<T>(obj as string ?? Jsonify(obj));
+        }
     }
 }

@@ -1,6 +1,7 @@
 using CefSharp;
 using LandaTix.Code.Models;
 using LandaTix.Code.Models.Message;
+using LandaTix.Code.Socket;
 using LandaTix.Forms;
 using Newtonsoft.Json.Linq;
 using System;
@@ -251,14 +252,24 @@ namespace LandaTix.Code.JSObjects.Main
 
         public void searchFastreply(IJavascriptCallback javascriptCallback,string key)
         {
-            // Runs the search off the calling thread and returns at once. The JS side gets the
-            // result only through the callback. There is no socket server and no search endpoint
-            // here: the cached quick replies are searched, as fastreplySearch does.
+            // Runs the socket request off the calling thread and returns at once. The JS side gets
+            // the result only through the callback: the list on success, otherwise Failure with
+            // the numeric reply code and message.
             Task.Run(async ()=>{
-                List<FastreplyItem> data = string.IsNullOrEmpty(key)
-                    ? FastReplyCacheManager.GetFastreplyList()
-                    : FastReplyCacheManager.GetFastreplyList(o => UpperLower.IsExistIgnoreCase(o.content, key));
-                javascriptCallback.ExecuteAsync(Jsonify(data));
+                FastreplySearch param = new FastreplySearch()
+                {
+                    Key = key
+                };
+                ResultModel result = SocketProxy.Request(SocketCmd.fastreplySearch, param);
+                if (result.ReplyCode == ReplyCode.ok)
+                {
+                    List<FastreplyItem> data = Jsonify<List<FastreplyItem>>(result.Data);
+                    javascriptCallback.ExecuteAsync(Jsonify(data));
+                }
+                else
+                {
+                    javascriptCallback.Failure((int)result.ReplyCode, result.Message);
+                }
             });
         }
 

@@ -18,6 +18,11 @@ namespace LandaTix.Forms
         internal ChromiumWebBrowser assitCefBrowser { get { return webBrowser; } }
 
         /// <summary>
+        /// 主页面的浏览器
+        /// </summary>
+        internal ChromiumWebBrowser mainCefBrowser { get { return webBrowser; } }
+
+        /// <summary>
         /// 个人设置已保存: the page is told the outcome.
         /// </summary>
         public void ApplyPersonalSettings(Dictionary<string, string> dic, bool success)

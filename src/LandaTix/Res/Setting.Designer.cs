@@ -90,6 +90,60 @@ namespace LandaTix.Res {
         }
         
         /// <summary>
+        ///   查找类似 未选择文件，或文件超过大小限制。 的本地化字符串。
+        /// </summary>
+        internal static string String73 {
+            get {
+                return ResourceManager.GetString("String73");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 图片文件(*.jpg;*.jpeg;*.png;*.gif;*.bmp)|... 的本地化字符串。
+        /// </summary>
+        internal static string String82 {
+            get {
+                return ResourceManager.GetString("String82");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 文件处理出错： 的本地化字符串。
+        /// </summary>
+        internal static string String131 {
+            get {
+                return ResourceManager.GetString("String131");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 收藏出错： 的本地化字符串。
+        /// </summary>
+        internal static string String305 {
+            get {
+                return ResourceManager.GetString("String305");
+            }
+        }
+        
+        /// <summary>
+        ///   隐藏的字符串 (hidden string, not decoded): 空。
+        /// </summary>
+        internal static string String55595 {
+            get {
+                return ResourceManager.GetString("String55595");
+            }
+        }
+        
+        /// <summary>
+        ///   隐藏的字符串 (hidden string, not decoded): 空。
+        /// </summary>
+        internal static string String55596 {
+            get {
+                return ResourceManager.GetString("String55596");
+            }
+        }
+        
+        /// <summary>
         ///   隐藏的字符串 (hidden string, not decoded): 空。
         /// </summary>
         internal static string String55 {

@@ -1,0 +1,88 @@
+// Stand-in for the vendor's HTTP server: favorites and skin themes (issue 9, jobs J45/J46:
+// JSMain.18.cs AddFavorite/AddFileFavorite, JSMain.19.cs updateMsg/getUpdateFavorites/
+// updateFavorites, JSMain.37.cs apiGetSkinInfoList). An operator's favorites are kept with their
+// type and status (1: changed, not yet taken by the client; 0: taken); every answer is {code, data}.
+using System.Linq;
+using Newtonsoft.Json.Linq;
+
+namespace LandaTix.Server
+{
+    public partial class Store
+    {
+        System.Collections.Generic.List<JObject> Favorites(OpSession s)
+        {
+            return Arr("favorites").Where(f => (int?)f["ownerid"] == s.OperatorId && InAccount(f, s.AccountId)).ToList();
+        }
+
+        JObject AddFavorite(OpSession s, JObject b, int contenttype)
+        {
+            var list = Arr("favorites").ToList();
+            var item = new JObject
+            {
+                ["id"] = list.Count == 0 ? 1 : list.Max(f => (int)f["id"]) + 1, ["accountid"] = s.AccountId, ["ownerid"] = s.OperatorId,
+                ["type"] = (int?)b["type"] ?? 0, ["title"] = Program.Str(b, "title") ?? "", ["contenttype"] = contenttype,
+                ["content"] = Program.Str(b, "content"), ["seq"] = Favorites(s).Count() + 1, ["status"] = 1
+            };
+            ((JArray)data["favorites"]).Add(item);
+            return item;
+        }
+
+        /// <summary>POST /favorite/add_favorite {type, content?}: a given content is added; the answer lists the operator's favorites of that type.</summary>
+        public JObject AddFavoriteList(OpSession s, JToken body)
+        {
+            lock (gate)
+            {
+                JObject b = body as JObject ?? new JObject();
+                if (!string.IsNullOrEmpty(Program.Str(b, "content"))) AddFavorite(s, b, 0);
+                int type = (int?)b["type"] ?? 0;
+                return new JObject { ["code"] = 0, ["data"] = new JObject { ["list"] = new JArray(Favorites(s).Where(f => ((int?)f["type"] ?? 0) == type).OrderBy(f => (int)f["seq"]).Select(f => f.DeepClone())) } };
+            }
+        }
+
+        /// <summary>POST /favorite/add_file_favorite {type, content: {url}}: the uploaded image becomes a favorite, answered as data.</summary>
+        public JObject AddFileFavorite(OpSession s, JToken body)
+        {
+            lock (gate)
+            {
+                JObject b = body as JObject;
+                if (string.IsNullOrEmpty(Program.Str(b, "content")))
+                    return new JObject { ["code"] = ParamError, ["error"] = "content is required" };
+                return new JObject { ["code"] = 0, ["data"] = AddFavorite(s, b, 2).DeepClone() };
+            }
+        }
+
+        /// <summary>POST /favorite/get_myfavorite {status}: the operator's favorites in that status.</summary>
+        public JObject MyFavorites(OpSession s, JToken body)
+        {
+            lock (gate)
+            {
+                int status = (int?)(body as JObject)?["status"] ?? 1;
+                return new JObject { ["code"] = 0, ["data"] = new JObject { ["items"] = new JArray(Favorites(s).Where(f => (int)f["status"] == status).Select(f => f.DeepClone())) } };
+            }
+        }
+
+        /// <summary>POST /favorite/update_status [ids]: the operator's favorites with those ids are taken (status 0); none found is a parameter error.</summary>
+        public JObject UpdateFavoriteStatus(OpSession s, JToken body)
+        {
+            lock (gate)
+            {
+                var ids = (body as JArray)?.Select(t => (int?)t ?? 0).ToList();
+                var found = ids == null ? null : Favorites(s).Where(f => ids.Contains((int)f["id"])).ToList();
+                if (found == null || found.Count == 0)
+                    return new JObject { ["code"] = ParamError, ["error"] = "favorite not found" };
+                found.ForEach(f => f["status"] = 0);
+                return new JObject { ["code"] = 0, ["data"] = new JArray(found.Select(f => f["id"])) };
+            }
+        }
+
+        /// <summary>POST /usr/GetSkinInfoList {type?}: the account's skin themes (of that type when given).</summary>
+        public JObject SkinInfoList(OpSession s, JToken body)
+        {
+            lock (gate)
+            {
+                int? type = (int?)(body as JObject)?["type"];
+                return new JObject { ["code"] = 0, ["data"] = new JArray(Arr("skins").Where(k => InAccount(k, s.AccountId) && (type == null || (int?)k["type"] == type)).Select(k => k.DeepClone())) };
+            }
+        }
+    }
+}

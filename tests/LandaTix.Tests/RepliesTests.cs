@@ -1,0 +1,83 @@
+using System;
+using System.Linq;
+using LandaTix.Code;
+using LandaTix.Forms;
+using Xunit;
+
+namespace LandaTix.Tests
+{
+    /// <summary>
+    /// Replies and content library (issue 9): quick replies, personal auto-reply, favorites, skin themes.
+    /// </summary>
+    [Collection("ui")]
+    public class RepliesTests : IDisposable
+    {
+        private readonly Session s = new Session();
+
+        public void Dispose()
+        {
+            s.Dispose();
+        }
+
+        [Fact]
+        public void FastReplies_SearchedChangedSentAndViewed()
+        {
+            s.WaitScript("updateFastreply");
+            // SocketProxy answers the search from the cache the sync filled.
+            s.Page.CallFromPage("JSCSharp.searchFastreply(callback,\"THANKS\")");
+            Assert.Contains("Thanks for waiting.", s.WaitScript("callback("));
+            s.Page.CallFromPage("JSCSharp.FastReplyChange(\"Bye\")");
+            string change = s.WaitScript("miconn.callfun('fastReplyChange',");
+            Assert.Contains("Goodbye", change);
+            Assert.DoesNotContain("One moment", change);
+
+            ServerFixture.Post("/visitor/send", new { visitorid = "vfr", name = "Ann", text = "hi" });
+            s.Ui.WaitFor(() => SessionCacheManager.GetSessionItem("vfr") != null, "session");
+            s.Page.CallFromPage("JSCSharp.fastreplySend(\"vfr\",\"5\")");
+            s.Ui.WaitFor(() => ServerFixture.Get("/visitor/messages?visitorid=vfr")["messages"].Any(m => (string)m["text"] == "Thanks for waiting."), "visitor receives the reply");
+
+            s.Page.CallFromPage("JSCSharp.fastreplyView(\"6\")");
+            Assert.Equal("http://127.0.0.1:8080/files/map.png", s.Ui.Run(() => FViewer.Instance.ViewerData.items.Single().url));
+            s.Ui.Run(() => FViewer.Instance.Close());
+        }
+
+        [Fact]
+        public void PersonalAutoReply_BouncesThroughTheMainPage()
+        {
+            s.Page.CallFromPage("JSCSharp.loadPersonalAutoReply()");
+            s.WaitScript("loadPersonalAutoReply()");
+            s.Page.CallFromPage("JSCSharp.updatePersonalAutoReplyWithCallback(callback,\"{\\\"text\\\":\\\"away\\\"}\",\"op1\")");
+            s.WaitScript("updatePersonalAutoReply('{\"text\":\"away\"}','op1')");
+            s.WaitScript("callback(null)");
+        }
+
+        [Fact]
+        public void Favorites_ListedTakenAndRefused()
+        {
+            s.Page.CallFromPage("JSCSharp.getUpdateFavorites(0,20,callback)");
+            string changed = s.WaitScript("callback(");
+            Assert.Contains("Price list", changed);
+            Assert.DoesNotContain("Opening hours", changed);
+            Assert.DoesNotContain("op2 note", changed);
+
+            s.Page.CallFromPage("JSCSharp.updateFavorites(1,0,callback)");
+            s.WaitScript("callback(\"1\",0)");
+            // op2's favorite is not this operator's: refused, and said so.
+            s.Page.CallFromPage("JSCSharp.updateFavorites(3,0,callback)");
+            s.WaitScript("callback(\"\",1001)");
+
+            s.Page.CallFromPage("JSCSharp.AddFavorite(callback)");
+            Assert.Contains("Price list", s.WaitScript("Opening hours", "callback(\"{\\\"code\\\":0,"));
+        }
+
+        [Fact]
+        public void SkinThemes_ListRequestReachesTheServer()
+        {
+            // Its reply keys (Setting.String55595/55596) are hidden strings: the page is called
+            // back with what the empty key holds.
+            s.Page.CallFromPage("JSCSharp.apiGetSkinInfoList(1,\"{\\\"type\\\":0}\",callback)");
+            s.WaitScript("callback(\"null\")");
+            Assert.DoesNotContain(s.Page.ScriptLog, x => x.StartsWith("OnHandleError"));
+        }
+    }
+}
