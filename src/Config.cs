@@ -54,6 +54,8 @@ namespace LandaTix.Code
         public static int LoginStatus = 0;                              //当前登录坐席-登录状态
         public static string UUID = string.Empty;                       //加密UUID
         public static string SID = string.Empty;                        //加密SID
+        public static string USER_ACCESS_ID { get { return SID; } }     //当前登录坐席-访问凭证
+        public static bool LoadOK { get { return !string.IsNullOrEmpty(SID); } }   //登录完成
         public static string HistoryPWD = string.Empty;                 //当前登录坐席-历史密码
         public static string ClientPWD = string.Empty;                  //当前登录坐席-移动端密码
         /// <summary>

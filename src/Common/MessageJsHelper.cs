@@ -37,6 +37,11 @@ namespace LandaTix.Code.Common
             return Call("fastReplyChange", json);
         }
 
+        public static string CreateBindFrm(string json)
+        {
+            return Call("bindFrm", json);
+        }
+
         public static string CreateFastreplySend(string json)
         {
             return Call("fastreplySend", json);

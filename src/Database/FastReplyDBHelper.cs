@@ -11,7 +11,7 @@ namespace LandaTix.Code.Database
     {
         public static List<FastreplyItem> GetFastReplyList(int userid)
         {
-            return FastReplyCacheManager.GetFastreplyList(a => a.ownerid == userid) ?? new List<FastreplyItem>();
+            return FastReplyCacheManager.GetFastreplyList(a => a.ownerid == userid);
         }
     }
 }

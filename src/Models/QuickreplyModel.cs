@@ -41,6 +41,8 @@ namespace LandaTix.Code.Models
         public string content { get; set; }         //条目内容
         public int seq { get; set; }                //排序
         public int istop { get; set; }              //置顶
+        public Newtonsoft.Json.Linq.JObject jsondata { get; set; }   //发送设置（accessway）
+        public string Floger { get; set; }          //渠道设置（JSON）
     }
     #endregion
 }

@@ -251,9 +251,11 @@ namespace LandaTix.Server
                 case "/smsg/gethistory": return Authed(req, json, "code", s => store.SessionHistory(s, json));
                 case "/chatopt/getdownloadurl": return Authed(req, json, "errcode", s => store.DownloadUrl(s, json));
             }
-            // Issue 9, favorites and skin themes (JSMain.18.cs, JSMain.19.cs, JSMain.37.cs): {code, data}
+            // Issue 9, replies and content library (JSMain.5.cs, JSMain.18.cs, JSMain.19.cs, JSMain.37.cs): {code, data}
             switch (path)
             {
+                case "/api/fastreply/fast_use": return Authed(req, json, "code", s => store.FastReplyUse(s, json));
+                case "/client/getsinglecustomer": return Authed(req, json, "code", s => store.SingleCustomer(s, json));
                 case "/favorite/add_favorite": return Authed(req, json, "code", s => store.AddFavoriteList(s, json));
                 case "/favorite/add_file_favorite": return Authed(req, json, "code", s => store.AddFileFavorite(s, json));
                 case "/favorite/upload/0": return Authed(req, json, "code", s => store.UploadReply(req, RawBody, "data", f => new JObject { ["url"] = f["url"] }));

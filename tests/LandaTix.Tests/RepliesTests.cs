@@ -35,6 +35,11 @@ namespace LandaTix.Tests
             s.Ui.WaitFor(() => SessionCacheManager.GetSessionItem("vfr") != null, "session");
             s.Page.CallFromPage("JSCSharp.fastreplySend(\"vfr\",\"5\")");
             s.Ui.WaitFor(() => ServerFixture.Get("/visitor/messages?visitorid=vfr")["messages"].Any(m => (string)m["text"] == "Thanks for waiting."), "visitor receives the reply");
+            // The leave-message page's calls: the list, and a use of a reply, answered by the server.
+            s.Page.CallFromPage("JSCSharp.leaveLoadFastReply(callback)");
+            Assert.Contains("Goodbye", s.WaitScript("groups", "callback("));
+            s.Page.CallFromPage("JSCSharp.leaveFastreplySend(callback,\"{\\\"id\\\":5}\")");
+            s.WaitScript("\\\"usecount\\\": 1", "callback(");
 
             s.Page.CallFromPage("JSCSharp.fastreplyView(\"6\")");
             Assert.Equal("http://127.0.0.1:8080/files/map.png", s.Ui.Run(() => FViewer.Instance.ViewerData.items.Single().url));

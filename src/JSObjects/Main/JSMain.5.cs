@@ -8,8 +8,6 @@ using Newtonsoft.Json;
 using LandaTix.Code.Common;
 using LandaTix.Code.Models;
 using Newtonsoft.Json.Linq;
-using LandaTix.Code.JSObjects.Helpers;
-using MiChatResources;
 using LandaTix.Code.Enums;
 using System.Net;
 using System.Web;
@@ -50,7 +48,7 @@ namespace LandaTix.Code.JSObjects.Main
                             CommonClass.Log(jmdata.ui.visitorid.ToString() + "----" + jmdata.GetRemarks(0));
                             JObject jstemp = new JObject();
                             jstemp.Add("visitorid", jmdata.ui.visitorid);
-                            string result = HttpModule.HttpPost_WithAuth(Config.ServerURL+"/client/getSingleCustomer", jstemp.ToString());
+                            string result = HttpModule.HttpPost_WithAuth(Config.ServerURL+"/client/getSingleCustomer", jstemp.ToString()).Html;
                             JObject jobj = JObject.Parse(result);
                             // The server's "code" field is read as EnumErrorCode. Any value other
                             // than success is passed to the page as error, together with the local
@@ -175,7 +173,7 @@ namespace LandaTix.Code.JSObjects.Main
             }
             System.Threading.Tasks.Task.Run(new Action(() =>
             {
-                parentForm.panel_left.GO_LoadFastReply(callback);
+                LoadFastreplyData(callback);
             }));
         }
 
@@ -194,7 +192,7 @@ namespace LandaTix.Code.JSObjects.Main
             }
             System.Threading.Tasks.Task.Run(new Action(() =>
             {
-                parentForm.panel_left.GO_SearchFastReply(callback, key);
+                SearchFastreplyData(key, callback);
             }));
         }
 
@@ -298,17 +296,6 @@ namespace LandaTix.Code.JSObjects.Main
             }));
         }
         #endregion
-
-        /// <summary>
-        /// parentForm is assigned last, so anything reached from the two calls before it still sees
-        /// it unset.
-        /// </summary>
-        internal JSMain(FMain frm)
-        {
-            evalNamespace();
-            registerJSMain(this);
-            parentForm = frm;
-        }
 
         #region 菜单区
         //windowstate 0:最大化  1:最小化 2:复原
@@ -483,11 +470,11 @@ namespace LandaTix.Code.JSObjects.Main
                 {
                     if (javascriptCallback != null)
                     {
-                        // No reply is sent while PersonalSettings is null; otherwise the whole
+                        // No reply is sent while LocalSettings is null; otherwise the whole
                         // settings object is serialized as JSON.
-                        if (Config.PersonalSettings != null)
+                        if (Config.LocalSettings != null)
                         {
-                            await javascriptCallback.ExecuteAsync(Newtonsoft.Json.JsonConvert.SerializeObject(Config.PersonalSettings));
+                            await javascriptCallback.ExecuteAsync(Newtonsoft.Json.JsonConvert.SerializeObject(Config.LocalSettings));
                         }
                     }
                 });

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using CefSharp.WinForms.Internals;
 using LandaTix.Code.Common;
 using LandaTix.Code.Models;
 using Newtonsoft.Json.Linq;
@@ -16,6 +17,14 @@ namespace LandaTix.Code.JSObjects.Main
             data["data"] = list.ToJson();
             data["group"] = FastReplyCacheManager.GetFastreplyGroupList().ToJson();
             return data;
+        }
+
+        /// <summary>
+        /// 绑定窗体: the page that says it is ready gets the logged-in operator.
+        /// </summary>
+        private void BindFrm()
+        {
+            parentForm.InvokeOnUiThreadIfRequired(() => parentForm.ExecuteJavascript(MessageJsHelper.CreateBindFrm(Jsonify(Config.OperatorInfo))));
         }
     }
 }

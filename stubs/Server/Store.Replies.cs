@@ -1,7 +1,8 @@
-// Stand-in for the vendor's HTTP server: favorites and skin themes (issue 9, jobs J45/J46:
-// JSMain.18.cs AddFavorite/AddFileFavorite, JSMain.19.cs updateMsg/getUpdateFavorites/
-// updateFavorites, JSMain.37.cs apiGetSkinInfoList). An operator's favorites are kept with their
-// type and status (1: changed, not yet taken by the client; 0: taken); every answer is {code, data}.
+// Stand-in for the vendor's HTTP server: replies and content library (issue 9, jobs J41/J45/J46:
+// JSMain.5.cs leaveFastreplySend and its customer lookup, JSMain.18.cs AddFavorite/AddFileFavorite, JSMain.19.cs
+// updateMsg/getUpdateFavorites/updateFavorites, JSMain.37.cs apiGetSkinInfoList). A quick reply
+// counts its uses; an operator's favorites are kept with their type and status (1: changed, not
+// yet taken by the client; 0: taken); every answer is {code, data}.
 using System.Linq;
 using Newtonsoft.Json.Linq;
 
@@ -9,6 +10,32 @@ namespace LandaTix.Server
 {
     public partial class Store
     {
+        /// <summary>POST /api/fastReply/fast_use {id|replyid}: the operator's quick reply is used once more; answered with its use count.</summary>
+        public JObject FastReplyUse(OpSession s, JToken body)
+        {
+            lock (gate)
+            {
+                string id = Program.Str(body, "id") ?? Program.Str(body, "replyid");
+                JObject reply = Arr("fastreplies").FirstOrDefault(f => (string)f["id"] == id && (int?)f["ownerid"] == s.OperatorId);
+                if (reply == null)
+                    return new JObject { ["code"] = ParamError, ["error"] = "fast reply not found" };
+                reply["usecount"] = ((int?)reply["usecount"] ?? 0) + 1;
+                return new JObject { ["code"] = 0, ["data"] = new JObject { ["id"] = reply["id"], ["usecount"] = reply["usecount"] } };
+            }
+        }
+
+        /// <summary>POST /client/getSingleCustomer "{visitorid}" (a JSON text, as JSMain.5.cs leaveGetSingleCustomer posts it): the visitor's session item as the customer.</summary>
+        public JObject SingleCustomer(OpSession s, JToken body)
+        {
+            lock (gate)
+            {
+                JToken b = body != null && body.Type == JTokenType.String ? JToken.Parse((string)body) : body;
+                Chat chat = FindChat(s.AccountId, Program.Str(b, "visitorid"));
+                if (chat == null) return new JObject { ["code"] = VisitorIdInvalid, ["error"] = "visitorid_invalid" };
+                return new JObject { ["code"] = 0, ["data"] = chat.Item.DeepClone() };
+            }
+        }
+
         System.Collections.Generic.List<JObject> Favorites(OpSession s)
         {
             return Arr("favorites").Where(f => (int?)f["ownerid"] == s.OperatorId && InAccount(f, s.AccountId)).ToList();
