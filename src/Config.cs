@@ -54,6 +54,8 @@ namespace LandaTix.Code
         public static int LoginStatus = 0;                              //当前登录坐席-登录状态
         public static string UUID = string.Empty;                       //加密UUID
         public static string SID = string.Empty;                        //加密SID
+        public static string USER_ACCESS_ID { get { return SID; } }     //当前登录坐席-访问凭证
+        public static bool LoadOK { get { return !string.IsNullOrEmpty(SID); } }   //登录完成
         public static string HistoryPWD = string.Empty;                 //当前登录坐席-历史密码
         public static string ClientPWD = string.Empty;                  //当前登录坐席-移动端密码
         /// <summary>
@@ -257,6 +259,32 @@ namespace LandaTix.Code
             }
         }
         public static string ToolsDir { get { return Path.Combine(AppStartPath, "tools"); } }
+
+        /// <summary>
+        /// 按路径键取缓存文件夹: files, images, voices, videos, sound; null for any other key.
+        /// </summary>
+        public static string GetPathForKey(string key)
+        {
+            switch (key)
+            {
+                case "files": return CacheFileDir;
+                case "images": return CacheImageDir;
+                case "voices": return CacheVoiceDir;
+                case "videos": return CacheVideoDir;
+                case "sound": return CustomSoundDir;
+                default: return null;
+            }
+        }
+
+        /// <summary>
+        /// 按路径键取用户文件夹: the key's folder under the operator's own cache folder.
+        /// </summary>
+        public static string GetUserPathForKey(string key)
+        {
+            return GetPathForKey(key) == null ? null : Path.Combine(OperatorCacheDir, key);
+        }
+
+        public static string LocalPath_User_Image { get { return GetUserPathForKey("images"); } }
 
         //服务器主URL
         public static string ServiceURL = "http://webim.chat.example";

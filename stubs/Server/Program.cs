@@ -301,6 +301,18 @@ namespace LandaTix.Server
             // test chat and the analysis): /Api/Robot/{action}, {ErrorCode, Message, Data} (Store.Robot.cs)
             if (path.StartsWith("/api/robot/"))
                 return Authed(req, json, "ErrorCode", s => store.Robot(s, path.Substring("/api/robot/".Length), json, req.QueryString));
+            // Issue 9, replies and content library (JSMain.5.cs, JSMain.18.cs, JSMain.19.cs, JSMain.37.cs): {code, data}
+            switch (path)
+            {
+                case "/api/fastreply/fast_use": return Authed(req, json, "code", s => store.FastReplyUse(s, json));
+                case "/client/getsinglecustomer": return Authed(req, json, "code", s => store.SingleCustomer(s, json));
+                case "/favorite/add_favorite": return Authed(req, json, "code", s => store.AddFavoriteList(s, json));
+                case "/favorite/add_file_favorite": return Authed(req, json, "code", s => store.AddFileFavorite(s, json));
+                case "/favorite/upload/0": return Authed(req, json, "code", s => store.UploadReply(req, RawBody, "data", f => new JObject { ["url"] = f["url"] }));
+                case "/favorite/get_myfavorite": return Authed(req, json, "code", s => store.MyFavorites(s, json));
+                case "/favorite/update_status": return Authed(req, json, "code", s => store.UpdateFavoriteStatus(s, json));
+                case "/usr/getskininfolist": return Authed(req, json, "code", s => store.SkinInfoList(s, json));
+            }
             return null;
         }
 
