@@ -50,3 +50,15 @@ namespace LandaTix.Code.JSObjects.Settings
         public const string Data = "data";
     }
 }
+
+namespace LandaTix.Code
+{
+    /// <summary>
+    /// 页面脚本的开头和结尾
+    /// </summary>
+    public static class Constant
+    {
+        public const string JSMETHOD_JS003 = "alert('";
+        public const string JSMETHOD_END = "');";
+    }
+}

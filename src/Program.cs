@@ -16,6 +16,16 @@ namespace LandaTix
         public static bool EXIT_APP = false;
 
         /// <summary>
+        /// 程序的窗口: the ones other windows reach (the settings window).
+        /// </summary>
+        internal static readonly ProgramForms instance = new ProgramForms();
+
+        internal class ProgramForms
+        {
+            public Form settingForm;
+        }
+
+        /// <summary>
         /// 应用程序的主入口点: the browser is initialised first, then FMain shows the login window
         /// and runs only when the login succeeded.
         /// </summary>

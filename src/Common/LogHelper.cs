@@ -138,6 +138,11 @@ namespace  LandaTix.Code.Common
             Log(s, "\\Chat_" + DateTime.Now.ToString("yyyyMMdd") + ".log", false);
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
+        public static void Log(string title, string text)
+        {
+            Log(title + ":" + text);
+        }
+        [MethodImpl(MethodImplOptions.NoInlining)]
         public static void Log(string s, bool debug)
         {
             Log(s, "\\Chat_" + DateTime.Now.ToString("yyyyMMdd") + ".log", debug);

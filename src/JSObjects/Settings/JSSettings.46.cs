@@ -2,15 +2,11 @@ using System;
 using System.Windows.Forms;
 using CefSharp;
 using CefSharp.WinForms.Internals;
-using Mi.UI.Dialogue.Forms;
-using Mi.UI.Notification.Forms;
 using LandaTix.Code.Common;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using LandaTix.Forms;
 using LandaTix.Code.Enums;
-using MiChatClient.Models;
-using UEditor;
 
 namespace LandaTix.Code.JSObjects.Settings
 {

@@ -1,6 +1,8 @@
 using System;
 using System.Threading.Tasks;
 using CefSharp;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using LandaTix.Code.Common;
 using LandaTix.Code.Enums;
 
@@ -36,6 +38,35 @@ namespace LandaTix.Code.JSObjects.Settings {
         /// </summary>
         private static void ExecuteScriptAsync(LandaTix.Forms.FSettings form, string fn, string data) {
             form.ExecuteJavascript(fn + "(" + data + ");");
+        }
+
+        /// <summary>
+        /// 导入聊天记录: the workbook's first sheet (a row a record, the first row naming the fields)
+        /// sent to the server with the page's kind, source and mode; the callback gets the server's code
+        /// and the number of records it took.
+        /// </summary>
+        private void importChatRecords(string filename, int kind, int isource, int imode, IJavascriptCallback callback) {
+            try {
+                JArray records = new JArray();
+                using (var stream = new System.IO.FileStream(filename, System.IO.FileMode.Open, System.IO.FileAccess.Read)) {
+                    NPOI.SS.UserModel.ISheet sheet = NPOI.SS.UserModel.WorkbookFactory.Create(stream).GetSheetAt(0);
+                    NPOI.SS.UserModel.IRow head = sheet.GetRow(sheet.FirstRowNum);
+                    for (int r = sheet.FirstRowNum + 1; head != null && r <= sheet.LastRowNum; r++) {
+                        NPOI.SS.UserModel.IRow row = sheet.GetRow(r);
+                        if (row == null) continue;
+                        JObject record = new JObject();
+                        for (int c = 0; c < head.LastCellNum; c++)
+                            record[head.GetCell(c)?.ToString() ?? c.ToString()] = row.GetCell(c)?.ToString() ?? string.Empty;
+                        records.Add(record);
+                    }
+                }
+                HttpResult result = HttpModule.HttpPost_WithAuth(Config.ServerURL + "/chat/importrecords", new { kind = kind, source = isource, mode = imode, records = records });
+                JObject jData = JsonConvert.DeserializeObject(result.Html) as JObject;
+                callback.ExecuteAsync(jData == null ? (int)EnumErrorCode.error : CheckData.Check_Int(jData["code"]), jData == null ? 0 : CheckData.Check_Int(jData["data"]?["count"]));
+            } catch (Exception ex) {
+                LogHelper.Log("JSSettings.importChatRecords:" + ex.ToString());
+                callback.ExecuteAsync((int)EnumErrorCode.error, 0);
+            }
         }
 }
 }

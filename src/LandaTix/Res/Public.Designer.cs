@@ -475,5 +475,14 @@ namespace LandaTix.Res {
                 return ResourceManager.GetString("String116");
             }
         }
+        
+        /// <summary>
+        ///   查找类似 聊天记录(*.xls;*.xlsx)|*.xls;*.xlsx 的本地化字符串。
+        /// </summary>
+        internal static string String6 {
+            get {
+                return ResourceManager.GetString("String6");
+            }
+        }
     }
 }
