@@ -1,10 +1,9 @@
-using LandaTix.Code.Controls;
 using LandaTix.Code.HttpPackage;
 
-using MiChatResources.Localization;
 using System;
 using System.Threading;
 using System.Windows.Forms;
+using AppContext = LandaTix.Code.HTMLGUI.ChatAction;
 
 namespace LandaTix.Code.JSObjects.Settings
 {

@@ -111,7 +111,7 @@ namespace LandaTix.Forms
             // register stuff
 
             webBrowser.JavascriptObjectRepository.Register(                                                              
-                "JSCSharp", new JSMain(this), false, null);
+                "JSCSharp", jsMain = new JSMain(this), false, null);
 
             Controls.Add(webBrowser);
         }
