@@ -14,7 +14,7 @@ namespace LandaTix.Forms
         /// <summary>
         /// 主页面的JS交互对象 (registered as JSCSharp)
         /// </summary>
-        private JSMain jsMain;
+        internal JSMain jsMain;
 
         private TopPanel _panel_top;
         private LeftPanel _panel_left;
