@@ -62,3 +62,64 @@ namespace LandaTix.Code
         public const string JSMETHOD_END = "');";
     }
 }
+
+namespace LandaTix.Code
+{
+    /// <summary>
+    /// 接口路径、键名和提示 (JSSettings.35.cs)
+    /// </summary>
+    public static class ConstDefine
+    {
+        public const string gstrModifyUserInfo = "/user/modifyuserinfo";
+        public const string gstrModifyUserSetting = "/user/modifyusersetting";
+        public const string gstrerror = "error";
+        public const string gstrexcepr = "JSSettings 异常:";
+    }
+
+    /// <summary>
+    /// 接口路径、键名和脚本 (JSSettings.81.cs)
+    /// </summary>
+    public static class ConstHelper
+    {
+        public const string Html_User_SubmitUserInfo = "/user/submituserinfo";
+        public const string Html_User_ValidateUserInfo = "/user/validateuserinfo";
+        public const string JsAlertPrefix = "alert('";
+        public const string JsAlertSuffix = "');";
+        public const string Prop_code = "code";
+        public const string Prop_data = "data";
+        public const string RequestException = "JSSettings 请求异常:";
+    }
+
+    /// <summary>
+    /// 客户端接口的请求体 (ClientApi.ashx): the method's name.
+    /// </summary>
+    public static class CommonProtocol
+    {
+        public static string GetPRC(System.Reflection.MethodBase method)
+        {
+            return Newtonsoft.Json.JsonConvert.SerializeObject(new { method = method.Name });
+        }
+    }
+
+    /// <summary>
+    /// 页面函数调用
+    /// </summary>
+    public static class JSCallFunStrByM
+    {
+        public static string ModifyServerSignatureByKick(string param, string message)
+        {
+            return "ModifyServerSignatureByKick(" + Newtonsoft.Json.JsonConvert.SerializeObject(param) + "," + Newtonsoft.Json.JsonConvert.SerializeObject(message) + ");";
+        }
+    }
+
+    /// <summary>
+    /// 后台执行
+    /// </summary>
+    public static class ActionExtensions
+    {
+        public static void CallActionOnThread(this System.Action action)
+        {
+            System.Threading.Tasks.Task.Run(action);
+        }
+    }
+}

@@ -14,5 +14,7 @@ namespace LandaTix.Code
         /// 回复的状态码
         /// </summary>
         public const string code = "code";
+        public const string ERR_CODE = "err_code";
+        public const string DATA = "data";
     }
 }

@@ -16,7 +16,7 @@ namespace LandaTix.Code.JSObjects
     /// Bridge object whose public methods the login page calls from script; CefSharp runs them off
     /// the UI thread, so each one hands form work to the UI thread.
     /// </summary>
-    public class JSLogin
+    public partial class JSLogin
     {
         /// <summary>
         ///   登录窗体

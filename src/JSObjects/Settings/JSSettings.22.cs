@@ -6,9 +6,7 @@ using LandaTix.Code;
 using LandaTix.Code.Enums;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using LandaTix.BLL;
 using LandaTix.Code.Common;
-using LandaTix.Code.Controllers;
 
 namespace LandaTix.Code.JSObjects.Settings
 {

@@ -1,13 +1,8 @@
 using CefSharp;
 using CefSharp.WinForms.Internals;
-using LandaTix.Code.AddressBook;
 using LandaTix.Code.Common;
 using LandaTix.Code.Database;
 using LandaTix.Code.Enums;
-using LandaTix.Code.Group;
-using LandaTix.Code.Main;
-using LandaTix.Code.Message;
-using LandaTix.Code.User;
 using LandaTix.Forms;
 using LandaTix.Res;
 using Newtonsoft.Json;

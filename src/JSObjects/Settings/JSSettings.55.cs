@@ -8,7 +8,6 @@ using Newtonsoft.Json.Linq;
 using System.Net;
 using CefSharp.WinForms.Internals;
 using LandaTix.Code.Common;
-using LandaTix.Code.Config;
 using LandaTix.Code.Enums;
 using LandaTix.Forms;
 using LandaTix.Res;
@@ -24,7 +23,7 @@ namespace LandaTix.Code.JSObjects.Settings
             updateUserInfo(param);
 
             //更改昵称
-            if (param.Trim() != Config.Config.LocalUserInfo.NickName.Trim())
+            if (param.Trim() != Config.LocalUserInfo.NickName.Trim())
             {
                 // ModifyRTMName runs only when the trimmed value differs from the stored nickname,
                 // so surrounding whitespace alone never triggers it.
@@ -41,7 +40,7 @@ namespace LandaTix.Code.JSObjects.Settings
             {
                 Task.Run(() =>
                 {
-                    String url = Config.Config.ServerURL + Resources.Interface_EditUserSaleInfo;
+                    String url = Config.ServerURL + Resources.Interface_EditUserSaleInfo;
 
                     HttpResult result = null;
 
@@ -84,7 +83,7 @@ namespace LandaTix.Code.JSObjects.Settings
             {
                 Task.Run(() =>
                 {
-                    String url = Config.Config.ServerURL + Resources.Interface_EditUserSaleInfo;
+                    String url = Config.ServerURL + Resources.Interface_EditUserSaleInfo;
                     HttpResult result = null;
 
                     try
@@ -155,7 +154,7 @@ namespace LandaTix.Code.JSObjects.Settings
             {
                 Task.Run(() =>
                 {
-                    String url = Config.Config.ServerURL + Resources.Interface_EditUserSaleInfo;
+                    String url = Config.ServerURL + Resources.Interface_EditUserSaleInfo;
                     HttpResult result = null;
 
                     try
@@ -202,10 +201,10 @@ namespace LandaTix.Code.JSObjects.Settings
             // Ordinal string order matches time order only because both sides use the zero-padded
             // yyyy-MM-dd HH:mm:ss layout. True only while the part before the first '|' is later
             // than now and BoolStr also holds.
-            Boolean requestIsSucceed = (String.CompareOrdinal(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), CheckData.Check_String(Config.Config.LocalUserInfo.UserNoExpire.Split('|')[0])) < 0 && BoolStr(Config.Config.LocalUserInfo.UserNoExpire));
+            Boolean requestIsSucceed = (String.CompareOrdinal(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), CheckData.Check_String(Config.LocalUserInfo.UserNoExpire.Split('|')[0])) < 0 && BoolStr(Config.LocalUserInfo.UserNoExpire));
             String jSettingsInfo = String.Empty;
             //如果帐号没到期，或者为可用账号
-            if (!LandaTix.Code.Config.Config.GClient.FunDictionary.TryGetValue(EnumFunType.isExpire, out jSettingsInfo) || CheckData.Check_Bool(jSettingsInfo))
+            if (!Config.GClient.FunDictionary.TryGetValue(EnumFunType.isExpire, out jSettingsInfo) || CheckData.Check_Bool(jSettingsInfo))
             {
                 // Reached when FunDictionary has no isExpire entry or its value reads as true.
                 JToken t = null;
@@ -219,10 +218,10 @@ namespace LandaTix.Code.JSObjects.Settings
                     
 
                 //聊天颜色
-                jData.Add("ChatFontColor", Config.Config.GClient.ChatFontColor);
+                jData.Add("ChatFontColor", Config.GClient.ChatFontColor);
                 // Add throws on an existing key, so the page's JSON must not already hold
                 // ChatFontColor, ClientKey, isExpire or CheckCode.
-                jData.Add("ClientKey", Config.Config.LocalUserInfo.ClientKey);
+                jData.Add("ClientKey", Config.LocalUserInfo.ClientKey);
             }
 
             //是否到期
@@ -271,7 +270,7 @@ namespace LandaTix.Code.JSObjects.Settings
                 if (url == "NewSetting_Save")
                 {
                     //替换头像URL
-                    JSettingsInfo jData = JsonConvert.DeserializeObject<JSettingsInfo>(param.Replace("UserHead", Config.Config.WebURL));
+                    JSettingsInfo jData = JsonConvert.DeserializeObject<JSettingsInfo>(param.Replace("UserHead", Config.WebURL));
                     saveWay = jData.SaveChat;
                 }
                 else
@@ -279,12 +278,12 @@ namespace LandaTix.Code.JSObjects.Settings
                     saveWay = SaveChatStr;
                 }
 
-                String chatKey = Config.Config.LocalUserInfo.ClientKey;
+                String chatKey = Config.LocalUserInfo.ClientKey;
 
                 // Whatever the call writes into chatKey is replaced below: the first row's
                 // ClientKey if non-empty, else "". Exceptions here occur outside the try and reach
                 // the caller.
-                DataTable dt = ChatResourcesModule.GetChatSecretKey_FromSetting(Config.Config.LocalUserInfo.UserNo, saveWay, ref chatKey);
+                DataTable dt = ChatResourcesModule.GetChatSecretKey_FromSetting(Config.LocalUserInfo.UserNo, saveWay, ref chatKey);
 
                 if (dt.Rows.Count > 0 && CheckData.Check_String(dt.Rows[0]["ClientKey"]) != "")
                 {
@@ -303,7 +302,7 @@ namespace LandaTix.Code.JSObjects.Settings
 
                 ThreadPool.QueueUserWorkItem(cb =>
                 {
-                    String _url = Config.Config.ServerURL + url;
+                    String _url = Config.ServerURL + url;
 
                     HttpResult result = null;
 
@@ -322,8 +321,8 @@ namespace LandaTix.Code.JSObjects.Settings
 
                         if (code == EnumErrorCode.success)
                         {
-                            Config.Config.EditLocalUserInfo(json);
-                            Config.Config.LocalUserInfo = Config.Config.LocalUserInfo;
+                            Config.EditLocalUserInfo(json);
+                            Config.LocalUserInfo = Config.LocalUserInfo;
 
                             // WriteSetting echoes the saved values back through SetSettingsInfo;
                             // other endpoints log in again first.
@@ -339,7 +338,7 @@ namespace LandaTix.Code.JSObjects.Settings
                                 // Setting_Save_CallBack is sent only on login_success; any other
                                 // login result sends nothing to the page. jData1 must carry a
                                 // boolean isSaveChat for the cast.
-                                EnumLoginResult cc = new JSLogin().LoginServer(Config.Config.LocalUserInfo.UserNo, Config.Config.LocalUserInfo.NickName);
+                                EnumLoginResult cc = new JSLogin().LoginServer(Config.LocalUserInfo.UserNo, Config.LocalUserInfo.NickName);
                                 if (cc == EnumLoginResult.login_success)
                                 {
                                     parentForm.Invoke((Action)(() =>
@@ -393,7 +392,7 @@ namespace LandaTix.Code.JSObjects.Settings
             // No Task.Run here, so the HTTP request runs on the calling thread.
             if (CommonBaseFun.Base_CheckServerNetwork())
             {
-                String url = Config.Config.ServerURL + Resources.Interface_BusinessVipCertify;
+                String url = Config.ServerURL + Resources.Interface_BusinessVipCertify;
 
                 HttpResult result = null;
 
@@ -440,7 +439,7 @@ namespace LandaTix.Code.JSObjects.Settings
         {
             if (CommonBaseFun.Base_CheckServerNetwork())
             {
-                String _url = Config.Config.ServerURL + url;
+                String _url = Config.ServerURL + url;
 
                 HttpResult result = null;
 

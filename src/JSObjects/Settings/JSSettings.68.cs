@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using LandaTix.Code.API;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using LandaTix.Code.Common;

@@ -41,7 +41,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     jData = JsonConvert.DeserializeObject(httpResult.Html) as JObject;
                     if (jData != null)
                     {
-                        int code = Common.CheckData.Check_Int(jData[ConstHelper.Prop_code]);
+                        int code = Code.Common.CheckData.Check_Int(jData[ConstHelper.Prop_code]);
                         if (code == (int)EnumErrorCode.success)
                         {
                             success = true;
@@ -66,7 +66,7 @@ namespace LandaTix.Code.JSObjects.Settings
             catch (Exception ex)
             {
                 // Bad input or request errors are only logged, and the page gets no response.
-                Common.LogHelper.Log(ConstHelper.RequestException + ex.ToString());
+                Code.Common.LogHelper.Log(ConstHelper.RequestException + ex.ToString());
             }
         }
 
@@ -91,7 +91,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     jData = JsonConvert.DeserializeObject(httpResult.Html) as JObject;
                     if (jData != null)
                     {
-                        int code = Common.CheckData.Check_Int(jData[ConstHelper.Prop_code]);
+                        int code = Code.Common.CheckData.Check_Int(jData[ConstHelper.Prop_code]);
                         if (code == (int)EnumErrorCode.success)
                         {
                             success = true;
@@ -112,7 +112,7 @@ namespace LandaTix.Code.JSObjects.Settings
             }
             catch (Exception ex)
             {
-                Common.LogHelper.Log(ConstHelper.RequestException + ex.ToString());
+                Code.Common.LogHelper.Log(ConstHelper.RequestException + ex.ToString());
             }
 
         }

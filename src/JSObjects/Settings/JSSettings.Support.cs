@@ -68,5 +68,24 @@ namespace LandaTix.Code.JSObjects.Settings {
                 callback.ExecuteAsync((int)EnumErrorCode.error, 0);
             }
         }
+
+        /// <summary>
+        /// 设置保存的内容: the page's settings with the chat-saving choice (SaveChat, isSaveChat) and the tip.
+        /// </summary>
+        private JObject getSettingJObject(string param, string url, string SaveChatStr, string tips) {
+            JObject jData = JsonConvert.DeserializeObject(param) as JObject ?? new JObject();
+            jData["SaveChat"] = SaveChatStr;
+            jData["isSaveChat"] = SaveChatStr == "yes";
+            jData["tips"] = tips;
+            return jData;
+        }
+
+        /// <summary>
+        /// "时间|是否" 中的是否
+        /// </summary>
+        private static bool BoolStr(string value) {
+            string[] parts = (value ?? string.Empty).Split('|');
+            return parts.Length > 1 && CheckData.Check_Bool(parts[1]);
+        }
 }
 }

@@ -25,6 +25,13 @@ namespace LandaTix.Forms
             get { return Application.OpenForms.OfType<FSettings>().FirstOrDefault(); }
         }
 
+        // 签名修改的提示
+        internal string String84 { get { return Res.Setting.String84b; } }
+        internal string String87 { get { return Res.Setting.String87; } }
+
+        // 聊天文字颜色
+        internal static string ChatFontColor;
+
         // 选中的文件 (the file the page's upload reads)
         internal string sFilePath;
 

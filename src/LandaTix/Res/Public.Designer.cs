@@ -484,5 +484,14 @@ namespace LandaTix.Res {
                 return ResourceManager.GetString("String6");
             }
         }
+        
+        /// <summary>
+        ///   查找类似 图片文件(*.jpg;*.png;*.gif;*.bmp)|*.jpg;*.png;*.gif;*.bmp 的本地化字符串。
+        /// </summary>
+        internal static string String20 {
+            get {
+                return ResourceManager.GetString("String20");
+            }
+        }
     }
 }

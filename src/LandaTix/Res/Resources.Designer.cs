@@ -160,5 +160,50 @@ namespace LandaTix.Res {
                 return ResourceManager.GetString("JSSettings_BeginUpdateUserConfig_EXCEPTION");
             }
         }
+        
+        /// <summary>
+        ///   查找类似 /user/updateinfo 的本地化字符串。
+        /// </summary>
+        internal static string Interface_EditUserSaleInfo {
+            get {
+                return ResourceManager.GetString("Interface_EditUserSaleInfo");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 /user/writesetting 的本地化字符串。
+        /// </summary>
+        internal static string Interface_WriteSetting {
+            get {
+                return ResourceManager.GetString("Interface_WriteSetting");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 /user/businessvipcertify 的本地化字符串。
+        /// </summary>
+        internal static string Interface_BusinessVipCertify {
+            get {
+                return ResourceManager.GetString("Interface_BusinessVipCertify");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 /agreement/userprotocol 的本地化字符串。
+        /// </summary>
+        internal static string Interface_GetUserProtocol {
+            get {
+                return ResourceManager.GetString("Interface_GetUserProtocol");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 /agreement/vippromise 的本地化字符串。
+        /// </summary>
+        internal static string Interface_VipPromise {
+            get {
+                return ResourceManager.GetString("Interface_VipPromise");
+            }
+        }
     }
 }

@@ -919,5 +919,32 @@ namespace LandaTix.Res {
                 return ResourceManager.GetString("String79");
             }
         }
+        
+        /// <summary>
+        ///   查找类似 签名已修改 的本地化字符串。
+        /// </summary>
+        internal static string String84b {
+            get {
+                return ResourceManager.GetString("String84b");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 签名修改失败 的本地化字符串。
+        /// </summary>
+        internal static string String87 {
+            get {
+                return ResourceManager.GetString("String87");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 保存成功 的本地化字符串。
+        /// </summary>
+        internal static string String46 {
+            get {
+                return ResourceManager.GetString("String46");
+            }
+        }
     }
 }
