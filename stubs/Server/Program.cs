@@ -297,6 +297,9 @@ namespace LandaTix.Server
                 case "/api/wxclient/getworkorderreplies": return Authed(req, json, "ErrorCode", s => Ok(store.FastReplies(s)));
                 case "/chat/api/chat/getworkorder": return Authed(req, json, "code", s => store.WorkOrderDetail(s, json));
             }
+            // Issue 10, statistics (DataCache, StatisticManager): /Api/Statistic/{action}, {ErrorCode, Message, Data} (Store.Statistic.cs)
+            if (path.StartsWith("/api/statistic/"))
+                return Authed(req, json, "ErrorCode", s => store.Statistic(s, path.Substring("/api/statistic/".Length)));
             // Issue 10, the robot (JSMain.8.cs's events, JSMain.9.cs's page-named GETs, the question lists, the
             // test chat and the analysis): /Api/Robot/{action}, {ErrorCode, Message, Data} (Store.Robot.cs)
             if (path.StartsWith("/api/robot/"))

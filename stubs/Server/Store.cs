@@ -183,6 +183,7 @@ namespace LandaTix.Server
 
         void End(OpSession s, string reason)
         {
+            LogLogout(s);
             sids.Remove(s.Sid);
             endedSids[s.Sid] = reason;
             if (!sids.Values.Any(o => o.OperatorId == s.OperatorId))
@@ -312,6 +313,7 @@ namespace LandaTix.Server
                     LoginTime = DateTime.Now, LastSeen = DateTime.Now
                 };
                 sids[session.Sid] = session;
+                LogLogin(session);
                 opStatus[opid] = status >= 1 && status <= 4 ? status : 1;
                 NoticeOperatorStatus(acc, op, session);
                 NoticeCounts(acc, opid, UnreadNoti, UntreatedLm, UntreatedWo);
