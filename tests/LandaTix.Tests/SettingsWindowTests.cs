@@ -173,5 +173,22 @@ namespace LandaTix.Tests
             using (var md5 = System.Security.Cryptography.MD5.Create())
                 return string.Concat(md5.ComputeHash(System.Text.Encoding.UTF8.GetBytes(text)).Select(b => b.ToString("x2")));
         }
+
+        private static string Log()
+        {
+            string file = LandaTix.Code.Config.CacheDir + "/Logs" + "\\Chat_" + DateTime.Now.ToString("yyyyMMdd") + ".log";
+            return System.IO.File.Exists(file) ? System.IO.File.ReadAllText(file) : "";
+        }
+
+        [Fact]
+        public void ApplyOpen_OpensTheWeappPageOfTheOperator_AndTheFillInPageWithoutAPassword()
+        {
+            Open();
+            int start = Log().Length;
+            page.CallFromPage("JSInterface.applyOpen(\"/weapp\")");
+            page.CallFromPage("JSInterface.applyOpen(\"/passwordCode\")");
+            s.Ui.WaitFor(() => Log().Substring(start).Contains("OpenURLDefault:http://127.0.0.1:8080/h5/passwordcode/1"), "passwordcode in the log");
+            Assert.Contains("OpenURLDefault:http://127.0.0.1:8080/h5/weapp/100100/admin/", Log().Substring(start));
+        }
 }
 }
