@@ -316,6 +316,22 @@ namespace LandaTix.Server
                 case "/favorite/update_status": return Authed(req, json, "code", s => store.UpdateFavoriteStatus(s, json));
                 case "/usr/getskininfolist": return Authed(req, json, "code", s => store.SkinInfoList(s, json));
             }
+            // routes: sysset (system settings, issue 12 J10)
+
+            // routes: setj11 (settings through other endpoints, issue 12 J11)
+
+            // routes: prefs (notifications, hotkeys, appearance, network, version, feedback, issue 12 J12-J17)
+
+            // routes: service (service configuration, issue 13)
+
+            // routes: channels (channels, issue 14)
+
+            // routes: records (records, exports, logs, uploads, issue 15)
+
+            // routes: customer (customer profile, CRM, tokens, leave messages, exports, issues 9 and 10)
+
+            // routes: mainrest (the rest of JSMain, issue 16)
+
             return null;
         }
 
