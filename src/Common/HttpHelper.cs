@@ -165,6 +165,11 @@ namespace LandaTix.Code.Common
         public string Result { get { return Html; } }
 
         /// <summary>
+        /// 同 Html
+        /// </summary>
+        public string ResultString { get { return Html; } }
+
+        /// <summary>
         /// 把 Html 当作 JSON 转成 T；不是合法 JSON 或类型不符时返回 default(T)
         /// </summary>
         public T JsonToObject<T>()

@@ -142,6 +142,13 @@ namespace  LandaTix.Code.Common
         {
             Log(title + ":" + text);
         }
+        /// <summary>
+        /// 开头加上点 (已有时不加)
+        /// </summary>
+        public static string AddBeginDot(string s)
+        {
+            return s != null && s.StartsWith(".") ? s : "." + s;
+        }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void Log(string s, bool debug)
         {

@@ -14,6 +14,7 @@ namespace LandaTix.Code.Enums
         /// </summary>
         error = 1000,
         fail = error,
+        failure = error,
 
         param_error = 1001,
         server_error = 1002,

@@ -380,6 +380,12 @@ namespace CefSharp
             GetMainFrameOrThrow(browser).ExecuteJavaScriptAsync(script);
         }
 
+        /// <summary>Calls the page function <paramref name="methodName"/> with <paramref name="args"/> as JSON values, as CefSharp does.</summary>
+        public static void ExecuteScriptAsync(this IWebBrowser browser, string methodName, params object[] args)
+        {
+            ExecuteScriptAsync(browser, methodName + "(" + string.Join(", ", System.Linq.Enumerable.Select(args ?? new object[] { null }, CefSharp.WinForms.ChromiumWebBrowser.ToJson)) + ");");
+        }
+
         /// <summary>Sends <paramref name="script"/> to the main frame; the stand-in answers Success with a null Result.</summary>
         public static Task<JavascriptResponse> EvaluateScriptAsync(this IWebBrowser browser, string script, TimeSpan? timeout = null)
         {

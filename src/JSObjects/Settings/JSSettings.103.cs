@@ -1,6 +1,5 @@
 using CefSharp.WinForms.Internals;
 using LandaTix.Code.Common;
-using LandaTix.Code.Discuss;
 using LandaTix.Code.Enums;
 using LandaTix.Res;
 using Newtonsoft.Json;

@@ -1,10 +1,7 @@
-using CefSharp.Example.Handlers;
 using CefSharp.WinForms.Internals;
 using Microsoft.Win32;
 using LandaTix.Code.Common;
-using LandaTix.Code.Db;
 using LandaTix.Code.Enums;
-using LandaTix.Code.JSObjects.ToJson;
 using LandaTix.Forms;
 using LandaTix.Res;
 using Newtonsoft.Json;

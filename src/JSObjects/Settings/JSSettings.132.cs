@@ -71,7 +71,7 @@ namespace LandaTix.Code.JSObjects.Settings
             }
         }
 
-        public void SaveImgToLocal(string url, JSCallback callback)
+        public void SaveImgToLocal(string url, CefSharp.IJavascriptCallback callback)
         {
             var sfd = new System.Windows.Forms.SaveFileDialog();
             sfd.Filter = Public.String29;

@@ -1,9 +1,7 @@
 using CefSharp;
 using CefSharp.WinForms.Internals;
-using Mi.CustomControls;
 using LandaTix.Code.Common;
 using LandaTix.Code.Enums;
-using LandaTix.Code.JSObjects.Settings.PublicData;
 using LandaTix.Forms;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

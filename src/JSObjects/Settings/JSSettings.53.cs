@@ -1,4 +1,3 @@
-using Mi.UI.Forms;
 using CefSharp;
 using CefSharp.WinForms;
 using CefSharp.WinForms.Internals;

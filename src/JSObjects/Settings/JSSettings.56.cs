@@ -1,18 +1,14 @@
 using System;
 using CefSharp;
 using CefSharp.WinForms.Internals;
-using Mi.UI.Controls;
 using LandaTix.Code.Common;
 using LandaTix.Code.Enums;
-using LandaTix.Code.Models;
-using LandaTix.Code.Operation;
 using LandaTix.Controls;
 using LandaTix.Forms;
-using MiChatClient.Properties;
 using LandaTix.Res;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Config = LandaTix.Code.Models.Config;
+using Config = LandaTix.Code.Config;
 
 namespace LandaTix.Code.JSObjects.Settings
 {

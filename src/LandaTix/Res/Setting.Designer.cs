@@ -946,5 +946,149 @@ namespace LandaTix.Res {
                 return ResourceManager.GetString("String46");
             }
         }
+        
+        /// <summary>
+        ///   查找类似 当前已是最新版本 的本地化字符串。
+        /// </summary>
+        internal static string String38 {
+            get {
+                return ResourceManager.GetString("String38");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 当前版本不支持在线更新 的本地化字符串。
+        /// </summary>
+        internal static string String60 {
+            get {
+                return ResourceManager.GetString("String60");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 没有找到更新包 的本地化字符串。
+        /// </summary>
+        internal static string String62 {
+            get {
+                return ResourceManager.GetString("String62");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 ( 的本地化字符串。
+        /// </summary>
+        internal static string String78 {
+            get {
+                return ResourceManager.GetString("String78");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 alert(&#x27; 的本地化字符串。
+        /// </summary>
+        internal static string String83 {
+            get {
+                return ResourceManager.GetString("String83");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 获取消息设置失败: 的本地化字符串。
+        /// </summary>
+        internal static string String86 {
+            get {
+                return ResourceManager.GetString("String86");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 打开服务条款失败: 的本地化字符串。
+        /// </summary>
+        internal static string String1527 {
+            get {
+                return ResourceManager.GetString("String1527");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 获取服务条款失败: 的本地化字符串。
+        /// </summary>
+        internal static string String1568 {
+            get {
+                return ResourceManager.GetString("String1568");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 打开关于页面失败: 的本地化字符串。
+        /// </summary>
+        internal static string String1606 {
+            get {
+                return ResourceManager.GetString("String1606");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 打开帮助页面失败: 的本地化字符串。
+        /// </summary>
+        internal static string String1645 {
+            get {
+                return ResourceManager.GetString("String1645");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 ( 的本地化字符串。
+        /// </summary>
+        internal static string GetDiyBgOk1 {
+            get {
+                return ResourceManager.GetString("GetDiyBgOk1");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 ); 的本地化字符串。
+        /// </summary>
+        internal static string GetDiyBgOk2 {
+            get {
+                return ResourceManager.GetString("GetDiyBgOk2");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 alert(&#x27; 的本地化字符串。
+        /// </summary>
+        internal static string GetDiyBgError1 {
+            get {
+                return ResourceManager.GetString("GetDiyBgError1");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 &#x27;); 的本地化字符串。
+        /// </summary>
+        internal static string GetDiyBgError2 {
+            get {
+                return ResourceManager.GetString("GetDiyBgError2");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 JSSettings 异常: 的本地化字符串。
+        /// </summary>
+        internal static string Exception {
+            get {
+                return ResourceManager.GetString("Exception");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 GetSettingFormLoadError 的本地化字符串。
+        /// </summary>
+        internal static string GetSettingFormLoadError_Function {
+            get {
+                return ResourceManager.GetString("GetSettingFormLoadError_Function");
+            }
+        }
     }
 }
