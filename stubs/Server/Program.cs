@@ -321,6 +321,42 @@ namespace LandaTix.Server
             // routes: setj11 (settings through other endpoints, issue 12 J11)
 
             // routes: prefs (notifications, hotkeys, appearance, network, version, feedback, issue 12 J12-J17)
+            // notifications {code, data}, saved settings and hotkeys {code, data}, colour schemes and backgrounds
+            // {code, data} / {ret, ohterUrl}, connectivity {code, result}, versions (each caller's envelope),
+            // clauses {error, data}, feedback {errorCode, errorMessage} / {code, obj} (Store.Prefs.cs); a refused
+            // login answers under the key its caller reads
+            JToken Pref(string key, Func<Store.OpSession, JToken> h)
+            {
+                bool ran = false;
+                JToken r = Authed(req, json, "code", s => { ran = true; return h(s); });
+                return ran ? r : new JObject { [key] = r["code"], ["msg"] = r["error"] };
+            }
+            switch (path)
+            {
+                case "/account/setnotifysetting": return Authed(req, json, "code", s => store.SetNotifySetting(s, json));
+                case "/account/getnotifysetting": return Authed(req, json, "code", s => store.GetNotifySetting(s, json));
+                case "/api/settings/savemsgnodisturb": return Authed(req, json, "code", s => store.SaveMsgNoDisturb(s, json));
+                case "/api/settings/save":
+                case "/api/settings/savescreenshotsetting":
+                case "/api/usersetting/set":
+                case "/account/sssavesoftsettinginfo": return Authed(req, json, "code", s => store.SaveSettings(s, json));
+                case "/api/usersetting/get":
+                case "/account/getsoftsettinginfo": return Authed(req, json, "code", s => store.GetSettings(s));
+                case "/v1/color_scheme/search": return Authed(req, json, "code", s => store.ColorSchemes(json));
+                case "/meet/bg/getdiy": return Authed(req, json, "code", s => store.DiyBackgrounds(s, json));
+                case "/settings/user.php": return req.QueryString["action"] == "ChangeBgImage" ? Pref("ret", s => store.ChangeBgImage(s, req, RawBody)) : null;
+                case "/checkconnectstatus": return Authed(req, json, "code", s => store.CheckConnect(s, req));
+                case "/api/version/getlastedinfo": return Pref("errorCode", s => store.VersionInfo(s, "getlastedinfo", json));
+                case "/api/version/check": return Authed(req, json, "code", s => store.VersionInfo(s, "check", json));
+                case "/api/version/beginupdate": return Authed(req, json, "code", s => store.VersionInfo(s, "beginupdate", json));
+                case "/api/settings/getversioninfo": return Authed(req, json, "code", s => store.VersionInfo(s, "getversioninfo", json));
+                case "/getlastappversion": return Authed(req, json, "code", s => store.VersionInfo(s, "getlastappversion", json));
+                case "/download/new": return store.DownloadNew(Encoding.UTF8.GetString(RawBody));
+                case "/users/clause":
+                case "/users/clause/child": return Pref("error", s => store.Clause(path));
+                case "/api/feedback/add": return Pref("errorCode", s => store.Feedback(s, json, false));
+                case "/user/commit_feedback": return Authed(req, json, "code", s => store.Feedback(s, json, true));
+            }
 
             // routes: service (service configuration, issue 13)
 

@@ -17,7 +17,7 @@ namespace LandaTix.Code.JSObjects.Settings {
                 try {
                     bool success = false;
                     JObject jData = null;
-                    HttpResult httpResult = HttpModule.HttpPost_WithAuth(Config.ServerURL + "Account/GetNotifySetting", JsonConvert.DeserializeObject(json));
+                    HttpResult httpResult = HttpModule.HttpPost_WithAuth(Config.ServerURL + "/Account/GetNotifySetting", JsonConvert.DeserializeObject(json));
 
                     if (httpResult.StatusCode == System.Net.HttpStatusCode.OK) {
                         jData = JsonConvert.DeserializeObject(httpResult.Html) as JObject;
@@ -78,7 +78,7 @@ namespace LandaTix.Code.JSObjects.Settings {
                     content["content"] = CheckData.Check_String(jobj["content"]);
                     postData["content"] = JsonConvert.SerializeObject(content);
 
-                    HttpResult httpResult = HttpModule.HttpPost_WithAuth(Config.ServerURL + "Account/SetNotifySetting", postData);
+                    HttpResult httpResult = HttpModule.HttpPost_WithAuth(Config.ServerURL + "/Account/SetNotifySetting", postData);
 
                     if (httpResult.StatusCode == System.Net.HttpStatusCode.OK) {
                         jData = JsonConvert.DeserializeObject(httpResult.Html) as JObject;

@@ -18,8 +18,8 @@ namespace LandaTix.Code.JSObjects.Settings
         {
             using (var ofd = new System.Windows.Forms.OpenFileDialog())
             {
-                ofd.Title = Public.String29;
-                ofd.Filter = Public.String30;
+                ofd.Title = Public.String30;
+                ofd.Filter = Public.String29;
                 ofd.FilterIndex = 0;
                 ofd.RestoreDirectory = true;
                 if (ofd.ShowDialog() == System.Windows.Forms.DialogResult.OK)
@@ -40,7 +40,7 @@ namespace LandaTix.Code.JSObjects.Settings
                         fileItem.IsFile = true;
                         items.Add(fileItem);
 
-                        var response = HttpModule.HttpFormPost_WithAuth(Config.ServerURL + "settings/user.php?action=ChangeBgImage&istmp=" + istmp + "&length=" + length, items);
+                        var response = HttpModule.HttpFormPost_WithAuth(Config.ServerURL + "/settings/user.php?action=ChangeBgImage&istmp=" + istmp + "&length=" + length, items);
                         if (response.StatusCode == HttpStatusCode.OK)
                         {
                             jData = JsonConvert.DeserializeObject(response.Html) as JObject;
@@ -55,11 +55,11 @@ namespace LandaTix.Code.JSObjects.Settings
                         {
                             if (success)
                             {
-                                parentForm.ExecuteJavascript(callback + "CALLBACK_OPEN" + JsonConvert.SerializeObject(jData["ohterUrl"], Formatting.None) + "CALLBACK_CLOSE");
+                                parentForm.ExecuteJavascript(callback + "(" + JsonConvert.SerializeObject(jData["ohterUrl"], Formatting.None) + ");");
                             }
                             else
                             {
-                                parentForm.ExecuteJavascript("ALERT_PREFIX" + Res.Setting.String52 + "ALERT_SUFFIX");
+                                parentForm.ExecuteJavascript("alert('" + Res.Setting.String52 + "');");
                             }
                         });
                     }
@@ -98,7 +98,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     }
                     resStream.Close();
                 }
-                parentForm.ExecuteJavascript("SAVED_ALERT_PREFIX" + Res.Setting.String29 + "ALERT_SUFFIX");
+                parentForm.ExecuteJavascript("alert('" + Res.Setting.String29 + "');");
             }
         }
     }

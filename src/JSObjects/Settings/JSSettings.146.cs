@@ -26,7 +26,7 @@ namespace LandaTix.Code.JSObjects.Settings
             // waiting.
             Task.Factory.StartNew(() =>
             {
-                string url = Config.ServerURL + "api/settings/getVersionInfo";
+                string url = Config.ServerURL + "/api/settings/getVersionInfo";
                 HttpResult result = HttpModule.HttpPost_WithAuth(url, JsonConvert.DeserializeObject(json));
                 bool success = false;
                 JObject jData = null;
@@ -68,7 +68,7 @@ namespace LandaTix.Code.JSObjects.Settings
             {
                 try
                 {
-                    string url = Config.ServerURL + "api/settings/SaveMsgNoDisturb";
+                    string url = Config.ServerURL + "/api/settings/SaveMsgNoDisturb";
                     HttpResult result = HttpModule.HttpPost_WithAuth(url, JsonConvert.DeserializeObject(json));
                     bool success = false;//接口是否调用成功
                     JObject jData = null;
@@ -121,7 +121,7 @@ namespace LandaTix.Code.JSObjects.Settings
             {
                 try
                 {
-                    string url = Config.ServerURL + "api/settings/SaveScreenShotSetting";
+                    string url = Config.ServerURL + "/api/settings/SaveScreenShotSetting";
                     HttpResult result = HttpModule.HttpPost_WithAuth(url, JsonConvert.DeserializeObject(json));
                     bool success = false;//接口是否调用成功
                     JObject jData = null;

@@ -110,7 +110,7 @@ namespace LandaTix.Code.JSObjects.Settings
             {
                 try
                 {
-                    string url = Config.ServerURL + "user/commit_feedback"
+                    string url = Config.ServerURL + "/user/commit_feedback"
                     ;//提交反馈
                     HttpResult rotateMsg = HttpModule.HttpPost_WithAuth(url, JsonConvert.DeserializeObject(param));
                     bool op_ok = rotateMsg.StatusCode == System.Net.HttpStatusCode.OK;

@@ -22,7 +22,7 @@ namespace LandaTix.Code.JSObjects.Settings
             try
             {
                 parentForm.InvokeOnUiThreadIfRequired(() => parentForm.ExecuteJavascript(ResString.Setting_ShowWaitting));
-                var url = Config.ServerURL + "GetLastAppVersion";
+                var url = Config.ServerURL + "/GetLastAppVersion";
                 HttpResult result = HttpModule.HttpPost_WithAuth(url, param);
                 if (result.StatusCode == System.Net.HttpStatusCode.OK)
                 {
@@ -63,7 +63,7 @@ namespace LandaTix.Code.JSObjects.Settings
         {
             try
             {
-                var url = Config.ServerURL + "CheckConnectStatus";
+                var url = Config.ServerURL + "/CheckConnectStatus";
                 // The page's JSON text is parsed before posting, so invalid JSON throws here and
                 // is only logged; the callback never runs and no alert is shown.
                 HttpResult result = HttpModule.HttpPost_WithAuth(url, JsonConvert.DeserializeObject(param));
