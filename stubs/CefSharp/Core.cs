@@ -193,6 +193,12 @@ namespace CefSharp
     {
     }
 
+    /// <summary>Keeps a public method of a bound object away from the page (the older name of JavascriptIgnore).</summary>
+    [AttributeUsage(AttributeTargets.Method | AttributeTargets.Property, AllowMultiple = false)]
+    public sealed class BindingExcludeAttribute : Attribute
+    {
+    }
+
     /// <summary>Binding options; the stand-in binds JSON arguments itself, so there is nothing to set.</summary>
     public class BindingOptions
     {

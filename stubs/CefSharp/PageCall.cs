@@ -77,7 +77,8 @@ namespace CefSharp.Internals
                             && !m.IsSpecialName
                             && !m.ContainsGenericParameters
                             && m.DeclaringType != typeof(object)
-                            && !m.IsDefined(typeof(JavascriptIgnoreAttribute), true))
+                            && !m.IsDefined(typeof(JavascriptIgnoreAttribute), true)
+                            && !m.IsDefined(typeof(BindingExcludeAttribute), true))
                 .ToList();
             if (named.Count == 0)
             {

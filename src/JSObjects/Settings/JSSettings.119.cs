@@ -3,7 +3,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using CefSharp;
 using CefSharp.WinForms.Internals;
-using Mi.Win32;
 using System.Windows.Forms;
 using LandaTix.Forms;
 using LandaTix.Code.Common;

@@ -6,7 +6,6 @@ using System.Threading;
 using System.Windows.Forms;
 using LandaTix.Code.Common;
 using LandaTix.Code.Enums;
-using LandaTix.Code.JSON.DataModel;
 using LandaTix.Forms;
 using LandaTix.Res;
 using Newtonsoft.Json;

@@ -1,12 +1,7 @@
-using Mi.Cef.DotNet;
 using Mi.Common;
-using Mi.Jurassic;
-using Mi.Jurassic.Library;
 using LandaTix.Code.Common;
 using LandaTix.Code.Enums;
-using LandaTix.Code.GroupInfos;
 using LandaTix.Forms;
-using MiChatClient.Model;
 using LandaTix.Res;
 using CefSharp.WinForms.Internals;
 using Newtonsoft.Json;

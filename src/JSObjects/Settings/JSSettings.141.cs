@@ -4,9 +4,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Threading.Tasks;
-using LandaTix.Code.Database.Sqlite;
 using LandaTix.Code.Common;
-using LandaTix.Code.Classes;
 using LandaTix.Code.Enums;
 
 namespace LandaTix.Code.JSObjects.Settings

@@ -1,8 +1,6 @@
 using CefSharp;
 using LandaTix.Code.Common;
 using LandaTix.Code.Enums;
-using Mi.JavaScriptObjectNotation;
-using Mi.JavaScriptObjectNotation.Linq;
 using LandaTix.Res;
 using System;
 using System.Windows.Forms;
@@ -11,7 +9,6 @@ using System.Data;
 using System.Net;
 using LandaTix.Code.Models;
 using CefSharp.WinForms;
-using MiChatClient.UI.Basic;
 
 namespace LandaTix.Code.JSObjects.Settings
 {

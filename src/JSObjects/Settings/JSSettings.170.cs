@@ -9,7 +9,6 @@ using CefSharp;
 using LandaTix.Code.Common;
 using LandaTix.Code;
 using CefSharp.WinForms.Internals;
-using LandaTix.Code.Model;
 
 namespace LandaTix.Code.JSObjects.Settings
 {

@@ -6,7 +6,6 @@ using CefSharp;
 using CefSharp.WinForms.Internals;
 using LandaTix.Code.Common;
 using LandaTix.Code.Enums;
-using MiChatClient.CTypes;
 using LandaTix.Forms;
 using LandaTix.Res;
 using Newtonsoft.Json;

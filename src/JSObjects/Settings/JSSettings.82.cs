@@ -4,23 +4,13 @@ using LandaTix.Code.JSObjects;
 using LandaTix.Forms;
 using System.Windows.Forms;
 using CefSharp.WinForms.Internals;
-using Mi.JSON;
 using LandaTix.Code.Common;
-using LandaTix.Code.JSObjects.Settings.Api;
 using LandaTix.Code.Enums;
 using CefSharp;
-using LandaTix.Code.Client.LoginClient.API;
-using LandaTix.Code.Objs;
-using LandaTix.Code.SQLiteDAO;
-using Mi.Audio;
 using System.Net;
-using LandaTix.Code.Client.Resources;
-using LandaTix.Code.Client.MessageClient;
 using Newtonsoft.Json.Linq;
 using CC = LandaTix.Code.Common.CheckData;
 using Newtonsoft.Json;
-using LandaTix.Code.Common.Controls;
-using LandaTix.Code.Includes.Chat;
 
 namespace LandaTix.Code.JSObjects.Settings
 {

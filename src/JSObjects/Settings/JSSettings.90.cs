@@ -1,11 +1,8 @@
 using CefSharp;
 using CefSharp.WinForms.Internals;
-using Mi.DirectUI;
 using LandaTix.Code.Common;
 using LandaTix.Code.Enums;
-using LandaTix.Code.Session;
 using LandaTix.Forms;
-using LandaTix.JSInterface;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

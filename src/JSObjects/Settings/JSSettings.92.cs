@@ -1,7 +1,6 @@
 using System;
 using System.Net;
 using CefSharp.WinForms.Internals;
-using Mi.UI.MiWindow;
 using LandaTix.Code.Common;
 using LandaTix.Code.Enums;
 using LandaTix.Forms;

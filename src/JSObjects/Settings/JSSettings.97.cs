@@ -8,7 +8,6 @@ using LandaTix.Code.JSObjects;
 using LandaTix.Forms;
 using LandaTix.Res;
 using Mi.JavascriptMethodAttribute;
-using Mi_Wechat_Interface_Test;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
