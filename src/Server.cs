@@ -8,6 +8,10 @@ namespace LandaTix.Code
     /// </summary>
     public static class Server
     {
+        // 用户日志 / 是否管理员 的接口
+        public const string get_user_log = "/api/user/get_user_log";
+        public const string isAdmin = "/api/user/isAdmin";
+
         private static readonly ConcurrentDictionary<Type, object> services = new ConcurrentDictionary<Type, object>();
 
         public static T GetService<T>() where T : new()

@@ -21,5 +21,18 @@ namespace LandaTix.Code.Common
         {
             return string.IsNullOrEmpty(value);
         }
+
+        public static bool IsNotEmpty(this string value)
+        {
+            return !string.IsNullOrEmpty(value);
+        }
+
+        /// <summary>
+        /// 按编号取资源字符串: a hidden string, not decoded; every number reads as empty.
+        /// </summary>
+        public static string GetResourcesString(int id)
+        {
+            return string.Empty;
+        }
     }
 }

@@ -4,6 +4,7 @@ using Mi.UI;
 using LandaTix.Code.Common;
 using LandaTix.Code.Enums;
 using LandaTix.Code.Models;
+using LandaTix.Code.Util;
 using MiChatResources;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -64,9 +65,9 @@ namespace LandaTix.Code.JSObjects.Settings
                     HttpResult httpResult = HttpModule.HttpPost_WithAuth(url, JsonConvert.DeserializeObject(eiz.json));
                     bool success = false;
                     JObject jobject = null;
-                    if (httpResult.HttpStatusCode == HttpStatusCode.OK)
+                    if (httpResult.StatusCode == HttpStatusCode.OK)
                     {
-                        jobject = JsonConvert.DeserializeObject(httpResult.ResultString) as JObject;
+                        jobject = JsonConvert.DeserializeObject(httpResult.Html) as JObject;
                         if (jobject != null)
                         {
                             EnumErrorCode status = (EnumErrorCode)TypeConvert.ToInt32(jobject.GetValue("status"));
@@ -93,13 +94,13 @@ namespace LandaTix.Code.JSObjects.Settings
                                         // empty.
                                         foreach (OperatorItem item in operators)
                                         {
-                                            if (TypeConvert.ToInt32(dt.Rows[i]["operatorId"]) == item.Id)
+                                            if (TypeConvert.ToInt32(dt.Rows[i]["operatorId"]) == item.id)
                                             {
-                                                dt.Rows[i]["operatorName"] = item.Name;
+                                                dt.Rows[i]["operatorName"] = item.operatorname;
                                             }
-                                            if (TypeConvert.ToInt32(dt.Rows[i]["targetId"]) == item.Id)
+                                            if (TypeConvert.ToInt32(dt.Rows[i]["targetId"]) == item.id)
                                             {
-                                                dt.Rows[i]["targetName"] = item.Name;
+                                                dt.Rows[i]["targetName"] = item.operatorname;
                                             }
                                         }
                                         if (eiz.eiy.arraytags != null)
@@ -182,10 +183,10 @@ namespace LandaTix.Code.JSObjects.Settings
                 }
                 if (saved)
                 {
-                    eiz.eiy.parentForm.ExecuteScriptAsync("showSuccessTip('" + "导出成功" + "')");
+                    eiz.eiy.parentForm.ExecuteJavascript("showSuccessTip('" + "导出成功" + "')");
                     return;
                 }
-                eiz.eiy.parentForm.ExecuteScriptAsync("showErrorTip('" + "导出失败" + "')");
+                eiz.eiy.parentForm.ExecuteJavascript("showErrorTip('" + "导出失败" + "')");
             }
         }
     }

@@ -106,7 +106,7 @@ namespace LandaTix.Code.JSObjects.Settings
 						string oname = ofd.SafeFileName;
 						VAEncoder encoder = new VAEncoder();
 						VAFile vaFile = new VAFile(fileName);
-						encoder.GetFileInfo(vaFile);
+						encoder.GetMediaInfo(vaFile);
 						TimeSpan duration = vaFile.Duration;
 						// Rounded up, so 61.2 seconds is sent as 62.
 						int seconds = (int)Math.Ceiling(duration.TotalSeconds);

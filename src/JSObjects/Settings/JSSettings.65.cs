@@ -54,11 +54,11 @@ namespace LandaTix.Code.JSObjects.Settings
                     {
                         // The page callback gets the server's data as compact JSON, then the
                         // success message as a second argument.
-                        parentForm.ExecuteJavascript(callback + "(" + JsonConvert.SerializeObject(jData["data"], Formatting.None) + ",'" + Res.MsgBox.Operation_Success + "')");
+                        parentForm.ExecuteJavascript(callback + "(" + JsonConvert.SerializeObject(jData["data"], Formatting.None) + ",'" + Res.Setting.Operation_Success + "')");
                     }
                     else
                     {
-                        parentForm.ExecuteJavascript("MsgBox('" + Res.Setting.String1 + "','" + Res.MsgBox.Error + "')");
+                        parentForm.ExecuteJavascript("MsgBox('" + Res.Setting.String1 + "','" + Res.Setting.Error + "')");
                     }
 
                 });
@@ -67,7 +67,7 @@ namespace LandaTix.Code.JSObjects.Settings
             catch (Exception ex)
             {
                 // An exception here is only logged; the page is not called back.
-                LandaTix.Code.Common.LogHelper.Log(Res.MsgBox.Error + "：" + ex.ToString());
+                LandaTix.Code.Common.LogHelper.Log(Res.Setting.Error + "：" + ex.ToString());
             }
         }
 
@@ -109,11 +109,11 @@ namespace LandaTix.Code.JSObjects.Settings
 
                     if (success)
                     {
-                        parentForm.ExecuteJavascript(callback + "(" + JsonConvert.SerializeObject(jData["data"], Formatting.None) + ",'" + Res.MsgBox.Operation_Success + "')");
+                        parentForm.ExecuteJavascript(callback + "(" + JsonConvert.SerializeObject(jData["data"], Formatting.None) + ",'" + Res.Setting.Operation_Success + "')");
                     }
                     else
                     {
-                        parentForm.ExecuteJavascript("MsgBox('" + Res.Setting.String52 + "','" + Res.MsgBox.Error + "')");
+                        parentForm.ExecuteJavascript("MsgBox('" + Res.Setting.String52 + "','" + Res.Setting.Error + "')");
                     }
 
                 });
@@ -121,7 +121,7 @@ namespace LandaTix.Code.JSObjects.Settings
             }
             catch (Exception ex)
             {
-                LandaTix.Code.Common.LogHelper.Log(Res.MsgBox.Error + "：" + ex.ToString());
+                LandaTix.Code.Common.LogHelper.Log(Res.Setting.Error + "：" + ex.ToString());
             }
         }
 

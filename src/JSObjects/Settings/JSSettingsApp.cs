@@ -7,6 +7,7 @@ using Newtonsoft.Json.Linq;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
+using FSetting = LandaTix.Forms.FSettings;
 
 namespace LandaTix.Code.JSObjects.Settings
 {

@@ -61,5 +61,32 @@ namespace LandaTix.Res {
                 return ResourceManager.GetString("String4");
             }
         }
+        
+        /// <summary>
+        ///   查找类似 code 的本地化字符串。
+        /// </summary>
+        internal static string String296 {
+            get {
+                return ResourceManager.GetString("String296");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 data 的本地化字符串。
+        /// </summary>
+        internal static string String297 {
+            get {
+                return ResourceManager.GetString("String297");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 上传文件出错： 的本地化字符串。
+        /// </summary>
+        internal static string String298 {
+            get {
+                return ResourceManager.GetString("String298");
+            }
+        }
     }
 }

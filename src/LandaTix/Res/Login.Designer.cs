@@ -238,5 +238,14 @@ namespace LandaTix.Res {
                 return ResourceManager.GetString("String9", resourceCulture);
             }
         }
+        
+        /// <summary>
+        ///   查找类似 code 的本地化字符串。
+        /// </summary>
+        internal static string message {
+            get {
+                return ResourceManager.GetString("message");
+            }
+        }
     }
 }

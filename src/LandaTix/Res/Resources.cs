@@ -29,5 +29,6 @@ namespace LandaTix.Res
         public const string JSSettings_BeginGetMySettingList_EXCEPTION = "JSSettings_BeginGetMySettingList_EXCEPTION";
         public const string JSSettings_BeginResetPassword_EXCEPTION = "JSSettings_BeginResetPassword_EXCEPTION";
         public const string JSSettings_BeginUpdateUserConfig_EXCEPTION = "JSSettings_BeginUpdateUserConfig_EXCEPTION";
+        public const string raise_ajax_exception = "raise_ajax_exception";
     }
 }

@@ -946,5 +946,86 @@ namespace LandaTix.Res {
                 return ResourceManager.GetString("String46");
             }
         }
+        
+        /// <summary>
+        ///   查找类似 音视频文件(*.mp3;*.mp4;*.wav;*.amr)|*.mp3;*.mp4;*.wav;*.amr 的本地化字符串。
+        /// </summary>
+        internal static string String56 {
+            get {
+                return ResourceManager.GetString("String56");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 AppID或AppSecret错误 的本地化字符串。
+        /// </summary>
+        internal static string String58 {
+            get {
+                return ResourceManager.GetString("String58");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 AppID错误 的本地化字符串。
+        /// </summary>
+        internal static string String59 {
+            get {
+                return ResourceManager.GetString("String59");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 文件大小不能超过{0}M 的本地化字符串。
+        /// </summary>
+        internal static string String65 {
+            get {
+                return ResourceManager.GetString("String65");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 保存二维码 的本地化字符串。
+        /// </summary>
+        internal static string String74 {
+            get {
+                return ResourceManager.GetString("String74");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 导出聊天记录 的本地化字符串。
+        /// </summary>
+        internal static string String85 {
+            get {
+                return ResourceManager.GetString("String85");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 code 的本地化字符串。
+        /// </summary>
+        internal static string String88 {
+            get {
+                return ResourceManager.GetString("String88");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 上传语音出错： 的本地化字符串。
+        /// </summary>
+        internal static string String89 {
+            get {
+                return ResourceManager.GetString("String89");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 操作成功 的本地化字符串。
+        /// </summary>
+        internal static string Operation_Success {
+            get {
+                return ResourceManager.GetString("Operation_Success");
+            }
+        }
     }
 }

@@ -1,0 +1,212 @@
+using System;
+using System.Net;
+using System.Windows.Forms;
+using CefSharp;
+using CefSharp.WinForms.Internals;
+using LandaTix.Code.Common;
+using LandaTix.Code.Enums;
+using LandaTix.Forms;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace LandaTix.Code.JSObjects.Settings
+{
+    /// <summary>
+    /// What the records, exports, logs and uploads pieces ask of the bridge, and the fields of
+    /// their closure classes that the pieces read but do not declare.
+    /// </summary>
+    public partial class JSSettings
+    {
+        // 标签列表 (JSSettings.cs holds the same field: one copy stays when it comes in)
+        private JArray arraytags;
+
+        /// <summary>
+        /// 调用页面函数: fn followed by its argument list, e.g. fn + "(...)".
+        /// </summary>
+        private void ExecuteJavascript(string fn, string args)
+        {
+            parentForm.InvokeOnUiThreadIfRequired(() => parentForm.ExecuteJavascript(fn + args));
+        }
+
+        /// <summary>
+        /// 媒体上传完成: the callback gets the stored file (data) and its original name, or the page its error.
+        /// </summary>
+        private void OnMediaUploaded(EnumErrorCode code, JObject jData, string oname, IJavascriptCallback callback)
+        {
+            if (code == EnumErrorCode.success)
+                callback.ExecuteAsync(JsonConvert.SerializeObject(new { fname = jData["data"], oname = oname }));
+            else
+                parentForm.ExecuteJavascript("layer.msg('" + Res.Setting.String52 + "');");
+        }
+
+        private sealed partial class agz
+        {
+            public IJavascriptCallback jscb;
+            public JSSettings fco;
+        }
+
+        private sealed partial class SettingsRequest
+        {
+            public string json;
+            public JSSettings fat;
+        }
+
+        /// <summary>
+        /// 查询结果: the data to the page's function, or the failure text.
+        /// </summary>
+        private sealed class agh
+        {
+            public QueryRequest fbe;
+            public bool success;
+            public JObject jData;
+
+            internal void fbf()
+            {
+                if (success)
+                    fbe.owner.parentForm.ExecuteJavascript(fbe.callback + "(" + JsonConvert.SerializeObject(jData["data"], Formatting.None) + ");");
+                else
+                    fbe.owner.parentForm.ExecuteJavascript("layer.msg('" + Res.Setting.String52 + "');");
+            }
+        }
+
+        private sealed partial class uu
+        {
+            public EnumErrorCode code;
+            public JObject jData;
+            public ut eeo;
+        }
+
+        private sealed class ut
+        {
+            public JSSettings eem;
+        }
+
+        private sealed partial class afp
+        {
+            public JObject obj;
+            public afo ezv;
+
+            private static void Vl8kdSO0wLLcIsfYC9Ii(JObject o, string key, JToken value) { o[key] = value; }
+            private static JToken rADlPeO0SD1x4wu38wMj(int value) { return value; }
+            private static object MOTrKSO0E4qsvfPIuj8S(JObject o) { return JsonConvert.SerializeObject(o); }
+            private static void yRyZcEO0cy9GMGhLbgGy(int ms) { System.Threading.Thread.Sleep(ms); }
+            private static void CYkYqSO0BSUx0OV8Ek4r(FSettings form, string script) { form.ExecuteJavascript(script); }
+            private static string MKMy63O0LQyEAEHuL2m7(string a, string b, string c) { return a + b + c; }
+            private static string goEsQGO05WMkPHw3gBYR() { return Res.Setting.String51; }
+            private static string TqiLt0O0pOHuDGoS5uTy() { return Res.Setting.String52; }
+        }
+
+        private sealed class afo
+        {
+            public string json;
+            public JSSettings ezu;
+        }
+
+        private sealed partial class jm
+        {
+            public EnumErrorCode code;
+            public jl dho;
+        }
+
+        private sealed class jl
+        {
+            public JSSettings dhm;
+            public IJavascriptCallback callback;
+            public string jsarray;
+        }
+
+        private sealed partial class jr
+        {
+            private static object BafLuvs137EyhnUMgYjW(string a, string b) { return a + b; }
+            private static string wSvUcxs1Yv0iyEBf8X5y(int id) { return btFy13pd5uf4WC4h18.kgbOBx7BanbFa22Hp9.ol99ukmDA(id); }
+            private static object yFCjIVs1PkTsA3mGaxZQ(string json) { return JsonConvert.DeserializeObject(json); }
+            private static HttpStatusCode GpWRBAs1qkY0xJaRqGX9(HttpResult result) { return result.StatusCode; }
+            private static string hxx2Xks11ClnCVIUoIMg(HttpResult result) { return result.Html; }
+            private static int aT1GyRs1XH9cpP8WyLBs(JToken value) { return CheckData.Check_Int(value); }
+            private static JToken CJUq2Ms1bwGmyUdgiUF1(JObject o, string key) { return o[key]; }
+            private static void Vg4Dgks1aOgoaUF7WyhO(FSettings form, Action action) { form.InvokeOnUiThreadIfRequired(action); }
+            private static void McCqqos1JCTXyPvUHpSh(object text) { LogHelper.Log(text.ToString()); }
+        }
+
+        /// <summary>
+        /// jr's result: the page's callback on success, the failure text otherwise.
+        /// </summary>
+        private sealed class js
+        {
+            public jr dia;
+            public EnumErrorCode code;
+
+            internal void dib()
+            {
+                if (code == EnumErrorCode.success)
+                    dia.jscb.ExecuteAsync();
+                else
+                    dia.dhy.parentForm.ExecuteJavascript("layer.msg('" + Res.Setting.String52 + "');");
+            }
+        }
+
+        private sealed partial class pb
+        {
+            public IJavascriptCallback callback;
+            public JSSettings dta;
+        }
+
+        private sealed partial class pg
+        {
+            /// <summary>
+            /// 是否管理员: the answer's data to the page, or the failure text.
+            /// </summary>
+            internal void dtn()
+            {
+                if (success)
+                    dtm.dtk.parentForm.ExecuteJavascript(Tip.show_loading(JsonConvert.SerializeObject(jData[Field.data], Formatting.None)));
+                else
+                    dtm.dtk.parentForm.ExecuteJavascript(Tip.alert(Res.Setting.String1));
+            }
+        }
+
+        private sealed partial class xb
+        {
+            public JObject obj;
+            public xa eiz;
+        }
+
+        private sealed class xa
+        {
+            public string json;
+            public JSSettings eiy;
+        }
+    }
+
+    public partial class JSSettingsApp
+    {
+        private FSettings parentForm;
+
+        /// <summary>
+        /// 选择文件夹: starting at path; the chosen folder becomes the download folder and goes to callback.
+        /// </summary>
+        private void OpenFolder(string path, string callback)
+        {
+            parentForm.InvokeOnUiThreadIfRequired(() =>
+            {
+                using (FolderBrowserDialog dialog = new FolderBrowserDialog { SelectedPath = path ?? string.Empty })
+                {
+                    if (dialog.ShowDialog(parentForm) != DialogResult.OK)
+                        return;
+                    AppConfig.GetInstance().DownloadingFolder = dialog.SelectedPath;
+                    parentForm.ExecuteJavascript(callback + "(" + JsonConvert.SerializeObject(dialog.SelectedPath) + ")");
+                }
+            });
+        }
+    }
+
+    public partial class JSSettingsQTiket
+    {
+        private FSettings parentForm;
+    }
+
+    public partial class JSSettingsQuestion
+    {
+        private FSettings parentForm;
+    }
+}
