@@ -327,6 +327,43 @@ namespace LandaTix.Server
             // routes: channels (channels, issue 14)
 
             // routes: records (records, exports, logs, uploads, issue 15)
+            switch (path)
+            {
+                // J68 chat records (JSSettings.124.cs, .90, .112, JSSettings.Support.cs importChatRecords)
+                case "/api/chatrecords": return Authed(req, json, "code", s => store.ChatRecords(s, json));
+                case "/logservice/logexportchatrecord": return Authed(req, json, "code", s => store.ChatRecordText(s, json));
+                case "/chat/importrecords": return Authed(req, json, "code", s => store.ImportChatRecords(s, json));
+                case "/cleardata": return Authed(req, json, "code", s => store.ClearChatRecords(s));
+                // J69, J70 statistics export and the account's uploads (JSSettings.116.cs, .139)
+                case "/api/group/membermessagestatistics": return Authed(req, json, "code", s => store.MemberStatistics(s, json));
+                case "/setting/getfilelog": return Authed(req, json, "code", s => store.FileLog(s, json));
+                case "/setting/getfileinfo": return Authed(req, json, "code", s => store.FileInfo(s, json));
+                // J71 account logs (JSSettings.143.cs {status, data}, .136 {ErrorCode, Data})
+                case "/settingsvc.asmx/getloginlog": return Authed(req, json, "code", s => store.LoginLogList(s, json));
+                case "/settingsvc.asmx/getsms": return Authed(req, json, "code", s => store.SmsLog(s, json));
+                case "/mineaccountlist": return Authed(req, json, "ErrorCode", s => store.InOutRecords(s, json));
+                // J72 uploads (JSSettings.170.cs {code, data: the address}, .174 voice {code, data: the file})
+                case "/v1/file/upload": return Authed(req, json, "code", s => store.RecordUpload(s, req, RawBody, "code", "data", f => f["url"]));
+                case "/user/enterfile.ashx": return Authed(req, json, "code", s => store.RecordUpload(s, req, RawBody, "code", "data", f => f));
+                // J74 payment QR (JSSettings.136.cs)
+                case "/updatepayqrcode": return Authed(req, json, "ErrorCode", s => store.UpdatePayQRCode(s));
+                // J78 contact groups (JSSettings.97.cs {ErrorCode, Data}, .67 {err_code, data})
+                case "/user/insertgroupinfo":
+                case "/user/updategroupinfo":
+                case "/user/deletegroupinfo":
+                case "/user/updategrouporder": return Authed(req, json, "ErrorCode", s => store.GroupInfo(s, path.Substring("/user/".Length), json));
+                case "/group/querymygroup":
+                case "/group/querymyasset": return Authed(req, json, "code", s => store.MyGroups(s, json));
+                // J79 the other features (JSSettings.65.cs, .108, .123, .141)
+                case "/account/moneylog": return Authed(req, json, "code", s => store.RecordListPage(s, "moneylog", "status", json));
+                case "/account/yybtcount": return Authed(req, json, "code", s => store.ChallengerCount(s));
+                case "/likefind": return Authed(req, json, "code", s => store.LikeFind(s, json));
+                case "/getalllikes": return Authed(req, json, "code", s => store.RecordListPage(s, "likes", "code", json));
+                case "/asset/member_and_live.axd": return Authed(req, json, "code", s => store.MemberLabels(s, req.QueryString["type"], json));
+                case "/asset/supplier.axd": return Authed(req, json, "code", s => store.RecordSave(s, "apisettings", "code", json, false));
+                case "/productsystem/uncommoninfo/addedituncommoninfo.ashx": return Authed(req, json, "code", s => store.RecordSave(s, "uncommoninfo", "code", json, false));
+                case "/productsystem/accountinfo/saveaccountaction.ashx": return Authed(req, json, "code", s => store.RecordSave(s, "accountactions", "code", json, true));
+            }
 
             // routes: customer (customer profile, CRM, tokens, leave messages, exports, issues 9 and 10)
 

@@ -38,7 +38,7 @@ namespace LandaTix.Code.JSObjects.Settings
 
                     var size = request["size"].Check_Int();
 
-                    var uri = Config.ServerURL + "Account/Moneylog";
+                    var uri = Config.ServerURL + "/Account/Moneylog";
                     // The server receives the caller's original JSON. The page and size read above
                     // are only echoed back in the reply.
                     var res = HttpModule.HttpPost_WithAuth(uri, JsonConvert.DeserializeObject(json));
@@ -94,7 +94,7 @@ namespace LandaTix.Code.JSObjects.Settings
             {
                 try
                 {
-                    var uri = Config.ServerURL + "Account/YYBTCount";
+                    var uri = Config.ServerURL + "/Account/YYBTCount";
                     var res = HttpModule.HttpPost_WithAuth(uri, JsonConvert.DeserializeObject(json));
 
                     bool success = false;

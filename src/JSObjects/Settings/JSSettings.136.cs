@@ -64,7 +64,7 @@ namespace LandaTix.Code.JSObjects.Settings
                         }
                         else
                         {
-                            parentForm.ExecuteJavascript("callback({'success':false, 'errmsg':'" + Res.Setting.String1 + "'})");
+                            parentForm.ExecuteJavascript(callback + "({'success':false, 'errmsg':'" + Res.Setting.String1 + "'})");
                         }
                     });
                 }
@@ -126,11 +126,11 @@ namespace LandaTix.Code.JSObjects.Settings
                             // the page gets them back with the records.
                             jData["Data"]["page"] = page;
                             jData["Data"]["size"] = size;
-                            parentForm.ExecuteJavascript("callback({'success':true, 'data':" + JsonConvert.SerializeObject(jData["Data"], Newtonsoft.Json.Formatting.None) + "})");
+                            parentForm.ExecuteJavascript(callback + "({'success':true, 'data':" + JsonConvert.SerializeObject(jData["Data"], Newtonsoft.Json.Formatting.None) + "})");
                         }
                         else
                         {
-                            parentForm.ExecuteJavascript("callback({'success':false, 'errmsg':'" + Res.Setting.String1 + "'})");
+                            parentForm.ExecuteJavascript(callback + "({'success':false, 'errmsg':'" + Res.Setting.String1 + "'})");
                         }
                     });
                 }

@@ -42,12 +42,12 @@ namespace LandaTix.Code.JSObjects.Settings
 
                     page = CheckData.Check_Int(jData["page"]);
                     size = CheckData.Check_Int(jData["size"]);
-                    url = Config.ServerURL + "group/queryMyGroup";
+                    url = Config.ServerURL + "/group/queryMyGroup";
                     // An asset_type of 5 switches the request to the asset endpoint. Other values
                     // query groups.
                     if (CheckData.Check_Int(jData["asset_type"]) == 5)
                     {
-                        url = Config.ServerURL + "group/queryMyAsset";
+                        url = Config.ServerURL + "/group/queryMyAsset";
                     }
 
                     // The incoming JSON is forwarded whole, so page, size and asset_type all reach
@@ -109,11 +109,11 @@ namespace LandaTix.Code.JSObjects.Settings
                         return;
                     }
 
-                    String req_url = Config.ServerURL + "person/querySetting";
+                    String req_url = Config.ServerURL + "/person/querySetting";
                     // Same asset_type 5 switch as GetMyGroups, here to the person asset endpoint.
                     if (CheckData.Check_Int(jData["asset_type"]) == 5)
                     {
-                        req_url = Config.ServerURL + "person/queryMyAsset";
+                        req_url = Config.ServerURL + "/person/queryMyAsset";
                     }
 
                     Newtonsoft.Json.Linq.JObject res = null;

@@ -41,7 +41,7 @@ namespace LandaTix.Code.JSObjects.Settings
                 {
                     try
                     {
-                        HttpResult r = HttpModule.HttpPost_WithAuth(Config.ServerURL + "logService/logExportChatRecord", JObject.Parse(param));
+                        HttpResult r = HttpModule.HttpPost_WithAuth(Config.ServerURL + "/logService/logExportChatRecord", JObject.Parse(param));
                         // Starts as error, so a non-OK status or a reply without a code reports
                         // failure.
                         EnumErrorCode code = EnumErrorCode.error;
