@@ -77,7 +77,13 @@ namespace LandaTix.Server
             }
         }
 
-        /// <summary>POST /chat/importrecords {kind, source, mode, records} → {code, data: {count}}: the records are added (JSSettings.Support.cs importChatRecords).</summary>
+        // the headers ExportChatHistoryRecords writes, read back as the records' fields
+        static readonly Dictionary<string, string> ChatRecordHeaders = new Dictionary<string, string>
+        {
+            ["发送时间"] = "time", ["流水号"] = "from", ["对方流水号"] = "to", ["内容"] = "cont", ["对方名称"] = "sfrom", ["对方组"] = "sto", ["状态"] = "sstatus",
+        };
+
+        /// <summary>POST /chat/importrecords {kind, source, mode, records} → {code, data: {count}}: the records (fields named as the export's headers or its keys) are added (JSSettings.Support.cs importChatRecords).</summary>
         public JObject ImportChatRecords(OpSession s, JToken json)
         {
             lock (gate)
@@ -85,7 +91,8 @@ namespace LandaTix.Server
                 JArray records = RecordBody(json)["records"] as JArray;
                 if (records == null || records.Count == 0) return new JObject { ["code"] = ParamError, ["error"] = "no records" };
                 JArray list = RecordList(s, "chatrecords");
-                foreach (JObject r in records.OfType<JObject>()) list.Add(r.DeepClone());
+                foreach (JObject r in records.OfType<JObject>())
+                    list.Add(new JObject(r.Properties().Select(p => new JProperty(ChatRecordHeaders.ContainsKey(p.Name) ? ChatRecordHeaders[p.Name] : p.Name, p.Value))));
                 return new JObject { ["code"] = 0, ["data"] = new JObject { ["count"] = records.Count } };
             }
         }
