@@ -1,11 +1,8 @@
 using CefSharp;
 using CefSharp.WinForms.Internals;
-using Mi.DirectUI;
 using LandaTix.Code.Common;
 using LandaTix.Code.Enums;
-using LandaTix.Code.Session;
 using LandaTix.Forms;
-using LandaTix.JSInterface;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -44,7 +41,7 @@ namespace LandaTix.Code.JSObjects.Settings
                 {
                     try
                     {
-                        HttpResult r = HttpModule.HttpPost_WithAuth(Config.ServerURL + "logService/logExportChatRecord", JObject.Parse(param));
+                        HttpResult r = HttpModule.HttpPost_WithAuth(Config.ServerURL + "/logService/logExportChatRecord", JObject.Parse(param));
                         // Starts as error, so a non-OK status or a reply without a code reports
                         // failure.
                         EnumErrorCode code = EnumErrorCode.error;
