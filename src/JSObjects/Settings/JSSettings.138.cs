@@ -5,7 +5,6 @@ using Newtonsoft.Json;
 using LandaTix.Code.Enums;
 using System.Threading.Tasks;
 using LandaTix.Code.Data;
-using LandaTix.Code.Mgr;
 using LandaTix.Code.Common;
 using LandaTix.Code.Net;
 using CefSharp.WinForms.Internals;

@@ -74,42 +74,5 @@ namespace LandaTix.Code.JSObjects.Settings
                 LogHelper.Log("" + ex.ToString());
             }
         }
-
-        /// <summary>
-        /// 下载文件
-        /// </summary>
-        /// <param name="url"></param>
-        private void DownloadFile(string url)
-        {
-            SaveFileDialog sfd = new SaveFileDialog();
-            sfd.Filter = Res.Public.String29;
-            sfd.FilterIndex = 0;
-            sfd.RestoreDirectory = true;
-            sfd.Title = Res.Public.String30;
-            sfd.FileName = "";
-            // Cancelling the dialog returns before any request is made.
-            if (sfd.ShowDialog() != DialogResult.OK)
-            {
-                return;
-            }
-            string filepath = sfd.FileName;
-
-            HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
-            Stream responseStream = request.GetResponse().GetResponseStream();
-            byte[] buffer = new byte[512];
-            // A zero-byte read marks the end of the stream, so an empty response still creates an
-            // empty file.
-            int size = responseStream.Read(buffer, 0, buffer.Length);
-            FileStream fs = File.Create(filepath);
-            while (size > 0)
-            {
-                fs.Write(buffer, 0, size);
-                size = responseStream.Read(buffer, 0, buffer.Length);
-            }
-            fs.Close();
-            responseStream.Close();
-
-            this.parentForm.ExecuteJavascript("" + Res.Setting.String29 + "");
-        }
     }
 }

@@ -64,21 +64,6 @@ namespace LandaTix.Code.JSObjects.Settings
             }
         }
 
-        private void SaveSetting(string param)
-        {
-            SaveSetting(param, code =>
-            {
-                if (code == EnumErrorCode.success)
-                {
-                    parentForm.ExecuteJavascript(SaveSuccessScript);
-                }
-                else
-                {
-                    parentForm.ExecuteJavascript(MessageScriptPrefix + Res.Setting.String52 + MessageScriptSuffix);
-                }
-            });
-        }
-
         /// <summary>
         /// onSaved runs once on the UI thread, and only when no exception was thrown.
         /// </summary>

@@ -1,10 +1,7 @@
 using CefSharp;
 using ICSharpCode.SharpZipLib.Zip;
-using LandaTix.Code.BLL;
 using LandaTix.Code.Common;
-using LandaTix.Code.Control;
 using LandaTix.Code.Enums;
-using LandaTix.Code.Model;
 using LandaTix.Forms;
 using LandaTix.Res;
 using Newtonsoft.Json;

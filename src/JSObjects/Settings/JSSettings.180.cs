@@ -3,7 +3,6 @@ using CefSharp.WinForms.Internals;
 using LandaTix.Code.Common;
 using LandaTix.Code.Enums;
 using LandaTix.Code.Models;
-using LandaTix.Forms.Main;
 using LandaTix.Res;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -1,18 +1,14 @@
 using CefSharp;
 using CefSharp.WinForms.Internals;
 using LandaTix.Forms;
-using LandaTix.Code.Model;
 using LandaTix.Code.Enums;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
-using LandaTix.Code.Parse;
 using LandaTix.Code.Common;
 using System.Windows.Forms;
 using LandaTix.Code.Net;
 using System.Net;
-using LandaTix.Code.Config;
-using LandaTix.Code.Factory;
 using LandaTix.Res;
 using Mi.UI;
 

@@ -6,7 +6,6 @@ using System.Windows.Forms;
 using LandaTix.Code.Common;
 using LandaTix.Code.Enums;
 using LandaTix.Forms;
-using MiChatClient.Properties;
 using LandaTix.Res;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -2,7 +2,6 @@ using CefSharp;
 using CefSharp.WinForms;
 using CefSharp.WinForms.Internals;
 using LandaTix.Code.Common;
-using LandaTix.Code.Entity;
 using LandaTix.Code.Enums;
 using LandaTix.Code.JSObjects;
 using Newtonsoft.Json;
@@ -17,35 +16,6 @@ namespace LandaTix.Code.JSObjects.Settings
 {
     public partial class JSSettings
     {
-        /// <summary>
-        /// 保存设置
-        /// </summary>
-        /// <param name="data"></param>
-        public void SaveSetting(string data)
-        {
-            var result = JsonConvert.DeserializeObject(data) as JObject;
-            var code = (EnumErrorCode)CheckData.Check_Int(result["code"]);
-
-            // The page may call this from a CefSharp worker thread, so the script runs on the
-            // form's UI thread. Codes other than success and appid_group_hasdata all get the
-            // generic failure text.
-            parentForm.InvokeOnUiThreadIfRequired(() =>
-            {
-                if (code == EnumErrorCode.success)
-                {
-                    parentForm.ExecuteJavascript("ResetApp()");
-                }
-                else if (code == EnumErrorCode.appid_group_hasdata)
-                {
-                    parentForm.ExecuteJavascript("SaveSetFail('" + Res.Public.String37 + "')");
-                }
-                else
-                {
-                    parentForm.ExecuteJavascript("SaveSetFail('" + Res.Setting.String52 + "')");
-                }
-            });
-        }
-
         /// <summary>
         /// 选择图片
         /// </summary>

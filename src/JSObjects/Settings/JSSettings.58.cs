@@ -113,42 +113,5 @@ namespace LandaTix.Code.JSObjects.Settings
                 }
             });
         }
-
-        public void GetSystemSetting(string param, CefSharp.IJavascriptCallback jscb)
-        {
-            FThreadObj.Start(() =>
-            {
-                try
-                {
-                    HttpResult result = GetSystemSetting(JsonConvert.DeserializeObject(param));
-
-                    EnumErrorCode code = EnumErrorCode.success;
-
-                    JObject jData = null;
-                    if (result.StatusCode == System.Net.HttpStatusCode.OK)
-                    {
-                        jData = JsonConvert.DeserializeObject(result.Html) as JObject;
-
-                        if (jData != null)
-                        {
-                            code = (EnumErrorCode)CheckData.Check_Int(jData[IniLanguage.Get(11262)]);
-                        }
-                    }
-
-                    parentForm.InvokeOnUiThreadIfRequired(() =>
-                    {
-                        code = EnumErrorCode.success;
-                        // jscb.Id lets the page script match this reply to its waiting callback;
-                        // jData goes out as null when the request failed or the body was not a
-                        // JSON object.
-                        parentForm.ExecuteJavascript(IniLanguage.Get(105015) + jscb.Id + "," + code.ToString() + "," + JsonConvert.SerializeObject(jData) + IniLanguage.Get(11268));
-                    });
-                }
-                catch (Exception ex)
-                {
-                    LogHelper.Log(IniLanguage.Get(115952) + ex.ToString());
-                }
-            });
-        }
     }
 }

@@ -1,4 +1,3 @@
-using LandaTix.Code.Common.Web;
 using LandaTix.Code.Enums;
 using LandaTix.Forms;
 using Newtonsoft.Json;
@@ -15,41 +14,6 @@ namespace LandaTix.Code.JSObjects.Settings
 {
     public partial class JSSettings
     {
-        public void SaveSetting(string json, IJavascriptCallback callback)
-        {
-            try
-            {
-                Common.HttpResult result = this.SaveSystemSetting(JObject.Parse(json));
-
-                JObject jResult = null;
-                EnumErrorCode code = EnumErrorCode.error;
-                bool isSuccessed = result.StatusCode == HttpStatusCode.OK;
-                if (isSuccessed)
-                {
-                    jResult = JsonConvert.DeserializeObject(result.Html) as JObject;
-                    if (jResult != null)
-                    {
-                        code = (EnumErrorCode)CheckData.Check_Int(jResult["Code"]);
-                    }
-                }
-
-                // The HTTP work above runs on the calling thread; only the callback is marshalled
-                // to the UI thread.
-                parentForm.InvokeOnUiThreadIfRequired(() =>
-                {
-                    // The page receives the json it sent plus the numeric code; the code stays
-                    // error when the status is not OK or the body is not a JSON object.
-                    callback.ExecuteAsync(json, (int)code);
-                });
-            }
-            catch (Exception ex)
-            {
-                // Any failure, including unparsable json, is only logged, and the callback is
-                // never called.
-                LogHelper.Log("SaveSetting failed: " + ex.ToString());
-            }
-        }
-
         public void Sync(string param, IJavascriptCallback callback)
         {
             try

@@ -1,7 +1,6 @@
 using CefSharp.WinForms.Internals;
 using LandaTix.Code.Common;
 using LandaTix.Code.Enums;
-using LandaTix.Code.View;
 using LandaTix.Forms;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -67,54 +66,6 @@ namespace LandaTix.Code.JSObjects.Settings
                 {
                     // Malformed input or reply JSON and network errors end here: they are logged
                     // only, and the page gets neither the callback nor a message.
-                    LogHelper.Log("Api_setting:" + ex.ToString());
-                }
-            });
-        }
-
-        /// <summary>
-        /// 获取
-        /// </summary>
-        /// <param name="json"></param>
-        /// <param name="callback"></param>
-        public void GetSetting(string json, string callback)
-        {
-            Task.Run(() =>
-            {
-                try
-                {
-                    bool success = false;
-                    JObject jData = null;
-                    string url = Config.ServerURL + "api/user/setting";
-                    // Same endpoint and verb as PostSetting; only the body sent differs.
-                    HttpResult jsonResult = HttpModule.HttpPost_WithAuth(url, JsonConvert.DeserializeObject(json));
-                    if (jsonResult.StatusCode == System.Net.HttpStatusCode.OK)
-                    {
-                        jData = JsonConvert.DeserializeObject(jsonResult.Html) as JObject;
-                        if ((object)jData != null)
-                        {
-                            var code = (EnumErrorCode)CheckData.Check_Int(jData["code"]);
-                            if (code == EnumErrorCode.success)
-                            {
-                                success = true;
-                            }
-                        }
-                    }
-                    parentForm.InvokeOnUiThreadIfRequired(() =>
-                    {
-                        if (success)
-                        {
-                            var res = jData["message"];
-                            parentForm.ExecuteJavascript(callback + "(" + JsonConvert.SerializeObject(res, Formatting.None) + ");");
-                        }
-                        else
-                        {
-                            parentForm.ExecuteJavascript("showMessage('" + Res.Setting.String52 + "');");
-                        }
-                    });
-                }
-                catch (Exception ex)
-                {
                     LogHelper.Log("Api_setting:" + ex.ToString());
                 }
             });

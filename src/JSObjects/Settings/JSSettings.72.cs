@@ -1,8 +1,5 @@
-using Mi.VoIP;
 using LandaTix.Code;
-using LandaTix.Code.BLL;
 using LandaTix.Code.Common;
-using LandaTix.Code.Entity;
 using LandaTix.Code.Enums;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -10,11 +7,8 @@ using System;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using System.Net;
-using LandaTix.Code.Json;
 using CefSharp.WinForms.Internals;
 using LandaTix.Res;
-using LandaTix.Code.DBFile;
-using LandaTix.Code.Abstract;
 
 namespace LandaTix.Code.JSObjects.Settings
 {

@@ -3,7 +3,6 @@ using LandaTix.Forms;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using System.Net;
-using Config = LandaTix.Code.Common.Config;
 using LandaTix.Code.Common;
 using LandaTix.Code.Controls;
 using CefSharp.WinForms.Internals;
