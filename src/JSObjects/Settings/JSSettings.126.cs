@@ -64,7 +64,7 @@ namespace LandaTix.Code.JSObjects.Settings
             {
                 // Exceptions are only logged, so the page callback is never called and the page
                 // gets no reply at all.
-                LogHelper.Log(Res.System.exception + ex.ToString());
+                LogHelper.Log(Res.SysLog.exception + ex.ToString());
             }
         }
 
@@ -111,7 +111,7 @@ namespace LandaTix.Code.JSObjects.Settings
             }
             catch (Exception ex)
             {
-                LogHelper.Log(Res.System.exception + ex.ToString());
+                LogHelper.Log(Res.SysLog.exception + ex.ToString());
             }
         }
 
@@ -158,7 +158,7 @@ namespace LandaTix.Code.JSObjects.Settings
             }
             catch (Exception ex)
             {
-                LogHelper.Log(Res.System.exception + ex.ToString());
+                LogHelper.Log(Res.SysLog.exception + ex.ToString());
             }
         }
     }

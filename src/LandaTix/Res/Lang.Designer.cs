@@ -304,5 +304,86 @@ namespace LandaTix.Res {
                 return ResourceManager.GetString("str9840");
             }
         }
+        
+        /// <summary>
+        ///   查找类似 /api/user/getsetting 的本地化字符串。
+        /// </summary>
+        internal static string GetSettingUrl {
+            get {
+                return ResourceManager.GetString("GetSettingUrl");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 /api/user/gettypesetting 的本地化字符串。
+        /// </summary>
+        internal static string GetTypeSettingUrl {
+            get {
+                return ResourceManager.GetString("GetTypeSettingUrl");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 type 的本地化字符串。
+        /// </summary>
+        internal static string SettingType {
+            get {
+                return ResourceManager.GetString("SettingType");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 errorcode 的本地化字符串。
+        /// </summary>
+        internal static string MsgErrorCode {
+            get {
+                return ResourceManager.GetString("MsgErrorCode");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 data 的本地化字符串。
+        /// </summary>
+        internal static string MsgData {
+            get {
+                return ResourceManager.GetString("MsgData");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 showMessage(&#x27; 的本地化字符串。
+        /// </summary>
+        internal static string ErrorScriptPrefix {
+            get {
+                return ResourceManager.GetString("ErrorScriptPrefix");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 &#x27;); 的本地化字符串。
+        /// </summary>
+        internal static string ErrorScriptSuffix {
+            get {
+                return ResourceManager.GetString("ErrorScriptSuffix");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 GetSetting错误: 的本地化字符串。
+        /// </summary>
+        internal static string LogGetPrivateMessage {
+            get {
+                return ResourceManager.GetString("LogGetPrivateMessage");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 /api/user/getquotalist 的本地化字符串。
+        /// </summary>
+        internal static string GetQuotaListUrl {
+            get {
+                return ResourceManager.GetString("GetQuotaListUrl");
+            }
+        }
     }
 }

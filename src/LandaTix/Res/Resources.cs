@@ -21,6 +21,9 @@ namespace LandaTix.Res
         public const string _CallbackEnd = "_CallbackEnd";
         public const string _Code = "_Code";
         public const string _Data = "_Data";
+        // 回复中的键名 (JSSettings.138.cs)
+        public const string code = "code";
+        public const string data = "data";
         public const string window_ = "window_";
         public const string ResetPassword = "ResetPassword";
         public const string UpdateUserConfig = "UpdateUserConfig";

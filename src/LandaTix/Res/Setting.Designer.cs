@@ -946,5 +946,59 @@ namespace LandaTix.Res {
                 return ResourceManager.GetString("String46");
             }
         }
+        
+        /// <summary>
+        ///   查找类似 Get 错误: 的本地化字符串。
+        /// </summary>
+        internal static string String11 {
+            get {
+                return ResourceManager.GetString("String11");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 Update 错误: 的本地化字符串。
+        /// </summary>
+        internal static string String16 {
+            get {
+                return ResourceManager.GetString("String16");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 token 的本地化字符串。
+        /// </summary>
+        internal static string String20 {
+            get {
+                return ResourceManager.GetString("String20");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 id 的本地化字符串。
+        /// </summary>
+        internal static string String21 {
+            get {
+                return ResourceManager.GetString("String21");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 /api/setting/getdetail 的本地化字符串。
+        /// </summary>
+        internal static string String22 {
+            get {
+                return ResourceManager.GetString("String22");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 SetAgentServer 错误: 的本地化字符串。
+        /// </summary>
+        internal static string String59 {
+            get {
+                return ResourceManager.GetString("String59");
+            }
+        }
     }
 }

@@ -61,5 +61,14 @@ namespace LandaTix.Res {
                 return ResourceManager.GetString("JSSettings_UpdateSign_");
             }
         }
+        
+        /// <summary>
+        ///   查找类似 异常： 的本地化字符串。
+        /// </summary>
+        internal static string exception {
+            get {
+                return ResourceManager.GetString("exception");
+            }
+        }
     }
 }

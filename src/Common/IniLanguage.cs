@@ -1,0 +1,14 @@
+namespace LandaTix.Code.Common
+{
+    /// <summary>
+    /// 隐藏的字符串 (JSSettings.58.cs looks its paths, keys and scripts up by number here): not decoded,
+    /// every number reads as empty.
+    /// </summary>
+    public static class IniLanguage
+    {
+        public static string Get(int id)
+        {
+            return string.Empty;
+        }
+    }
+}

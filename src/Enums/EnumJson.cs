@@ -1,0 +1,11 @@
+namespace LandaTix.Code.Enums
+{
+    /// <summary>
+    /// 回复中的键名, by their names (JSSettings.126.cs: EnumJson.errorcode.ToString())
+    /// </summary>
+    public enum EnumJson
+    {
+        errorcode,
+        data
+    }
+}
