@@ -319,6 +319,29 @@ namespace LandaTix.Server
             // routes: sysset (system settings, issue 12 J10)
 
             // routes: setj11 (settings through other endpoints, issue 12 J11)
+            // Settings read and saved through the other endpoints (JSSettings .36, .93, .168, .25, .76, .72, .138, .94, .69):
+            // one store (Store.Setj11.cs), each family in its own envelope
+            switch (path)
+            {
+                case "/api/setting/getsetting": return Authed(req, json, "code", s => store.SettingsRead(s, json, "code", "data"));
+                case "/api/setting/savesetting":
+                case "/api/setting/updatesetting": return Authed(req, json, "code", s => store.SettingsSave(s, json, false, "code", "data"));
+                case "/api/setting/updateusersetting": return Authed(req, json, "code", s => store.SettingsSave(s, json, true, "code", "data"));
+                case "/api/users/getsettings": return Authed(req, json, "result", s => store.SettingsRead(s, json, "result", "data"));
+                case "/api/users/savesettings": return Authed(req, json, "result", s => store.SettingsSave(s, json, false, "result", "data"));
+                case "/settings/getsetting": return Authed(req, json, "code", s => store.SettingsRead(s, json, "code", "info"));
+                case "/settings/savesetting": return Authed(req, json, "code", s => store.SettingsSave(s, json, false, "code", "info"));
+                case "/services/clientsetting/load": return Authed(req, json, "code", s => store.SettingsRead(s, json, "code", "data"));
+                case "/services/clientsetting/update": return Authed(req, json, "code", s => store.SettingsSave(s, json, false, "code", "data"));
+                case "/pcchat/getsettingsuserconfigtoserver": return Authed(req, json, "Code", s => store.SettingsRead(s, json, "Code", "Data"));
+                case "/pcchat/savesettingsuserconfigtoserver": return Authed(req, json, "Code", s => store.SettingsSave(s, json, true, "Code", "Data"));
+                case "/user/getusersetting": return Authed(req, json, "errcode", s => store.SettingsRead(s, json, "errcode", "jData"));
+                case "/user/updusersetting": return Authed(req, json, "errcode", s => store.SettingsSave(s, json, true, "errcode", "jData"));
+                case "/jsresult/getclientinfo": return Authed(req, json, "code", s => store.SettingsRead(s, json, "code", "data"));
+                case "/jsresult/clientsave": return Authed(req, json, "code", s => store.SettingsSave(s, json, false, "code", "data"));
+                case "/api/setting/get": return Authed(req, json, "ErrorCode", s => store.SettingsRead(s, json, "ErrorCode", "Data"));
+                case "/api/user/getsetting": return Authed(req, json, "errorcode", s => store.SettingsRead(s, json, "errorcode", "data"));
+            }
 
             // routes: prefs (notifications, hotkeys, appearance, network, version, feedback, issue 12 J12-J17)
 
