@@ -48,7 +48,7 @@ namespace LandaTix.Code.JSObjects.Settings
                            bool ok = code == EnumErrorCode.success;
                            if (ok)
                            {
-                               parentForm.ExecuteJavascript(callback + "(" + JsonConvert.SerializeObject(jData[Res.Str.data], Formatting.None, Consts.DateTimeConverter) + "," + obj["key"]?.ToString() + "})");
+                               parentForm.ExecuteJavascript(callback + "(" + JsonConvert.SerializeObject(jData[Res.Str.data], Formatting.None, Consts.DateTimeConverter) + "," + obj["key"]?.ToString() + ")");
                            }
                            else
                            {
