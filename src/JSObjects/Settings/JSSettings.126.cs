@@ -4,16 +4,9 @@ using CefSharp.WinForms.Internals;
 using System.Web;
 using System.Drawing.Imaging;
 using System.Windows.Forms;
-using Microsoft.DirectX.DirectSound;
 using LandaTix.Code.Common;
 using LandaTix.Forms;
 using LandaTix.Code.Enums;
-using LandaTix.Code.Modal.Send;
-using LandaTix.Code.Constant;
-using DraleLin.Code.Enums;
-using DraleLin.Code.Chat;
-using LandaTix.Code.Chat;
-using LandaTix.Code.Ftp;
 using LandaTix.Code.Net;
 using System.Net;
 using Newtonsoft.Json.Linq;
@@ -71,7 +64,7 @@ namespace LandaTix.Code.JSObjects.Settings
             {
                 // Exceptions are only logged, so the page callback is never called and the page
                 // gets no reply at all.
-                LogHelper.Log(Res.System.exception + ex.ToString());
+                LogHelper.Log(Res.SysLog.exception + ex.ToString());
             }
         }
 
@@ -118,7 +111,7 @@ namespace LandaTix.Code.JSObjects.Settings
             }
             catch (Exception ex)
             {
-                LogHelper.Log(Res.System.exception + ex.ToString());
+                LogHelper.Log(Res.SysLog.exception + ex.ToString());
             }
         }
 
@@ -165,7 +158,7 @@ namespace LandaTix.Code.JSObjects.Settings
             }
             catch (Exception ex)
             {
-                LogHelper.Log(Res.System.exception + ex.ToString());
+                LogHelper.Log(Res.SysLog.exception + ex.ToString());
             }
         }
     }

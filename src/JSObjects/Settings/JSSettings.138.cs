@@ -5,7 +5,6 @@ using Newtonsoft.Json;
 using LandaTix.Code.Enums;
 using System.Threading.Tasks;
 using LandaTix.Code.Data;
-using LandaTix.Code.Mgr;
 using LandaTix.Code.Common;
 using LandaTix.Code.Net;
 using CefSharp.WinForms.Internals;
@@ -49,7 +48,7 @@ namespace LandaTix.Code.JSObjects.Settings
                            bool ok = code == EnumErrorCode.success;
                            if (ok)
                            {
-                               parentForm.ExecuteJavascript(callback + "(" + JsonConvert.SerializeObject(jData[Res.Str.data], Formatting.None, Consts.DateTimeConverter) + "," + obj["key"]?.ToString() + "})");
+                               parentForm.ExecuteJavascript(callback + "(" + JsonConvert.SerializeObject(jData[Res.Str.data], Formatting.None, Consts.DateTimeConverter) + "," + obj["key"]?.ToString() + ")");
                            }
                            else
                            {
