@@ -15,5 +15,17 @@ namespace LandaTix.Code
         {
             return string.Empty;
         }
+
+        // 隐藏的字符串 (JSSettings.70.cs: Language.Lang_N): not decoded, each reads as empty.
+        public static string Lang_9778 { get { return strvalue(9778); } }
+        public static string Lang_9840 { get { return strvalue(9840); } }
+        public static string Lang_11262 { get { return strvalue(11262); } }
+        public static string Lang_11286 { get { return strvalue(11286); } }
+        public static string Lang_19316 { get { return strvalue(19316); } }
+        public static string Lang_102950 { get { return strvalue(102950); } }
+        public static string Lang_119294 { get { return strvalue(119294); } }
+        public static string Lang_119364 { get { return strvalue(119364); } }
+        public static string Lang_119414 { get { return strvalue(119414); } }
+        public static string Lang_119496 { get { return strvalue(119496); } }
     }
 }

@@ -13,59 +13,6 @@ namespace LandaTix.Code.JSObjects.Settings
 {
     public partial class JSSettings
     {
-        public string SaveSetting(string json, string callback)
-        {
-            try
-            {
-                System.Threading.Tasks.Task.Run(() =>
-                {
-                    try
-                    {
-                        string saveUrl = Config.ServerURL + "/Chat/EditUserSettings";
-                        HttpResult result = HttpModule.HttpPost_WithAuth(saveUrl, JsonConvert.DeserializeObject(json));
-
-                        bool success = false;
-                        JObject jData = null;
-                        if (result.StatusCode == System.Net.HttpStatusCode.OK)
-                        {
-                            jData = JsonConvert.DeserializeObject(result.Html) as JObject;
-                        }
-
-                        if (jData != null)
-                        {
-                            EnumErrorCode code = (EnumErrorCode)(CheckData.Check_Int(jData[Strings.sCode]));
-                            if (code == EnumErrorCode.success)
-                            {
-                                success = true;
-                            }
-                        }
-
-                        this.parentForm.InvokeOnUiThreadIfRequired(() =>
-                        {
-                            if (success)
-                            {
-                                this.parentForm.ExecuteJavascript(callback + "(" + JsonConvert.ToString(JsonConvert.SerializeObject(jData["data"], Newtonsoft.Json.Formatting.None), '\'') + ")");
-                            }
-                            else
-                            {
-                                this.parentForm.ExecuteJavascript("alert('" + Setting.String1 + "')");
-                            }
-                        });
-                    }
-                    catch (System.Exception ex)
-                    {
-                        LogHelper.Log("[SaveSetting] " + ex.ToString());
-                    }
-                });
-            }
-            catch (System.Exception ex)
-            {
-                LogHelper.Log("[SaveSetting] " + ex.ToString());
-            }
-
-            return null;
-
-        }
 
         public string SaveUserSetting(string json, string callback)
         {

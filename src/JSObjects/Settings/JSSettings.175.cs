@@ -9,7 +9,6 @@ using CefSharp.WinForms.Internals;
 using LandaTix.Code.Common;
 using LandaTix.Code.Enums;
 using LandaTix.Forms;
-using LandaTix.Code.BLL;
 using LandaTix.Code.Models;
 using LandaTix.Controls;
 using System.Windows.Forms;
@@ -113,69 +112,6 @@ namespace LandaTix.Code.JSObjects.Settings
                     LogHelper.Log("GetSystemSettingsByOp::Exception" + ex.ToString());
                 }
             });
-        }
-
-        /// <summary>
-        /// 根据业务代码查询信息
-        /// </summary>
-        /// <param name="op">对应的操作代码</param>
-        /// <param name="callback">回调 返回状态码和对应配置信息</param>
-        public void GetSystemSettingsByOp(string op, IJavascriptCallback callback)
-        {
-            var param = op;
-            ThreadPool.QueueUserWorkItem(delegate
-            {
-                try
-                {
-                    List<object> param_list = new List<object>();
-                    param_list.Add(new { key = "accessway", value =param});
-                    param_list.Add(new { key = "op", value = "GetSystemSettingsByOp" });
-                    HttpResult result = GetSystemSettings(param_list);
-                    if (result.StatusCode == System.Net.HttpStatusCode.OK)
-                    {
-                        JObject json = JsonConvert.DeserializeObject(result.Html) as JObject;
-                        EnumErrorCode code = (EnumErrorCode)CheckData.Check_Int(json["errorCode"]);
-                        JObject data = new JObject();
-                        // On any failure data stays empty, so the page's done handler receives {}
-                        // rather than an error code.
-                        if (code == EnumErrorCode.success && json["setting"] != null)
-                        {
-                            data["settings"] = json["setting"];
-                        }
-                        else
-                        {
-                            code = EnumErrorCode.error;
-
-                            
-                        }
-                        parentForm.InvokeOnUiThreadIfRequired(() =>
-                        {
-                           
-                            // Op is pasted straight into script text, so only a name made of
-                            // letters, digits, '_', '$' and '.' is run; quotes, brackets or
-                            // semicolons in op never reach the page.
-                            if (IsScriptName(param))
-                            {
-                                // Builds "ProductName::op.done({...})". The serialized JSON is a
-                                // valid script literal, so it can be passed as the argument
-                                // unchanged.
-                                parentForm.ExecuteJavascript(Application.ProductName + "::" + param + ".done(" + JsonConvert.SerializeObject(data, Newtonsoft.Json.Formatting.None) + ")");
-                            }
-                            else
-                            {
-                                LogHelper.Log("GetSystemSettingsByOp::invalid op name");
-                            }
-                        });
-                       
-                        return;
-                    }
-                }
-                catch (Exception ex)
-                {
-                    LogHelper.Log("GetSystemSettingsByOp::Exception" + ex.ToString());
-                }
-            });
-
         }
 
         /// <summary>

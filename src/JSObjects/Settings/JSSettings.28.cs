@@ -1,10 +1,8 @@
 using LandaTix.Code.Common;
-using LandaTix.Code.CommonClasses;
 using LandaTix.Code.Enums;
 using LandaTix.Code.Models;
 using LandaTix.Forms;
 using LandaTix.Res;
-using Mi.SQLite;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -13,9 +11,6 @@ using System.Threading.Tasks;
 using CefSharp;
 using System.Net;
 using CefSharp.WinForms.Internals;
-using LandaTix.Code.Models.Emotions;
-using StdSQLite;
-using LandaTix.Code.DbHelpers;
 
 namespace LandaTix.Code.JSObjects.Settings
 {

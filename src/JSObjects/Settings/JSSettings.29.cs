@@ -9,6 +9,7 @@ using System.Net;
 using System.Windows;
 
 using CefSharp;
+using CefSharp.WinForms.Internals;
 using System.Windows.Forms;
 
 namespace LandaTix.Code.JSObjects.Settings
@@ -23,7 +24,7 @@ namespace LandaTix.Code.JSObjects.Settings
             try
             {
                 // The request has an empty body and depends only on the authenticated user.
-                Common.HttpResult result = HttpModule.HttpPost_WithAuth(Config.ServerURL + Res.Setting.String1, "");
+                HttpResult result = HttpModule.HttpPost_WithAuth(Config.ServerURL + Res.Setting.String1, "");
 
                 // Any status other than 200 leaves jData null, so code stays error and the page
                 // shows the error script.
@@ -79,7 +80,7 @@ namespace LandaTix.Code.JSObjects.Settings
             {
                 // param must be a JSON array. Anything else throws during deserialization and is
                 // only logged.
-                Common.HttpResult result = GetSystemSettings(JsonConvert.DeserializeObject<List<object>>(param));
+                HttpResult result = GetSystemSettings(JsonConvert.DeserializeObject<List<object>>(param));
 
                 bool bProcRes = result.StatusCode == System.Net.HttpStatusCode.OK ? true : false;
 
@@ -118,52 +119,5 @@ namespace LandaTix.Code.JSObjects.Settings
             }
         }
 
-        /// <summary>
-        /// 保存部分系统参数
-        /// </summary>
-        public void SaveSystemSettings(string param, IJavascriptCallback jscb)
-        {
-            try
-            {
-                // param is parsed as arbitrary JSON and sent as the request body, so it must be
-                // valid JSON.
-                Common.HttpResult result = HttpModule.HttpPost_WithAuth(Config.ServerURL + Res.Setting.String3, JsonConvert.DeserializeObject(param));
-
-                bool bProcRes = result.StatusCode == System.Net.HttpStatusCode.OK ? true : false;
-
-                JObject jData = null;
-                if (bProcRes)
-                {
-                    jData = JsonConvert.DeserializeObject(result.Html) as JObject;
-                }
-
-                EnumErrorCode code = EnumErrorCode.error;
-                if (jData != null)
-                {
-                    code = (EnumErrorCode)CheckData.Check_Int(jData["result"]);
-                }
-                else
-                {
-                    code = EnumErrorCode.error;
-                }
-
-                parentForm.InvokeOnUiThreadIfRequired(() => {
-                    if (code == EnumErrorCode.success)
-                    {
-                        // "data" is sent to the page as compact JSON text with no indentation.
-                        jscb.ExecuteAsync(JsonConvert.SerializeObject(jData["data"], Formatting.None));
-                    }
-                    else
-                    {
-                        parentForm.ExecuteJavascript(Res.Public.String33 + "'" + Res.Setting.String1 + "'" + Res.Public.String34);
-                    }
-
-                });
-            }
-            catch (Exception ex)
-            {
-                LogHelper.Log("Javascript调用C#【SaveSystemSettings】方法异常：" + ex.ToString());
-            }
-        }
     }
 }

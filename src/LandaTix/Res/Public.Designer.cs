@@ -493,5 +493,23 @@ namespace LandaTix.Res {
                 return ResourceManager.GetString("String20");
             }
         }
+        
+        /// <summary>
+        ///   查找类似 code 的本地化字符串。
+        /// </summary>
+        internal static string String67 {
+            get {
+                return ResourceManager.GetString("String67");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 搜索引擎地址无法访问，请检查后再保存 的本地化字符串。
+        /// </summary>
+        internal static string String50 {
+            get {
+                return ResourceManager.GetString("String50");
+            }
+        }
     }
 }
