@@ -269,7 +269,7 @@ namespace LandaTix.Server
                 case "/profile/setpasswordpolicy": return Authed(req, json, "ErroCode", s => store.PasswordPolicy(s, json));
                 case "/user/set_profile": return Authed(req, json, "code", s => store.SetProfile(s, json));
                 case "/setting/setheadphoto": return Authed(req, json, "result", s => store.SetHeadPhoto(s, json));
-                case "/chatmobileapi/setting.ashx": return req.QueryString["action"] == "GetCode" ? Authed(req, json, "ret", s => store.SendCode(s, json)) : null;
+                case "/chatmobileapi/setting.ashx": return req.QueryString["action"] == "GetCode" ? Authed(req, json, "ret", s => store.SendCode(s, json)) : req.QueryString["action"] == "UpdateSetting" ? Authed(req, json, "ret", s => store.SysSettingsSave(s, json)) : null;
             }
             // Issue 9, custom faces (JSMain.7.cs addCustomFace through FMain.UploadData, loadCustomFace) and stickers (JSMain.20.cs UploadStiker)
             if (path.StartsWith("/store/face/")) return store.Face(path);
@@ -317,6 +317,18 @@ namespace LandaTix.Server
                 case "/usr/getskininfolist": return Authed(req, json, "code", s => store.SkinInfoList(s, json));
             }
             // routes: sysset (system settings, issue 12 J10)
+            // Issue 12 J10, system settings (JSSettings.9.cs's wrappers, FSettings.Bridge.cs): {code, result, errorCode, errorcode,
+            // status_code, ret, data} (Store.Sysset.cs); J11, the operator's user settings (JSSettings.145.cs): {code, data}
+            switch (path)
+            {
+                case "/cmdsyssettings/getsystemsettings": return Authed(req, json, "code", s => store.SysSettingsGet(s, json, false));
+                case "/cmdsyssettings/getsystemsettingswithcpts": return Authed(req, json, "code", s => store.SysSettingsGet(s, json, true));
+                case "/cmdsyssettings/getsystemsettingsbyop": return Authed(req, json, "code", s => store.SysSettingsByOp(s, json));
+                case "/cmdsyssettings/savesettings":
+                case "/cmdsyssettings/savesetting": return Authed(req, json, "code", s => store.SysSettingsSave(s, json));
+                case "/chat/saveusersetting": return Authed(req, json, "code", s => store.UserSettings(s, json, true));
+                case "/chat/getusersettings": return Authed(req, json, "code", s => store.UserSettings(s, json, false));
+            }
 
             // routes: setj11 (settings through other endpoints, issue 12 J11)
 

@@ -31,7 +31,7 @@ namespace LandaTix.Code.JSObjects.Settings
 					list.Add(new KeyValueParam<string, string>("op", op));
 					list.Add(new KeyValueParam<string, string>("userid", op));
 					list.Add(new KeyValueParam<string, string>("client", op));
-					HttpResult httpResult = this.GetSystemSettings(list);
+					HttpResult httpResult = this.GetSystemSettingsByOp(list);
 					JObject result = null;
 					EnumErrorCode code = EnumErrorCode.error;
 					// Only an HTTP 200 with a JSON object body and a success status code fills
@@ -82,7 +82,7 @@ namespace LandaTix.Code.JSObjects.Settings
 					list.Add(new SettingParam<string>("op"));
 					list.Add(new SettingParam<string>("userid"));
 					list.Add(new SettingParam<string>("client"));
-					HttpResult httpResult = this.GetSystemSettingsByOp(list);
+					HttpResult httpResult = this.GetSystemSettings(list);
 					JObject result = null;
 					EnumErrorCode code = EnumErrorCode.error;
 					if (httpResult.StatusCode == HttpStatusCode.OK)
