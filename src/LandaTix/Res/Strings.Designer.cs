@@ -97,5 +97,14 @@ namespace LandaTix.Res {
                 return ResourceManager.GetString("updatesettingop");
             }
         }
+        
+        /// <summary>
+        ///   查找类似 code 的本地化字符串。
+        /// </summary>
+        internal static string sCode {
+            get {
+                return ResourceManager.GetString("sCode");
+            }
+        }
     }
 }
