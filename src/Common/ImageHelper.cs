@@ -1,5 +1,7 @@
 using System.Drawing;
+using System.Drawing.Imaging;
 using System.IO;
+using System.Linq;
 
 namespace LandaTix.Code.Common
 {
@@ -33,6 +35,28 @@ namespace LandaTix.Code.Common
                 LogHelper.Log("GetImageFromUrl:" + url + " " + ex.ToString());
                 return null;
             }
+        }
+
+        /// <summary>
+        /// 压缩到150K以下: a JPEG copy in the temp folder, its quality lowered step by step; the
+        /// copy's path (the last one tried when none gets small enough).
+        /// </summary>
+        public static string CompressForSend(string file)
+        {
+            string target = Path.Combine(Path.GetTempPath(), Path.GetFileNameWithoutExtension(file) + "_send.jpg");
+            ImageCodecInfo codec = ImageCodecInfo.GetImageEncoders().First(c => c.FormatID == ImageFormat.Jpeg.Guid);
+            using (Image image = Image.FromFile(file))
+            {
+                for (long quality = 90; quality > 0; quality -= 20)
+                {
+                    EncoderParameters parameters = new EncoderParameters(1);
+                    parameters.Param[0] = new EncoderParameter(Encoder.Quality, quality);
+                    image.Save(target, codec, parameters);
+                    if (new FileInfo(target).Length <= 150000)
+                        break;
+                }
+            }
+            return target;
         }
     }
 }

@@ -33,7 +33,7 @@ namespace LandaTix.Code.Common
             return Newtonsoft.Json.JsonConvert.DeserializeObject(json);
         }
 
-        public static string Check_String(this JToken token)
+        public static string Check_String(this object token)
         {
             return CheckData.Check_String(token);
         }

@@ -18,6 +18,7 @@ namespace LandaTix.Code.Models
         public string nickname { get; set; }
         public string remark { get; set; }
         public string avatar { get; set; }
+        public string headimgurl { get; set; }   // 微信头像
         public int sex { get; set; }
         public int age { get; set; }
         public string country { get; set; }
@@ -122,6 +123,18 @@ namespace LandaTix.Code.Models
         public int linetypeid { get; set; }   // 接入线路类型（会话评价信息）
         public int oido { get; set; }   // 会话在线时值机客服的OID (ChangeState)
         public int state { get; set; }   // 会话状态 0离线 1在线 (ChangeState)
+
+        // CRM令牌 (JS_GetToken)
+        public string CheckCode { get; set; }
+        public string CompanyName { get; set; }
+        public string EmpID { get; set; }
+        public string EmpName { get; set; }
+        public string EmpType { get; set; }
+        public string MiChatUserName { get; set; }
+        public string MiChatPasswordOriginal { get; set; }
+        public string OrgName { get; set; }
+        public string TimeKey { get; set; }
+        public string TimeStamp { get; set; }
 
     }
 }

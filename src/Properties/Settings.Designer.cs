@@ -72,5 +72,23 @@ namespace LandaTix.Properties {
                 this["CacheFolder"] = value;
             }
         }
+
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("/Api/CRM/GetToken")]
+        public string CRMGetToken {
+            get {
+                return ((string)(this["CRMGetToken"]));
+            }
+        }
+
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("/Api/CRM/RefreshToken")]
+        public string CRMRefreshToken {
+            get {
+                return ((string)(this["CRMRefreshToken"]));
+            }
+        }
     }
 }

@@ -1,6 +1,5 @@
 using CefSharp;
 using LandaTix.Code.Common;
-using LandaTix.Code.JSObjects.Main.Base;
 using LandaTix.Code.Models;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -18,7 +17,7 @@ using System.Diagnostics.Contracts;
 
 namespace LandaTix.Code.JSObjects.Main
 {
-    public partial class JSMain : JSOriginal
+    public partial class JSMain : JSBase
     {
         //发送图片
         public void selectFileToSend(string thumb, bool istmp, IJavascriptCallback callback)

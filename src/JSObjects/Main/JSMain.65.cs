@@ -146,7 +146,7 @@ namespace LandaTix.Code.JSObjects.Main
 								customerItem.creatorid = Config.OperatorID;
 								customerItem.updatetime = DateTime.Now;
 							}
-							CRMCacheManager.SaveCustomerItem(customerItem);
+							CRMCacheManager.AddCustomerItem(customerItem);
 						}
 					}
 

@@ -8,7 +8,6 @@ using CefSharp;
 using CefSharp.WinForms.Internals;
 using LandaTix.Forms;
 using CefSharp.Handler;
-using LandaTix.Code.RedisManangers;
 using LandaTix.Res;
 using LandaTix.Code.SysUpEx;
 using System.Web.Script.Serialization;
