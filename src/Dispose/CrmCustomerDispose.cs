@@ -10,7 +10,7 @@ namespace LandaTix.Code.Dispose
     {
         public void Init()
         {
-            Post("/crm/customers", null);
+            Notify("crmGetCustomers", "/crm/customers", null);
         }
 
         public void BathUpdate(IJavascriptCallback jscb, string param)

@@ -10,7 +10,7 @@ namespace LandaTix.Code.Dispose
     {
         public void Init(string param)
         {
-            Post("/crm/getcustomer", param);
+            Notify("crmGetSingleCustomer", "/crm/getcustomer", param);
         }
     }
 }

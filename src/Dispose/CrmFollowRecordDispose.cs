@@ -10,7 +10,7 @@ namespace LandaTix.Code.Dispose
     {
         public void AddFollow(string param)
         {
-            Post("/crm/addfollow", param);
+            Notify("crmAddFollow", "/crm/addfollow", param);
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using CefSharp;
 using LandaTix.Code.Common;
+using LandaTix.Code.HTMLGUI;
 using Newtonsoft.Json.Linq;
 
 namespace LandaTix.Code.Dispose
@@ -25,6 +26,16 @@ namespace LandaTix.Code.Dispose
                 LogHelper.Log("请求" + path + "失败:" + ex.ToString());
                 return string.Empty;
             }
+        }
+
+        /// <summary>
+        /// 提交并通知页面: the reply to the page's function of that name, miconn.callfun('name', reply)
+        /// (null when the request fails).
+        /// </summary>
+        protected static void Notify(string name, string path, string param)
+        {
+            string html = Post(path, param);
+            ChatAction.MainForm?.ExecuteJavascript("miconn.callfun('" + name + "'," + (string.IsNullOrEmpty(html) ? "null" : html) + ");");
         }
 
         /// <summary>

@@ -5,7 +5,7 @@ using Newtonsoft.Json.Linq;
 namespace LandaTix.Code
 {
     /// <summary>
-    /// CRM资源: the CRM field definitions from the server, kept for the run.
+    /// CRM资源: the CRM field definitions from the server, kept for the run and given to the page.
     /// </summary>
     public static class CrmResourceMgt
     {
@@ -15,6 +15,7 @@ namespace LandaTix.Code
         {
             HttpResult result = HttpModule.HttpPost_WithAuth(Config.ServerURL + "/crm/resource");
             Resource = JsonConvert.DeserializeObject<JObject>(result.Html);
+            HTMLGUI.ChatAction.MainForm?.OnJSEvent("crmReady", Resource);
         }
     }
 }

@@ -329,6 +329,17 @@ namespace LandaTix.Server
             // routes: records (records, exports, logs, uploads, issue 15)
 
             // routes: customer (customer profile, CRM, tokens, leave messages, exports, issues 9 and 10)
+            switch (path)
+            {
+                case "/api/wxclient/getcustomer": return Authed(req, json, "ErrorCode", s => store.CustomerGet(s, json));
+                case "/api/wxclient/savecustomer": return Authed(req, json, "ErrorCode", s => store.CustomerSave(s, json));
+                case "/api/crm/gettoken": return Authed(req, json, "ErrorCode", s => store.CrmToken(s, json, false));
+                case "/api/crm/refreshtoken": return Authed(req, json, "ErrorCode", s => store.CrmToken(s, json, true));
+                case "/wx_api/javascript/query_visitor_info": return Authed(req, json, "code", s => store.Crm(s, "query_visitor_info", json));
+                case "/wx_api/javascript/update_visitor_info": return Authed(req, json, "code", s => store.Crm(s, "update_visitor_info", json));
+            }
+            if (path.StartsWith("/crm/")) return Authed(req, json, "code", s => store.Crm(s, path.Substring("/crm/".Length), json));
+            if (path.StartsWith("/leave/")) return Authed(req, json, "code", s => store.Leave(s, path.Substring("/leave/".Length), json));
 
             // routes: mainrest (the rest of JSMain, issue 16)
 

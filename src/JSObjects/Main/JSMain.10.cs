@@ -190,7 +190,7 @@ namespace LandaTix.Code.JSObjects.Main
                 // entry.
                 InvokeGo(parentForm, () =>
                 {
-                    var pInfo = DataCache.导出在线时长(dic, list);
+                    new OnlineDetailExportState { job = job, list = list, dic = dic, main = this }.Export();
                 });
             }
             catch (Exception ex)

@@ -42,7 +42,7 @@ namespace LandaTix.Code.JSObjects.Main
 					SessionItem sessionItem = SessionCacheManager.GetSessionItem(dataJson);
 					if (sessionItem == null) return;//如果列表中不存在此会话，则不作处理
 
-					string url = Config.ServerURL + "wx_api/javascript/update_visitor_info";
+					string url = Config.ServerURL + "/wx_api/javascript/update_visitor_info";
 					HttpResult result = HttpModule.HttpPost_WithAuth(url, data);
 
 					JObject jObj = null;
@@ -103,7 +103,7 @@ namespace LandaTix.Code.JSObjects.Main
 					// cached, so later loads skip the request.
 					if (customerItem == null)
 					{
-						string url = Config.ServerURL + "wx_api/javascript/query_visitor_info";
+						string url = Config.ServerURL + "/wx_api/javascript/query_visitor_info";
 						HttpResult result = HttpModule.HttpPost_WithAuth(url, new { visitorid = visitorid });
 
 						JObject jObj = null;

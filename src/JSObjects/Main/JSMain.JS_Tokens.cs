@@ -220,8 +220,8 @@ namespace LandaTix.Code.JSObjects.Main
         {
             // Synchronous, with no try block. Unlike the refresh methods, the whole object, EmpID
             // included, is cached. The callback is never invoked.
-            var dicPara = JsonConvert.DeserializeObject<dynamic>(param);
-            CRMCacheManager.UpdateCacheCustomer(dicPara["EmpID"], dicPara);
+            var dicPara = JsonConvert.DeserializeObject<Dictionary<string, object>>(param);
+            CRMCacheManager.UpdateCacheCustomer(dicPara["EmpID"].Check_String(), dicPara);
         }
 
 
