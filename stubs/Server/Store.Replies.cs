@@ -24,7 +24,7 @@ namespace LandaTix.Server
             }
         }
 
-        /// <summary>POST /client/getSingleCustomer "{visitorid}" (a JSON text, as JSMain.5.cs leaveGetSingleCustomer posts it): the visitor's session item as the customer.</summary>
+        /// <summary>POST /client/getSingleCustomer "{visitorid}" (a JSON text, as JSMain.5.cs leaveGetSingleCustomer posts it): the visitor's customer record (Store.Customer.cs), else its session item.</summary>
         public JObject SingleCustomer(OpSession s, JToken body)
         {
             lock (gate)
@@ -32,7 +32,9 @@ namespace LandaTix.Server
                 JToken b = body != null && body.Type == JTokenType.String ? JToken.Parse((string)body) : body;
                 Chat chat = FindChat(s.AccountId, Program.Str(b, "visitorid"));
                 if (chat == null) return new JObject { ["code"] = VisitorIdInvalid, ["error"] = "visitorid_invalid" };
-                return new JObject { ["code"] = 0, ["data"] = chat.Item.DeepClone() };
+                JObject customer;
+                customers.TryGetValue(s.AccountId + "/" + chat.VisitorId, out customer);
+                return new JObject { ["code"] = 0, ["data"] = (customer ?? chat.Item).DeepClone() };
             }
         }
 

@@ -38,6 +38,8 @@ namespace LandaTix.Tests
             Assert.Contains("\\\"errno\\\":0", s.WaitScript("Zoe Lane", "callback("));
             s.Page.CallFromPage("JSCSharp.getCRMInfo(callback,\"vcus\")");
             s.WaitScript("\\\"tel\\\":\\\"555\\\"", "callback(");
+            s.Page.CallFromPage("JSCSharp.leaveGetSingleCustomer(callback,\"vcus\")");
+            s.WaitScript("\\\"tel\\\": \\\"555\\\"", "callback(");
         }
 
         [Fact]
