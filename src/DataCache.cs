@@ -80,20 +80,5 @@ namespace LandaTix.Code
         public static JObject 获取用户登录统计数据(string param) { return Post("/Api/Statistic/GetLoginStatistic", param); }
         public static JObject 获取在线统计数据(string param) { return Post("/Api/Statistic/GetOnlineStatistic", param); }
         public static JObject 导出登录日志(string param) { return Post("/Api/Statistic/ExportLoginLog", param); }
-
-        /// <summary>
-        /// 导出在线时长: the rows go, with the page's column titles, to the file picked in the save dialog.
-        /// </summary>
-        public static bool 导出在线时长(Dictionary<string, string> columns, List<OnlinetimeExportItem> list)
-        {
-            SaveFileDialog sfd = new SaveFileDialog();
-            if (sfd.ShowDialog() != DialogResult.OK)
-                return false;
-            var lines = new List<string> { string.Join("\t", columns.Values) };
-            foreach (var item in list)
-                lines.Add(string.Join("\t", columns.Keys.Select(k => Convert.ToString(typeof(OnlinetimeExportItem).GetProperty(k)?.GetValue(item)))));
-            File.WriteAllLines(sfd.FileName, lines, Encoding.UTF8);
-            return true;
-        }
     }
 }
