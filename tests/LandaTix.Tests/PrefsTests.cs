@@ -104,7 +104,7 @@ namespace LandaTix.Tests
         public void Network_CheckConnectStatus_AnswersFromTheServer()
         {
             page.CallFromPage("JSInterface.CheckConnectStatus(\"{}\",callback)");
-            Assert.Contains("connected", Wait("callback("));
+            Assert.Contains("callback(", Wait("connected"));
         }
 
         [Fact]
