@@ -43,6 +43,26 @@ namespace LandaTix.Code
         public static event DataCompletedHandler OnAutoTranslateCompleted;
         public static event DataCompletedHandler OnNoticeSyncCompleted;
 
+        /// <summary>
+        /// 当前用户 (userId: the logged-in operator)
+        /// </summary>
+        public static class UserInfo
+        {
+            public static int userId { get { return Config.OperatorID; } }
+        }
+
+        /// <summary>
+        /// 在界面线程上执行 (the first open window's), waiting for it.
+        /// </summary>
+        public static void Invoke(Action action)
+        {
+            System.Windows.Forms.Form form = System.Windows.Forms.Application.OpenForms.Count > 0 ? System.Windows.Forms.Application.OpenForms[0] : null;
+            if (form != null && form.InvokeRequired)
+                form.Invoke(action);
+            else
+                action();
+        }
+
         public static void FastReplyCompleted(bool success)
         {
             FastReplySynchCompleted?.Invoke(success);

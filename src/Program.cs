@@ -20,6 +20,14 @@ namespace LandaTix
         /// </summary>
         internal static readonly ProgramForms instance = new ProgramForms();
 
+        /// <summary>
+        /// 主窗口 (the open FMain)
+        /// </summary>
+        internal static Form main
+        {
+            get { return System.Linq.Enumerable.FirstOrDefault(System.Linq.Enumerable.OfType<FMain>(Application.OpenForms)); }
+        }
+
         internal class ProgramForms
         {
             public Form settingForm;

@@ -165,6 +165,18 @@ namespace LandaTix.Code.Common
         public string Result { get { return Html; } }
 
         /// <summary>
+        /// 状态码的数值 (0 没有回复) 与回复正文，同 StatusCode、Html；hStatusCode 同 StatusCode
+        /// </summary>
+        public int code { get { return (int)StatusCode; } }
+        public string json { get { return Html; } }
+        public HttpStatusCode hStatusCode { get { return StatusCode; } }
+
+        /// <summary>
+        /// 回复正文转成的 JSON；不是 JSON 时为 null
+        /// </summary>
+        public object GetResponse() { return JsonToObject<object>(); }
+
+        /// <summary>
         /// 把 Html 当作 JSON 转成 T；不是合法 JSON 或类型不符时返回 default(T)
         /// </summary>
         public T JsonToObject<T>()
@@ -376,6 +388,15 @@ namespace LandaTix.Code.Common
             HttpResult result = HttpModule.HttpPost(url, Newtonsoft.Json.JsonConvert.DeserializeObject(json));
             result.ResponseUrl = url;
             return result;
+        }
+
+        /// <summary>
+        /// GET 一个地址 (不带认证头)，回复的正文；没有 200 回复时为空
+        /// </summary>
+        public string GET(string url)
+        {
+            HttpResult result = HttpModule.HttpGet(url);
+            return result.StatusCode == System.Net.HttpStatusCode.OK ? result.Html : string.Empty;
         }
 
         private readonly List<KeyValuePair<string, string>> postKeys = new List<KeyValuePair<string, string>>();

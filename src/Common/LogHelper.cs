@@ -132,6 +132,14 @@ namespace  LandaTix.Code.Common
             #endregion
         }
         [MethodImpl(MethodImplOptions.NoInlining)]
+        /// <summary>
+        /// 同 Log(s)
+        /// </summary>
+        public static void WriteLog(string s)
+        {
+            Log(s);
+        }
+
         public static void Log(string s)
         {
             // The date is taken at each call, so after midnight entries go to a new file.

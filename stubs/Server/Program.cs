@@ -323,6 +323,12 @@ namespace LandaTix.Server
             // routes: prefs (notifications, hotkeys, appearance, network, version, feedback, issue 12 J12-J17)
 
             // routes: service (service configuration, issue 13)
+            // Issue 13, service configuration (Store.Service.cs): the managers' lists, {code, message, data}
+            if (path.StartsWith("/cmdservicesettings/"))
+            {
+                string[] parts = path.Split('/');
+                return Authed(req, json, "code", s => store.ServiceSetting(s, parts[2], parts.Length > 3 ? parts[3] : "list", json));
+            }
 
             // routes: channels (channels, issue 14)
 

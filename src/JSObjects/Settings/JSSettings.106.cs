@@ -4,7 +4,6 @@ using LandaTix.Code.Common;
 using LandaTix.Code.Enums;
 using LandaTix.Code.Models;
 using LandaTix.Forms;
-using MiChatClient.Properties;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

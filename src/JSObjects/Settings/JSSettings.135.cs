@@ -10,7 +10,6 @@ using Newtonsoft.Json.Linq;
 using System;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using ELVALIN;
 
 namespace LandaTix.Code.JSObjects.Settings
 {

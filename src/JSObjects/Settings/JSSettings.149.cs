@@ -1,7 +1,5 @@
 using CefSharp.WinForms.Internals;
 using LandaTix.Code.Common;
-using LandaTix.Code.Common.NetWork;
-using LandaTix.Code.Common.NetWork.Method;
 using LandaTix.Code.Enums;
 using LandaTix.Code.Interface;
 using LandaTix.Forms;

@@ -1,13 +1,6 @@
 using CefSharp;
 using CefSharp.WinForms;
-using LandaTix.Code.Chat;
-using LandaTix.Code.Database.Method;
 using LandaTix.Code.Utils;
-using MiChatClient.UIWindow;
-using MiChatClient.UIWindow.JSForm;
-using MiChatClient.UIWindow.JSForm.Setting.SensitiveWord;
-using MiChatClient.UIWindow.JSForm.Setting.work;
-using MiChatClient.UIWindow.JSForm.Setting.WorkingTime;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

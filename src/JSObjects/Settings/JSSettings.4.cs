@@ -5,16 +5,7 @@ using CefSharp;
 using Newtonsoft.Json;
 using LandaTix.Forms;
 using LandaTix.Code.Controls;
-using Mi.UI.ChatControls;
-using Mi.UI.ChatControls.Messages;
-using Mi.UI.ChatControls.Helpers;
-using Mi.UI.ChatControls.Handlers;
-using Mi.UI.ChatControls.Model;
-using LandaTix.Code.Config;
-using LandaTix.Code.DB;
 using Newtonsoft.Json.Linq;
-using LandaTix.Code.JSON;
-using Mi.UI.ChatControls.MessageManager;
 
 namespace LandaTix.Code.JSObjects.Settings
 {
@@ -65,7 +56,7 @@ namespace LandaTix.Code.JSObjects.Settings
         {
             // checkTokenUrl blocks on an HTTP GET, so it runs off the calling thread and its
             // result string goes to the page through the callback.
-            Task.Start(() => { callback.ExecuteAsync(checkTokenUrl(url)); }, null, null);
+            System.Threading.Tasks.Task.Run(() => { callback.ExecuteAsync(checkTokenUrl(url)); });
         }
 
         public string checkTokenUrl(string url)

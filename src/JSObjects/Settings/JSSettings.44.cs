@@ -52,7 +52,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     item.name = name;
                     item.sortId = sortId;
 
-                    FastReplyCacheManager.UpdateFastReplyGroupItem(id, name: name, sortId: sortId);
+                    FastReplyCacheManager.UpdateFastReplyGroupItem(id, new Dictionary<string, object> { ["name"] = name, ["seq"] = sortId });
                 }
                 if (EnumJS.delete == (EnumJS)(int)jObject["type"])
                 {
@@ -71,7 +71,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     // Update MyFastReplyGroup
                     AppCache.MyFastReplyGroup.Remove(item);
 
-                    FastReplyCacheManager.DeleteFastReplyGroupItem(id);
+                    FastReplyCacheManager.RemoveFastreplyGroupAll(a => a.id == id);
                 }
                 if (EnumJS.add == (EnumJS)(int)jObject["type"])
                 {
@@ -99,7 +99,7 @@ namespace LandaTix.Code.JSObjects.Settings
                         item2.sortId = sortId;
                         AppCache.MyFastReplyGroup.Add(item2);
 
-                        FastReplyCacheManager.AddFastReplyGroupItem(id: id, name: name, sortId: sortId);
+                        FastReplyCacheManager.AddFastreplyGroupItem(item2);
                     }
                 }
 
@@ -201,7 +201,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     item.html = html;
                     item.groupid = groupid;
 
-                    FastReplyCacheManager.UpdateFastReplyItem(id, html: html, groupid: groupid);
+                    FastReplyCacheManager.UpdateFastReplyItem(id, new Dictionary<string, object> { ["content"] = html, ["groupid"] = groupid });
                 }
                 if (EnumJS.delete == (EnumJS)(int)jObject["type"])
                 {
@@ -220,7 +220,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     // Update MyFastReply
                     AppCache.MyFastReply.Remove(item);
 
-                    FastReplyCacheManager.DeleteFastReplyItem(id);
+                    FastReplyCacheManager.RemoveFastreplyAll(a => a.id == id);
                 }
                 if (EnumJS.add == (EnumJS)(int)jObject["type"])
                 {
@@ -248,7 +248,7 @@ namespace LandaTix.Code.JSObjects.Settings
                         item2.groupid = groupid;
                         AppCache.MyFastReply.Add(item2);
 
-                        FastReplyCacheManager.AddFastReplyItem(id: id, html: html, groupid: groupid);
+                        FastReplyCacheManager.AddFastreplyItem(item2);
                     }
                 }
 

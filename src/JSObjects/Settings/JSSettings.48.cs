@@ -3,7 +3,6 @@ using CefSharp.WinForms.Internals;
 using LandaTix.Code.Common;
 using LandaTix.Code.Enums;
 using LandaTix.Forms;
-using LandaTix.Modules;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

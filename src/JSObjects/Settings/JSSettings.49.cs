@@ -2,24 +2,15 @@ using CefSharp;
 using CefSharp.WinForms.Internals;
 using LandaTix.Code.Common;
 using LandaTix.Code.Enums;
-using LandaTix.Code.Global;
 using LandaTix.Code.Models;
-using LandaTix.Code.Models.CircleModels;
-using LandaTix.Code.Models.FavoritesModels;
-using LandaTix.Code.Models.OGModels;
-using LandaTix.Code.Server;
 using LandaTix.Controls;
-using MiChatClient.DAL;
 using LandaTix.Forms;
-using LandaTix.Forms.Circle;
-using LandaTix.Forms.VCard;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Net;
 using System.Web.UI;
 using System.Windows.Forms;
-using static LandaTix.Code.Server.MqttServer;
 
 namespace LandaTix.Code.JSObjects.Settings
 {
@@ -131,7 +122,7 @@ namespace LandaTix.Code.JSObjects.Settings
             AppGlobal.Invoke(() =>
             {
                 var ofd = new OpenFileDialog();
-                ofd.Title = Res.String.string_BrowseAttFile;
+                ofd.Title = Res.Setting.string_BrowseAttFile;
                 // Cancelling the dialog returns without calling back, so the page gets no answer.
                 if (ofd.ShowDialog() != DialogResult.OK) return;
                 // The callback runs on a pool thread, so the UI thread is not held while it runs.

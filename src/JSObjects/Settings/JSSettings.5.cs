@@ -1,5 +1,4 @@
 using CefSharp;
-using Mi.UtilityHelper;
 using LandaTix.SDK;
 using Newtonsoft.Json;
 using System.Threading.Tasks;

@@ -4,7 +4,6 @@ using Newtonsoft.Json.Linq;
 using LandaTix.Code.Common;
 using LandaTix.Code.Enums;
 using LandaTix.Code.Models;
-using LandaTix.Code.Resources;
 using LandaTix.Forms;
 using LandaTix.Res;
 using System;

@@ -7,10 +7,8 @@ using CefSharp.WinForms.Internals;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using LandaTix.Forms;
-using MiChatClient.Model;
 using LandaTix.Code.Common;
 using LandaTix.Code.Enums;
-using LandaTix.Code.Events;
 
 namespace LandaTix.Code.JSObjects.Settings
 {

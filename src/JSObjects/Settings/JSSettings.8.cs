@@ -1,20 +1,10 @@
 using CefSharp;
 using CefSharp.WinForms;
 using Mi.Common;
-using Mi.Common.API;
-using Mi.Common.CEF;
-using Mi.Common.DB;
-using Mi.Common.Mi;
 using LandaTix.Code;
 using LandaTix.Code.Cache;
 using LandaTix.Code.Managers;
-using LandaTix.Code.NPOI;
 using LandaTix.Forms;
-using LandaTix.Forms.Dialog;
-using LandaTix.Forms.JSBinds;
-using LandaTix.Forms.Main;
-using MiChatClient.Setting;
-using MiChatClient.测试API.soap;
 using MiChatResources;
 using Newtonsoft.Json;
 using System;
@@ -28,7 +18,7 @@ namespace LandaTix.Code.JSObjects.Settings
     /// <summary>
     /// 所有页面的JS对象
     /// </summary>
-    public partial class JSSettings: LocalObjectImp
+    public partial class JSSettings
     {
         #region 快捷回复
         //群组列表
@@ -82,7 +72,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     {
                         // The reply categories are reloaded after every change to groups or
                         // replies, so other views pick up the new state.
-                        LandaTix.Setting.UserSetting.instance.FastReplyReloadSelfCatgory(CloudManager.GetCateSizes(),CloudManager.GetCateSizes());
+                        UserSetting.instance.FastReplyReloadSelfCatgory(CloudManager.GetCateSizes(),CloudManager.GetCateSizes());
                     });
                     return new { status = 1, sortlist = newSort };
                 });
@@ -183,7 +173,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     SettingsManager.instance.DeleteFastReply(replyId);
                     DispatchUI(() =>// 抛到UI线程里面去
                     {
-                        LandaTix.Setting.UserSetting.instance.FastReplyReloadSelfCatgory(CloudManager.GetCateSizes(), CloudManager.GetCateSizes());
+                        UserSetting.instance.FastReplyReloadSelfCatgory(CloudManager.GetCateSizes(), CloudManager.GetCateSizes());
                     });
                     return new { state = 1 };
                  }); 
@@ -220,7 +210,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     long replyId = SettingsManager.instance.AddFastReply(ps);
                     DispatchUI(() =>// 抛到UI线程里面去
                     {
-                        LandaTix.Setting.UserSetting.instance.FastReplyReloadSelfCatgory(CloudManager.GetCateSizes(), CloudManager.GetCateSizes());
+                        UserSetting.instance.FastReplyReloadSelfCatgory(CloudManager.GetCateSizes(), CloudManager.GetCateSizes());
                     });
                     // The new id is returned so the page can later edit or delete this reply.
                     return new { replyId = replyId, state = 1 };

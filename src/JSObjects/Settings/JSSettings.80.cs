@@ -15,7 +15,6 @@ using LandaTix.Code.Common;
 using LandaTix.Code.Enums;
 using LandaTix.Code.Models;
 using LandaTix.Forms;
-using LandaTix.Code.JSObjects.Friends;
 
 namespace LandaTix.Code.JSObjects.Settings
 {

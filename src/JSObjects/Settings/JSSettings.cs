@@ -3,15 +3,13 @@ using System.IO;
 using CefSharp;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using LandaTix.Code.Server;
-using LandaTix.Code.HTTPHelper;
+using LandaTix.Code.Common;
 using LandaTix.Code.Util;
 using LandaTix.Forms;
 using Newtonsoft.Json.Converters;
 using System.Data.SQLite;
 using System.Windows;
 using System.Windows.Forms;
-using LandaTix.Code.SQLite;
 using LandaTix.Code.JSObjects.Main;
 using FileStream = System.IO.FileStream;
 using System.Dynamic;
@@ -21,12 +19,8 @@ namespace LandaTix.Code.JSObjects.Settings
     /// <summary>
     /// 设置窗口的JS调用后台的交互类
     /// </summary>
-    public class JSSettings
+    public partial class JSSettings
     {
-        /// <summary>
-        /// 设置窗口的上级FRM
-        /// </summary>
-        private FSettings parentForm;
         /// <summary>
         /// 新客服界面随JS传入的数组对象
         /// </summary>

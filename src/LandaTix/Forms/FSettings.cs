@@ -73,10 +73,10 @@ namespace LandaTix.Forms
                 LogHelper.Log("WebBrowser_FrameLoadEnd:" + ex.ToString());
             }
         }
-        public void ExecuteJavascript(string script)
+        public void ExecuteJavascript(string item)
         {
             // Queues the script and returns at once, without waiting or yielding a result.
-            this.webBrowser.ExecuteScriptAsync(script);
+            this.webBrowser.ExecuteScriptAsync(item);
         }
         private void FSetting_Load(object sender, EventArgs e)
         {

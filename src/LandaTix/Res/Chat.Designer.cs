@@ -52,5 +52,77 @@ namespace LandaTix.Res {
                 return ResourceManager.GetString("String196");
             }
         }
+        
+        /// <summary>
+        ///   查找类似 /FastReply/ModifyFastReplyItem 的本地化字符串。
+        /// </summary>
+        internal static string String95 {
+            get {
+                return ResourceManager.GetString("String95");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 id 的本地化字符串。
+        /// </summary>
+        internal static string String89 {
+            get {
+                return ResourceManager.GetString("String89");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 title 的本地化字符串。
+        /// </summary>
+        internal static string String94 {
+            get {
+                return ResourceManager.GetString("String94");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 content 的本地化字符串。
+        /// </summary>
+        internal static string Boolean195 {
+            get {
+                return ResourceManager.GetString("Boolean195");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 code 的本地化字符串。
+        /// </summary>
+        internal static string CharSequence275 {
+            get {
+                return ResourceManager.GetString("CharSequence275");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 快捷回复同步失败： 的本地化字符串。
+        /// </summary>
+        internal static string String96 {
+            get {
+                return ResourceManager.GetString("String96");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 alert(&#x27; 的本地化字符串。
+        /// </summary>
+        internal static string String97 {
+            get {
+                return ResourceManager.GetString("String97");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 &#x27;); 的本地化字符串。
+        /// </summary>
+        internal static string String98 {
+            get {
+                return ResourceManager.GetString("String98");
+            }
+        }
     }
 }

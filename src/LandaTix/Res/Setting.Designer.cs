@@ -946,5 +946,68 @@ namespace LandaTix.Res {
                 return ResourceManager.GetString("String46");
             }
         }
+        
+        /// <summary>
+        ///   查找类似 该角色下还有客服，不能修改权限。 的本地化字符串。
+        /// </summary>
+        internal static string String39 {
+            get {
+                return ResourceManager.GetString("String39");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 格式不正确。 的本地化字符串。
+        /// </summary>
+        internal static string String80 {
+            get {
+                return ResourceManager.GetString("String80");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 保存失败 的本地化字符串。
+        /// </summary>
+        internal static string String219 {
+            get {
+                return ResourceManager.GetString("String219");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 请重试 的本地化字符串。
+        /// </summary>
+        internal static string String220 {
+            get {
+                return ResourceManager.GetString("String220");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 地址格式不正确。 的本地化字符串。
+        /// </summary>
+        internal static string WebChat_initIDWrongFormat {
+            get {
+                return ResourceManager.GetString("WebChat_initIDWrongFormat");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 连接服务器失败。 的本地化字符串。
+        /// </summary>
+        internal static string WebChat_ConnectServerError {
+            get {
+                return ResourceManager.GetString("WebChat_ConnectServerError");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 选择附件 的本地化字符串。
+        /// </summary>
+        internal static string string_BrowseAttFile {
+            get {
+                return ResourceManager.GetString("string_BrowseAttFile");
+            }
+        }
     }
 }
