@@ -5,8 +5,8 @@ namespace LandaTix.Code.Interface
     /// </summary>
     public static class Strings
     {
-        public const string Web_Login_WithAuth = "/cmdServiceSettings/members/list";
-        public const string Web_User_WithAuth = "/cmdServiceSettings/members/edit";
+        public const string Web_Login_WithAuth = "/api/members/getusers";
+        public const string Web_User_WithAuth = "/api/members/updateuser";
         public const string Web_ERROR = "'错误'";
         public const string Common_NetworkException = "网络异常：";
     }

@@ -324,10 +324,63 @@ namespace LandaTix.Server
 
             // routes: service (service configuration, issue 13)
             // Issue 13, service configuration (Store.Service.cs): the managers' lists, {code, message, data}
+            if (path.StartsWith("/cmdservicesettings/operators/")) return Authed(req, json, "code", s => store.Operators(s, path.Substring("/cmdservicesettings/operators/".Length), json));
             if (path.StartsWith("/cmdservicesettings/"))
             {
                 string[] parts = path.Split('/');
-                return Authed(req, json, "code", s => store.ServiceSetting(s, parts[2], parts.Length > 3 ? parts[3] : "list", json));
+                string op = parts.Length > 3 ? parts[3] : "list";
+                return Authed(req, json, "code", s => parts[2] == "blacklist" ? store.BlackList(s, op, json) : store.ServiceSetting(s, parts[2], op, json));
+            }
+            switch (path)
+            {
+                // the blacklists (JSSettings.122, .147, .177): one list of the account
+                case "/user/getblacks": return Authed(req, json, "code", s => store.BlackList(s, "list", json));
+                case "/user/removeblack":
+                case "/user/batchdelblacks":
+                case "/friend/removeblack": return Authed(req, json, "code", s => store.BlackList(s, "delete", json));
+                case "/friend/addblack": return Authed(req, json, "code", s => store.BlackList(s, "add", json));
+                case "/friend/getblacklist": return Authed(req, json, "code", s => store.BlackList(s, "page", json));
+                case "/friend/getinfo": return Authed(req, json, "code", s => store.BlackList(s, "info", json));
+                // quick replies (JSSettings.8's SettingsManager, .41-.45, .48, .49)
+                case "/fastreplygroup/queryfastreplygroupitems": return Authed(req, json, "code", s => store.FastReplyGroup(s, "query", json));
+                case "/fastreplygroup/addfastreplygroupitem": return Authed(req, json, "code", s => store.FastReplyGroup(s, "add", json));
+                case "/fastreplygroup/modifyfastreplygroupitem":
+                case "/fastreplygroup/updatefastreplygroup": return Authed(req, json, "code", s => store.FastReplyGroup(s, "modify", json));
+                case "/fastreplygroup/deletefastreplygroupitem":
+                case "/fastreplygroup/delfastreplygroup": return Authed(req, json, "code", s => store.FastReplyGroup(s, "delete", json));
+                case "/fastreplygroup/swapfastreplygroupitem": return Authed(req, json, "code", s => store.FastReplyGroup(s, "swap", json));
+                case "/fastreply/queryfastreplyitems": return Authed(req, json, "code", s => store.FastReply(s, "query", json));
+                case "/fastreply/addfastreplyitem": return Authed(req, json, "code", s => store.FastReply(s, "add", json));
+                case "/fastreply/modifyfastreplyitem": return Authed(req, json, "code", s => store.FastReply(s, "modify", json));
+                case "/fastreply/deletefastreplyitem": return Authed(req, json, "code", s => store.FastReply(s, "delete", json));
+                case "/fastreply/swapfastreplyitem": return Authed(req, json, "code", s => store.FastReply(s, "swap", json));
+                case "/fastreply/synctomobile": return Authed(req, json, "code", s => store.FastReply(s, "sync", json));
+                case "/servers/updatefastreplys": return Authed(req, json, "errcode", s => Store.SvcAlias(store.FastReply(s, "delete", json), "errcode"));
+                case "/servers/updatefastreply": return Authed(req, json, "errcode", s => store.SaveFastReply(s, json));
+                case "/multiopt/fastreply/get_fastreply_list": return Authed(req, json, "errorcode", s => Store.SvcAlias(store.FastReply(s, "query", json), "errorcode"));
+                // operators, roles, permissions (JSSettings.57, .71, .107, .149, FSettings.RoleRequest)
+                case "/api/members/getusers": return Authed(req, json, "code", s => store.Members(s, "getusers", json));
+                case "/api/members/updateuser": return Authed(req, json, "code", s => store.Members(s, "updateuser", json));
+                case "/api/common/roletype_reg":
+                case "/api/common/roletype_update":
+                case "/api/common/roletype_del": return Authed(req, json, "code", s => store.Role(s, path.Substring("/api/common/".Length), json));
+                case "/userpermit": return Authed(req, json, "code", s => store.UserPermit(s));
+                case "/api/setting/setoperatorlist": return Authed(req, json, "code", s => store.ServiceSetting(s, "operatorpermission", "add", json));
+                case "/api/setting/sendeditpermission": return Authed(req, json, "code", s => store.ServiceSetting(s, "permissionrequest", "add", json));
+                // sensitive-word log, common phrases (JSSettings.78, .106)
+                case "/logsensitive/remove": return Authed(req, json, "code", s => store.ClearSensitiveLog(s, json));
+                case "/webapi.php": return req.QueryString["action"] == "getwords" ? Authed(req, json, "errcode", s => store.Words(s, req.QueryString["page"], req.QueryString["size"])) : null;
+                // batch send to visitors (JSSettings.80)
+                case "/c.chatservice.example/settings/set_cn.php": return Authed(req, json, "code", s => store.BatchSend(s, json));
+                case "/c.chatservice.example/settings/batchsend_list_status_record.php": return Authed(req, json, "code", s => store.BatchStatistics(s, json));
+                case "/c.chatservice.example/settings/batchsend_circular.php": return Authed(req, json, "code", s => store.BatchCircular(s, json));
+                // the web-chat SDK for the page's reporter server (JSONProxy.NativeJsInterface.DownloadJavaScriptPackage)
+                case "/chatpage/sdk":
+                    return Authed(req, json, "code", s =>
+                    {
+                        FileType = "application/javascript";
+                        return new JValue(Encoding.UTF8.GetBytes("/* LandaTix web chat SDK */\nwindow.LandaTixChat = { accountid: " + s.AccountId + ", server: " + JsonConvert.SerializeObject(Str(json, "server") ?? "") + " };\n"));
+                    });
             }
 
             // routes: channels (channels, issue 14)

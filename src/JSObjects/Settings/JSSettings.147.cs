@@ -38,7 +38,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     int page = CheckData.Check_Int(funcData["page"]);
                     int size = CheckData.Check_Int(funcData["size"]);
 
-                    string requrl = Config.ServerURL + "Friend/GetBlackList";
+                    string requrl = Config.ServerURL + "/Friend/GetBlackList";
 
                     #region 发送请求
                     HttpResult result = HttpModule.HttpPost_WithAuth(requrl, JsonConvert.DeserializeObject(json));
@@ -90,7 +90,7 @@ namespace LandaTix.Code.JSObjects.Settings
             {
                 try
                 {
-                    string requrl = Config.ServerURL + "Friend/GetInfo";
+                    string requrl = Config.ServerURL + "/Friend/GetInfo";
 
                     #region 发送请求
                     HttpResult result = HttpModule.HttpPost_WithAuth(requrl, JsonConvert.DeserializeObject(json));
@@ -143,7 +143,7 @@ namespace LandaTix.Code.JSObjects.Settings
             {
                 try
                 {
-                    string requrl = Config.ServerURL + "Friend/RemoveBlack";
+                    string requrl = Config.ServerURL + "/Friend/RemoveBlack";
 
                     #region 发送请求
                     HttpResult result = HttpModule.HttpPost_WithAuth(requrl, JsonConvert.DeserializeObject(json));
@@ -179,7 +179,7 @@ namespace LandaTix.Code.JSObjects.Settings
         {
             try
             {
-                string requrl = Config.ServerURL + "Friend/AddBlack";
+                string requrl = Config.ServerURL + "/Friend/AddBlack";
 
                 #region 发送请求
                 HttpResult result = HttpModule.HttpPost_WithAuth(requrl, json);

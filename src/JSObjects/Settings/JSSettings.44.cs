@@ -42,7 +42,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     postWebRequest.Add("updateSortId", sortId);
 
                     string URL;
-                    URL = Config.ServerURL + "FastReplyGroup/ModifyFastReplyGroupItem";
+                    URL = Config.ServerURL + "/FastReplyGroup/ModifyFastReplyGroupItem";
                     HttpResult result = HttpModule.HttpPost_WithAuth(URL, postWebRequest.GetPostObject());
                     jData = (JObject)JsonConvert.DeserializeObject(result.Html);
 
@@ -61,7 +61,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     postWebRequest.Add("userId", AppGlobal.UserInfo.userId);
 
                     string URL;
-                    URL = Config.ServerURL + "FastReplyGroup/DeleteFastReplyGroupItem";
+                    URL = Config.ServerURL + "/FastReplyGroup/DeleteFastReplyGroupItem";
                     HttpResult result = HttpModule.HttpPost_WithAuth(URL, postWebRequest.GetPostObject());
                     jData = (JObject)JsonConvert.DeserializeObject(result.Html);
 
@@ -84,7 +84,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     postWebRequest.Add("sortId", sortId);
 
                     string URL;
-                    URL = Config.ServerURL + "FastReplyGroup/AddFastReplyGroupItem";
+                    URL = Config.ServerURL + "/FastReplyGroup/AddFastReplyGroupItem";
                     HttpResult result = HttpModule.HttpPost_WithAuth(URL, postWebRequest.GetPostObject());
                     jData = (JObject)JsonConvert.DeserializeObject(result.Html);
 
@@ -129,7 +129,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     groupid = CheckData.Check_Int(b["groupid"]);
 
                     string URL;
-                    URL = Config.ServerURL + "FastReply/ModifyFastReplyItem";
+                    URL = Config.ServerURL + "/FastReply/ModifyFastReplyItem";
                     HttpResult result = HttpModule.HttpPost_WithAuth(URL, b);
 
                     if (result.StatusCode == HttpStatusCode.OK)
@@ -191,7 +191,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     postWebRequest.Add("updateGroupId", groupid);
 
                     string URL;
-                    URL = Config.ServerURL + "FastReply/ModifyFastReplyItem";
+                    URL = Config.ServerURL + "/FastReply/ModifyFastReplyItem";
                     HttpResult result = HttpModule.HttpPost_WithAuth(URL, postWebRequest.GetPostObject());
                     jData = (JObject)JsonConvert.DeserializeObject(result.Html);
 
@@ -210,7 +210,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     postWebRequest.Add("userId", AppGlobal.UserInfo.userId);
 
                     string URL;
-                    URL = Config.ServerURL + "FastReply/DeleteFastReplyItem";
+                    URL = Config.ServerURL + "/FastReply/DeleteFastReplyItem";
                     HttpResult result = HttpModule.HttpPost_WithAuth(URL, postWebRequest.GetPostObject());
                     jData = (JObject)JsonConvert.DeserializeObject(result.Html);
 
@@ -233,7 +233,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     postWebRequest.Add("groupid", groupid);
 
                     string URL;
-                    URL = Config.ServerURL + "FastReply/AddFastReplyItem";
+                    URL = Config.ServerURL + "/FastReply/AddFastReplyItem";
                     HttpResult result = HttpModule.HttpPost_WithAuth(URL, postWebRequest.GetPostObject());
                     jData = (JObject)JsonConvert.DeserializeObject(result.Html);
 

@@ -55,7 +55,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     bool success = false;
                     JObject jData = null;
 
-                    string url = Config.ServerURL + "multiopt/fastreply/get_fastreply_list";
+                    string url = Config.ServerURL + "/multiopt/fastreply/get_fastreply_list";
 
                     HttpResult httpResult = HttpModule.HttpPost_WithAuth(url, JsonConvert.DeserializeObject(json));
                     if (httpResult.StatusCode == System.Net.HttpStatusCode.OK)

@@ -31,7 +31,7 @@ namespace LandaTix.Code.JSObjects.Settings
             {
                 try
                 {
-                    string url = Config.ServerURL + "api/setting/setoperatorlist";
+                    string url = Config.ServerURL + "/api/setting/setoperatorlist";
 
                     // Substring test on the raw text. Only then is the "ourssionid" value swapped
                     // for the result of PermissionHelper.GetOperatorPermission before posting.
@@ -108,7 +108,7 @@ namespace LandaTix.Code.JSObjects.Settings
                         return;
                     }
 
-                    string url = Config.ServerURL + "api/setting/sendeditpermission";
+                    string url = Config.ServerURL + "/api/setting/sendeditpermission";
 
                     HttpResult rs = HttpModule.HttpPost_WithAuth(url, JsonConvert.DeserializeObject(param));
 
