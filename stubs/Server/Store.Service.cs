@@ -63,9 +63,10 @@ namespace LandaTix.Server
                         return SvcOk(items.DeepClone());
                     case "add":
                         JObject item = body as JObject;
-                        if (item == null || !item.Properties().Any(p => p.Name != "id" && p.Name != "op" && p.Value.ToString().Length > 0)) return SvcFail(ParamError, "empty item");
+                        if (item == null || !item.Properties().Any(p => p.Name != "id" && p.Name != "op" && p.Name != "sid" && p.Value.ToString().Length > 0)) return SvcFail(ParamError, "empty item");
                         item = (JObject)item.DeepClone();
                         item.Remove("op");
+                        item.Remove("sid");
                         item["id"] = items.Select(SvcId).DefaultIfEmpty(0).Max() + 1;
                         if (item["seq"] == null) item["seq"] = items.Count + 1;
                         items.Add(item);
@@ -73,7 +74,7 @@ namespace LandaTix.Server
                     case "edit":
                         JObject found = items.OfType<JObject>().FirstOrDefault(i => SvcId(i) == SvcId(body));
                         if (found == null) return SvcFail(DataError, "no such item");
-                        foreach (JProperty p in ((JObject)body).Properties().Where(p => p.Name != "op")) found[p.Name] = p.Value.DeepClone();
+                        foreach (JProperty p in ((JObject)body).Properties().Where(p => p.Name != "op" && p.Name != "sid")) found[p.Name] = p.Value.DeepClone();
                         return SvcOk(found.DeepClone());
                     case "delete":
                         List<int> ids = SvcIds(body);
