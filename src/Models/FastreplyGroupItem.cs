@@ -9,7 +9,7 @@ namespace LandaTix.Code.Models
         public string name { get; set; }
         public int pid { get; set; }
         public int seq { get; set; }
-        public int sortId { get { return seq; } set { seq = value; } }          //同 seq
+        [Newtonsoft.Json.JsonIgnore] public int sortId { get { return seq; } set { seq = value; } }          //同 seq
         public string op { get; set; }
         public int istop { get; set; }
     }

@@ -39,7 +39,7 @@ namespace LandaTix.Code.Models
         /// </summary>
         public int contenttype { get; set; }        //内容类型 1text 2富文本
         public string content { get; set; }         //条目内容
-        public string html { get { return content; } set { content = value; } }   //同 content
+        [Newtonsoft.Json.JsonIgnore] public string html { get { return content; } set { content = value; } }   //同 content
         public int seq { get; set; }                //排序
         public int istop { get; set; }              //置顶
         public Newtonsoft.Json.Linq.JObject jsondata { get; set; }   //发送设置（accessway）

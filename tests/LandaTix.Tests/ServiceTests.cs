@@ -109,6 +109,10 @@ namespace LandaTix.Tests
             Assert.Contains("Orders", Call("buffetMenuLoadSettings", "callback,\"add\"", "callback("));
             Call("chatFormsSaveSettings", "callback," + J(new[] { new { field = "phone" } }) + ",1,\"addrow\"", "callback(");
             Assert.Contains("phone", Call("chatFormsLoadSettings", "callback,1,\"addrow\"", "callback("));
+            Seed("/cmdServiceSettings/distribution/add", new { operatorid = 1 });
+            Seed("/cmdServiceSettings/distribution/add", new { operatorid = 2 });
+            Call("distributionUpdateOperatorSeq", "callback," + J(new[] { 2, 1 }), "callback(");
+            Assert.Equal(2, (int)Reply(Call("distributionInit", "callback", "callback("))["data"][0]["operatorid"]);
             Call("sessionRulesSaveSettings", "callback," + J(new { minutes = 30 }), "callback(");
             Assert.Equal(30, (int)Reply(Call("sessionRulesInit", "callback", "callback("))["data"]["minutes"]);
             Call("autoReplySaveSettings", "callback," + J(new { welcome = "Hello!" }) + ",0,\"\"", "callback(");
