@@ -12,7 +12,7 @@ namespace LandaTix.Code.Common
     /// Excel 读写 (NPOI): a data set's tables as the sheets of an .xls workbook, and a workbook's or a
     /// CSV file's first sheet as a table (the first row names the columns).
     /// </summary>
-    public static class NPOIHelper
+    public static partial class NPOIHelper
     {
         public static void DataSetToExcel(DataSet ds, string filename)
         {

@@ -135,8 +135,10 @@ namespace LandaTix.Tests
             Assert.Null(FastReplyCacheManager.GetFastreplyItem(int.Parse(id)));
             Assert.Equal(0, (int)Reply(Call("deleteFastReply", "callback," + J(new { replyId = id }), "callback("))["state"]);
 
-            Call("addFastreplyGroupItem", J(new { name = "Shipping" }) + ",callback", "callback(");
+            int gid = (int)Reply(Call("addFastreplyGroupItem", J(new { name = "Shipping" }) + ",callback", "callback("))["id"];
             Assert.Contains(FastReplyCacheManager.GetFastreplyGroupList(), g => g.name == "Shipping");
+            Call("fastreplyDelGroups", "callback," + J(new { groupId = gid.ToString() }), "callback(");
+            s.Ui.WaitFor(() => !FastReplyCacheManager.GetFastreplyGroupList().Any(g => g.id == gid), "group deleted");
         }
 
         [Fact]
