@@ -18,6 +18,16 @@ namespace LandaTix.Code.Common
     /// </summary>
     public static class Tip
     {
+        public const string m_Error_code = "code";
+        public const string data = "data";
+        public const string queryFastReplyGroupUrl = "/FastReplyGroup/QueryFastReplyGroupItems";
+        public const string addFastReplyGroupUrl = "/FastReplyGroup/AddFastReplyGroupItem";
+        public const string fastReplyGroupItemNotFound = "layer.msg('快捷回复分组";
+        public const string jsMessageEnd = "');";
+        public const string fastReplyGroupItemErrorCatch = "getFastReplyGroupItems";
+        public const string queryFastReplyGroupErrorCatch = "queryFastReplyGroupItems";
+        public const string addFastReplyGroupErrorCatch = "addFastreplyGroupItem";
+
         public static string alert(string text)
         {
             return "alert(" + Newtonsoft.Json.JsonConvert.SerializeObject(text) + ");";

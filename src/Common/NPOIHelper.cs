@@ -11,7 +11,7 @@ namespace LandaTix.Code.Common
     /// <summary>
     /// Excel 导出 (NPOI)
     /// </summary>
-    public static class NPOIHelper
+    public static partial class NPOIHelper
     {
         /// <summary>
         /// 把表格存为 .xls: the first row holds the headers' texts (a column without one keeps its

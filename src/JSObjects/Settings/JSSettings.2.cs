@@ -1,13 +1,6 @@
 using CefSharp;
 using CefSharp.WinForms;
-using LandaTix.Code.Chat;
-using LandaTix.Code.Database.Method;
 using LandaTix.Code.Utils;
-using MiChatClient.UIWindow;
-using MiChatClient.UIWindow.JSForm;
-using MiChatClient.UIWindow.JSForm.Setting.SensitiveWord;
-using MiChatClient.UIWindow.JSForm.Setting.work;
-using MiChatClient.UIWindow.JSForm.Setting.WorkingTime;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -267,9 +260,8 @@ namespace LandaTix.Code.JSObjects.Settings
         public void updateSetting(String name, String value)
         {
             // Unlike the other members, this one sends nothing back to the page and is not moved
-            // onto the interface thread. SaveSetting runs on whatever thread delivers the page
-            // call, and the value is converted before it is stored.
-            SaveSetting(name, ConvertSettingValue(value));
+            // onto the interface thread. The value is converted before it is stored.
+            SaveSetting(JsonConvert.SerializeObject(new { setid = name, setval = ConvertSettingValue(value) }), "");
         }
 
 

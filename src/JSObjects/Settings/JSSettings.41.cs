@@ -1,7 +1,6 @@
 using CefSharp;
 using CefSharp.WinForms.Internals;
 using LandaTix.Code.Common;
-using LandaTix.Code.Db.DbPtListItem;
 using LandaTix.Code.Enums;
 using LandaTix.Code.Models;
 using LandaTix.Forms;

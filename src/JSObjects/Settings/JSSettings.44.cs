@@ -42,7 +42,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     postWebRequest.Add("updateSortId", sortId);
 
                     string URL;
-                    URL = Config.ServerURL + "FastReplyGroup/ModifyFastReplyGroupItem";
+                    URL = Config.ServerURL + "/FastReplyGroup/ModifyFastReplyGroupItem";
                     HttpResult result = HttpModule.HttpPost_WithAuth(URL, postWebRequest.GetPostObject());
                     jData = (JObject)JsonConvert.DeserializeObject(result.Html);
 
@@ -52,7 +52,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     item.name = name;
                     item.sortId = sortId;
 
-                    FastReplyCacheManager.UpdateFastReplyGroupItem(id, name: name, sortId: sortId);
+                    FastReplyCacheManager.UpdateFastReplyGroupItem(id, new Dictionary<string, object> { ["name"] = name, ["seq"] = sortId });
                 }
                 if (EnumJS.delete == (EnumJS)(int)jObject["type"])
                 {
@@ -61,7 +61,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     postWebRequest.Add("userId", AppGlobal.UserInfo.userId);
 
                     string URL;
-                    URL = Config.ServerURL + "FastReplyGroup/DeleteFastReplyGroupItem";
+                    URL = Config.ServerURL + "/FastReplyGroup/DeleteFastReplyGroupItem";
                     HttpResult result = HttpModule.HttpPost_WithAuth(URL, postWebRequest.GetPostObject());
                     jData = (JObject)JsonConvert.DeserializeObject(result.Html);
 
@@ -71,7 +71,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     // Update MyFastReplyGroup
                     AppCache.MyFastReplyGroup.Remove(item);
 
-                    FastReplyCacheManager.DeleteFastReplyGroupItem(id);
+                    FastReplyCacheManager.RemoveFastreplyGroupAll(a => a.id == id);
                 }
                 if (EnumJS.add == (EnumJS)(int)jObject["type"])
                 {
@@ -84,7 +84,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     postWebRequest.Add("sortId", sortId);
 
                     string URL;
-                    URL = Config.ServerURL + "FastReplyGroup/AddFastReplyGroupItem";
+                    URL = Config.ServerURL + "/FastReplyGroup/AddFastReplyGroupItem";
                     HttpResult result = HttpModule.HttpPost_WithAuth(URL, postWebRequest.GetPostObject());
                     jData = (JObject)JsonConvert.DeserializeObject(result.Html);
 
@@ -99,7 +99,7 @@ namespace LandaTix.Code.JSObjects.Settings
                         item2.sortId = sortId;
                         AppCache.MyFastReplyGroup.Add(item2);
 
-                        FastReplyCacheManager.AddFastReplyGroupItem(id: id, name: name, sortId: sortId);
+                        FastReplyCacheManager.AddFastreplyGroupItem(item2);
                     }
                 }
 
@@ -129,7 +129,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     groupid = CheckData.Check_Int(b["groupid"]);
 
                     string URL;
-                    URL = Config.ServerURL + "FastReply/ModifyFastReplyItem";
+                    URL = Config.ServerURL + "/FastReply/ModifyFastReplyItem";
                     HttpResult result = HttpModule.HttpPost_WithAuth(URL, b);
 
                     if (result.StatusCode == HttpStatusCode.OK)
@@ -191,7 +191,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     postWebRequest.Add("updateGroupId", groupid);
 
                     string URL;
-                    URL = Config.ServerURL + "FastReply/ModifyFastReplyItem";
+                    URL = Config.ServerURL + "/FastReply/ModifyFastReplyItem";
                     HttpResult result = HttpModule.HttpPost_WithAuth(URL, postWebRequest.GetPostObject());
                     jData = (JObject)JsonConvert.DeserializeObject(result.Html);
 
@@ -201,7 +201,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     item.html = html;
                     item.groupid = groupid;
 
-                    FastReplyCacheManager.UpdateFastReplyItem(id, html: html, groupid: groupid);
+                    FastReplyCacheManager.UpdateFastReplyItem(id, new Dictionary<string, object> { ["content"] = html, ["groupid"] = groupid });
                 }
                 if (EnumJS.delete == (EnumJS)(int)jObject["type"])
                 {
@@ -210,7 +210,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     postWebRequest.Add("userId", AppGlobal.UserInfo.userId);
 
                     string URL;
-                    URL = Config.ServerURL + "FastReply/DeleteFastReplyItem";
+                    URL = Config.ServerURL + "/FastReply/DeleteFastReplyItem";
                     HttpResult result = HttpModule.HttpPost_WithAuth(URL, postWebRequest.GetPostObject());
                     jData = (JObject)JsonConvert.DeserializeObject(result.Html);
 
@@ -220,7 +220,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     // Update MyFastReply
                     AppCache.MyFastReply.Remove(item);
 
-                    FastReplyCacheManager.DeleteFastReplyItem(id);
+                    FastReplyCacheManager.RemoveFastreplyAll(a => a.id == id);
                 }
                 if (EnumJS.add == (EnumJS)(int)jObject["type"])
                 {
@@ -233,7 +233,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     postWebRequest.Add("groupid", groupid);
 
                     string URL;
-                    URL = Config.ServerURL + "FastReply/AddFastReplyItem";
+                    URL = Config.ServerURL + "/FastReply/AddFastReplyItem";
                     HttpResult result = HttpModule.HttpPost_WithAuth(URL, postWebRequest.GetPostObject());
                     jData = (JObject)JsonConvert.DeserializeObject(result.Html);
 
@@ -248,7 +248,7 @@ namespace LandaTix.Code.JSObjects.Settings
                         item2.groupid = groupid;
                         AppCache.MyFastReply.Add(item2);
 
-                        FastReplyCacheManager.AddFastReplyItem(id: id, html: html, groupid: groupid);
+                        FastReplyCacheManager.AddFastreplyItem(item2);
                     }
                 }
 

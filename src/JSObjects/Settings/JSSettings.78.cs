@@ -7,10 +7,8 @@ using CefSharp.WinForms.Internals;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using LandaTix.Forms;
-using MiChatClient.Model;
 using LandaTix.Code.Common;
 using LandaTix.Code.Enums;
-using LandaTix.Code.Events;
 
 namespace LandaTix.Code.JSObjects.Settings
 {
@@ -23,7 +21,6 @@ namespace LandaTix.Code.JSObjects.Settings
         private const string ScriptSecuritySafeStart = "<security-safe-script-start>";
         private const string ScriptCallEnd = "<script-call-end>";
         private const string ScriptClearSuccess = "<clear-success-script>";
-        private const string ResultDataKey = "<data>";
 
         /// <summary>
         /// 保险柜（日志）——清空指定类型的记录

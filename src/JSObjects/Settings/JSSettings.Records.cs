@@ -17,8 +17,6 @@ namespace LandaTix.Code.JSObjects.Settings
     /// </summary>
     public partial class JSSettings
     {
-        // 标签列表 (JSSettings.cs holds the same field: one copy stays when it comes in)
-        private JArray arraytags;
 
         /// <summary>
         /// 调用页面函数: fn followed by its argument list, e.g. fn + "(...)".

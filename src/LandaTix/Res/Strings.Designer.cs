@@ -106,5 +106,41 @@ namespace LandaTix.Res {
                 return ResourceManager.GetString("sCode");
             }
         }
+        
+        /// <summary>
+        ///   查找类似 /api/members/getusers 的本地化字符串。
+        /// </summary>
+        internal static string Web_Login_WithAuth {
+            get {
+                return ResourceManager.GetString("Web_Login_WithAuth");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 /api/members/updateuser 的本地化字符串。
+        /// </summary>
+        internal static string Web_User_WithAuth {
+            get {
+                return ResourceManager.GetString("Web_User_WithAuth");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 &#x27;错误&#x27; 的本地化字符串。
+        /// </summary>
+        internal static string Web_ERROR {
+            get {
+                return ResourceManager.GetString("Web_ERROR");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 网络异常： 的本地化字符串。
+        /// </summary>
+        internal static string Common_NetworkException {
+            get {
+                return ResourceManager.GetString("Common_NetworkException");
+            }
+        }
     }
 }
