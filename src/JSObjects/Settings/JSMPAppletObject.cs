@@ -49,7 +49,7 @@ namespace LandaTix.Code.JSObjects.Settings
             {
                 try
                 {
-                    string ProcessURL = Config.ServerURL + "DomainAction_thirdPartyQuery";
+                    string ProcessURL = Config.ServerURL + "/DomainAction_thirdPartyQuery";
                     // The page's JSON is parsed back into an object and posted as the request
                     // body.
                     HttpResult hr = HttpModule.HttpPost_WithAuth(ProcessURL, JsonConvert.DeserializeObject(json));

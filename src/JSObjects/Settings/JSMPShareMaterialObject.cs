@@ -79,7 +79,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     bool success = false;
                     JObject jResult = null;
                     {
-                        string url = Config.ServerURL + "mpapi/getmedia";
+                        string url = Config.ServerURL + "/mpapi/getmedia";
                         // The request body is the page's own JSON passed on unchanged, not jData,
                         // so any extra fields the page sends reach the server too.
                         HttpResult httpResult = HttpModule.HttpPost_WithAuth(url, JsonConvert.DeserializeObject(json));
@@ -148,7 +148,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     bool success = false;
                     JObject jResult = null;
                     {
-                        string url = Config.ServerURL + "mpapi/getarticle";
+                        string url = Config.ServerURL + "/mpapi/getarticle";
                         // Same flow as wechatGetMedia, against the article endpoint.
                         HttpResult httpResult = HttpModule.HttpPost_WithAuth(url, JsonConvert.DeserializeObject(json));
                         if (httpResult.StatusCode == HttpStatusCode.OK)
@@ -203,7 +203,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     bool success = false;
                     JObject jResult = null;
                     {
-                        string url = Config.ServerURL + "mpapi/getposter";
+                        string url = Config.ServerURL + "/mpapi/getposter";
                         // Same flow as wechatGetMedia, against the poster endpoint.
                         HttpResult httpResult = HttpModule.HttpPost_WithAuth(url, JsonConvert.DeserializeObject(json));
                         if (httpResult.StatusCode == HttpStatusCode.OK)
@@ -251,7 +251,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     bool success = false;
                     JObject jResult = null;
                     {
-                        string url = Config.ServerURL + "mpapi/getwechatgroups";
+                        string url = Config.ServerURL + "/mpapi/getwechatgroups";
                         // There is no page or size here: the body goes to the server without a
                         // null check, and "data" is returned unchanged.
                         HttpResult httpResult = HttpModule.HttpPost_WithAuth(url, JsonConvert.DeserializeObject(json));

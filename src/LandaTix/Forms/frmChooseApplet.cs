@@ -29,7 +29,7 @@ namespace LandaTix.Forms
             this.Icon = Editon.Logo;
             this.Text = Main.String60;
             this.InitializeComponent();
-            this.webBrowser = new ChromiumWebBrowser("file://" + Settings.Default.Language, null) {
+            this.webBrowser = new ChromiumWebBrowser("file://" + Application.StartupPath + "/Html/setting/chooseApplet.html?language=" + Settings.Default.Language, null) {
                 Dock = DockStyle.Fill
             };
             this.webBrowser.MenuHandler = new MenuHandler();

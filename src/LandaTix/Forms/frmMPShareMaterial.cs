@@ -43,7 +43,7 @@ namespace LandaTix.Forms
             this.ShowFullScreen = false;
             this.ShowDragStretch = true;
 
-            webBrowser = new ChromiumWebBrowser("/MPShareMaterial.html" + LandaTix.Properties.Settings.Default.Language);
+            webBrowser = new ChromiumWebBrowser("file://" + Application.StartupPath + "/Html/setting/MPShareMaterial.html?language=" + LandaTix.Properties.Settings.Default.Language);
             webBrowser.Dock = DockStyle.Fill;
             this.Controls.Add(webBrowser);
 
@@ -136,7 +136,7 @@ namespace LandaTix.Forms
                 // throws and the error is only logged.
                 this.BeginInvoke(new Action(() =>
                 {
-                    webBrowser.ExecuteScriptAsync("setParam" + JsonConvert.SerializeObject(data, Formatting.None) + "");
+                    webBrowser.ExecuteScriptAsync("setParam(" + JsonConvert.SerializeObject(data, Formatting.None) + ")");
                 }));
             }
             catch (Exception ex)

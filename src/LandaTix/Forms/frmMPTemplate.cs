@@ -46,7 +46,7 @@ namespace LandaTix.Forms
             //初始化窗体
             InitializeComponent();
 
-            webBrowser = new ChromiumWebBrowser("chrome://omnibox" + LandaTix.Properties.Settings.Default.Language, null)
+            webBrowser = new ChromiumWebBrowser("file://" + Application.StartupPath + "/Html/setting/MPTemplate.html?language=" + LandaTix.Properties.Settings.Default.Language, null)
             {
                 Dock = DockStyle.Fill
             };

@@ -38,7 +38,7 @@ namespace LandaTix.Forms
 
             InitializeComponent();
 
-            webBrowser = new ChromiumWebBrowser(ResUrls.HTML_WEAPPSHAREMATERIAL + Properties.Settings.Default.Language, null) { Dock = DockStyle.Fill };
+            webBrowser = new ChromiumWebBrowser("file://" + Application.StartupPath + ResUrls.HTML_WEAPPSHAREMATERIAL + Properties.Settings.Default.Language, null) { Dock = DockStyle.Fill };
 
             // 替换默认的右键菜单功能，禁止弹出默认菜单
             webBrowser.MenuHandler = new MenuHandler();

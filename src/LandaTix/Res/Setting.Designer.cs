@@ -219,7 +219,7 @@ namespace LandaTix.Res {
         }
         
         /// <summary>
-        ///   隐藏的字符串 (hidden string, not decoded): 空。
+        ///   查找类似 media_type 的本地化字符串。
         /// </summary>
         internal static string String31 {
             get {
@@ -944,6 +944,51 @@ namespace LandaTix.Res {
         internal static string String46 {
             get {
                 return ResourceManager.GetString("String46");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 JSMPTemplateObject 错误: 的本地化字符串。
+        /// </summary>
+        internal static string Exception {
+            get {
+                return ResourceManager.GetString("Exception");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 ( 的本地化字符串。
+        /// </summary>
+        internal static string String16 {
+            get {
+                return ResourceManager.GetString("String16");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 appid 的本地化字符串。
+        /// </summary>
+        internal static string String38 {
+            get {
+                return ResourceManager.GetString("String38");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 ShareMaterial 错误: 的本地化字符串。
+        /// </summary>
+        internal static string String36 {
+            get {
+                return ResourceManager.GetString("String36");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 codeTemplateMPData 错误: 的本地化字符串。
+        /// </summary>
+        internal static string String34 {
+            get {
+                return ResourceManager.GetString("String34");
             }
         }
     }
