@@ -142,6 +142,10 @@ namespace  LandaTix.Code.Common
         {
             Log(title + ":" + text);
         }
+        public static void SaveLog(string title, string level, string text)
+        {
+            Log(title + " " + level, text);
+        }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void Log(string s, bool debug)
         {

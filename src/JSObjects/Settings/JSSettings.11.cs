@@ -1,6 +1,5 @@
 using System;
 using CefSharp;
-using LandaTix.Code.Dlgs;
 using System.Runtime.CompilerServices;
 using LandaTix.Code.Common;
 using Newtonsoft.Json.Linq;
@@ -16,7 +15,7 @@ namespace LandaTix.Code.JSObjects.Settings
     /// service. No reply is read here, so any result reaches the page later, and only through the
     /// callback name if one was given.
     /// </summary>
-    public class JSSettings
+    public partial class JSSettings
     {
         #region 素材
 

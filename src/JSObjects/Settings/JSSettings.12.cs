@@ -1,15 +1,5 @@
 using CefSharp;
-using LandaTix.Code.JSObjects.Attribute;
-using LandaTix.Code.OpenApi;
-using LandaTix.Code.Util;
-using LandaTix.Code.WeCustomerChat;
-using LandaTix.Control;
 using LandaTix.Forms;
-using LandaTix.Forms.Message;
-using LandaTix.Forms.Modals;
-using LandaTix.Forms.Modals.ModalForWeCustomer;
-using LandaTix.Service.University;
-using LandaTix.Util;
 using Newtonsoft.Json;
 using System;
 using System.Drawing.Imaging;

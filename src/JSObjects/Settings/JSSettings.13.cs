@@ -1,16 +1,6 @@
 using CefSharp;
-using LandaTix.Code.JSObjects.Public;
 using LandaTix.Code.JSObjects.Settings;
 using LandaTix.Forms;
-using MiChatLibrary.Config;
-using MiChatLibrary.Config.AutoReply;
-using MiChatLibrary.Config.Conversation;
-using MiChatLibrary.Config.Settings;
-using MiChatLibrary.Settings.SendMessageRecord;
-using MiChatLibrary.WeChat.JSApi;
-using MiChatLibrary.WeChat.JSApi.Enumeration;
-using MiChatLibrary.WeChat.JSApi.Model;
-using MiChatLibrary.WeChat.JSApi.Model.Enumeration;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -22,7 +12,6 @@ namespace LandaTix.Code.JSObjects.Settings
 {
     public partial class JSSettings
     {
-        private FSettings parentForm;
 
         /// <summary>
         /// Updates the remark on the listed conversations. A count above zero means something

@@ -3,15 +3,11 @@ using System.Threading;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using LandaTix.Code;
-using MiChatClient.Object;
 using System.Web.UI;
-using Chat.Code;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using LandaTix.Forms;
 using System.Runtime.CompilerServices;
-using LandaTix.Code.JS;
-using LandaTix.Code.JS.JSObj;
 using LandaTix.Code.JSObjects.Settings;
 
 namespace LandaTix.Code.JSObjects.Settings

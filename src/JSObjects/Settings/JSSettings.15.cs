@@ -1,9 +1,7 @@
 using CefSharp;
-using LandaTix.Code.ComObjects.Settings ;
 using System;
 using System.Collections;
 using System.Windows.Forms;
-using Mi.Http;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Mi.Common;

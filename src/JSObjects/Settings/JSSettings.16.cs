@@ -1,19 +1,12 @@
 using CefSharp;
 using LandaTix.Forms;
 using MiChatResources;
-using Mi.UI.Controls;
-using Mi.UI.Utils;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Threading.Tasks;
 using CefSharp.WinForms;
 using CefSharp.WinForms.Internals;
-using LandaTix.Code.Model.WeWorkPress.Requests;
-using LandaTix.Code.Model.WeWorkPress.Responses;
-using LandaTix.Code.Undefined;
-using MiLang;
-using static LandaTix.Code.Undefined.RestClient;
 using System.Runtime.CompilerServices;
 
 namespace LandaTix.Code.JSObjects.Settings
@@ -23,13 +16,12 @@ namespace LandaTix.Code.JSObjects.Settings
   /// command back into the page or sends a request over the client socket. UI work goes through
   /// parentForm.Invoke.
   /// </summary>
-  public class JSSettings
+  public partial class JSSettings
   {
     /// <summary>
     /// Every method reads this form's CurrentBrowser and TargetURL, so it has to be set before the
     /// page calls any method.
     /// </summary>
-    private FSettings parentForm;
 
     /// <summary>进群引导语添加群聊</summary>
     [MethodImpl(MethodImplOptions.NoInlining)]

@@ -2,7 +2,6 @@ using CefSharp;
 using LandaTix.Code.Common;
 using LandaTix.Code.Enums;
 using LandaTix.Code.General;
-using LandaTix.Controls.Common;
 using LandaTix.Forms;
 using LandaTix.Handler;
 using MiChatResources;
@@ -29,7 +28,7 @@ namespace LandaTix.Code.JSObjects.Settings
                 try
                 {
                     JObject jData = JsonConvert.DeserializeObject<JObject>(json);
-                    HttpResult httpResult = HttpModule.HttpPost_WithAuth(Config.ServerURL + "api/WxKeFu/UpdCustom", jData);
+                    HttpResult httpResult = HttpModule.HttpPost_WithAuth(Config.ServerURL + "/api/WxKeFu/UpdCustom", jData);
                     if (httpResult != null && httpResult.StatusCode == HttpStatusCode.OK)
                     {
                         JObject jDataValue = httpResult.JsonToObject<JObject>();
@@ -95,7 +94,7 @@ namespace LandaTix.Code.JSObjects.Settings
                 try
                 {
                     JObject jData = JsonConvert.DeserializeObject<JObject>(json);
-                    HttpResult httpResult = HttpModule.HttpPost_WithAuth(Config.ServerURL + "api/WxKeFu/DelCustom", jData);
+                    HttpResult httpResult = HttpModule.HttpPost_WithAuth(Config.ServerURL + "/api/WxKeFu/DelCustom", jData);
                     if (httpResult != null && httpResult.StatusCode == HttpStatusCode.OK)
                     {
                         JObject jDataValue = httpResult.JsonToObject<JObject>();
@@ -155,7 +154,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     // A null url is sent as an empty value. EscapeDataString stops characters such
                     // as & and = from splitting the query string, e.g. "a b&c" becomes
                     // "a%20b%26c".
-                    HttpResult httpResult = HttpModule.HttpPost_WithAuth(Config.ServerURL + "api/WxKeFu/Qrcode?url=" + Uri.EscapeDataString(url ?? string.Empty), null);
+                    HttpResult httpResult = HttpModule.HttpPost_WithAuth(Config.ServerURL + "/api/WxKeFu/Qrcode?url=" + Uri.EscapeDataString(url ?? string.Empty), null);
                     if (httpResult != null && httpResult.StatusCode == HttpStatusCode.OK)
                     {
                         JObject jData = httpResult.JsonToObject<JObject>();
@@ -318,7 +317,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     Task.Run(delegate ()
                     {
                         JObject jData = JsonConvert.DeserializeObject<JObject>(param);
-                        HttpResult httpResult = HttpModule.HttpPost_WithAuth(Config.ServerURL + "api/WxKeFu/UpAutoReplyRule", jData);
+                        HttpResult httpResult = HttpModule.HttpPost_WithAuth(Config.ServerURL + "/api/WxKeFu/UpAutoReplyRule", jData);
                         if (httpResult != null && httpResult.StatusCode == HttpStatusCode.OK)
                         {
                             JObject jDataValue = httpResult.JsonToObject<JObject>();
@@ -363,7 +362,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     Task.Run(delegate ()
                     {
                         JObject jData = JsonConvert.DeserializeObject<JObject>(param);
-                        HttpResult httpResult = HttpModule.HttpPost_WithAuth(Config.ServerURL + "api/WxKeFu/AddAutoReplyRule", jData);
+                        HttpResult httpResult = HttpModule.HttpPost_WithAuth(Config.ServerURL + "/api/WxKeFu/AddAutoReplyRule", jData);
                         if (httpResult != null && httpResult.StatusCode == HttpStatusCode.OK)
                         {
                             JObject jDataValue = httpResult.JsonToObject<JObject>();
@@ -405,7 +404,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     Task.Run(delegate ()
                     {
                         JObject jData = JsonConvert.DeserializeObject<JObject>(param);
-                        HttpResult httpResult = HttpModule.HttpPost_WithAuth(Config.ServerURL + "api/WxKeFu/DelAutoReplyRule", jData);
+                        HttpResult httpResult = HttpModule.HttpPost_WithAuth(Config.ServerURL + "/api/WxKeFu/DelAutoReplyRule", jData);
                         if (httpResult != null && httpResult.StatusCode == HttpStatusCode.OK)
                         {
                             JObject jDataValue = httpResult.JsonToObject<JObject>();
@@ -439,7 +438,7 @@ namespace LandaTix.Code.JSObjects.Settings
         /// </summary>
         private void RequestParameters()
         {
-            string url = Config.ServerURL + "api/WxKeFu/GetParameters";
+            string url = Config.ServerURL + "/api/WxKeFu/GetParameters";
             try
             {
                 HttpResult httpResult = HttpModule.HttpPost_WithAuth(url, null);
@@ -477,7 +476,7 @@ namespace LandaTix.Code.JSObjects.Settings
         /// </summary>
         private void RequestAutoReplyRules()
         {
-            string url = Config.ServerURL + "api/WxKeFu/LoadAutoReplyRule";
+            string url = Config.ServerURL + "/api/WxKeFu/LoadAutoReplyRule";
             try
             {
                 HttpResult httpResult = HttpModule.HttpPost_WithAuth(url, null);
@@ -513,7 +512,7 @@ namespace LandaTix.Code.JSObjects.Settings
         /// </summary>
         private void RequestRuleModel()
         {
-            string url = Config.ServerURL + "api/WxKeFu/GetRuleModel";
+            string url = Config.ServerURL + "/api/WxKeFu/GetRuleModel";
             try
             {
                 HttpResult httpResult = HttpModule.HttpPost_WithAuth(url, null);

@@ -1,9 +1,7 @@
 using System;
 using CefSharp;
 using LandaTix.Forms;
-using LandaTix.Code.CDefine;
 using Newtonsoft.Json.Linq;
-using MiUI;
 using Newtonsoft.Json;
 using Mi;
 using System.Threading.Tasks;
@@ -14,9 +12,8 @@ namespace LandaTix.Code.JSObjects.Settings
     /// Bound into the settings page so its script can call these methods. Each method shows the
     /// request in a message box. Methods that take a callback first check that it can still be run.
     /// </summary>
-    public class JSSettings
+    public partial class JSSettings
     {
-        FSettings parentForm;
 
         /// <summary>查询设备的应用列表</summary>
         /// <param name="param">{pf:0;deviceid:'' }</param>

@@ -1,33 +1,5 @@
 using CefSharp;
-using Mi.DBOpreater.DBBase;
-using Mi.DBOpreater.DBOpreate;
-using Mi.DBOpreater.DBTable;
-using Mi.DBOpreater.DBTableOp;
-using Mi.SystemBase;
-using Mi.SystemBase.Business;
-using Mi.SystemBase.Entity;
-using Mi.SystemBase.Helper;
-using LandaTix.Code.Commons;
-using LandaTix.Code.JSObjects.Commons;
-using LandaTix.Code.SystemOp;
-using LandaTix.Code.WSProcessors;
-using MiChatClient.Entity;
-using MiChatClient.Entity.Commons;
 using LandaTix.Forms;
-using MiChatClient.Helper;
-using MiChatClientExWinFormControlLib;
-using MiChatHelper;
-using MiChatHelper.Entity;
-using MiChatResources.Properties;
-using MiChatWS.Classes;
-using MiDBOpreater.DBOpreate;
-using MiGlobalHelper.Entity;
-using DraleLin.Code.Commons;
-using DraleLin.Code.DBUpdater;
-using DraleLin.Code.SystemOp.AppLang;
-using DraleLin.Code.Utils;
-using DraleLin.Code.Utils.Misc;
-using DraleLin.Entity.Commons;
 using Newtonsoft.Json;
 using System;
 using System.Threading.Tasks;
@@ -38,12 +10,11 @@ namespace LandaTix.Code.JSObjects.Settings
     /// <summary>
     /// js调用对象
     /// </summary>
-    public class JSSettings
+    public partial class JSSettings
     {
         /// <summary>
         /// 所属父窗口
         /// </summary>
-        private FSettings parentForm;
 
         #region 标签
 

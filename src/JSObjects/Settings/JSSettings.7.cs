@@ -3,24 +3,18 @@ using System.Web;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using CefSharp;
-using Mi.JavaScriptProcesser;
-using Mi.JavaScriptProcesser.Extendsions;
-using MiDataRWLib;
-using Mi.BWL;
 using Mi.Common;
-using MiChatClient.CefEip.ModelEx;
 using Newtonsoft.Json;
 using LandaTix.Forms;
 
 namespace LandaTix.Code.JSObjects.Settings
 {
-    public class JSSettings
+    public partial class JSSettings
     {
         /// <summary>
         /// Every form action goes through this field with Invoke, so it must be set before the page
         /// calls those methods.
         /// </summary>
-        private FSettings parentForm;
 
         /// <summary>
         /// 新建

@@ -1,9 +1,6 @@
 using System;
 using System.Web.Script.Serialization;
 using LandaTix.Code.Models;
-using LandaTix.Code.Models.Wechat;
-using LandaTix.Code.Models.Wechat.Request;
-using LandaTix.Code.Models.Wechat.Response;
 
 namespace LandaTix.Code.JSObjects.Settings
 {

@@ -1,15 +1,11 @@
 using CefSharp;
-using Mi.Encrypt;
 using System;
 using System.Windows.Forms;
 using Newtonsoft.Json;
 using Mi.Util;
-using Mi.UI.Util;
 using Mi.UI;
 using System.Web;
-using LandaTix.Code.Base;
 using LandaTix.Forms;
-using LandaTix.Code.SQLite;
 
 namespace LandaTix.Code.JSObjects.Settings {
   public partial class JSSettings {
