@@ -1,7 +1,9 @@
 using System;
 using CefSharp;
 using LandaTix.Forms;
+using LandaTix.Code.CDefine;
 using Newtonsoft.Json.Linq;
+using MiUI;
 using Newtonsoft.Json;
 using Mi;
 using System.Threading.Tasks;

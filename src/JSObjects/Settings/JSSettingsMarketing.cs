@@ -1,6 +1,8 @@
 using System;
 using System.Web.Script.Serialization;
 using LandaTix.Code.Models;
+using LandaTix.Code.Models.Wechat;
+using LandaTix.Code.Models.Wechat.Request;
 
 namespace LandaTix.Code.JSObjects.Settings
 {

@@ -5,6 +5,8 @@ using Newtonsoft.Json;
 using Mi.Util;
 using Mi.UI;
 using System.Web;
+using LandaTix.Code.Base;
+using LandaTix.Code.Common;
 using LandaTix.Forms;
 
 namespace LandaTix.Code.JSObjects.Settings {

@@ -19,7 +19,23 @@ namespace LandaTix.Forms
             get { return jScript ?? (jScript = new JsCallbackScript(this.webBrowser)); }
         }
 
+        // 页面浏览器 (Browser.HtmlCtrl)
+        internal FSettingsBrowser Browser
+        {
+            get { return new FSettingsBrowser { HtmlCtrl = this.webBrowser }; }
+        }
+
+        internal class FSettingsBrowser
+        {
+            internal ChromiumWebBrowser HtmlCtrl;
+        }
+
         internal void InvokeAction(Action action)
+        {
+            this.InvokeOnUiThreadIfRequired(action);
+        }
+
+        internal void SafeInvoke(Action action)
         {
             this.InvokeOnUiThreadIfRequired(action);
         }
