@@ -142,6 +142,11 @@ namespace  LandaTix.Code.Common
         {
             Log(title + ":" + text);
         }
+        public static void WriteLog(string text)
+        {
+            Log(text);
+        }
+
         public static void SaveLog(string title, string level, string text)
         {
             Log(title + " " + level, text);

@@ -3,7 +3,11 @@ using System.Web;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using CefSharp;
+using Mi.JavaScriptProcesser.Extendsions;
+using MiDataRWLib;
+using Mi.BWL;
 using Mi.Common;
+using MiChatClient.CefEip.ModelEx;
 using Newtonsoft.Json;
 using LandaTix.Forms;
 
@@ -321,7 +325,7 @@ namespace LandaTix.Code.JSObjects.Settings
             // the UI thread.
             parentForm.Invoke(() =>
             {
-                parentForm.UploadImage(callback, istmp, thumb);
+                parentForm.uploadImage(callback, istmp, thumb);
             });
         }
 

@@ -1,6 +1,8 @@
 using System;
 using CefSharp.WinForms;
 using CefSharp.WinForms.Internals;
+using System.Windows.Forms;
+using LandaTix.Code.Common;
 using LandaTix.Handler;
 
 namespace LandaTix.Forms
@@ -28,6 +30,78 @@ namespace LandaTix.Forms
         internal class FSettingsBrowser
         {
             internal ChromiumWebBrowser HtmlCtrl;
+
+            // 浏览器所在的窗口
+            internal Form ParentForm
+            {
+                get { return HtmlCtrl == null ? null : HtmlCtrl.FindForm(); }
+            }
+        }
+
+        // 页面浏览器 (FBrowser1.ParentForm)
+        internal FSettingsBrowser FBrowser1
+        {
+            get { return Browser; }
+        }
+
+        internal void Invoke(Action action)
+        {
+            this.InvokeOnUiThreadIfRequired(action);
+        }
+
+        // 企业认证与站点: each posts to /api/enterprise/<name> and answers the page function of that name
+        private void EnterpriseRequest(string name, string param)
+        {
+            System.Threading.Tasks.Task.Run(() =>
+            {
+                string reply = ChannelApi.Post("/api/enterprise/" + name, param);
+                this.InvokeOnUiThreadIfRequired(() => ExecuteJavascript(name + "(" + reply + ");"));
+            });
+        }
+
+        internal void EnterpriseReady()
+        {
+            EnterpriseRequest("enterpriseReady", null);
+        }
+
+        internal void EnterpriseLoadSitePage()
+        {
+            EnterpriseRequest("enterpriseLoadSitePage", null);
+        }
+
+        internal void GetEnterpriseVerify()
+        {
+            EnterpriseRequest("getEnterpriseVerify", null);
+        }
+
+        internal void EnterpriseAddSite(string param)
+        {
+            EnterpriseRequest("enterpriseAddSite", param);
+        }
+
+        internal void EnterpriseUpdateSite(string param)
+        {
+            EnterpriseRequest("enterpriseUpdateSite", param);
+        }
+
+        internal void EnterpriseDelSite(string param)
+        {
+            EnterpriseRequest("enterpriseDelSite", param);
+        }
+
+        internal void EnterpriseUpdateEnterpriseInfo(string param)
+        {
+            EnterpriseRequest("enterpriseUpdateEnterpriseInfo", param);
+        }
+
+        internal void AddEnterpriseVerify(string param)
+        {
+            EnterpriseRequest("addEnterpriseVerify", param);
+        }
+
+        internal void EditEnterpriseVerify(string param)
+        {
+            EnterpriseRequest("editEnterpriseVerify", param);
         }
 
         internal void InvokeAction(Action action)
