@@ -1,12 +1,18 @@
 using CefSharp;
 using LandaTix.Forms;
 using MiChatResources;
+using Mi.UI.Controls;
+using Mi.UI.Utils;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Threading.Tasks;
 using CefSharp.WinForms;
 using CefSharp.WinForms.Internals;
+using LandaTix.Code.Model.WeWorkPress.Requests;
+using LandaTix.Code.Model.WeWorkPress.Responses;
+using LandaTix.Code.Undefined;
+using static LandaTix.Code.Undefined.RestClient;
 using System.Runtime.CompilerServices;
 
 namespace LandaTix.Code.JSObjects.Settings

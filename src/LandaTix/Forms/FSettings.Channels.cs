@@ -46,7 +46,10 @@ namespace LandaTix.Forms
 
         internal void Invoke(Action action)
         {
-            this.InvokeOnUiThreadIfRequired(action);
+            if (this.InvokeRequired)
+                base.Invoke(action);
+            else
+                action();
         }
 
         // 企业认证与站点: each posts to /api/enterprise/<name> and answers the page function of that name
@@ -102,6 +105,17 @@ namespace LandaTix.Forms
         internal void EditEnterpriseVerify(string param)
         {
             EnterpriseRequest("editEnterpriseVerify", param);
+        }
+
+        // 当前页面的浏览器与其脚本前缀 (TargetURL + "name(" + json + ")")
+        internal ChromiumWebBrowser CurrentBrowser
+        {
+            get { return this.webBrowser; }
+        }
+
+        internal string TargetURL
+        {
+            get { return string.Empty; }
         }
 
         internal void InvokeAction(Action action)
