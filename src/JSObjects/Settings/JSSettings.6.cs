@@ -1,4 +1,6 @@
 using CefSharp;
+using LandaTix.Code.Commons;
+using LandaTix.Code.WSProcessors;
 using LandaTix.Forms;
 using Newtonsoft.Json;
 using System;

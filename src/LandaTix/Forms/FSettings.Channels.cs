@@ -1,4 +1,5 @@
 using System;
+using CefSharp;
 using CefSharp.WinForms;
 using CefSharp.WinForms.Internals;
 using System.Windows.Forms;
@@ -116,6 +117,76 @@ namespace LandaTix.Forms
         internal string TargetURL
         {
             get { return string.Empty; }
+        }
+
+        // 抖音页面的消息名 (the page function each reply goes to)
+        internal static class MSGKEY
+        {
+            internal const string addKWReply = "addKWReply";
+            internal const string addOrUpdateMediaGroupReply = "addOrUpdateMediaGroupReply";
+            internal const string addSyncFansTaskReply = "addSyncFansTaskReply";
+            internal const string batchUpdateMediaReply = "batchUpdateMediaReply";
+            internal const string delKWReply = "delKWReply";
+            internal const string delMassResult = "delMassResult";
+            internal const string delMediaGroupReply = "delMediaGroupReply";
+            internal const string delMediaReply = "delMediaReply";
+            internal const string delTagsReply = "delTagsReply";
+            internal const string fastInviteChatReply = "fastInviteChatReply";
+            internal const string getFanDetailReply = "getFanDetailReply";
+            internal const string getFansPagingReply = "getFansPagingReply";
+            internal const string getImgMediaPagingReply = "getImgMediaPagingReply";
+            internal const string getMassReply = "getMassReply";
+            internal const string getParametersReply = "getParametersReply";
+            internal const string imgMediareadyReply = "imgMediareadyReply";
+            internal const string loadKeywordsReply = "loadKeywordsReply";
+            internal const string loadMassDetailReply = "loadMassDetailReply";
+            internal const string massReadyReply = "massReadyReply";
+            internal const string updateFanRemarkReply = "updateFanRemarkReply";
+            internal const string updateFaninfoReply = "updateFaninfoReply";
+            internal const string updateImgMediaReply = "updateImgMediaReply";
+            internal const string updateKWReply = "updateKWReply";
+        }
+
+        internal static bool checkJscb(IJavascriptCallback jscb)
+        {
+            return jscb != null && jscb.CanExecute;
+        }
+
+        private SettingsJs settingsJs;
+
+        // 回调页面 (CallBackJS)
+        internal SettingsJs js
+        {
+            get { return settingsJs ?? (settingsJs = new SettingsJs(this)); }
+        }
+
+        internal class SettingsJs
+        {
+            private readonly FSettings form;
+
+            internal SettingsJs(FSettings form)
+            {
+                this.form = form;
+            }
+
+            // the page function of the key gets the reply
+            internal void CallBackJS(string key, string result)
+            {
+                form.InvokeOnUiThreadIfRequired(() => form.ExecuteJavascript(key + "(" + (string.IsNullOrWhiteSpace(result) ? "null" : result) + ");"));
+            }
+
+            // the page's callback gets the key and the reply
+            internal void CallBackJS(IJavascriptCallback jscb, string key, string result)
+            {
+                if (checkJscb(jscb))
+                    jscb.ExecuteAsync(key, result);
+            }
+
+            internal void CallBackJS(IJavascriptCallback jscb, string result)
+            {
+                if (checkJscb(jscb))
+                    jscb.ExecuteAsync(result);
+            }
         }
 
         internal void InvokeAction(Action action)
