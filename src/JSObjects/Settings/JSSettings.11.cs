@@ -1,5 +1,6 @@
 using System;
 using CefSharp;
+using LandaTix.Code.JSObjects.Common;
 using System.Runtime.CompilerServices;
 using LandaTix.Code.Common;
 using Newtonsoft.Json.Linq;

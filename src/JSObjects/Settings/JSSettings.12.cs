@@ -1,4 +1,6 @@
 using CefSharp;
+using LandaTix.Code.JSObjects.Common;
+using LandaTix.Code.Util;
 using LandaTix.Forms;
 using Newtonsoft.Json;
 using System;

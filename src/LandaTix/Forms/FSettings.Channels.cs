@@ -189,6 +189,26 @@ namespace LandaTix.Forms
             }
         }
 
+        // 回调页面的函数: callback(msg)
+        internal void JsCefCallback(string callback, string msg)
+        {
+            this.InvokeOnUiThreadIfRequired(() => ExecuteJavascript(callback + "(" + msg + ");"));
+        }
+
+        // 界面文字
+        internal SettingsLanguage Language
+        {
+            get { return new SettingsLanguage(); }
+        }
+
+        internal class SettingsLanguage
+        {
+            internal string Failure
+            {
+                get { return Res.Setting.String10; }
+            }
+        }
+
         internal void InvokeAction(Action action)
         {
             this.InvokeOnUiThreadIfRequired(action);
