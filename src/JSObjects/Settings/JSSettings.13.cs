@@ -1,6 +1,7 @@
 using CefSharp;
 using LandaTix.Code.JSObjects.Settings;
 using LandaTix.Forms;
+using MiChatLibrary.WeChat.JSApi;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -119,8 +120,8 @@ namespace LandaTix.Code.JSObjects.Settings
                             // tabControl1, tabPageCW and splitContainer1.Panel2. Renaming any of
                             // these in the designer breaks the lookup. An unknown name gives null
                             // from the collection, and a wrong type gives null from the cast.
-                            UcBaseView fv = (this.parentForm.Controls["panel2"].Controls["ucMsgView"] as UcMDBaseView).Controls["tabControl1"].
-                                Controls["tabPageCW"].Controls["splitContainer1"].Panel2.Controls["UcGetTagView"] as UcBaseView;
+                            UcBaseView fv = ((this.parentForm.Controls["panel2"].Controls["ucMsgView"] as UcMDBaseView).Controls["tabControl1"].
+                                Controls["tabPageCW"].Controls["splitContainer1"] as SplitContainer).Panel2.Controls["UcGetTagView"] as UcBaseView;
                             this.WApiUc(fv, callback, json);
                         });
                     }
@@ -146,8 +147,8 @@ namespace LandaTix.Code.JSObjects.Settings
                     {
                         this.parentForm.Invoke(() =>
                         {
-                            UcBaseView fv = (this.parentForm.Controls["panel2"].Controls["ucMsgView"] as UcMDBaseView).Controls["tabControl1"].
-                                Controls["tabPageCW"].Controls["splitContainer1"].Panel2.Controls["UcAddTagView"] as UcBaseView;
+                            UcBaseView fv = ((this.parentForm.Controls["panel2"].Controls["ucMsgView"] as UcMDBaseView).Controls["tabControl1"].
+                                Controls["tabPageCW"].Controls["splitContainer1"] as SplitContainer).Panel2.Controls["UcAddTagView"] as UcBaseView;
                             this.WApiUc(fv, callback, json);
                         });
                     }
@@ -172,8 +173,8 @@ namespace LandaTix.Code.JSObjects.Settings
                     {
                         this.parentForm.Invoke(() =>
                         {
-                            UcBaseView fv = (this.parentForm.Controls["panel2"].Controls["ucMsgView"] as UcMDBaseView).Controls["tabControl1"].
-                                Controls["tabPageCW"].Controls["splitContainer1"].Panel2.Controls["UcUpdTagView"] as UcBaseView;
+                            UcBaseView fv = ((this.parentForm.Controls["panel2"].Controls["ucMsgView"] as UcMDBaseView).Controls["tabControl1"].
+                                Controls["tabPageCW"].Controls["splitContainer1"] as SplitContainer).Panel2.Controls["UcUpdTagView"] as UcBaseView;
                             this.WApiUc(fv, callback, json);
                         });
                     }
@@ -198,8 +199,8 @@ namespace LandaTix.Code.JSObjects.Settings
                     {
                         this.parentForm.Invoke(() =>
                         {
-                            UcBaseView fv = (this.parentForm.Controls["panel2"].Controls["ucMsgView"] as UcMDBaseView).Controls["tabControl1"].
-                                Controls["tabPageCW"].Controls["splitContainer1"].Panel2.Controls["UcDelTagView"] as UcBaseView;
+                            UcBaseView fv = ((this.parentForm.Controls["panel2"].Controls["ucMsgView"] as UcMDBaseView).Controls["tabControl1"].
+                                Controls["tabPageCW"].Controls["splitContainer1"] as SplitContainer).Panel2.Controls["UcDelTagView"] as UcBaseView;
                             this.WApiUc(fv, callback, json);
                         });
                     }
@@ -226,8 +227,8 @@ namespace LandaTix.Code.JSObjects.Settings
                     {
                         // The ControlCollection string indexer ignores case, so ucGetMassView
                         // still finds a control named with a capital U.
-                        UcBaseView fv = (this.parentForm.Controls["panel2"].Controls["ucMsgView"] as UcMDBaseView).Controls["tabControl1"].
-                                Controls["tabPageCW"].Controls["splitContainer1"].Panel2.Controls["ucGetMassView"] as UcBaseView;
+                        UcBaseView fv = ((this.parentForm.Controls["panel2"].Controls["ucMsgView"] as UcMDBaseView).Controls["tabControl1"].
+                                Controls["tabPageCW"].Controls["splitContainer1"] as SplitContainer).Panel2.Controls["ucGetMassView"] as UcBaseView;
                         this.WApiUc(fv, callback, json);
                     });
                 }
@@ -247,8 +248,8 @@ namespace LandaTix.Code.JSObjects.Settings
                     {
                         this.parentForm.Invoke(() =>
                         {
-                            UcBaseView fv = (this.parentForm.Controls["panel2"].Controls["ucMsgView"] as UcMDBaseView).Controls["tabControl1"].
-                                Controls["tabPageCW"].Controls["splitContainer1"].Panel2.Controls["UcAddMassView"] as UcBaseView;
+                            UcBaseView fv = ((this.parentForm.Controls["panel2"].Controls["ucMsgView"] as UcMDBaseView).Controls["tabControl1"].
+                                Controls["tabPageCW"].Controls["splitContainer1"] as SplitContainer).Panel2.Controls["UcAddMassView"] as UcBaseView;
                             this.WApiUc(fv, callback, json);
                         });
                     }
@@ -273,8 +274,8 @@ namespace LandaTix.Code.JSObjects.Settings
                     {
                         this.parentForm.Invoke(() =>
                         {
-                            UcBaseView fv = (this.parentForm.Controls["panel2"].Controls["ucMsgView"] as UcMDBaseView).Controls["tabControl1"].
-                                Controls["tabPageCW"].Controls["splitContainer1"].Panel2.Controls["UcUpdMassView"] as UcBaseView;
+                            UcBaseView fv = ((this.parentForm.Controls["panel2"].Controls["ucMsgView"] as UcMDBaseView).Controls["tabControl1"].
+                                Controls["tabPageCW"].Controls["splitContainer1"] as SplitContainer).Panel2.Controls["UcUpdMassView"] as UcBaseView;
                             this.WApiUc(fv, callback, json);
                         });
                     }
@@ -299,8 +300,8 @@ namespace LandaTix.Code.JSObjects.Settings
                     {
                         this.parentForm.Invoke(() =>
                         {
-                            UcBaseView fv = (this.parentForm.Controls["panel2"].Controls["ucMsgView"] as UcMDBaseView).Controls["tabControl1"].
-                                Controls["tabPageCW"].Controls["splitContainer1"].Panel2.Controls["UcDelMassView"] as UcBaseView;
+                            UcBaseView fv = ((this.parentForm.Controls["panel2"].Controls["ucMsgView"] as UcMDBaseView).Controls["tabControl1"].
+                                Controls["tabPageCW"].Controls["splitContainer1"] as SplitContainer).Panel2.Controls["UcDelMassView"] as UcBaseView;
                             this.WApiUc(fv, callback, json);
                         });
                     }
@@ -325,8 +326,8 @@ namespace LandaTix.Code.JSObjects.Settings
                     {
                         this.parentForm.Invoke(() =>
                         {
-                            UcBaseView fv = (this.parentForm.Controls["panel2"].Controls["ucMsgView"] as UcMDBaseView).Controls["tabControl1"].
-                                Controls["tabPageCW"].Controls["splitContainer1"].Panel2.Controls["UcPreviewSendView"] as UcBaseView;
+                            UcBaseView fv = ((this.parentForm.Controls["panel2"].Controls["ucMsgView"] as UcMDBaseView).Controls["tabControl1"].
+                                Controls["tabPageCW"].Controls["splitContainer1"] as SplitContainer).Panel2.Controls["UcPreviewSendView"] as UcBaseView;
                             this.WApiUc(fv, callback, json);
                         });
                     }
@@ -353,8 +354,8 @@ namespace LandaTix.Code.JSObjects.Settings
                     {
                         this.parentForm.Invoke(() =>
                         {
-                            UcBaseView fv = (this.parentForm.Controls["panel2"].Controls["ucMsgView"] as UcMDBaseView).Controls["tabControl1"].
-                                Controls["tabPageCW"].Controls["splitContainer1"].Panel2.Controls["UcGetFansCountView"] as UcBaseView;
+                            UcBaseView fv = ((this.parentForm.Controls["panel2"].Controls["ucMsgView"] as UcMDBaseView).Controls["tabControl1"].
+                                Controls["tabPageCW"].Controls["splitContainer1"] as SplitContainer).Panel2.Controls["UcGetFansCountView"] as UcBaseView;
                             this.WApiUc(fv, callback, json);
                         });
                     }
@@ -381,8 +382,8 @@ namespace LandaTix.Code.JSObjects.Settings
                     {
                         this.parentForm.Invoke(() =>
                         {
-                            UcBaseView fv = (this.parentForm.Controls["panel2"].Controls["ucMsgView"] as UcMDBaseView).Controls["tabControl1"].
-                                Controls["tabPageCW"].Controls["splitContainer1"].Panel2.Controls["UcGetTemplateView"] as UcBaseView;
+                            UcBaseView fv = ((this.parentForm.Controls["panel2"].Controls["ucMsgView"] as UcMDBaseView).Controls["tabControl1"].
+                                Controls["tabPageCW"].Controls["splitContainer1"] as SplitContainer).Panel2.Controls["UcGetTemplateView"] as UcBaseView;
                             this.WApiUc(fv, callback, json);
                         });
                     }

@@ -132,6 +132,65 @@ namespace LandaTix.Code.JSObjects.Settings
             ExportList(form, "/mpapi/wechatGetQrcodeLog", obj);
         }
 
+        // 公众号的结果码
+        private const int SucceedCode = 0;
+        private const int F_SETTING_CONFIG_IDENTICAL = 1001;
+        private const int WAY_WAITER_1 = 1002;
+        private const int API_LEVEL_LOW = 1003;
+
+        // 公众号接口等级 (the server's level of the account)
+        private const string MICHATAPILEVEL = "MICHATAPILEVEL";
+
+        private System.Collections.Generic.Dictionary<string, string> Ade1Configs
+        {
+            get
+            {
+                JObject reply = ChannelApi.PostObject("/mpapi/wechatGetApiLevel", null);
+                return new System.Collections.Generic.Dictionary<string, string> { { MICHATAPILEVEL, CheckData.Check_String(reply?["data"]?["level"]) } };
+            }
+        }
+
+        // 群发消息的推送通道
+        private MiChatLibrary.WeChat.JSApi.WxWay wxway;
+
+        private void CreateWxWay()
+        {
+            wxway = new MiChatLibrary.WeChat.JSApi.WxWay();
+        }
+
+        private void ExecuteJsFunc(string callback, int code)
+        {
+            parentForm.JsCefCallback(callback, code.ToString());
+        }
+
+        private void ConsoleAppendLine(string text)
+        {
+            LogHelper.Log(text);
+        }
+
+        private static bool JSCallbackIsAlive(CefSharp.IJavascriptCallback jscb)
+        {
+            return jscb != null && jscb.CanExecute;
+        }
+
+        private static void ExecJSCbSucceed(CefSharp.IJavascriptCallback jscb, object data)
+        {
+            if (JSCallbackIsAlive(jscb))
+                jscb.ExecuteAsync(new { code = SucceedCode, data = data });
+        }
+
+        // 视图发出请求
+        private void WApiUc(MiChatLibrary.WeChat.JSApi.UcBaseView view, string callback, string json)
+        {
+            view.Request(parentForm, callback, json);
+        }
+
+        // 接口等级不够
+        private void ApiFail(string callback)
+        {
+            ExecuteJsFunc(callback, API_LEVEL_LOW);
+        }
+
         private static void WechatRequest(Form form, string name, string callback, string json)
         {
             try
@@ -147,26 +206,9 @@ namespace LandaTix.Code.JSObjects.Settings
             }
         }
 
-        // 导出: the list the server gives for the page's filter, saved as a CSV file the user picks
         private static void ExportList(Form form, string path, JObject obj)
         {
-            JObject reply = ChannelApi.PostObject(path, obj.ToString());
-            JArray rows = reply == null ? null : (reply["data"] as JArray ?? reply["data"]?["list"] as JArray);
-            if (rows == null || rows.Count == 0)
-            {
-                LogHelper.Log("ExportList:" + path, reply?.ToString());
-                return;
-            }
-            using (SaveFileDialog dialog = new SaveFileDialog { Filter = "CSV(*.csv)|*.csv", FileName = path.Split('/').Last() + ".csv" })
-            {
-                if (dialog.ShowDialog(form) != DialogResult.OK)
-                    return;
-                string[] columns = rows.OfType<JObject>().SelectMany(r => r.Properties().Select(p => p.Name)).Distinct().ToArray();
-                StringBuilder csv = new StringBuilder(string.Join(",", columns)).AppendLine();
-                foreach (JObject row in rows.OfType<JObject>())
-                    csv.AppendLine(string.Join(",", columns.Select(c => "\"" + (row[c]?.ToString() ?? "").Replace("\"", "\"\"") + "\"")));
-                File.WriteAllText(dialog.FileName, csv.ToString(), Encoding.UTF8);
-            }
+            ((FSettings)form).ExportList(path, obj);
         }
     }
 }

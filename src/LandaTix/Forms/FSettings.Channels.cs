@@ -1,4 +1,9 @@
 using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using MiChatLibrary.WeChat.JSApi;
+using Newtonsoft.Json.Linq;
 using CefSharp;
 using CefSharp.WinForms;
 using CefSharp.WinForms.Internals;
@@ -206,6 +211,100 @@ namespace LandaTix.Forms
             internal string Failure
             {
                 get { return Res.Setting.String10; }
+            }
+        }
+
+        // 公众号接口视图 (panel2 → ucMsgView → tabControl1 → tabPageCW → splitContainer1.Panel2, and the
+        // poster views), hidden: the bridge's requests go through them
+        protected override void OnLoad(EventArgs e)
+        {
+            AddWechatViews();
+            base.OnLoad(e);
+        }
+
+        private void AddWechatViews()
+        {
+            Panel panel2 = new Panel { Name = "panel2", Visible = false };
+            UcMDBaseView msgView = new UcMDBaseView { Name = "ucMsgView" };
+            TabControl tabControl1 = new TabControl { Name = "tabControl1" };
+            TabPage tabPageCW = new TabPage { Name = "tabPageCW" };
+            SplitContainer splitContainer1 = new SplitContainer { Name = "splitContainer1" };
+            string[,] views = {
+                { "UcGetTagView", "wechatGetTag" }, { "UcAddTagView", "wechatAddTag" }, { "UcUpdTagView", "wechatUpdTag" }, { "UcDelTagView", "wechatDelTag" },
+                { "ucGetMassView", "wechatGetMass" }, { "UcAddMassView", "wechatAddMass" }, { "UcUpdMassView", "wechatUpdMass" }, { "UcDelMassView", "wechatDelMass" },
+                { "UcPreviewSendView", "wechatPreviewSend" }, { "UcGetFansCountView", "wechatGetFansCount" }, { "UcGetTemplateView", "wechatGetTemplate" } };
+            for (int i = 0; i < views.GetLength(0); i++)
+                splitContainer1.Panel2.Controls.Add(new UcBaseView(views[i, 0], views[i, 1]));
+            tabPageCW.Controls.Add(splitContainer1);
+            tabControl1.Controls.Add(tabPageCW);
+            msgView.Controls.Add(tabControl1);
+            panel2.Controls.Add(msgView);
+            UcBaseView posterView = new UcBaseView("UcPosterView", "wechatGetPosterTemplate");
+            posterView.Controls.Add(new UcBaseView("UcaddPosTempView", "wechatAddPosterTemplate"));
+            panel2.Controls.Add(posterView);
+            panel2.Controls.Add(new Panel { Name = "UcPosCommView" });
+            this.Controls.Add(panel2);
+        }
+
+        // 粉丝备注: the number of fans the server changed
+        internal int UpdByRemark(string remark, JArray conversations)
+        {
+            JObject reply = ChannelApi.PostObject("/mpapi/wechatUpdByRemark", new JObject { ["remark"] = remark, ["conversations"] = conversations }.ToString());
+            return reply == null ? 0 : CheckData.Check_Int(reply["data"]?["count"]);
+        }
+
+        // 导出粉丝 (all, or the page of fans shown)
+        internal void OpenWXFansS(bool isall)
+        {
+            ExportList("/mpapi/wechatFans", new JObject { ["isall"] = isall });
+        }
+
+        // 自动回复规则 (parameters, rules, rule model) as the server keeps them
+        internal WechatAutoReply Jso
+        {
+            get { return new WechatAutoReply(ChannelApi.PostObject("/mpapi/wechatLoadAutoReplyRule", null)); }
+        }
+
+        internal class WechatAutoReply
+        {
+            internal WechatAutoReply(JObject reply)
+            {
+                JToken data = reply?["data"];
+                Config = new JObject { ["parameters"] = data?["parameters"] };
+                RuleList = data?["rules"];
+                RuleModel = data?["model"];
+            }
+
+            internal JObject Config;
+            internal JToken RuleList;
+            internal JToken RuleModel;
+        }
+
+        internal void UpAutoReplyRule(string param) { ChannelApi.Post("/mpapi/wechatUpAutoReplyRule", param); }
+
+        internal void AddAutoReplyRule(string param) { ChannelApi.Post("/mpapi/wechatAddAutoReplyRule", param); }
+
+        internal void DelAutoReplyRule(string param) { ChannelApi.Post("/mpapi/wechatDelAutoReplyRule", param); }
+
+        // 导出: the list the server gives for the page's filter, saved as a CSV file the user picks
+        internal void ExportList(string path, JObject obj)
+        {
+            JObject reply = ChannelApi.PostObject(path, obj.ToString());
+            JArray rows = reply == null ? null : (reply["data"] as JArray ?? reply["data"]?["list"] as JArray);
+            if (rows == null || rows.Count == 0)
+            {
+                LogHelper.Log("ExportList:" + path, reply?.ToString());
+                return;
+            }
+            using (SaveFileDialog dialog = new SaveFileDialog { Filter = "CSV(*.csv)|*.csv", FileName = path.Split('/').Last() + ".csv" })
+            {
+                if (dialog.ShowDialog(this) != DialogResult.OK)
+                    return;
+                string[] columns = rows.OfType<JObject>().SelectMany(r => r.Properties().Select(p => p.Name)).Distinct().ToArray();
+                StringBuilder csv = new StringBuilder(string.Join(",", columns)).AppendLine();
+                foreach (JObject row in rows.OfType<JObject>())
+                    csv.AppendLine(string.Join(",", columns.Select(c => "\"" + (row[c]?.ToString() ?? "").Replace("\"", "\"\"") + "\"")));
+                File.WriteAllText(dialog.FileName, csv.ToString(), Encoding.UTF8);
             }
         }
 
