@@ -16,6 +16,26 @@ namespace Mi.Util
             public string Data { get; set; }
         }
 
+        /// <summary>
+        /// The size the server gives for the file at url (HEAD); 0 when it has none.
+        /// </summary>
+        public static long GetRemoteFileLength(string url)
+        {
+            try
+            {
+                HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url.StartsWith("/") ? LandaTix.Code.Config.ServerURL + url : url);
+                request.Method = "HEAD";
+                request.Timeout = 15000;
+                using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+                    return response.StatusCode == HttpStatusCode.OK ? Math.Max(response.ContentLength, 0) : 0;
+            }
+            catch (Exception ex)
+            {
+                LandaTix.Code.Common.LogHelper.Log("GetRemoteFileLength:" + url, ex.ToString());
+                return 0;
+            }
+        }
+
         public static UploadResult HttpUploadFileForeign(string url, byte[] buffer, string fileName, IDictionary<string, string> fields)
         {
             try

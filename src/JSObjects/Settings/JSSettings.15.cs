@@ -1,7 +1,9 @@
 using CefSharp;
+using LandaTix.Code.ComObjects.Settings;
 using System;
 using System.Collections;
 using System.Windows.Forms;
+using Mi.Util;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Mi.Common;
@@ -20,7 +22,7 @@ namespace LandaTix.Code.JSObjects.Settings
         public void wechatUpdPush(string callback, string json)
         {    
             this.parentForm.VoidFunction(new Action(delegate {
-                this.callback = callback;
+                this.callbackName = callback;
                 this.json = json;
             }));
         }
@@ -28,7 +30,7 @@ namespace LandaTix.Code.JSObjects.Settings
         public void wechatDelPush(string callback, string json)
         {
             this.parentForm.VoidFunction(new Action(delegate {
-                this.callback = callback;
+                this.callbackName = callback;
                 this.json = json;
             }));
         }
@@ -98,7 +100,7 @@ namespace LandaTix.Code.JSObjects.Settings
         public void wechatGetCustom(string callback, string json)
         {
             this.parentForm.VoidFunction(new Action(delegate {
-                this.callback = callback;
+                this.callbackName = callback;
                 this.json = json;
                 string message = "";
                 WechatCustomCache cache = new WechatCustomCache();
@@ -139,7 +141,7 @@ namespace LandaTix.Code.JSObjects.Settings
         public void wechatAddCustom(string callback, string json)
         {
             this.parentForm.VoidFunction(new Action(delegate {
-                this.callback = callback;
+                this.callbackName = callback;
                 this.json = json;
                 // SaveCacheToLocal takes a mode string ("add", "upd", "del", "menu", "wxjob") and
                 // uses the callback and json fields set just before it.
@@ -151,7 +153,7 @@ namespace LandaTix.Code.JSObjects.Settings
         {
             this.parentForm.VoidFunction(new Action(delegate {
                 this.json = json;
-                this.callback = callback;
+                this.callbackName = callback;
                 this.SaveCacheToLocal(this.parentForm, "upd");
             }));
         }
@@ -159,7 +161,7 @@ namespace LandaTix.Code.JSObjects.Settings
         public void wechatDelCustom(string callback, string json)
         {
             this.parentForm.VoidFunction(new Action(delegate {
-                this.callback = callback;
+                this.callbackName = callback;
                 this.json = json;
                 this.SaveCacheToLocal(this.parentForm, "del");
             }));
@@ -168,7 +170,7 @@ namespace LandaTix.Code.JSObjects.Settings
         public void wechatGetApi(string callback, string json)
         {
             this.parentForm.VoidFunction(new Action(delegate {
-                this.callback = callback;
+                this.callbackName = callback;
                 this.json = json;
                 // The json argument is ignored. The reply is whatever is cached under the current
                 // account's code.
@@ -180,7 +182,7 @@ namespace LandaTix.Code.JSObjects.Settings
         {
             this.parentForm.VoidFunction(new Action(delegate {
                 this.json = json;
-                this.callback = callback;
+                this.callbackName = callback;
                 this.SaveCacheToLocal(this.parentForm, "menu");
             }));
         }
@@ -188,7 +190,7 @@ namespace LandaTix.Code.JSObjects.Settings
         public void wechatUploadImage(string callback, int istmp = 1, int thumb = 0)
         {
             this.parentForm.VoidFunction(new Action(delegate {
-                this.callback = callback;
+                this.callbackName = callback;
                 // Upload settings are passed through fields that the dialog-driven upload reads
                 // later. This call sets only istmp and thumb, so width and height keep any values
                 // an earlier call stored.
@@ -201,7 +203,7 @@ namespace LandaTix.Code.JSObjects.Settings
         public void wechatUploadFixedImage(string callback, int istmp = 1, int width = 700, int height = 1300)
         {
             this.parentForm.VoidFunction(new Action(delegate {
-                this.callback = callback;
+                this.callbackName = callback;
                 this.istmp = istmp;
                 this.width = width;
                 this.height = height;
@@ -212,7 +214,7 @@ namespace LandaTix.Code.JSObjects.Settings
         public void wechatUpVoice(string callback, int istmp = 1)
         {
             this.parentForm.VoidFunction(new Action(delegate {
-                this.callback = callback;
+                this.callbackName = callback;
                 this.istmp = istmp;
                 this.parentForm.openSelectFileDialog2Upload();
             }));
@@ -327,7 +329,7 @@ namespace LandaTix.Code.JSObjects.Settings
         public void openMaterial(string callback, string json)
         {
             this.parentForm.VoidFunction(new Action(delegate {
-                this.callback = callback;
+                this.callbackName = callback;
                 this.json = json;
                 this.parentForm.viewMaterial(this.json);
             }));
@@ -336,7 +338,7 @@ namespace LandaTix.Code.JSObjects.Settings
         public void openTemplate(string callback, string json)
         {
             this.parentForm.VoidFunction(new Action(delegate {
-                this.callback = callback;
+                this.callbackName = callback;
                 this.json = json;
                 this.parentForm.viewTemplate(this.json);
             }));
@@ -346,7 +348,7 @@ namespace LandaTix.Code.JSObjects.Settings
         {
             this.parentForm.VoidFunction(new Action(delegate {
                 this.json = json;
-                this.callback = callback;
+                this.callbackName = callback;
                 this.parentForm.viewApplet(this.json);
             }));
         }
@@ -354,7 +356,7 @@ namespace LandaTix.Code.JSObjects.Settings
         public void wechatAddJobs(string callback, string json)
         {
             this.parentForm.VoidFunction(new Action(delegate  {
-                this.callback = callback;
+                this.callbackName = callback;
                 this.json = json;
                 this.SaveCacheToLocal(this.parentForm, "wxjob");
             }));
@@ -363,7 +365,7 @@ namespace LandaTix.Code.JSObjects.Settings
         public void wechatGetAuthCode(string callback, string json)
         {
             this.parentForm.VoidFunction(new Action(delegate {
-                this.callback = callback;
+                this.callbackName = callback;
                 this.json = json;
                 if (this.parentForm.CurrFriend == null)
                 {
