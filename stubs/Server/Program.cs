@@ -325,6 +325,15 @@ namespace LandaTix.Server
             // routes: service (service configuration, issue 13)
 
             // routes: channels (channels, issue 14)
+            // Issue 14, channels (Store.Channels.cs): official accounts, mini-programs, Douyin, Weibo, WeCom,
+            // WeChat customer service; each path names the channel, the verb and the kind of item
+            if (path == "/visitor/scan") return store.ChannelScan(json);
+            if (path == "/domainaction_thirdpartyquery")
+                return Authed(req, json, "code", s => Store.ChannelEnvelope(store.Channel(s, "weapp", "getlist", json), "link"));
+            foreach (string[] c in new[] { new[] { "/mpapi/", "wechat", "errcode" }, new[] { "/telsarenphoto/", "weapp", "status" }, new[] { "/api/weapp/", "weapp", "status" },
+                new[] { "/api/wxkefu/", "wxkefu", "code" }, new[] { "/api/douyin/", "dy", "code" }, new[] { "/api/channel/", null, "code" },
+                new[] { "/api/enterprise/", "enterprise", "code" }, new[] { "/api/web/", "web", "code" }, new[] { "/api/cache/", "cache", "code" } })
+                if (path.StartsWith(c[0])) return Authed(req, json, c[2], s => store.ChannelRequest(s, c[1], path.Substring(c[0].Length), json, c[2]));
 
             // routes: records (records, exports, logs, uploads, issue 15)
 

@@ -45,7 +45,7 @@ namespace LandaTix.Res {
         }
         
         /// <summary>
-        ///   查找类似 code 的本地化字符串。
+        ///   查找类似 errcode 的本地化字符串。
         /// </summary>
         internal static string Error_Code {
             get {
