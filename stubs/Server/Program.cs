@@ -333,7 +333,9 @@ namespace LandaTix.Server
             foreach (string[] c in new[] { new[] { "/mpapi/", "wechat", "errcode" }, new[] { "/telsarenphoto/", "weapp", "status" }, new[] { "/api/weapp/", "weapp", "status" },
                 new[] { "/api/wxkefu/", "wxkefu", "code" }, new[] { "/api/douyin/", "dy", "code" }, new[] { "/api/channel/", null, "code" },
                 new[] { "/api/enterprise/", "enterprise", "code" }, new[] { "/api/web/", "web", "code" }, new[] { "/api/cache/", "cache", "code" } })
-                if (path.StartsWith(c[0])) return Authed(req, json, c[2], s => store.ChannelRequest(s, c[1], path.Substring(c[0].Length), json, c[2]));
+                if (path.StartsWith(c[0])) // a request without a body names its values in the query
+                    return Authed(req, json, c[2], s => store.ChannelRequest(s, c[1], path.Substring(c[0].Length),
+                        json ?? Store.ChannelQuery(req.QueryString), c[2]));
 
             // routes: records (records, exports, logs, uploads, issue 15)
 

@@ -349,6 +349,12 @@ namespace LandaTix.Server
             }
         }
 
+        /// <summary>The query's values as a body.</summary>
+        public static JObject ChannelQuery(System.Collections.Specialized.NameValueCollection query)
+        {
+            return new JObject(query.AllKeys.Where(k => k != null).Select(k => new JProperty(k, query[k])));
+        }
+
         static JObject ChannelOk(JToken data)
         {
             return new JObject { ["code"] = 0, ["msg"] = "", ["data"] = data };
