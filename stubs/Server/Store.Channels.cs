@@ -34,7 +34,7 @@ namespace LandaTix.Server
         {
             [""] = "account", ["list"] = "account", ["appid"] = "account", ["weapp"] = "account", ["kfacounttemp"] = "account", ["open"] = "account",
             ["groups"] = "group", ["mediagroup"] = "group", ["tags"] = "tag", ["wxtag"] = "fans", ["fan"] = "fans", ["fanspaging"] = "fans",
-            ["fandetail"] = "fans", ["faninfo"] = "fans", ["fanremark"] = "fans", ["imgmediapaging"] = "imgmedia", ["kw"] = "keyword",
+            ["fandetail"] = "fans", ["faninfo"] = "fans", ["fanremark"] = "fans", ["imgmediapaging"] = "media", ["kw"] = "keyword",
             ["keywordsreply"] = "keyword", ["keywordreply"] = "keyword", ["massdetail"] = "mass", ["masssend"] = "mass", ["bathsend"] = "mass",
             ["pushsend"] = "push", ["autoreplyrule"] = "rule", ["kefutuiagent"] = "custom", ["kefuid"] = "custom", ["qrcodegrouplog"] = "qrcodelog",
             ["qrcodegroup"] = "qrcode", ["videolist"] = "video", ["commentlist"] = "comment", ["cardlist"] = "card", ["posttemplate"] = "postertemplate",

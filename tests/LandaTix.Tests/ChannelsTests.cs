@@ -141,6 +141,10 @@ namespace LandaTix.Tests
             Assert.Contains("See the list", Wait(page, "price"));
             Call(page, "JSInterface.wechatAddQrcode", "qrAdded", "{\"scene\":\"shop\"}");
             Assert.Contains("shop", Wait(page, "qrAdded("));
+            Call(page, "JSInterface.wechatAddPush", "pushed", "{\"content\":\"Opening hours changed\"}");
+            Assert.Contains("\"sent\":3", Wait(page, "pushed("));
+            Call(page, "JSInterface.setMenu", "callback", "[{\"name\":\"Shop\",\"url\":\"https://shop.example\"}]");
+            Wait(page, "callback({\"success\":true,\"data\":\"ok\"})");
         }
 
         [Fact]
@@ -173,6 +177,12 @@ namespace LandaTix.Tests
             Assert.Contains("\\\"replied\\\":1", Wait(page, "At our shop"));
             Call(page, "JSInterface.dyAddKW", "{\"keyword\":\"hi\",\"reply\":\"hello\"}");
             Assert.Contains("hello", Wait(page, "addKWReply("));
+            Call(page, "JSInterface.dyUpdateFanRemark", "{\"id\":1,\"remark\":\"regular\"}");
+            Assert.Contains("regular", Wait(page, "updateFanRemarkReply("));
+            Call(page, "JSInterface.dyAddImgMedia", "callback", "{\"title\":\"poster.jpg\",\"groupid\":1}");
+            Wait(page, "poster.jpg");
+            Call(page, "JSInterface.dyGetImgMediaPaging", "callback", "{\"page\":1,\"size\":10}");
+            Assert.Contains("\\\"total\\\":1", Wait(page, "getImgMediaPagingReply"));
         }
 
         [Fact]
