@@ -157,6 +157,10 @@ namespace  LandaTix.Code.Common
         {
             return s != null && s.StartsWith(".") ? s : "." + s;
         }
+        public static void SaveLog(string title, string level, string text)
+        {
+            Log(title + " " + level, text);
+        }
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void Log(string s, bool debug)
         {

@@ -3,7 +3,6 @@ using System.Web;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using CefSharp;
-using Mi.JavaScriptProcesser;
 using Mi.JavaScriptProcesser.Extendsions;
 using MiDataRWLib;
 using Mi.BWL;
@@ -14,13 +13,12 @@ using LandaTix.Forms;
 
 namespace LandaTix.Code.JSObjects.Settings
 {
-    public class JSSettings
+    public partial class JSSettings
     {
         /// <summary>
         /// Every form action goes through this field with Invoke, so it must be set before the page
         /// calls those methods.
         /// </summary>
-        private FSettings parentForm;
 
         /// <summary>
         /// 新建
@@ -327,7 +325,7 @@ namespace LandaTix.Code.JSObjects.Settings
             // the UI thread.
             parentForm.Invoke(() =>
             {
-                parentForm.UploadImage(callback, istmp, thumb);
+                parentForm.uploadImage(callback, istmp, thumb);
             });
         }
 

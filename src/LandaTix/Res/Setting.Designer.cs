@@ -1279,5 +1279,23 @@ namespace LandaTix.Res {
                 return ResourceManager.GetString("string_BrowseAttFile");
             }
         }
+        
+        /// <summary>
+        ///   查找类似 ShareMaterial 错误: 的本地化字符串。
+        /// </summary>
+        internal static string String36 {
+            get {
+                return ResourceManager.GetString("String36");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 codeTemplateMPData 错误: 的本地化字符串。
+        /// </summary>
+        internal static string String34 {
+            get {
+                return ResourceManager.GetString("String34");
+            }
+        }
     }
 }
