@@ -21,6 +21,15 @@ namespace LandaTix.Code.Common
         }
 
         /// <summary>
+        /// 图片文件转为 base64 (PNG)
+        /// </summary>
+        public static string ToBase64(string file)
+        {
+            using (Image image = Image.FromFile(file))
+                return ToBase64(image);
+        }
+
+        /// <summary>
         /// An image from base64 data, with or without a "data:image/...;base64," prefix.
         /// </summary>
         public static Image FromBase64(string data)

@@ -5,6 +5,14 @@ namespace LandaTix.Code.Common
     /// </summary>
     public static class R
     {
+        /// <summary>
+        /// The hidden strings looked up by number (JSMain.34.cs): not decoded, every number reads as empty.
+        /// </summary>
+        public static string Get(int id)
+        {
+            return string.Empty;
+        }
+
         public static class common
         {
             public static class vistor

@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Text.RegularExpressions;
 
 namespace LandaTix.Code.Common
 {
@@ -20,6 +22,30 @@ namespace LandaTix.Code.Common
         public static bool IsEmpty(this string value)
         {
             return string.IsNullOrEmpty(value);
+        }
+
+        /// <summary>
+        /// HTML to plain text: tags dropped, entities decoded.
+        /// </summary>
+        public static string HtmlToTxt(string html)
+        {
+            if (string.IsNullOrEmpty(html))
+                return string.Empty;
+            string text = Regex.Replace(html, @"<br\s*/?>", "\n", RegexOptions.IgnoreCase);
+            text = Regex.Replace(text, "<[^>]*>", string.Empty);
+            return System.Net.WebUtility.HtmlDecode(text);
+        }
+
+        /// <summary>
+        /// A stream's bytes as base64 text.
+        /// </summary>
+        public static string ConvertStreamToString(Stream stream)
+        {
+            using (MemoryStream ms = new MemoryStream())
+            {
+                stream.CopyTo(ms);
+                return Convert.ToBase64String(ms.ToArray());
+            }
         }
     }
 }

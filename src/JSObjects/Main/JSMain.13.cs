@@ -1,10 +1,8 @@
 using LandaTix.Code.Common;
 using LandaTix.Code.Enums;
 using LandaTix.Code.Models;
-using LandaTix.Code.Request;
 using LandaTix.Controls;
 using LandaTix.Forms;
-using MiChatClient.Parts.ListItem;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -109,8 +107,8 @@ namespace LandaTix.Code.JSObjects.Main
                     data.Add(new JProperty("ServerURL", Config.ServerURL));
                     data.Add(new JProperty("Domain", CheckData.GetDomain(Config.ServerURL, false)));
                     // The current role comes from the role cache filled above.
-                    RoleItem curRole = SettingCacheManager.GetRole(Config.RoleID);
-                    data.Add(new JProperty("Role", curRole.ToJsonString()));
+                    RoleItem curRole = SettingCacheManager.GetRoleItem(Config.RoleID);
+                    data.Add(new JProperty("Role", JsonConvert.SerializeObject(curRole)));
                     data.Add(new JProperty("RolePermission", GetRolePermission(Config.RolePermission)));
                     data.Add(new JProperty("Functions", JToken.FromObject(SettingCacheManager.GetFunctionList(null))));
                     data.Add(new JProperty("AccountPermission", AccountPermissionItemToStrList(Config.AccountPermission)));

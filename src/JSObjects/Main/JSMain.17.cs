@@ -7,16 +7,10 @@ using CefSharp.WinForms.Internals;
 using LandaTix.Code.Common;
 using LandaTix.Code.Enums;
 using LandaTix.Code.Helpers;
-using LandaTix.Code.JSObjects.API;
 using LandaTix.Code;
-using LandaTix.Debugger;
 using LandaTix.Forms;
-using LandaTix.Language;
 using LandaTix.Res;
 using LandaTix.Manager;
-using LandaTix.ChromiumWeb;
-using LandaTix.Service;
-using LandaTix.Forms.SubFMain;
 namespace LandaTix.Code.JSObjects.Main {
     /// <summary>
     /// JS调用C#对象

@@ -2,8 +2,6 @@ using CefSharp;
 using CefSharp.WinForms.Internals;
 using LandaTix.Code.Common;
 using LandaTix.Code.Enums;
-using LandaTix.Code.system;
-using LandaTix.Code.system.config;
 using LandaTix.Forms;
 using LandaTix.Res;
 using Newtonsoft.Json;

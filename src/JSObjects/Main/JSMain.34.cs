@@ -2,7 +2,6 @@ using CefSharp;
 using CefSharp.WinForms.Internals;
 using LandaTix.Code.Common;
 using LandaTix.Code.Enums;
-using LandaTix.Code.Global;
 using LandaTix.Res;
 using Newtonsoft.Json.Linq;
 using System;

@@ -17,49 +17,6 @@ namespace LandaTix.Code.JSObjects.Main
             return JsonConvert.SerializeObject(token, new JsonSerializerSettings { Formatting = Formatting.None, StringEscapeHandling = StringEscapeHandling.EscapeHtml });
         }
 
-        #region LoadData 加载单个数据
-        public void LoadData(string param, IJavascriptCallback callback)
-        {
-            try
-            {
-
-                string actionUrl = Config.ServerURL + "/MainGateway.ashx?requestType=getVal_Base";
-                // Starts as error, so a non-OK HTTP status leaves it there and the page gets the
-                // error script.
-                EnumErrorCode code = EnumErrorCode.error;
-                JObject jData = null;
-
-                JObject jParam = JObject.Parse(param);
-                HttpResult httpResult = HttpModule.HttpPost_WithAuth(actionUrl, jParam);
-                if (httpResult.StatusCode == System.Net.HttpStatusCode.OK)
-                {
-                    // Parse throws if the body is not a JSON object. The catch below only logs, so
-                    // neither the callback nor the error script runs.
-                    jData = JObject.Parse(httpResult.Html);
-                    if (jData != null)
-                        code = (EnumErrorCode)CheckData.Check_Int(jData["code"]);
-                }
-
-                // The callback and the script run on the form's UI thread. This call runs the
-                // action inline when it is already on that thread.
-                parentForm.InvokeOnUiThreadIfRequired(new Action(() =>
-                {
-                    // On success only the "data" member is passed, as a JSON string the page must
-                    // parse itself.
-                    if (code == EnumErrorCode.success)
-                        callback.ExecuteAsync(JsonConvert.SerializeObject(jData["data"], Formatting.None));
-                    else
-                        parentForm.ExecuteJavascript(Setting.String1 + ToScriptJson(jParam) + Setting.String3);
-                }));
-            }
-            catch (Exception ex)
-            {
-                // The raw param comes first so the failing request can be identified in the log.
-                LogHelper.Log(param + ex.ToString());
-            }
-        }
-        #endregion
-
         #region LoadDataNoAuth 加载单个数据不鉴权
         public void LoadDataNoAuth(string param, IJavascriptCallback callback)
         {

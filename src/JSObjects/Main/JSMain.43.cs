@@ -3,30 +3,17 @@ using CefSharp.WinForms;
 using CefSharp.WinForms.Internals;
 using LandaTix.Code.Common;
 using LandaTix.Code.Enums;
-using LandaTix.Code.FileFormat;
-using LandaTix.Code.IM_Main;
 using LandaTix.Code.JSObjects.Main;
-using LandaTix.Code.OS.Operation;
-using LandaTix.Code.OS.PerformanceTask;
-using LandaTix.Code.P2P;
-using LandaTix.Code.Tuple;
-using LandaTix.Code.WebBrowser;
-using LandaTix.Code.WebServer;
 using LandaTix.Forms;
-using MiChatClient.JSObjects.Main;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
-using Microsoft.DirectX.DirectSound;
 using LandaTix.Res;
 using System.Media;
 using System.Net;
 using System.Threading.Tasks;
 using ThoughtWorks.QRCode.Codec;
 using System.Web;
-using LandaTix.Code.Component;
-using LandaTix.Code.UpgradeVersion;
-using Mi.UI.Forms;
 
 namespace LandaTix.Code.JSObjects.Main
 {

@@ -1,11 +1,9 @@
 using CefSharp.WinForms.Internals;
 using LandaTix.Code.Common;
 using LandaTix.Code.Enums;
-using LandaTix.Code.Managers;
 using LandaTix.Code.Models;
 using LandaTix.Code.Models.Message;
 using LandaTix.Code.Models.Message.Chat;
-using LandaTix.Code.Settings;
 using LandaTix.Res;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

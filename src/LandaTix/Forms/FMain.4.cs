@@ -30,7 +30,7 @@ namespace LandaTix.Forms
         #endregion
 
         #region 可拖动区域消息处理
-        private void ProcessDragMessage(Message message)
+        private void ProcessDragMessage(System.Windows.Forms.Message message)
         {
             if (message.Msg == 0x201)//鼠标左键按下的消息
                 if (webBrowser.DragHandler != null)

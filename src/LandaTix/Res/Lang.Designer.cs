@@ -304,5 +304,50 @@ namespace LandaTix.Res {
                 return ResourceManager.GetString("str9840");
             }
         }
+        
+        /// <summary>
+        ///   查找类似 初始化失败 的本地化字符串。
+        /// </summary>
+        internal static string ErrorInitialize {
+            get {
+                return ResourceManager.GetString("ErrorInitialize");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 系统异常，请稍后重试 的本地化字符串。
+        /// </summary>
+        internal static string SystemExceptionPleaseRetryLater {
+            get {
+                return ResourceManager.GetString("SystemExceptionPleaseRetryLater");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 上传失败 的本地化字符串。
+        /// </summary>
+        internal static string UploadFailed {
+            get {
+                return ResourceManager.GetString("UploadFailed");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 图片尺寸不能超过800×800 的本地化字符串。
+        /// </summary>
+        internal static string PictureDimensionExceedLimit {
+            get {
+                return ResourceManager.GetString("PictureDimensionExceedLimit");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 图片大小不能超过{limit} 的本地化字符串。
+        /// </summary>
+        internal static string PictureSizeExceedLimit {
+            get {
+                return ResourceManager.GetString("PictureSizeExceedLimit");
+            }
+        }
     }
 }

@@ -493,5 +493,23 @@ namespace LandaTix.Res {
                 return ResourceManager.GetString("String20");
             }
         }
+        
+        /// <summary>
+        ///   查找类似 avatar 的本地化字符串。
+        /// </summary>
+        internal static string String2 {
+            get {
+                return ResourceManager.GetString("String2");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 图片文件(*.jpg;*.jpeg;*.png;*.gif;*.bmp)|*.jpg;*.jpeg;*.png;*.gif;*.bmp 的本地化字符串。
+        /// </summary>
+        internal static string String17 {
+            get {
+                return ResourceManager.GetString("String17");
+            }
+        }
     }
 }

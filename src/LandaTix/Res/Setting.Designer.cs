@@ -946,5 +946,185 @@ namespace LandaTix.Res {
                 return ResourceManager.GetString("String46");
             }
         }
+        
+        /// <summary>
+        ///   隐藏的字符串 (hidden string, not decoded): 空。
+        /// </summary>
+        internal static string String11262 {
+            get {
+                return ResourceManager.GetString("String11262");
+            }
+        }
+        
+        /// <summary>
+        ///   隐藏的字符串 (hidden string, not decoded): 空。
+        /// </summary>
+        internal static string String11286 {
+            get {
+                return ResourceManager.GetString("String11286");
+            }
+        }
+        
+        /// <summary>
+        ///   隐藏的字符串 (hidden string, not decoded): 空。
+        /// </summary>
+        internal static string String102950 {
+            get {
+                return ResourceManager.GetString("String102950");
+            }
+        }
+        
+        /// <summary>
+        ///   隐藏的字符串 (hidden string, not decoded): 空。
+        /// </summary>
+        internal static string String156752 {
+            get {
+                return ResourceManager.GetString("String156752");
+            }
+        }
+        
+        /// <summary>
+        ///   隐藏的字符串 (hidden string, not decoded): 空。
+        /// </summary>
+        internal static string String157966 {
+            get {
+                return ResourceManager.GetString("String157966");
+            }
+        }
+        
+        /// <summary>
+        ///   隐藏的字符串 (hidden string, not decoded): 空。
+        /// </summary>
+        internal static string String158014 {
+            get {
+                return ResourceManager.GetString("String158014");
+            }
+        }
+        
+        /// <summary>
+        ///   隐藏的字符串 (hidden string, not decoded): 空。
+        /// </summary>
+        internal static string String158050 {
+            get {
+                return ResourceManager.GetString("String158050");
+            }
+        }
+        
+        /// <summary>
+        ///   隐藏的字符串 (hidden string, not decoded): 空。
+        /// </summary>
+        internal static string String158162 {
+            get {
+                return ResourceManager.GetString("String158162");
+            }
+        }
+        
+        /// <summary>
+        ///   隐藏的字符串 (hidden string, not decoded): 空。
+        /// </summary>
+        internal static string String158218 {
+            get {
+                return ResourceManager.GetString("String158218");
+            }
+        }
+        
+        /// <summary>
+        ///   隐藏的字符串 (hidden string, not decoded): 空。
+        /// </summary>
+        internal static string String55566 {
+            get {
+                return ResourceManager.GetString("String55566");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 code 的本地化字符串。
+        /// </summary>
+        internal static string M0006 {
+            get {
+                return ResourceManager.GetString("M0006");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 MiTool.Msg.alert(&#x27; 的本地化字符串。
+        /// </summary>
+        internal static string F0409 {
+            get {
+                return ResourceManager.GetString("F0409");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 &#x27;); 的本地化字符串。
+        /// </summary>
+        internal static string F0150 {
+            get {
+                return ResourceManager.GetString("F0150");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 DoCheckNewRecord_WithAuth 错误: 的本地化字符串。
+        /// </summary>
+        internal static string F0410 {
+            get {
+                return ResourceManager.GetString("F0410");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 DoInviteFriend_WithAuth 错误: 的本地化字符串。
+        /// </summary>
+        internal static string F0411 {
+            get {
+                return ResourceManager.GetString("F0411");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 DoApplyAddFriend_WithAuth 错误: 的本地化字符串。
+        /// </summary>
+        internal static string F0412 {
+            get {
+                return ResourceManager.GetString("F0412");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 Excel文件(*.xls;*.xlsx)|*.xls;*.xlsx 的本地化字符串。
+        /// </summary>
+        internal static string FileFilter {
+            get {
+                return ResourceManager.GetString("FileFilter");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 名称 的本地化字符串。
+        /// </summary>
+        internal static string String58 {
+            get {
+                return ResourceManager.GetString("String58");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 内容 的本地化字符串。
+        /// </summary>
+        internal static string String59 {
+            get {
+                return ResourceManager.GetString("String59");
+            }
+        }
+        
+        /// <summary>
+        ///   查找类似 &#x27;文件大小不能超过{0}&#x27; 的本地化字符串。
+        /// </summary>
+        internal static string String65 {
+            get {
+                return ResourceManager.GetString("String65");
+            }
+        }
     }
 }

@@ -1,0 +1,19 @@
+namespace LandaTix.Code.Common
+{
+    /// <summary>
+    /// 语言数组: hidden strings looked up by index (JSMain.17.cs). Not decoded: every entry reads
+    /// as empty.
+    /// </summary>
+    public static class Defines
+    {
+        public static readonly HiddenArray arrLanguage = new HiddenArray();
+
+        public sealed class HiddenArray
+        {
+            public string this[int id]
+            {
+                get { return string.Empty; }
+            }
+        }
+    }
+}
