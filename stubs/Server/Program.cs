@@ -331,6 +331,44 @@ namespace LandaTix.Server
             // routes: customer (customer profile, CRM, tokens, leave messages, exports, issues 9 and 10)
 
             // routes: mainrest (the rest of JSMain, issue 16)
+            switch (path)
+            {
+                case "//login/loginout": return Authed(req, json, "code", s => store.RestLogout(s, "code"));
+                case "/chatopt/userlogout": return Authed(req, json, "errcode", s => store.RestLogout(s, "errcode"));
+                case "/usr/logout": return Authed(req, json, "code", s => store.RestLogout(s, "code"));
+                case "/api/getversionofwindowsbycurrent": return Authed(req, json, "code", s => store.RestVersionOfWindows(json));
+                case "/other/isupdate": return Authed(req, json, "code", s => store.RestIsUpdate(json));
+                case "/api/common/istelsaren": return Authed(req, json, "ErrorCode", s => store.RestIsServer());
+                case "/api/common/downloadfilesneedbyupdate": return Authed(req, json, "ErrorCode", s => store.RestUpdateFileList(json));
+                case "/api/my/operatorname": return Authed(req, json, "code", s => store.RestOperatorName(s, json));
+                case "/userupdate.action": return Authed(req, json, "code", s => store.RestUserUpdate(s, json));
+                case "/upload.ashx": return Authed(req, json, "code", s => store.RestAvatarUpload(s, req, RawBody));
+                case "/bandphone": return Authed(req, json, "errorCode", s => store.RestBandPhone(s, json));
+                case "/checkphoneexist": return Authed(req, json, "errorCode", s => store.RestCheckPhone(json));
+                case "/getverifycode": return Authed(req, json, "r", s => store.RestVerifyCode(s));
+                case "/verifycreoandsendpwdupdateemail": return Authed(req, json, "r", s => store.RestPwdMail(s, json));
+                case "/account/lock": return Authed(req, json, "code", s => store.RestLock(s, json, "lock"));
+                case "/account/unlock": return Authed(req, json, "code", s => store.RestLock(s, json, "unlock"));
+                case "/home/login": return Authed(req, json, "code", s => store.RestLock(s, json, "login"));
+                case "/mrmessage/dochecknewmsg_withauth": return Authed(req, json, "code", s => store.RestNewNotices(s, json));
+                case "/friend/addbyqrcode": return Authed(req, json, "code", s => Nested(store.RestFriend(s, json, "add", "code")));
+                case "/friend/delete": return Authed(req, json, "code", s => Nested(store.RestFriend(s, json, "delete", "code")));
+                case "/friend/sendfriendapply": return Authed(req, json, "code", s => store.RestFriend(s, json, "apply", "code"));
+                case "/mrfriend/doinvitefriend_withauth": return Authed(req, json, "code", s => store.RestFriend(s, json, "invite", "code"));
+                case "/mrfriend/doapplyaddfriend_withauth": return Authed(req, json, "code", s => store.RestFriend(s, json, "apply", "code"));
+                case "/enterprise/createenterprisemember": return Authed(req, json, "code", s => store.RestFriend(s, json, "member", "code"));
+                case "/api/sqlite/execute_sql":
+                case "/api/mysql/execute_sql": return Authed(req, json, "code", s => store.RestSql(s, json));
+                case "/sys_exceltemplate/home/doloaddatafromexcel": return Authed(req, json, "code", s => store.RestExcelImport(s, json));
+                case "/api":
+                case "/maingateway.ashx":
+                case "/redirectserver": return Authed(req, json, "code", s => store.RestValue(s, json, "code"));
+                case "/httprequesttoserver": return Authed(req, json, "code", s => store.RestValue(s, json, "code"));
+                case "/callapi":
+                case "/getinfo": return Authed(req, json, "error", s => store.RestValue(s, json, "error"));
+                case "/api/post": return Authed(req, json, "errcode", s => store.RestValue(s, json, "errcode"));
+                case "/files/file": return Authed(req, json, "errcode", s => store.RestPickedFile(req, RawBody));
+            }
 
             return null;
         }
@@ -343,6 +381,12 @@ namespace LandaTix.Server
             string text;
             Store.OpSession session = store.Authenticate(sid, out code, out text);
             return session == null ? Fail(style, code, text) : handler(session);
+        }
+
+        /// <summary>A reply whose data holds the code and data again (JSMain.15.cs reads data.code and data.data).</summary>
+        private static JObject Nested(JObject r)
+        {
+            return new JObject { ["code"] = r["code"], ["error"] = r["error"], ["data"] = new JObject { ["code"] = r["code"], ["data"] = r["data"] } };
         }
 
         public static JObject Ok(JToken data)

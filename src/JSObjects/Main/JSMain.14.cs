@@ -34,7 +34,7 @@ namespace LandaTix.Code.JSObjects.Main
             // request.
             try
             {
-                string _url = Config.ServerURL + "System/GetOperatorClientOptions";
+                string _url = Config.ServerURL + "/System/GetOperatorClientOptions";
                 HttpResult _result = HttpModule.HttpPost_WithAuth(_url, null);
                 EnumErrorCode _code = EnumErrorCode.error;
 
@@ -84,7 +84,7 @@ namespace LandaTix.Code.JSObjects.Main
                 // non-object reply still reaches the page in that state.
                 _state.data = new JObject();
 
-                string _url = Config.ServerURL + "Operator/GetVisitorListData";
+                string _url = Config.ServerURL + "/Operator/GetVisitorListData";
                 List<object> data = new List<object>();
                 data.Add(new { value = "" });
                 data.Add(new { value = "" });

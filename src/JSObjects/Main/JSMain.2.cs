@@ -226,7 +226,7 @@ namespace LandaTix.Code.JSObjects.Main
                 bool isExitFile = System.IO.File.Exists(imgpath);
                 if (isExitFile)
                 {
-                    imgbase64 = Encryption.GetMD5(imgpath);
+                    imgbase64 = Convert.ToBase64String(System.IO.File.ReadAllBytes(imgpath));
                 }
             }
             catch (Exception ex)

@@ -87,7 +87,7 @@ namespace LandaTix.Code.JSObjects.Main
                 {
 
 
-                    string url = Config.ServerURL + "/api/Common/IsTelsaRen";
+                    string url = Config.ServerURL + "/api/Common/DownloadFilesNeedByUpdate";
 
                     JObject jData = null;
 

@@ -111,7 +111,7 @@ namespace LandaTix.Code.JSObjects.Main
         {
             try
             {
-                string url = Config.ServerURL + "msg/apiControl.php?action=setApiAccount";
+                string url = Config.ServerURL + "/msg/apiControl.php?action=setApiAccount";
 
                 // The parameter must be a JSON object, or Parse throws and only a log entry is
                 // written.

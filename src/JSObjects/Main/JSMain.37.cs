@@ -70,7 +70,7 @@ namespace LandaTix.Code.JSObjects.Main
             {
                 try
                 {
-                    string url = $"{Config.ServerURL}usr/Logout";
+                    string url = $"{Config.ServerURL}/usr/Logout";
                     HttpResult result = HttpModule.HttpPost_WithAuth(url, JObject.Parse(json));
                     EnumErrorCode code = EnumErrorCode.error;
                     JObject jData = null;

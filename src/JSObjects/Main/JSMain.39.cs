@@ -18,7 +18,7 @@ namespace LandaTix.Code.JSObjects.Main
         {
             try
             {
-                string url = Config.ServerURL + "getInfo";
+                string url = Config.ServerURL + "/getInfo";
                 HttpResult result = HttpModule.HttpPost_WithAuth(url, JObject.Parse(param));
                 JObject jData = null;
                 // Starts as error, so a non-OK status or unparsed body shows the failure message.
@@ -65,7 +65,7 @@ namespace LandaTix.Code.JSObjects.Main
         {
             try
             {
-                string url = Config.ServerURL + "callApi";
+                string url = Config.ServerURL + "/callApi";
                 HttpResult result = HttpModule.HttpPost_WithAuth(url, JObject.Parse(param));
                 EnumErrorCode code = EnumErrorCode.error;
                 if (result.StatusCode == HttpStatusCode.OK)

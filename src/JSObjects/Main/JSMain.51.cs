@@ -61,7 +61,7 @@ namespace LandaTix.Code.JSObjects.Main
                     try
                     {
                         //上传
-                        string url = Config.ServerURL + "Files/File";
+                        string url = Config.ServerURL + "/Files/File";
 
                         List<FormItem> formItems = new List<FormItem>();
                         FormItem formItem = new FormItem();
@@ -123,7 +123,7 @@ namespace LandaTix.Code.JSObjects.Main
             {
                 try
                 {
-                    string url = Config.ServerURL + "Api/Post";
+                    string url = Config.ServerURL + "/Api/Post";
 
                     // A param that is not a JSON object throws here and ends in the catch below.
                     HttpResult r = HttpModule.HttpPost_WithAuth(url, JObject.Parse(param));

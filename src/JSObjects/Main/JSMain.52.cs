@@ -26,7 +26,7 @@ namespace LandaTix.Code.JSObjects.Main
             // neither a result nor ErrorCallback.
             try
             {
-                string url = Config.ServerURL + "GetVerifyCode";
+                string url = Config.ServerURL + "/GetVerifyCode";
                 var output = HttpModule.HttpPost_WithAuth(url, null);
 
                 JObject jData;
@@ -83,7 +83,7 @@ namespace LandaTix.Code.JSObjects.Main
         {
             try
             {
-                string url = Config.ServerURL + "VerifyCreoAndSendPwdUpdateEmail";
+                string url = Config.ServerURL + "/VerifyCreoAndSendPwdUpdateEmail";
                 // param must be JSON object text, or Parse throws before any request is sent.
                 var output = HttpModule.HttpPost_WithAuth(url, JObject.Parse(param));
 

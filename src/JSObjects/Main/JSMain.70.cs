@@ -25,7 +25,7 @@ namespace LandaTix.Code.JSObjects.Main
             {
                 try
                 {
-                    string url = Config.ServerURL + "MrMessage/DoCheckNewMsg_WithAuth";
+                    string url = Config.ServerURL + "/MrMessage/DoCheckNewMsg_WithAuth";
                     // The page's param string is parsed into an object before posting, so it must
                     // be valid JSON text.
                     HttpResult result = HttpModule.HttpPost_WithAuth(url, JsonConvert.DeserializeObject(param));
@@ -86,7 +86,7 @@ namespace LandaTix.Code.JSObjects.Main
             {
                 try
                 {
-                    string url = Config.ServerURL + "MrFriend/DoInviteFriend_WithAuth";
+                    string url = Config.ServerURL + "/MrFriend/DoInviteFriend_WithAuth";
                     HttpResult result = HttpModule.HttpPost_WithAuth(url, JsonConvert.DeserializeObject(param));
                     bool bErr = result.StatusCode != HttpStatusCode.OK;
                     EnumErrorCode code;
@@ -136,7 +136,7 @@ namespace LandaTix.Code.JSObjects.Main
             {
                 try
                 {
-                    string url = Config.ServerURL + "MrFriend/DoApplyAddFriend_WithAuth";
+                    string url = Config.ServerURL + "/MrFriend/DoApplyAddFriend_WithAuth";
                     HttpResult result = HttpModule.HttpPost_WithAuth(url, JsonConvert.DeserializeObject(param));
                     bool bErr = result.StatusCode != HttpStatusCode.OK;
                     EnumErrorCode code;
