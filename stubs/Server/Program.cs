@@ -368,6 +368,11 @@ namespace LandaTix.Server
                 case "/getinfo": return Authed(req, json, "error", s => store.RestValue(s, json, "error"));
                 case "/api/post": return Authed(req, json, "errcode", s => store.RestValue(s, json, "errcode"));
                 case "/files/file": return Authed(req, json, "errcode", s => store.RestPickedFile(req, RawBody));
+                case "/api/wxclient/getinitconfig": return Authed(req, json, "ErrorCode", s => store.RestInitConfig(s));
+                case "/api/wxclient/getrecentlist": return Authed(req, json, "ErrorCode", s => store.RestRecentList(s, json));
+                case "/api/wxclient/getsystemsetting": return Authed(req, json, "ErrorCode", s => store.RestSystemSettings(s));
+                case "/system/getoperatorclientoptions":
+                case "/operator/getvisitorlistdata": return Authed(req, json, "errcode", s => store.RestParams(s));
             }
 
             return null;

@@ -98,7 +98,8 @@ namespace LandaTix.Server
         {
             lock (gate)
             {
-                JObject b = body as JObject;
+                // JSMain.36.cs posts the page's JSON text as a JSON string
+                JObject b = body != null && body.Type == JTokenType.String ? JObject.Parse((string)body) : body as JObject;
                 if (b == null || !b.Properties().Any()) return new JObject { ["code"] = ParamError, ["error"] = "nothing to update" };
                 foreach (JProperty p in b.Properties().Where(p => p.Name != "password" && p.Name != "id" && p.Name != "accountid"))
                     s.Operator[p.Name] = p.Value.DeepClone();
@@ -141,14 +142,14 @@ namespace LandaTix.Server
             }
         }
 
-        /// <summary>/GetVerifyCode: a fresh code kept for the operator, with the verification settings.</summary>
+        /// <summary>/GetVerifyCode: a fresh code kept for the operator (the client adds its local setting).</summary>
         public JObject RestVerifyCode(OpSession s)
         {
             lock (gate)
             {
                 string code = new Random().Next(100000, 999999).ToString();
                 s.Operator["verifycode"] = code;
-                return new JObject { ["r"] = 0, ["code"] = code, ["setting"] = new JObject { ["length"] = 6, ["expire"] = 300 } };
+                return new JObject { ["r"] = 0, ["code"] = code, ["expire"] = 300 };
             }
         }
 
@@ -326,6 +327,65 @@ namespace LandaTix.Server
             JObject f = Upload(req, raw);
             if (f == null) return new JObject { ["errcode"] = ParamError, ["errmsg"] = "no file" };
             return new JObject { ["errcode"] = 0, ["path"] = f["url"] };
+        }
+
+        /// <summary>/Api/WxClient/GetInitConfig (JSMain.13.cs LoadInitConfig): {errorCode, data: the account's operators,
+        /// groups, roles and functions, the operator's open and recent chats and the three sequence ids}.</summary>
+        public JObject RestInitConfig(OpSession s)
+        {
+            lock (gate)
+            {
+                var mine = chats.Values.Where(c => c.AccountId == s.AccountId).ToList();
+                return new JObject
+                {
+                    ["errorCode"] = 0,
+                    ["data"] = new JObject
+                    {
+                        ["Operators"] = new JArray(Arr("operators").Where(o => InAccount(o, s.AccountId)).Select(OperatorItem)),
+                        ["OperatorGroups"] = new JArray(Arr("groups").Where(g => InAccount(g, s.AccountId)).Select(g => g.DeepClone())),
+                        ["Roles"] = new JArray(Arr("roles").Where(r => InAccount(r, s.AccountId)).Select(r => r.DeepClone())),
+                        ["Functions"] = new JArray(),
+                        ["chatset"] = new JArray(mine.Where(c => (int?)c.Item["currentoperatorid"] == s.OperatorId).Select(c => c.VisitorId)),
+                        ["recentchatset"] = new JArray(mine.Select(c => c.VisitorId)),
+                        ["maxcseqid"] = cseq, ["maxjseqid"] = jseq, ["maxnseqid"] = nseq,
+                    }
+                };
+            }
+        }
+
+        /// <summary>/Api/WxClient/GetRecentList {count} (LoadRecentItems): the account's latest chats, newest first.</summary>
+        public JObject RestRecentList(OpSession s, JToken body)
+        {
+            lock (gate)
+            {
+                int count = (int?)Body(body)["count"] ?? 10;
+                var list = chats.Values.Where(c => c.AccountId == s.AccountId).Reverse().Take(count).Select(c => c.Item.DeepClone());
+                return new JObject { ["errorCode"] = 0, ["data"] = new JArray(list) };
+            }
+        }
+
+        /// <summary>/System/GetOperatorClientOptions, /Operator/GetVisitorListData (JSMain.14.cs): {errcode, data: ParamItem[]}
+        /// from the operator's own values (JSMain.24.cs's passthrough keys) and the account's settings.</summary>
+        public JObject RestParams(OpSession s)
+        {
+            lock (gate)
+            {
+                string prefix = s.AccountId + "/";
+                var items = restValues.Where(kv => kv.Key.StartsWith(prefix)).Select(kv => new JObject { ["paramname"] = kv.Key.Substring(prefix.Length), ["paramvalue"] = kv.Value.ToString() });
+                return new JObject { ["errcode"] = 0, ["data"] = new JArray(items) };
+            }
+        }
+
+        /// <summary>/Api/WxClient/GetSystemSetting (JSMain.13.cs LoadSystemSetting): {errorCode, data: the account's system settings by code}.</summary>
+        public JObject RestSystemSettings(OpSession s)
+        {
+            lock (gate)
+            {
+                string prefix = s.AccountId + "/";
+                var data = new JObject();
+                foreach (var kv in systemSettings.Where(kv => kv.Key.StartsWith(prefix))) data[kv.Key.Substring(prefix.Length)] = kv.Value;
+                return new JObject { ["errorCode"] = 0, ["data"] = data };
+            }
         }
     }
 }
