@@ -373,6 +373,14 @@ namespace LandaTix.Server
                 case "/api/wxclient/getsystemsetting": return Authed(req, json, "ErrorCode", s => store.RestSystemSettings(s));
                 case "/system/getoperatorclientoptions":
                 case "/operator/getvisitorlistdata": return Authed(req, json, "errcode", s => store.RestParams(s));
+                case "/group/addmember": return Authed(req, json, "code", s => store.RestGroup(s, json, "add"));
+                case "/group/removemember": return Authed(req, json, "code", s => store.RestGroup(s, json, "remove"));
+                case "/group/quit": return Authed(req, json, "code", s => store.RestGroup(s, json, "quit"));
+                case "/api/save_system_parameters": return Authed(req, json, "code", s => store.RestSaveParams(s, json));
+                case "/api/get_system_parameter":
+                case "/api/get_system_parameters":
+                case "/api/get_system_parameters_with_cpts": return Authed(req, json, "code", s => store.RestGetParams(s, json));
+                case "/opennewform_verify": return Authed(req, json, "code", s => store.RestOpenForm(s, json));
             }
 
             return null;

@@ -27,6 +27,9 @@ namespace LandaTix.Server
         readonly List<JObject> restImports = new List<JObject>();
         readonly Dictionary<string, JToken> restValues = new Dictionary<string, JToken>();
         readonly Dictionary<int, SQLiteConnection> restDbs = new Dictionary<int, SQLiteConnection>();
+        readonly Dictionary<string, List<string>> restGroups = new Dictionary<string, List<string>>();
+        readonly Dictionary<int, List<JObject>> restParams = new Dictionary<int, List<JObject>>();
+        readonly List<JObject> restForms = new List<JObject>();
 
         static JObject Body(JToken body) { return body as JObject ?? new JObject(); }
 
@@ -385,6 +388,67 @@ namespace LandaTix.Server
                 var data = new JObject();
                 foreach (var kv in systemSettings.Where(kv => kv.Key.StartsWith(prefix))) data[kv.Key.Substring(prefix.Length)] = kv.Value;
                 return new JObject { ["errorCode"] = 0, ["data"] = data };
+            }
+        }
+
+        /// <summary>/group/addmember, /group/removemember {groupid, userid}, /group/quit {groupid}: the group's members
+        /// (the operator is one of each group they touch); data is {code, data: the members}.</summary>
+        public JObject RestGroup(OpSession s, JToken body, string action)
+        {
+            lock (gate)
+            {
+                string gid = Program.Str(body, "groupid"), user = action == "quit" ? s.OperatorId.ToString() : Program.Str(body, "userid");
+                if (string.IsNullOrEmpty(gid) || string.IsNullOrEmpty(user)) return new JObject { ["code"] = ParamError, ["error"] = "groupid and userid are required" };
+                string key = s.AccountId + "/" + gid;
+                List<string> members;
+                if (!restGroups.TryGetValue(key, out members)) restGroups[key] = members = new List<string> { s.OperatorId.ToString() };
+                if (action == "add" && !members.Contains(user)) members.Add(user);
+                else if (action != "add" && !members.Remove(user)) return new JObject { ["code"] = 1018, ["error"] = "not a member" };
+                return new JObject { ["code"] = 0, ["data"] = new JObject { ["code"] = 0, ["data"] = new JArray(members) } };
+            }
+        }
+
+        /// <summary>/api/save_system_parameters [ParamItem…]: the account's parameters set (by paramname).</summary>
+        public JObject RestSaveParams(OpSession s, JToken body)
+        {
+            lock (gate)
+            {
+                var items = (body as JArray)?.OfType<JObject>().Where(p => !string.IsNullOrEmpty(Program.Str(p, "paramname"))).ToList();
+                if (items == null || items.Count == 0) return new JObject { ["code"] = ParamError, ["error"] = "no parameters" };
+                List<JObject> list;
+                if (!restParams.TryGetValue(s.AccountId, out list)) restParams[s.AccountId] = list = new List<JObject>();
+                foreach (JObject p in items)
+                {
+                    list.RemoveAll(o => (string)o["paramname"] == (string)p["paramname"]);
+                    list.Add(new JObject { ["paramname"] = p["paramname"], ["paramvalue"] = p["paramvalue"], ["kind"] = p["kind"] ?? 0 });
+                }
+                return new JObject { ["code"] = 0, ["errorcode"] = 0, ["data"] = list.Count };
+            }
+        }
+
+        /// <summary>/api/get_system_parameters(_with_cpts), /api/get_system_parameter: the account's parameters
+        /// ({names:[…]} or a list of names picks some).</summary>
+        public JObject RestGetParams(OpSession s, JToken body)
+        {
+            lock (gate)
+            {
+                List<JObject> list;
+                restParams.TryGetValue(s.AccountId, out list);
+                var names = (body as JArray ?? Body(body)["names"] as JArray)?.Select(t => t.Type == JTokenType.Object ? Program.Str(t, "paramname") : t.ToString()).ToList();
+                var pick = (list ?? new List<JObject>()).Where(p => names == null || names.Count == 0 || names.Contains((string)p["paramname"]));
+                return new JObject { ["errorCode"] = 0, ["code"] = 0, ["data"] = new JArray(pick.Select(p => p.DeepClone())) };
+            }
+        }
+
+        /// <summary>/OpenNewForm_Verify {name|url}: the window the page asks for is recorded for the operator.</summary>
+        public JObject RestOpenForm(OpSession s, JToken body)
+        {
+            lock (gate)
+            {
+                string name = Program.Str(body, "name") ?? Program.Str(body, "url");
+                if (string.IsNullOrEmpty(name)) return new JObject { ["code"] = ParamError, ["error"] = "name is required" };
+                restForms.Add(new JObject { ["operatorid"] = s.OperatorId, ["name"] = name });
+                return new JObject { ["code"] = 0, ["data"] = restForms.Count(f => (int)f["operatorid"] == s.OperatorId) };
             }
         }
     }

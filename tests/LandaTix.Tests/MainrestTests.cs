@@ -1,7 +1,14 @@
 using System;
+using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
 using LandaTix.Code;
+using LandaTix.Code.Common;
+using LandaTix.Forms;
 using Newtonsoft.Json.Linq;
 using NPOI.XSSF.UserModel;
 using Xunit;
@@ -115,6 +122,90 @@ namespace LandaTix.Tests
             Call("DoCheckNewRecord_WithAuth(callback,\"{\\\"lastid\\\":0}\")", "callback(");
             Call("ExecutePostAsync(\"{\\\"key\\\":\\\"k1\\\",\\\"value\\\":\\\"v1\\\"}\",callback)", "v1");
             Assert.Contains("v1", Call("LoadDataNoAuth(\"{\\\"key\\\":\\\"k1\\\"}\",callback)", "callback("));
+        }
+
+        [Fact]
+        public void OtherLogouts_EndTheSessionAtTheServer()
+        {
+            string sid = Config.SID;
+            Call("apiLogout(1,\"{}\",callback)", "callback(");
+            Assert.Equal(1009, (int)ServerFixture.Post("/chat/chat.ashx?sid=" + sid, new { cseqid = 0 })["code"]);
+        }
+
+        [Fact]
+        public void PageLogout_EndsTheSessionAndClosesTheWindow()
+        {
+            string sid = Config.SID;
+            s.Page.CallFromPage("JSCSharp.logout()");
+            s.Ui.WaitFor(() => (int)ServerFixture.Post("/chat/chat.ashx?sid=" + sid, new { cseqid = 0 })["code"] == 1009, "session ended");
+            s.Ui.WaitFor(() => s.Ui.Run(() => s.Main.IsDisposed), "window closed");
+        }
+
+        [Fact]
+        public void SettingsAndProxy_AreKeptAndReadBack()
+        {
+            Call("saveProxySetting(\"{\\\"UseProxy\\\":\\\"0\\\",\\\"ProxyURLHost\\\":\\\"http://10.0.0.1\\\",\\\"ProxyPort\\\":\\\"3128\\\"}\")", "loadTip");
+            Assert.Equal("http://10.0.0.1", Config.GetLocalSettingValue("ProxyURLHost"));
+
+            // The local database does not open here (its key is a hidden string): the values are kept for the run.
+            Call("updatePersonalSettingsWithCallback(callback,\"{\\\"fontsize\\\":\\\"18\\\"}\")", "callback(");
+            Assert.Contains("\\\"fontsize\\\":\\\"18\\\"", Call("getPersonalSettings(callback)", "callback("));
+
+            Assert.Contains(",0)", Call("BatchUploading(\"[{\\\"paramname\\\":\\\"MaxWait\\\",\\\"paramvalue\\\":\\\"15\\\"}]\",callback)", "callback("));
+            HttpResult read = (HttpResult)s.Page.CallFromPage("JSCSharp.GetSystemSettings([])");
+            Assert.Contains("\"paramvalue\":\"15\"", read.Html);
+        }
+
+        [Fact]
+        public void ScreenShotCompleted_ReachesThePage_AndSendScreencutSendsToTheOpenConversation()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "shot-" + Guid.NewGuid().ToString("N") + ".png");
+            using (var bmp = new Bitmap(8, 8)) bmp.Save(file);
+            IntPtr p = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(COPYDATASTRUCT)));
+            Marshal.StructureToPtr(new COPYDATASTRUCT { lpData = "ScreenShotCompleted" + Path.GetFileName(file) }, p, false);
+            s.Ui.Run(() => typeof(FMain).GetMethod("WndProc", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(s.Main, new object[] { Message.Create(s.Main.Handle, FMain.WM_COPYDATA, IntPtr.Zero, p) }));
+            Assert.Contains(Path.GetFileName(file), s.WaitScript("onScreenShotSuccess"));
+
+            ServerFixture.Post("/visitor/send", new { visitorid = "vshot", name = "Ann", text = "hi" });
+            s.Ui.WaitFor(() => SessionCacheManager.GetSessionItem("vshot") != null, "session");
+            s.Page.CallFromPage("JSCSharp.loadCurrentSession(\"vshot\")");
+            s.Page.CallFromPage("JSCSharp.sendScreencut(\"{}\")");
+            s.Ui.WaitFor(() => ServerFixture.Get("/visitor/messages?visitorid=vshot")["messages"].Any(m => (int)m["contenttype"] == 1), "the image at the visitor");
+        }
+
+        [Fact]
+        public void NotificationCentre_HoldsTheSyncedNotices()
+        {
+            var items = (List<JObject>)typeof(JNotify.frm_notify).GetField("Items", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(JNotify.frm_notify.GetInstance());
+            s.Ui.WaitFor(() => s.Ui.Run(() => items.Any(n => (string)n["title"] == "Maintenance")), "synced notices");
+            s.Page.CallFromPage("JSCSharp.notifyMarkSingleRead(\"{\\\"id\\\":2}\")");
+            Assert.True(s.Ui.Run(() => (bool)items.First(n => (int)n["id"] == 2)["read"] && !(bool)items.First(n => (int)n["id"] == 1)["read"]));
+            s.Page.CallFromPage("JSCSharp.notifyMarkAllRead()");
+            Assert.True(s.Ui.Run(() => items.All(n => (bool)n["read"])));
+            s.Page.CallFromPage("JSCSharp.notifyClearAll()");
+            Assert.Empty(s.Ui.Run(() => items.ToList()));
+        }
+
+        [Fact]
+        public void SoundAvatarGroupsAndForms_ReachTheirPlaces()
+        {
+            string sound = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".mp3");
+            File.WriteAllBytes(sound, new byte[1000]);
+            int n = s.Page.ScriptLog.Count;
+            s.Ui.Post(() => s.Page.CallFromPage("JSCSharp.customSound(\"custom\")"));
+            s.PickFile(sound);
+            s.Ui.WaitFor(() => s.Page.ScriptLog.Skip(n).Any(x => x.StartsWith("customSoundChanged(")), "customSoundChanged");
+            Assert.Equal(File.ReadAllBytes(sound), File.ReadAllBytes(Path.Combine(Config.CustomSoundDir, "custom.mp3")));
+
+            string pic = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".png");
+            using (var bmp = new Bitmap(8, 8)) bmp.Save(pic);
+            Assert.Contains("http://127.0.0.1:8080/files/", Call("UploadFile(\"" + pic.Replace("\\", "\\\\") + "\")", "uploadFileComplete"));
+
+            Assert.Contains("\"1\",\"7\"", Call("AddGroupMember(\"{\\\"groupid\\\":\\\"g1\\\",\\\"userid\\\":\\\"7\\\"}\",\"added\")", "added(0,"));
+            Call("RemoveGroupMember(\"{\\\"groupid\\\":\\\"g1\\\",\\\"userid\\\":\\\"8\\\"}\",\"removed\")", "removed(");
+            Assert.DoesNotContain("\"1\"", Call("QuitGroup(\"{\\\"groupid\\\":\\\"g1\\\"}\",\"quit\")", "quit(0,"));
+
+            Call("OpenNewForm_Verify(\"{\\\"name\\\":\\\"report\\\"}\",callback)", "callback(");
         }
     }
 }

@@ -25,7 +25,7 @@ namespace LandaTix.Code.JSObjects.Main
             {
                 try
                 {
-                    JObject jsonObject = JsonConvert.DeserializeObject(json) as JObject;
+                    JObject jsonObject = JsonConvert.DeserializeObject(HttpModule.HttpPost_WithAuth(Config.ServerURL + Res.Server.URL.AddGroupMember, JsonConvert.DeserializeObject(json)).Html) as JObject;
                     EnumErrorCode code = (EnumErrorCode)(CheckData.Check_Int(jsonObject[Res.Key.Code]));
                     JObject jData = (JObject)jsonObject[Res.Key.Data];
                     parentForm.BeginInvoke(new System.Action(() =>
@@ -60,7 +60,7 @@ namespace LandaTix.Code.JSObjects.Main
             {
                 try
                 {
-                    JObject jsonObject = JsonConvert.DeserializeObject(json) as JObject;
+                    JObject jsonObject = JsonConvert.DeserializeObject(HttpModule.HttpPost_WithAuth(Config.ServerURL + Res.Server.URL.RemoveGroupMember, JsonConvert.DeserializeObject(json)).Html) as JObject;
                     EnumErrorCode code = (EnumErrorCode)(CheckData.Check_Int(jsonObject[Res.Key.Code]));
                     JObject jData = (JObject)jsonObject[Res.Key.Data];
                     parentForm.BeginInvoke(new System.Action(() =>
@@ -95,7 +95,7 @@ namespace LandaTix.Code.JSObjects.Main
             {
                 try
                 {
-                    JObject jsonObject = JsonConvert.DeserializeObject(json) as JObject;
+                    JObject jsonObject = JsonConvert.DeserializeObject(HttpModule.HttpPost_WithAuth(Config.ServerURL + Res.Server.URL.QuitGroup, JsonConvert.DeserializeObject(json)).Html) as JObject;
                     EnumErrorCode code = (EnumErrorCode)(CheckData.Check_Int(jsonObject[Res.Key.Code]));
                     JObject jData = (JObject)jsonObject[Res.Key.Data];
                     parentForm.BeginInvoke(new System.Action(() =>

@@ -199,7 +199,10 @@ namespace LandaTix.Forms
 
                 var exe = Path.Combine(Application.StartupPath, "ScreenShot.exe");
                 if (!File.Exists(exe))
+                {
+                    LogHelper.Log("FMain.ScreenShot: " + exe + " not found");
                     return;
+                }
 
                 // The arguments are the process name, the URL-encoded concatenation of machine,
                 // user, account and operator, and the URL-encoded temp path, separated by spaces.

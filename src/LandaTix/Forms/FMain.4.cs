@@ -134,6 +134,7 @@ namespace LandaTix.Forms
                 if (data != null)
                     this.InvokeOnUiThreadIfRequired(() =>
                     {
+                        JNotify.frm_notify.GetInstance().ParseData(Newtonsoft.Json.JsonConvert.SerializeObject(((Newtonsoft.Json.Linq.JObject)data)["Data"]));
 
                     });
             }

@@ -387,7 +387,7 @@ namespace LandaTix.Res {
         }
         
         /// <summary>
-        ///   隐藏的字符串 (hidden string, not decoded): 空。
+        ///   查找类似 声音文件(*.mp3;*.wav)|*.mp3;*.wav 的本地化字符串。
         /// </summary>
         internal static string String35 {
             get {
@@ -396,7 +396,7 @@ namespace LandaTix.Res {
         }
         
         /// <summary>
-        ///   隐藏的字符串 (hidden string, not decoded): 空。
+        ///   查找类似 声音文件不能超过500KB 的本地化字符串。
         /// </summary>
         internal static string String36 {
             get {

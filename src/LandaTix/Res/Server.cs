@@ -31,6 +31,21 @@ namespace LandaTix.Res
             {
                 get { return ResourceManager.GetString("DeleteFriend"); }
             }
+
+            internal static string AddGroupMember
+            {
+                get { return ResourceManager.GetString("AddGroupMember"); }
+            }
+
+            internal static string RemoveGroupMember
+            {
+                get { return ResourceManager.GetString("RemoveGroupMember"); }
+            }
+
+            internal static string QuitGroup
+            {
+                get { return ResourceManager.GetString("QuitGroup"); }
+            }
         }
 
         /// <summary>
