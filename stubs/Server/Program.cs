@@ -381,6 +381,10 @@ namespace LandaTix.Server
                 case "/api/get_system_parameters":
                 case "/api/get_system_parameters_with_cpts": return Authed(req, json, "code", s => store.RestGetParams(s, json));
                 case "/opennewform_verify": return Authed(req, json, "code", s => store.RestOpenForm(s, json));
+                case "/chat/api/chat/getusermain": return Authed(req, json, "code", s => store.RestUserMain(s));
+                case "/otheraction/configdepts": return Authed(req, json, "code", s => store.RestDepts(s));
+                case "/otheraction/getodnstn":
+                case "/selectsupporttld.action": return Authed(req, json, "code", s => store.RestValue(s, json, "code"));
             }
 
             return null;

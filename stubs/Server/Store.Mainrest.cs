@@ -31,7 +31,8 @@ namespace LandaTix.Server
         readonly Dictionary<int, List<JObject>> restParams = new Dictionary<int, List<JObject>>();
         readonly List<JObject> restForms = new List<JObject>();
 
-        static JObject Body(JToken body) { return body as JObject ?? new JObject(); }
+        // a JSON text posted as a JSON string (JSMain.36.cs) reads as the object it holds
+        static JObject Body(JToken body) { return body != null && body.Type == JTokenType.String ? JObject.Parse((string)body) : body as JObject ?? new JObject(); }
 
         /// <summary>//login/LoginOut, /chatopt/UserLogOut, /usr/Logout: the operator's sid ends; the reply in the caller's envelope.</summary>
         public JObject RestLogout(OpSession s, string style)
@@ -102,8 +103,8 @@ namespace LandaTix.Server
             lock (gate)
             {
                 // JSMain.36.cs posts the page's JSON text as a JSON string
-                JObject b = body != null && body.Type == JTokenType.String ? JObject.Parse((string)body) : body as JObject;
-                if (b == null || !b.Properties().Any()) return new JObject { ["code"] = ParamError, ["error"] = "nothing to update" };
+                JObject b = Body(body);
+                if (!b.Properties().Any()) return new JObject { ["code"] = ParamError, ["error"] = "nothing to update" };
                 foreach (JProperty p in b.Properties().Where(p => p.Name != "password" && p.Name != "id" && p.Name != "accountid"))
                     s.Operator[p.Name] = p.Value.DeepClone();
                 JObject profile = (JObject)s.Operator.DeepClone();
@@ -450,6 +451,23 @@ namespace LandaTix.Server
                 restForms.Add(new JObject { ["operatorid"] = s.OperatorId, ["name"] = name });
                 return new JObject { ["code"] = 0, ["data"] = restForms.Count(f => (int)f["operatorid"] == s.OperatorId) };
             }
+        }
+
+        /// <summary>/chat/api/Chat/GetUserMain (JSMain.47.cs): {code, data: the operator and the account}.</summary>
+        public JObject RestUserMain(OpSession s)
+        {
+            lock (gate)
+            {
+                JObject acc = (JObject)Account(s.AccountId).DeepClone();
+                return new JObject { ["code"] = 0, ["data"] = new JObject { ["operator"] = OperatorItem(s.Operator), ["account"] = acc } };
+            }
+        }
+
+        /// <summary>/OtherAction/ConfigDepts (JSMain.49.cs GetDepts): {code, data: the account's departments (operator groups)}.</summary>
+        public JObject RestDepts(OpSession s)
+        {
+            lock (gate)
+                return new JObject { ["code"] = 0, ["data"] = new JArray(Arr("groups").Where(g => InAccount(g, s.AccountId)).Select(g => g.DeepClone())) };
         }
     }
 }

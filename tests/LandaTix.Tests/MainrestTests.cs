@@ -54,6 +54,7 @@ namespace LandaTix.Tests
             Assert.Contains("LandaTix.exe", Call("DownloadFilesNeedByUpdate(\"{\\\"version\\\":\\\"2.0.0\\\"}\",callback)", "LandaTix.exe"));
             Assert.Contains("\\\"code\\\":0", Call("showUpdateWindow(\"{\\\"currentVersionNumber\\\":\\\"2.1.0\\\"}\",callback)", "\\\"code\\\":0"));
             Assert.Contains("\"name\":\"", (string)s.Page.CallFromPage("JSCSharp.getAboutInfo()"));
+            Assert.Contains("\\\"server\\\":true", Call("CheckServerURL(\"{}\",callback)", "callback("));
         }
 
         [Fact]
@@ -84,6 +85,7 @@ namespace LandaTix.Tests
             Call("Lock(\"{}\",callback)", "callback(");
             Call("Unlock(\"{\\\"password\\\":\\\"bad\\\"}\",callback)", "(0)");
             Call("Unlock(\"{\\\"password\\\":\\\"123456\\\"}\",callback)", "callback(");
+            Assert.Contains("\\\"locked\\\":false", Call("Login(\"{\\\"name\\\":\\\"admin\\\",\\\"password\\\":\\\"123456\\\"}\",callback)", "callback("));
         }
 
         [Fact]
@@ -122,6 +124,11 @@ namespace LandaTix.Tests
             Call("DoCheckNewRecord_WithAuth(callback,\"{\\\"lastid\\\":0}\")", "callback(");
             Call("ExecutePostAsync(\"{\\\"key\\\":\\\"k1\\\",\\\"value\\\":\\\"v1\\\"}\",callback)", "v1");
             Assert.Contains("v1", Call("LoadDataNoAuth(\"{\\\"key\\\":\\\"k1\\\"}\",callback)", "callback("));
+            Assert.Contains("k2", Call("PostDataAsync(\"{\\\"key\\\":\\\"k2\\\",\\\"value\\\":\\\"v2\\\"}\",callback)", "callback("));
+            Call("sendFriendApply(\"{\\\"userid\\\":\\\"u7\\\"}\",callback)", "u7");
+            Call("createEnterpriseMember(\"{\\\"name\\\":\\\"Bob\\\"}\",callback)", "Bob");
+            Call("DoInviteFriend_WithAuth(callback,\"{\\\"userid\\\":\\\"u8\\\"}\")", "callback(");
+            Assert.Contains("operatorname", Call("GetUserMain(\"{}\",callback)", "callback("));
         }
 
         [Fact]
@@ -130,6 +137,14 @@ namespace LandaTix.Tests
             string sid = Config.SID;
             Call("apiLogout(1,\"{}\",callback)", "callback(");
             Assert.Equal(1009, (int)ServerFixture.Post("/chat/chat.ashx?sid=" + sid, new { cseqid = 0 })["code"]);
+        }
+
+        [Fact]
+        public void LoginOutWithoutCallback_EndsTheSession()
+        {
+            string sid = Config.SID;
+            s.Page.CallFromPage("JSCSharp.LoginOut_NoCallback(\"{}\",callback)");
+            s.Ui.WaitFor(() => (int)ServerFixture.Post("/chat/chat.ashx?sid=" + sid, new { cseqid = 0 })["code"] == 1009, "session ended");
         }
 
         [Fact]
@@ -153,6 +168,8 @@ namespace LandaTix.Tests
 
             Assert.Contains(",0)", Call("BatchUploading(\"[{\\\"paramname\\\":\\\"MaxWait\\\",\\\"paramvalue\\\":\\\"15\\\"}]\",callback)", "callback("));
             HttpResult read = (HttpResult)s.Page.CallFromPage("JSCSharp.GetSystemSettings([])");
+            Call("ready()", "bindFrm");
+            Call("FrameLoaded(false,{})", "showError(");
             Assert.Contains("\"paramvalue\":\"15\"", read.Html);
         }
 
