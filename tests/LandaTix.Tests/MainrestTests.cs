@@ -68,7 +68,9 @@ namespace LandaTix.Tests
             Call("SetOperatorname(\" \")", "logo_message_action1(");
 
             Assert.Contains("13800000001", Call("BandPhone(\"{\\\"code\\\":\\\"123456\\\",\\\"phone\\\":\\\"13800000001\\\"}\",\"bound\")", "bound("));
-            Assert.Contains("\"exist\":true", Call("CheckPhoneExist(\"{\\\"phone\\\":\\\"13800000001\\\"}\",callback)", "\"exist\":"));
+            Assert.Contains("\\\"success\\\":1", Call("BandPhoneAsync(\"{\\\"code\\\":\\\"123456\\\",\\\"phone\\\":\\\"13800000002\\\"}\",callback)", "callback("));
+            Call("BandPhoneAsync(\"{\\\"phone\\\":\\\"13800000003\\\"}\",callback)", "\\\"success\\\":0");
+            Assert.Contains("\"exist\":true", Call("CheckPhoneExist(\"{\\\"phone\\\":\\\"13800000002\\\"}\",callback)", "\"exist\":"));
         }
 
         [Fact]
@@ -128,6 +130,7 @@ namespace LandaTix.Tests
             Call("sendFriendApply(\"{\\\"userid\\\":\\\"u7\\\"}\",callback)", "u7");
             Call("createEnterpriseMember(\"{\\\"name\\\":\\\"Bob\\\"}\",callback)", "Bob");
             Call("DoInviteFriend_WithAuth(callback,\"{\\\"userid\\\":\\\"u8\\\"}\")", "callback(");
+            Assert.Contains("v1", Call("HttpRequestToServer(\"{\\\"key\\\":\\\"k1\\\"}\",callback)", "callback("));
             Assert.Contains("operatorname", Call("GetUserMain(\"{}\",callback)", "callback("));
         }
 
@@ -182,6 +185,9 @@ namespace LandaTix.Tests
             Marshal.StructureToPtr(new COPYDATASTRUCT { lpData = "ScreenShotCompleted" + Path.GetFileName(file) }, p, false);
             s.Ui.Run(() => typeof(FMain).GetMethod("WndProc", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(s.Main, new object[] { Message.Create(s.Main.Handle, FMain.WM_COPYDATA, IntPtr.Zero, p) }));
             Assert.Contains(Path.GetFileName(file), s.WaitScript("onScreenShotSuccess"));
+            Call("changeScreenShortCut(\"Ctrl+A\")", "loadTip");
+            Assert.Equal("2|65", Config.GetLocalSettingValue("HotKeyScreenShot"));
+            Call("completeNotify(true)", "screenShotCompleted(");
 
             ServerFixture.Post("/visitor/send", new { visitorid = "vshot", name = "Ann", text = "hi" });
             s.Ui.WaitFor(() => SessionCacheManager.GetSessionItem("vshot") != null, "session");
