@@ -9,6 +9,15 @@ namespace LandaTix.Code.Common
         {
             return Res.Lang.ResourceManager.GetString(item.ToString()) ?? string.Empty;
         }
+
+        /// <summary>
+        /// 语言表: hidden strings looked up by number (JSMain.43.cs). Not decoded: every number reads
+        /// as empty.
+        /// </summary>
+        public static string GetValue(int id)
+        {
+            return string.Empty;
+        }
     }
 
     public enum LanguageItem
