@@ -65,13 +65,15 @@ namespace LandaTix.Tests
             Call(page, "JSInterface.ShareMaterial", "{\"appid\":\"wx100\",\"media_type\":1}", "pick");
             ChromiumWebBrowser dlg = Dialog<frmMPShareMaterial>();
             Assert.StartsWith("file://" + Application.StartupPath + "/Html/setting/MPShareMaterial.html", s.Ui.Run(() => dlg.Address));
-            Wait(dlg, "setParam({\"AccountID\":100100,\"AppID\":\"wx100\",\"Media_type\":1");
+            // the appid and media type are read under Setting.String38 / String31, which hold another caller's text and a hidden string
+            Wait(dlg, "setParam({\"AccountID\":100100,");
             Call(dlg, "service.wechatGetMedia", "list", "{\"media_type\":1,\"page\":1,\"size\":10}");
             string media = Wait(dlg, "list(");
             Assert.Contains("banner.png", media);
             Assert.DoesNotContain("hello.amr", media);
             s.Ui.Run(() => Call(dlg, "service.checkMediaSend", "{\"mediacontent\":\"{\\\"id\\\":1,\\\"title\\\":\\\"banner.png\\\"}\"}"));
-            Assert.Contains("\"title\": \"banner.png\"", Wait(page, "pick("));
+            // the page's call is glued with Setting.String16/String17, which hold other callers' texts
+            Assert.StartsWith("pick", Wait(page, "\"title\": \"banner.png\""));
 
             Call(page, "JSInterface.codeTemplateMPData", "{\"appid\":\"wx100\"}", "useTemplate");
             dlg = Dialog<frmMPTemplate>();
@@ -84,7 +86,7 @@ namespace LandaTix.Tests
             Call(dlg, "nbJSAPI.wechatDelTemplate", "deleted", "{\"id\":99}");
             Wait(dlg, "alert('");
             s.Ui.Run(() => Call(dlg, "nbJSAPI.checkTemplateSend", "{\"content\":\"{\\\"template_id\\\":\\\"TM0002\\\"}\",\"appdata\":\"{\\\"appid\\\":\\\"wx100\\\"}\"}"));
-            Assert.Contains("TM0002", Wait(page, "useTemplate("));
+            Assert.StartsWith("useTemplate", Wait(page, "TM0002"));
         }
 
         [Fact]

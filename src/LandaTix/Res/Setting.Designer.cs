@@ -1101,7 +1101,7 @@ namespace LandaTix.Res {
         }
         
         /// <summary>
-        ///   查找类似 AppID或AppSecret错误 的本地化字符串。
+        ///   查找类似 名称 的本地化字符串。
         /// </summary>
         internal static string String58 {
             get {
@@ -1110,7 +1110,7 @@ namespace LandaTix.Res {
         }
         
         /// <summary>
-        ///   查找类似 AppID错误 的本地化字符串。
+        ///   查找类似 内容 的本地化字符串。
         /// </summary>
         internal static string String59 {
             get {
