@@ -576,6 +576,14 @@ namespace LandaTix.Server
                 case "/selectsupporttld.action": return Authed(req, json, "code", s => store.RestValue(s, json, "code"));
             }
 
+            // routes: webent (web-chat page and enterprise, issue 13 J40/J41; their /api/web/*, /api/enterprise/* go through the channels' block)
+            if (path.StartsWith("/h5/chat/"))
+            {
+                byte[] page = store.WebChatPage(path);
+                FileType = "text/html; charset=utf-8";
+                return page == null ? null : new JValue(page);
+            }
+
             return null;
         }
 

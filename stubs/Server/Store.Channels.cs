@@ -308,7 +308,7 @@ namespace LandaTix.Server
                     return new JArray(ChannelList(acc, "weapp_qrcodelog").OfType<JObject>().GroupBy(l => ((string)l["time"] ?? "").Split(' ')[0])
                         .Select(g => new JObject { ["date"] = g.Key, ["count"] = g.Count() })).ToString();
             }
-            return null;
+            return WebentSpecial(s, prefix, name, b);
         }
 
         /// <summary>
