@@ -94,8 +94,9 @@ namespace LandaTix.Tests
             s.PickFile(html);
             s.Ui.WaitFor(() => page.ScriptLog.Skip(start).Any(x => x.StartsWith("callback(")), "chat page saved");
             Assert.Contains("<title>Home page</title>", File.ReadAllText(html));
+            int logged = Log().Length;
             Call("callback(true)", "cptPreview", "{\"url\":\"" + chatpage + "\"}", "callback");
-            Assert.Contains("OpenBrowser:" + LandaTix.Code.Config.ServerURL + chatpage, Log());
+            Assert.Contains("OpenBrowser:" + LandaTix.Code.Config.ServerURL + chatpage, Log().Substring(logged));
 
             // the SDK for the page's server
             string js = Temp(".js");
@@ -103,10 +104,51 @@ namespace LandaTix.Tests
             s.PickFile(js);
             s.Ui.WaitFor(() => File.Exists(js) && File.ReadAllText(js).Contains("\"chat.example\""), "sdk saved");
 
+            // the verification file uploaded, the page told the stored file
+            string file = Temp(".png");
+            using (var bmp = new System.Drawing.Bitmap(8, 8)) bmp.Save(file);
+            start = page.ScriptLog.Count;
+            s.Ui.Post(() => page.CallFromPage("JSInterface.uploadVeriiedFile(callback)"));
+            s.PickFile(file);
+            s.Ui.WaitFor(() => page.ScriptLog.Skip(start).Any(x => x.StartsWith("callback(")), "verified file uploaded");
+            JObject uploaded = Json(page.ScriptLog.Skip(start).First(x => x.StartsWith("callback(")));
+            Assert.Equal(0, (int)uploaded["status"]);
+            Assert.Equal(File.ReadAllBytes(file), new System.Net.WebClient().DownloadData((string)uploaded["data"]["url"]));
+
             // deleted, and a second delete refused
             Assert.Equal(0, (int)Json(Call("callback(", "webDelReceiveCpt", "{\"id\":" + id + "}", "callback"))["code"]);
             Assert.Equal(1001, (int)Json(Call("callback(", "webDelReceiveCpt", "{\"id\":" + id + "}", "callback"))["code"]);
             Assert.DoesNotContain("Home page", Call("callback(", "webGetReceiveCpts", "{}", "callback"));
+        }
+
+        [Fact]
+        public void Enterprise_InfoSitesAndVerification_AgreementAndImage()
+        {
+            Call("enterpriseUpdateEnterpriseInfo({\"code\":1001", "enterpriseUpdateEnterpriseInfo", "{}");
+            Call("enterpriseUpdateEnterpriseInfo({\"code\":0", "enterpriseUpdateEnterpriseInfo", "{\"name\":\"Landa Ltd\",\"phone\":\"010-1\"}");
+            string site = Call("enterpriseAddSite(", "enterpriseAddSite", "{\"name\":\"Shop\",\"url\":\"http://shop.example\"}");
+            string id = (string)JObject.Parse(site.Substring(18).TrimEnd(')', ';'))["data"]["id"];
+            Call("enterpriseUpdateSite({\"code\":0", "enterpriseUpdateSite", "{\"id\":" + id + ",\"name\":\"Shop 2\"}");
+            Assert.Contains("Shop 2", Call("enterpriseLoadSitePage(", "enterpriseLoadSitePage"));
+            Call("addEnterpriseVerify({\"code\":0", "addEnterpriseVerify", "{\"company\":\"Landa Ltd\",\"license\":\"91110000\"}");
+            Call("editEnterpriseVerify({\"code\":0", "editEnterpriseVerify", "{\"id\":1,\"license\":\"91110001\"}");
+            Assert.Contains("91110001", Call("getEnterpriseVerify(", "getEnterpriseVerify"));
+            JObject ready = JObject.Parse(Call("enterpriseReady(", "enterpriseReady").Substring(16).TrimEnd(')', ';'));
+            Assert.Equal("Landa Ltd", (string)ready["data"]["info"]["name"]);
+            Assert.Equal("Shop 2", (string)ready["data"]["sites"][0]["name"]);
+            Call("enterpriseDelSite({\"code\":0", "enterpriseDelSite", "{\"id\":" + id + "}");
+            Call("enterpriseDelSite({\"code\":1001", "enterpriseDelSite", "{\"id\":" + id + "}");
+
+            int logged = Log().Length;
+            s.Ui.Run(() => page.CallFromPage("JSInterface.enterpriseViewAgreements()"));
+            Assert.Contains("OpenBrowser:" + LandaTix.Code.Config.ServerURL + "/h5/agreement/enterprise", Log().Substring(logged));
+
+            string file = Temp(".png");
+            using (var bmp = new System.Drawing.Bitmap(8, 8)) bmp.Save(file);
+            int start = page.ScriptLog.Count;
+            s.Ui.Post(() => page.CallFromPage("JSInterface.enterpriseuploadImage(callback,1,1)"));
+            s.PickFile(file);
+            s.Ui.WaitFor(() => page.ScriptLog.Skip(start).Any(x => x.StartsWith("callback(0,")), "image uploaded in " + string.Join("\n", page.ScriptLog));
         }
     }
 }
