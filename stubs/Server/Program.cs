@@ -102,7 +102,7 @@ namespace LandaTix.Server
         private static JToken Route(string path, HttpListenerRequest req, JToken json)
         {
             // the stored uploads, at the address Store.Upload hands out
-            if (path.StartsWith("/files/")) return store.StoredFile(Path.GetFileName(req.Url.AbsolutePath), out FileType);
+            if (path.StartsWith("/files/") && path != "/files/file") return store.StoredFile(Path.GetFileName(req.Url.AbsolutePath), out FileType);
             switch (path)
             {
                 // FLogin.doLogin

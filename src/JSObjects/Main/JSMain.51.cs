@@ -36,7 +36,7 @@ namespace LandaTix.Code.JSObjects.Main
                 dialog.Filter = Setting.String17;
                 // A cancelled dialog returns without calling the callback, so the page gets no
                 // result.
-                if (dialog.ShowDialog() != DialogResult.OK)
+                if ((DialogResult)parentForm.Invoke(new Func<DialogResult>(dialog.ShowDialog)) != DialogResult.OK)
                 {
                     return;
                 }

@@ -137,6 +137,7 @@ namespace LandaTix.Code.JSObjects.Main
                         SessionCacheManager.Clear();
 
                         // 处理用户界面
+                        parentForm.SysShutDown = true;
                         parentForm.Close();
                         // Exit ends the message loop for every open form, not just the one closed
                         // above.
