@@ -82,6 +82,8 @@ namespace LandaTix.Tests
             string saved = File("saved.png");
             Assert.Contains("true", Call("SaveImageLocal(" + JsonConvert.SerializeObject(JsonConvert.SerializeObject(new { kind = 1, filedata = url, filename = saved })) + ",callback)", "callback("));
             using (var img = Image.FromFile(saved)) Assert.Equal(40, img.Width);
+            Assert.Contains("false", Call("SaveImageLocal(" + JsonConvert.SerializeObject(JsonConvert.SerializeObject(new { kind = 1, filedata = url.Replace("pic.png", "none.png"), filename = File("none.png") })) + ",callback)", "callback("));
+            Assert.False(System.IO.File.Exists(File("none.png")));
 
             string raw = File("raw.png");
             Call("SaveImageExceptFormatLocal(" + JsonConvert.SerializeObject(JsonConvert.SerializeObject(new { kind = 1, filedata = "data:image/png;base64," + Convert.ToBase64String(png), filename = raw })) + ",callback)", "callback(");
@@ -109,8 +111,10 @@ namespace LandaTix.Tests
             Assert.Equal(png, new System.Net.WebClient().DownloadData(url));
 
             Assert.Contains("/files/", Call("Upload(0,0,\"onUp\")", "onUp(", pic));
+            Assert.Contains("\"name\": \"pick.png\"", Call("GetAmtImg(" + JsonConvert.SerializeObject(JsonConvert.SerializeObject(new { path = pic })) + ",\"onAmt\")", "onAmt({\"success\":true"));
+            Assert.Contains("http://127.0.0.1:8080/files/", Call("uploadImage(callback,1,1)", "callback(0,", pic));
             Call("GetFileLog(" + JsonConvert.SerializeObject("{\"page\":1,\"size\":10,\"name\":\"pick\"}") + ",\"onFiles\")", "onFiles(");
-            Assert.Contains("\"total\":2", page.ScriptLog.Last(x => x.StartsWith("onFiles(")));
+            Assert.Contains("\"total\":3", page.ScriptLog.Last(x => x.StartsWith("onFiles(")));
 
             string over = File("over.txt", new byte[] { 1 });
             Call("ChooseFile5(" + JsonConvert.SerializeObject(over) + ",callback)", "callback(", pic);
