@@ -578,10 +578,12 @@ namespace LandaTix.Server
 
             // routes: savefiles (settings uploads and pickers, issue 15 item 3): the picked file kept in the
             // account's file log, its address handed back (JSSettings.51 ChooseFile1/2/6 {code, data}, .85 Upload
-            // {errcode, obj}, .96 GetAmtImg {success, name, filename, size, type, url}: Store.Savefiles.cs)
+            // {errcode, obj}, .96 GetAmtImg {success, name, filename, size, type, url}: Store.Savefiles.cs, .173
+            // UploadFile: the file's fields, url among them)
             if (path.StartsWith("/api/info/chatupload")) return Authed(req, json, "code", s => store.RecordUpload(s, req, RawBody, "code", "data", f => f["url"]));
             if (path == "/api/attachment/upload") return Authed(req, json, "errcode", s => store.RecordUpload(s, req, RawBody, "errcode", "obj", f => f["url"]));
             if (path == "/file/uploadforwebuploader") return Authed(req, json, "code", s => store.WebUploaderUpload(s, req, RawBody));
+            if (path == "/web" && req.QueryString["r"] == "/setting/set/upload") return Authed(req, json, "code", s => store.RecordUpload(s, req, RawBody, "code", "file", f => f)["file"]);
 
             return null;
         }
