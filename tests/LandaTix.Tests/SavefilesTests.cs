@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using CefSharp.WinForms;
 using LandaTix.Code;
@@ -73,6 +74,22 @@ namespace LandaTix.Tests
             return path;
         }
 
+        /// <summary>The page's call that opens a folder browser, answered with folder (Mono's dialog: its path set, OK pressed).</summary>
+        private string CallFolder(string call, string part, string folder)
+        {
+            int n = page.ScriptLog.Count;
+            s.Ui.Post(() => page.CallFromPage("JSInterface." + call));
+            Form dlg = null;
+            s.Ui.WaitFor(() => (dlg = s.Ui.Run(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "DialogForm" && f.Visible))) != null, "folder dialog");
+            s.Ui.Run(() =>
+            {
+                object fbd = dlg.GetType().GetField("owner", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dlg);
+                typeof(FolderBrowserDialog).GetField("selectedPath", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(fbd, folder);
+                ((Button)typeof(FolderBrowserDialog).GetField("okButton", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(fbd)).PerformClick();
+            });
+            return part == null ? null : Wait(part, n);
+        }
+
         [Fact]
         public void SaveRemoteImagesFilesAndText_ToTheChosenOrGivenPath()
         {
@@ -103,7 +120,7 @@ namespace LandaTix.Tests
         }
 
         [Fact]
-        public void PickedFilesReachTheServer_AndLocalCopiesAreMade()
+        public void PickedFilesReachTheServer_AndLocalCopiesAreMade_InTheChosenFolder()
         {
             string pic = File("pick.png", png);
             string reply = Call("ChooseFile1(1,callback)", "callback(", pic);
@@ -124,6 +141,17 @@ namespace LandaTix.Tests
 
             Assert.Contains("pick_100.png", Call("ChooseFile8(" + JsonConvert.SerializeObject(pic) + ",callback)", "callback("));
             Assert.Equal(png, System.IO.File.ReadAllBytes(File("pick_100.png")));
+
+            string sub = Path.Combine(dir, "sub");
+            Directory.CreateDirectory(sub);
+            string rec = Path.Combine(sub, "rec.wav");
+            System.IO.File.WriteAllBytes(rec, png);
+            CallFolder("ChooseFile7(" + JsonConvert.SerializeObject(rec) + ",callback)", null, dir);
+            s.Ui.WaitFor(() => System.IO.File.Exists(File("rec.wav")), "copy");
+            Assert.Equal(png, System.IO.File.ReadAllBytes(File("rec.wav")));
+
+            Assert.Contains(JsonConvert.SerializeObject(sub).Trim('"'), CallFolder("ChooseFile4(callback)", "callback(", sub));
+            Assert.Contains("state:true", CallFolder("SelectDiccomFolder(\"onFolder\")", "onFolder(", sub));
         }
     }
 }
