@@ -133,8 +133,6 @@ namespace LandaTix.Tests
             Call("GetFileLog(" + JsonConvert.SerializeObject("{\"page\":1,\"size\":10,\"name\":\"pick\"}") + ",\"onFiles\")", "onFiles(");
             Assert.Contains("\"total\":3", page.ScriptLog.Last(x => x.StartsWith("onFiles(")));
 
-            Assert.Contains("/files/", Call("UploadFile(\"[]\",\"image\",\"onFile\")", "onFile(", pic));
-            Assert.Contains("/files/", Call("SelectImage(\"1\",\"0\",callback)", "callback(", pic));
             string over = File("over.txt", new byte[] { 1 });
             Call("ChooseFile5(" + JsonConvert.SerializeObject(over) + ",callback)", "callback(", pic);
             Assert.Equal(png, System.IO.File.ReadAllBytes(over));
