@@ -22,9 +22,7 @@ namespace LandaTix.Tests
 
         public PrefsTests()
         {
-            s.Page.CallFromPage("JSCSharp.MainLoad(\"FSettings\")");
-            s.Ui.WaitFor(() => s.Ui.Run(() => Application.OpenForms.OfType<FSettings>().Any(f => f.Visible)), "settings window");
-            page = s.Ui.Run(() => Application.OpenForms.OfType<FSettings>().Single().Controls.OfType<ChromiumWebBrowser>().Single());
+            page = s.OpenSettings();
         }
 
         public void Dispose()

@@ -35,9 +35,7 @@ namespace LandaTix.Tests
                 bmp.Save(ms, ImageFormat.Png);
                 png = ms.ToArray();
             }
-            s.Page.CallFromPage("JSCSharp.MainLoad(\"FSettings\")");
-            s.Ui.WaitFor(() => s.Ui.Run(() => Application.OpenForms.OfType<FSettings>().Any(f => f.Visible)), "settings window");
-            page = s.Ui.Run(() => Application.OpenForms.OfType<FSettings>().Single().Controls.OfType<ChromiumWebBrowser>().Single());
+            page = s.OpenSettings();
         }
 
         public void Dispose()

@@ -70,6 +70,14 @@ namespace LandaTix.Tests
             return Ui.Run(() => (T)typeof(FMain).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Main));
         }
 
+        /// <summary>The settings window JSCSharp.MainLoad("FSettings") opens: its page.</summary>
+        public ChromiumWebBrowser OpenSettings()
+        {
+            Page.CallFromPage("JSCSharp.MainLoad(\"FSettings\")");
+            Ui.WaitFor(() => Ui.Run(() => Application.OpenForms.OfType<FSettings>().Any(f => f.Visible)), "settings window");
+            return Ui.Run(() => Application.OpenForms.OfType<FSettings>().Single().Controls.OfType<ChromiumWebBrowser>().Single());
+        }
+
         public void Dispose()
         {
             // SystemStop stops the polling and timers and closes the window, as Exit does before it

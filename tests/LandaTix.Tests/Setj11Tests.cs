@@ -20,9 +20,7 @@ namespace LandaTix.Tests
 
         public Setj11Tests()
         {
-            s.Page.CallFromPage("JSCSharp.MainLoad(\"FSettings\")");
-            s.Ui.WaitFor(() => s.Ui.Run(() => Application.OpenForms.OfType<FSettings>().Any(f => f.Visible)), "settings window");
-            page = s.Ui.Run(() => Application.OpenForms.OfType<FSettings>().Single().Controls.OfType<ChromiumWebBrowser>().Single());
+            page = s.OpenSettings();
         }
 
         public void Dispose()
