@@ -592,6 +592,19 @@ namespace LandaTix.Server
             if (path == "/file/uploadforwebuploader") return Authed(req, json, "code", s => store.WebUploaderUpload(s, req, RawBody));
             if (path == "/web" && req.QueryString["r"] == "/setting/set/upload") return Authed(req, json, "code", s => store.RecordUpload(s, req, RawBody, "code", "file", f => f)["file"]);
 
+            // routes: security (login lock, devices, authorization codes, user list, issue 21 J04/J39/J69): the operator's
+            // security settings {retCode, data} and devices {code, data} (JSSettings.137, .98), the account's authorization
+            // codes {code, data} (.135), its operators paged and the operator's settings {errcode, data} (.155; Store.Security.cs)
+            switch (path)
+            {
+                case "/api/appsettingapi/settingchangeloginlock": return Authed(req, json, "retCode", s => store.LoginLock(s, json));
+                case "/runtimeinfo/getnoactivebindpage": return Authed(req, json, "code", s => store.NoActiveDevices(s, json));
+                case "/runtimeinfo/active": return Authed(req, json, "code", s => store.ActivateDevice(s, json));
+                case "/cmdsyssettings/getfunctionauthcode": return Authed(req, json, "code", s => store.FunctionAuthCode(s, json));
+                case "/api/user/getpagelist": return Authed(req, json, "errcode", s => store.UserPageList(s, json));
+                case "/api/user/getcurrentusersetting": return Authed(req, json, "errcode", s => store.SettingsRead(s, json, "errcode", "data"));
+            }
+
             return null;
         }
 

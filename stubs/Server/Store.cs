@@ -314,6 +314,7 @@ namespace LandaTix.Server
                 };
                 sids[session.Sid] = session;
                 LogLogin(session);
+                LoginDevice(session, b);
                 opStatus[opid] = status >= 1 && status <= 4 ? status : 1;
                 NoticeOperatorStatus(acc, op, session);
                 NoticeCounts(acc, opid, UnreadNoti, UntreatedLm, UntreatedWo);

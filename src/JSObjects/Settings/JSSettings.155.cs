@@ -35,7 +35,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     int page = CheckData.Check_Int(oJson["page"]);
                     int size = CheckData.Check_Int(oJson["size"]);
 
-                    string strUrl = Config.ServerURL + "api/User/GetPageList";
+                    string strUrl = Config.ServerURL + "/api/User/GetPageList";
                     HttpResult hResult = HttpModule.HttpPost_WithAuth(strUrl, new
                     {
                         page,
@@ -96,7 +96,7 @@ namespace LandaTix.Code.JSObjects.Settings
 
                     string token = CheckData.Check_String(oJson["token"]);
 
-                    string strUrl = Config.ServerURL + "api/User/GetCurrentUserSetting";
+                    string strUrl = Config.ServerURL + "/api/User/GetCurrentUserSetting";
                     HttpResult hResult = HttpModule.HttpPost_WithAuth(strUrl, new
                     {
                         token

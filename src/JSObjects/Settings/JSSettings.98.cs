@@ -26,7 +26,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     }
                     var page = jobj["page"].Check_Int();
                     var size = jobj["size"].Check_Int();
-                    var url = Config.ServerURL + "runtimeInfo/getNoActiveBindPage";
+                    var url = Config.ServerURL + "/runtimeInfo/getNoActiveBindPage";
                     var res = HttpModule.HttpPost_WithAuth(url, JsonConvert.DeserializeObject(json));
                     bool success = false;
                     JObject jData = null;
@@ -76,7 +76,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     {
                         return;
                     }
-                    string url = Config.ServerURL + "runtimeInfo/active";
+                    string url = Config.ServerURL + "/runtimeInfo/active";
                     var res = HttpModule.HttpPost_WithAuth(url, JsonConvert.DeserializeObject(param));
                     bool success = false;
                     JObject jData = null;
