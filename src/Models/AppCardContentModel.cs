@@ -36,5 +36,21 @@ namespace LandaTix.Code.Models
         /// 地址
         /// </summary>
         public string url { get; set; }
+        /// <summary>
+        /// 应用Id
+        /// </summary>
+        public string AppID { get; set; }
+        /// <summary>
+        /// 应用名称
+        /// </summary>
+        public string AppName { get; set; }
+        /// <summary>
+        /// 卡片所属会话Id
+        /// </summary>
+        public string SessionID { get; set; }
+        /// <summary>
+        /// 卡片所属会话类型
+        /// </summary>
+        public int SessionType { get; set; }
     }
 }

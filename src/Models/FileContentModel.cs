@@ -28,5 +28,9 @@ namespace LandaTix.Code.Models
         /// 文件大小
         /// </summary>
         public int length { get; set; }
+        /// <summary>
+        /// 缩略图
+        /// </summary>
+        public string FileBreviary { get; set; }
     }
 }

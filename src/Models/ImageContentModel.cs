@@ -25,5 +25,9 @@ namespace LandaTix.Code.Models
         /// 图片高
         /// </summary>
         public int height { get; set; }
+        /// <summary>
+        /// 图片名称
+        /// </summary>
+        public string ImgName { get; set; }
     }
 }

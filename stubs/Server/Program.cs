@@ -275,7 +275,7 @@ namespace LandaTix.Server
             if (path.StartsWith("/store/face/")) return store.Face(path);
             switch (path)
             {
-                case "/message/send_image": return Authed(req, json, "code", s => store.FaceUpload(req, RawBody));
+                case "/message/send_image": if (json is JObject) break; return Authed(req, json, "code", s => store.FaceUpload(req, RawBody));
                 case "/mapp/appapi.aspx": return Authed(req, json, "code", s => store.UploadReply(req, RawBody, "data", f => f));
             }
             // Issue 10, work orders (DataCache, CommonEvents, SynchCommonData.SynchWorkOrders): {ErrorCode, Message, Data};
@@ -591,6 +591,19 @@ namespace LandaTix.Server
             if (path == "/api/attachment/upload") return Authed(req, json, "errcode", s => store.RecordUpload(s, req, RawBody, "errcode", "obj", f => f["url"]));
             if (path == "/file/uploadforwebuploader") return Authed(req, json, "code", s => store.WebUploaderUpload(s, req, RawBody));
             if (path == "/web" && req.QueryString["r"] == "/setting/set/upload") return Authed(req, json, "code", s => store.RecordUpload(s, req, RawBody, "code", "file", f => f)["file"]);
+
+            // routes: fastsend (the quick-reply sends, JSMain.7.cs fastSend, issue 20): the reply goes to the visitor
+            // named acceptid as the operator's message, in its kind's content type, {code} (a multipart body on
+            // /message/send_image is the face upload above)
+            switch (path)
+            {
+                case "/message/send_txt": return Authed(req, json, "code", s => store.MediaSend(s, json, 0, "visitorid", "acceptid"));
+                case "/message/send_image": return Authed(req, json, "code", s => store.MediaSend(s, json, 1, "visitorid", "acceptid"));
+                case "/message/send_file": return Authed(req, json, "code", s => store.MediaSend(s, json, 2, "visitorid", "acceptid"));
+                case "/message/send_phonetic": return Authed(req, json, "code", s => store.MediaSend(s, json, 4, "visitorid", "acceptid"));
+                case "/message/send_image_txt_link": return Authed(req, json, "code", s => store.MediaSend(s, json, 6, "visitorid", "acceptid"));
+                case "/message/send_appcard": return Authed(req, json, "code", s => store.MediaSend(s, json, 8, "visitorid", "acceptid"));
+            }
 
             return null;
         }

@@ -482,7 +482,7 @@ namespace LandaTix.Server
             return c;
         }
 
-        /// <summary>POST /visitor/send {visitorid,name,text[,accountid]} — the web chat widget's send.</summary>
+        /// <summary>POST /visitor/send {visitorid,name,text[,accountid][,source: the channel]} — the web chat widget's send.</summary>
         public JObject VisitorSend(JToken body)
         {
             lock (gate)
@@ -514,7 +514,8 @@ namespace LandaTix.Server
                         ["chatstarttime"] = Now(now), ["accessway"] = 1, ["chatdevice"] = 0, ["initiator"] = 1, ["receiver"] = 2,
                         ["ip"] = "127.0.0.1", ["status"] = 2, ["currentoperatorid"] = 0, ["currentoperatorgid"] = 0,
                         ["lastchatoid"] = 0, ["lastchatgid"] = 0, ["chatoperatorids"] = "", ["inviteoperatorids"] = "",
-                        ["evaluateid"] = -1, ["vcount"] = 0, ["ocount"] = 0, ["waitreply"] = 0, ["unread"] = 0, ["istop"] = 0, ["address"] = ""
+                        ["evaluateid"] = -1, ["vcount"] = 0, ["ocount"] = 0, ["waitreply"] = 0, ["unread"] = 0, ["istop"] = 0, ["address"] = "",
+                        ["source"] = (int?)b["source"] ?? 0
                     };
                     Assign(chat, Route(acc));
                     chats[acc + "/" + vid] = chat;

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using LandaTix.Code;
 using LandaTix.Forms;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace LandaTix.Tests
@@ -33,8 +34,11 @@ namespace LandaTix.Tests
 
             ServerFixture.Post("/visitor/send", new { visitorid = "vfr", name = "Ann", text = "hi" });
             s.Ui.WaitFor(() => SessionCacheManager.GetSessionItem("vfr") != null, "session");
+            // JSMain.7's fastSend: the text on /message/send_txt, the picture on /message/send_image, to acceptid.
             s.Page.CallFromPage("JSCSharp.fastreplySend(\"vfr\",\"5\")");
-            s.Ui.WaitFor(() => ServerFixture.Get("/visitor/messages?visitorid=vfr")["messages"].Any(m => (string)m["text"] == "Thanks for waiting."), "visitor receives the reply");
+            Assert.Equal("Thanks for waiting.", (string)Sent("vfr", 0)["content"]);
+            s.Page.CallFromPage("JSCSharp.fastreplySend(\"vfr\",\"6\")");
+            Assert.Equal("vfr", (string)Sent("vfr", 1)["acceptid"]);
             // The leave-message page's calls: the list, and a use of a reply, answered by the server.
             s.Page.CallFromPage("JSCSharp.leaveLoadFastReply(callback)");
             Assert.Contains("Goodbye", s.WaitScript("groups", "callback("));
@@ -44,6 +48,26 @@ namespace LandaTix.Tests
             s.Page.CallFromPage("JSCSharp.fastreplyView(\"6\")");
             Assert.Equal("http://127.0.0.1:8080/files/map.png", s.Ui.Run(() => FViewer.Instance.ViewerData.items.Single().url));
             s.Ui.Run(() => FViewer.Instance.Close());
+        }
+
+        private JToken Sent(string vid, int contenttype)
+        {
+            JToken m = null;
+            s.Ui.WaitFor(() => (m = ServerFixture.Get("/visitor/messages?visitorid=" + vid)["messages"].FirstOrDefault(x => (int)x["contenttype"] == contenttype)) != null, "visitor receives " + contenttype);
+            return m["content"];
+        }
+
+        [Fact]
+        public void FastReplies_FileLinkVoiceAndCardReachTheVisitorOfAChannel()
+        {
+            s.WaitScript("updateFastreply");
+            ServerFixture.Post("/visitor/send", new { visitorid = "vfk", name = "Ann", text = "hi", source = 1 });
+            s.Ui.WaitFor(() => SessionCacheManager.GetSessionItem("vfk") != null, "session");
+            foreach (string id in new[] { "7", "8", "9", "10" }) s.Page.CallFromPage("JSCSharp.fastreplySend(\"vfk\",\"" + id + "\")");
+            Assert.Equal("terms.pdf", (string)Sent("vfk", 2)["filename"]);
+            Assert.Equal("Spring sale", (string)Sent("vfk", 6)["z1title"]);
+            Assert.Equal(3, (int)Sent("vfk", 4)["duration"]);
+            Assert.Equal("Shop", (string)Sent("vfk", 8)["AppName"]);
         }
 
         [Fact]

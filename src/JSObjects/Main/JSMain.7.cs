@@ -163,6 +163,136 @@ EndFragment:{3:0000000000}
             }
         }
         #endregion
+        #region 发文本新消息
+
+        /// <summary>
+        /// 快速发送文本消息
+        /// </summary>
+        /// <param name="session"></param>
+        /// <param name="content"></param>
+        private HttpResult fastSend(SessionItem session, string content, string clientmsgid = "")
+        {
+
+            string url = Config.ServerURL + "/message/send_txt";
+            return HttpModule.HttpPost_WithAuth(url, new
+            {
+                content = content,
+                acceptid = session.visitorid,
+                sessionType = session.chatdevice,
+                clientmsgid = clientmsgid,
+                sessionsender = session.initiator
+            });
+        }
+
+        /// <summary>
+        /// 快速发送图片消息
+        /// </summary>
+        /// <param name="session"></param>
+        /// <param name="model"></param>
+        private HttpResult fastSend(SessionItem session, Models.ImageContentModel model, string clientmsgid = "")
+        {
+            string url = Config.ServerURL + "/message/send_image";
+            return HttpModule.HttpPost_WithAuth(url, new
+            {
+                url = model.url,
+                filename = model.ImgName,
+                acceptid = session.visitorid,
+                sessionType = session.chatdevice,
+                clientmsgid = clientmsgid,
+                sessionsender = session.initiator
+            });
+        }
+
+        /// <summary>
+        /// 快速发送文件消息
+        /// </summary>
+        /// <param name="session"></param>
+        /// <param name="model"></param>
+        private HttpResult fastSend(SessionItem session, Models.FileContentModel model, string clientmsgid = "")
+        {
+            string url = Config.ServerURL + "/message/send_file";
+            return HttpModule.HttpPost_WithAuth(url, new
+            {
+                url = model.url,
+                filename = model.name,
+                breviary = model.FileBreviary,
+                size = model.length,
+                acceptid = session.visitorid,
+                sessionType = session.chatdevice,
+                clientmsgid = clientmsgid,
+                sessionsender = session.initiator
+            });
+        }
+
+        /// <summary>
+        /// 快速发送图文链接消息
+        /// </summary>
+        /// <param name="session"></param>
+        /// <param name="model"></param>
+        private HttpResult fastSend(SessionItem session, Models.ImgTxtLinkContentModel model, string clientmsgid = "")
+        {
+            string url = Config.ServerURL + "/message/send_image_txt_link";
+            return HttpModule.HttpPost_WithAuth(url, new
+            {
+                z1url = model.img1.url,
+                z1title = model.img1.title,
+                z1link = model.img1.link,
+                z2url = model.imgs.url,
+                z2title = model.imgs.title,
+                z2link = model.imgs.link,
+                acceptid = session.visitorid,
+                sessionType = session.chatdevice,
+                clientmsgid = clientmsgid,
+                sessionsender = session.initiator
+            });
+        }
+
+        /// <summary>
+        /// 快速发送语音消息
+        /// </summary>
+        /// <param name="session"></param>
+        /// <param name="model"></param>
+        private HttpResult fastSend(SessionItem session, Models.VoiceContentModel model, string clientmsgid = "")
+        {
+            string url = Config.ServerURL + "/message/send_phonetic";
+            return HttpModule.HttpPost_WithAuth(url, new
+            {
+                url = model.url,
+                duration = model.playlength,
+                size = model.length,
+                acceptid = session.visitorid,
+                sessionType = session.chatdevice,
+                clientmsgid = clientmsgid,
+                sessionsender = session.initiator
+            });
+        }
+
+        /// <summary>
+        /// 快速发送应用卡片消息
+        /// </summary>
+        /// <param name="session"></param>
+        /// <param name="model"></param>
+        private HttpResult fastSend(SessionItem session, Models.AppCardContentModel model, string clientmsgid = "")
+        {
+            string url = Config.ServerURL + "/message/send_appcard";
+            return HttpModule.HttpPost_WithAuth(url, new
+            {
+                AppID = model.AppID,
+                SessionID = model.SessionID,
+                SessionType = model.SessionType,
+                AppIcon = model.imgurl,
+                AppName = model.AppName,
+                AppText = model.title,
+                acceptid = session.visitorid,
+                sessionType = session.chatdevice,
+                clientmsgid = clientmsgid,
+                sessionsender = session.initiator
+            });
+        }
+
+
+        #endregion
+
         #region 个人留言回复
         /// <summary>
         /// 获取个人留言回复
