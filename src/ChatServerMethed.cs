@@ -5,7 +5,6 @@ namespace LandaTix.Code
     /// </summary>
     public static class ChatServerMethed
     {
-        public const string api_v1_modifypassword = "/api/v1/modifypassword";
         public const string api_ps_setwarvalue = "/api/ps/setwarvalue";
     }
 }

@@ -16,9 +16,9 @@ namespace LandaTix.Server
 {
     public partial class Store
     {
-        // the version data the update checks read
-        const string RestNewestVersion = "2.1.0";
-        static readonly string[] RestUpdateFiles = { "LandaTix.exe", "CefSharp.dll", "Html/index.html" };
+        // the version data the update checks read: the newest of data.json's client versions
+        string RestNewestVersion => (string)LatestVersion["version"];
+        IEnumerable<string> RestUpdateFiles => LatestVersion["files"].Values<string>();
 
         readonly Dictionary<int, bool> restLocked = new Dictionary<int, bool>();
         readonly List<JObject> restFriends = new List<JObject>();
@@ -48,7 +48,7 @@ namespace LandaTix.Server
             return (v ?? "").Split('.').Select(p => { int n; return int.TryParse(p, out n) ? n : 0; }).Concat(new[] { 0, 0, 0 }).Take(3).ToArray();
         }
 
-        static bool RestOlder(string current)
+        bool RestOlder(string current)
         {
             int[] a = RestVersion(current), b = RestVersion(RestNewestVersion);
             for (int i = 0; i < 3; i++) if (a[i] != b[i]) return a[i] < b[i];

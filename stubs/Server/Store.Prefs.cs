@@ -1,8 +1,9 @@
 // Stand-in for the vendor's HTTP server: the settings window's preferences (issue 12, J12-J17).
 // Kept per operator: notification settings (by name), the message do-not-disturb, the saved
 // settings (hotkeys in the main window's "modifiers|key" form, general and privacy settings, user
-// settings) and the chat backgrounds uploaded; per account: feedback. The colour schemes, client
-// versions and clauses are seeded here; every answer is computed from them and what was sent.
+// settings) and the chat backgrounds uploaded; per account: feedback. The colour schemes and clauses
+// are seeded here, the client versions come from data.json; every answer is computed from them and
+// what was sent.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -29,12 +30,8 @@ namespace LandaTix.Server
             new JObject { ["id"] = 3, ["name"] = "暗夜黑", ["main"] = "#212121", ["bubble"] = "#424242" },
         };
 
-        // oldest first
-        readonly JArray versions = new JArray
-        {
-            new JObject { ["version"] = "1.0.0", ["date"] = "2026-01-10", ["notes"] = "首个版本", ["url"] = "/files/landatix-1.0.0.zip" },
-            new JObject { ["version"] = "1.2.0", ["date"] = "2026-09-01", ["notes"] = "设置窗口、截屏快捷键", ["url"] = "/files/landatix-1.2.0.zip" },
-        };
+        // data.json's client versions, oldest first (the main window's update checks read them too)
+        JArray versions => (JArray)data["clientversions"];
 
         readonly Dictionary<string, JObject> clauses = new Dictionary<string, JObject>
         {

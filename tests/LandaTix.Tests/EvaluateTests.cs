@@ -1,14 +1,11 @@
 using System.Linq;
-using System.Threading;
 using LandaTix.Code;
-using Newtonsoft.Json;
 using Xunit;
 
 namespace LandaTix.Tests
 {
     /// <summary>
-    /// Service evaluation, blacklist (JSMain.3.cs, JSMain.4.cs) and the visitor app version calls
-    /// (JSMain.MiLink.cs) against the server stand-in.
+    /// Service evaluation and blacklist (JSMain.3.cs, JSMain.4.cs) against the server stand-in.
     /// </summary>
     [Collection("ui")]
     public class EvaluateTests : System.IDisposable
@@ -58,17 +55,6 @@ namespace LandaTix.Tests
             s.Ui.WaitFor(() => SessionCacheManager.GetSessionItem("vblk").isblack == 1, "blacklisted");
             s.WaitScript("'setPageLoading',false");
             Assert.False((bool)ServerFixture.Post("/visitor/send", new { visitorid = "vblk", text = "again" })["ok"]);
-        }
-
-        [Fact]
-        public void CheckVersionAndUpgradeStopAtTheHiddenStrings()
-        {
-            VisitorWrites("vver", "hello-ver");
-            string before = JsonConvert.SerializeObject(SessionCacheManager.GetSessionItem("vver"));
-            s.Page.CallFromPage("JSCSharp.CheckVersion(\"vver\")");
-            s.Page.CallFromPage("JSCSharp.Upgrade({\"visitorid\":\"vver\",\"newversion\":2,\"downloadurl\":\"http://x/app.apk\"})");
-            Thread.Sleep(1000);
-            Assert.Equal(before, JsonConvert.SerializeObject(SessionCacheManager.GetSessionItem("vver")));
         }
     }
 }

@@ -73,12 +73,12 @@ namespace LandaTix.Tests
         public void SaveProxySetting_KeepsTheValuesUnderTheKeysSetProxyReads_AndTellsThePage()
         {
             // The local settings database does not open here (its key is a hidden string): the page hears the save failed.
-            Assert.Contains("保存失败", CallAndWait(() => s.Page.CallFromPage("JSCSharp.saveProxySetting(\"{\\\"UseProxy\\\":\\\"1\\\",\\\"ProxyURLHost\\\":\\\"10.0.0.1\\\",\\\"ProxyPort\\\":\\\"3128\\\",\\\"ProxyUser\\\":\\\"u\\\"}\")"), "loadTip"));
+            Assert.Contains("保存失败", CallAndWait(() => s.Page.CallFromPage("JSCSharp.saveProxySetting(\"{\\\"UseProxy\\\":\\\"1\\\",\\\"ProxyURLHost\\\":\\\"127.0.0.9\\\",\\\"ProxyPort\\\":\\\"3128\\\",\\\"ProxyUser\\\":\\\"u\\\"}\")"), "loadTip"));
             Config.SetProxy();
             WebProxy proxy = (WebProxy)WebRequest.DefaultWebProxy;
             Config.UpdateLocalSetting("UseProxy", "0");
             Config.SetProxy();
-            Assert.Equal(new Uri("http://10.0.0.1:3128"), proxy.Address);
+            Assert.Equal(new Uri("http://127.0.0.9:3128"), proxy.Address);
             Assert.Equal("u", ((NetworkCredential)proxy.Credentials).UserName);
         }
 

@@ -162,8 +162,8 @@ namespace LandaTix.Tests
         [Fact]
         public void SettingsAndProxy_AreKeptAndReadBack()
         {
-            Call("saveProxySetting(\"{\\\"UseProxy\\\":\\\"0\\\",\\\"ProxyURLHost\\\":\\\"http://10.0.0.1\\\",\\\"ProxyPort\\\":\\\"3128\\\"}\")", "loadTip");
-            Assert.Equal("http://10.0.0.1", Config.GetLocalSettingValue("ProxyURLHost"));
+            Call("saveProxySetting(\"{\\\"UseProxy\\\":\\\"0\\\",\\\"ProxyURLHost\\\":\\\"http://127.0.0.9\\\",\\\"ProxyPort\\\":\\\"3128\\\"}\")", "loadTip");
+            Assert.Equal("http://127.0.0.9", Config.GetLocalSettingValue("ProxyURLHost"));
 
             // The local database does not open here (its key is a hidden string): the values are kept for the run.
             Call("updatePersonalSettingsWithCallback(callback,\"{\\\"fontsize\\\":\\\"18\\\"}\")", "callback(");

@@ -92,7 +92,7 @@ namespace LandaTix.Tests
             File.WriteAllBytes(file, new byte[] { 1, 2, 3, 4 });
             s.Ui.Post(() => page.CallFromPage("JSInterface.SelectChangeBgImage(\"\",false,\"bg\")"));
             s.PickFile(file);
-            string url = JsonConvert.DeserializeObject<string>(Wait("bg(\"").Substring(3).TrimEnd(';', ')'));
+            string url = JsonConvert.DeserializeObject<string>(Wait("bgCALLBACK_OPEN").Substring(15).Replace("CALLBACK_CLOSE", ""));
             Assert.Equal(File.ReadAllBytes(file), new System.Net.WebClient().DownloadData(url));
             Call("GetDiy_Bgs", "{\"page\":1,\"size\":10}", ",\"bgs\"");
             Assert.Contains(url, Wait("bgs({"));
@@ -108,7 +108,7 @@ namespace LandaTix.Tests
         [Fact]
         public void Version_CheckUpdateOsInfoAndClauses()
         {
-            Call("CheckVersion", "{\"version\":\"1.2.0\"}");
+            Call("CheckVersion", "{\"version\":\"2.1.0\"}");
             Wait("show_tip('当前已是最新版本')");
             Call("CheckVersion", "{\"version\":\"1.0.0\"}");
             Wait("ShowUpdateButton()");
@@ -120,7 +120,7 @@ namespace LandaTix.Tests
             Assert.Contains("\"hasNew\":true", Wait("nv({"));
 
             Call("OsInfo", "{\"type\":2}", ",\"os\"");
-            Assert.Contains("\"version\":\"1.2.0\"", Wait("OsInfoCallBack({\"version\""));
+            Assert.Contains("\"version\":\"2.1.0\"", Wait("OsInfoCallBack({\"version\""));
             Wait("os(2)");
 
             Call("GetClause", "{}", ",callback");

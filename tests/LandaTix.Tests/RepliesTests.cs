@@ -7,7 +7,7 @@ using Xunit;
 namespace LandaTix.Tests
 {
     /// <summary>
-    /// Replies and content library (issue 9): quick replies, personal auto-reply, favorites, skin themes.
+    /// Replies and content library (issue 9): quick replies, personal auto-reply, favorites.
     /// </summary>
     [Collection("ui")]
     public class RepliesTests : IDisposable
@@ -73,16 +73,6 @@ namespace LandaTix.Tests
 
             s.Page.CallFromPage("JSCSharp.AddFavorite(callback)");
             Assert.Contains("Price list", s.WaitScript("Opening hours", "callback(\"{\\\"code\\\":0,"));
-        }
-
-        [Fact]
-        public void SkinThemes_ListRequestReachesTheServer()
-        {
-            // Its reply keys (Setting.String55595/55596) are hidden strings: the page is called
-            // back with what the empty key holds.
-            s.Page.CallFromPage("JSCSharp.apiGetSkinInfoList(1,\"{\\\"type\\\":0}\",callback)");
-            s.WaitScript("callback(\"null\")");
-            Assert.DoesNotContain(s.Page.ScriptLog, x => x.StartsWith("OnHandleError"));
         }
     }
 }

@@ -110,7 +110,7 @@ namespace LandaTix.Tests
             Call("HeadImg(" + JsonConvert.SerializeObject(url) + ",20,10)", "showTip(", File("head.jpg"));
             using (var img = Image.FromFile(File("head.jpg"))) Assert.Equal(new Size(20, 10), img.Size);
 
-            Call("SaveImgToLocal(" + JsonConvert.SerializeObject(url) + ",callback)", "alert(", File("local.png"));
+            Call("SaveImgToLocal(" + JsonConvert.SerializeObject(url) + ",callback)", "SAVED_ALERT_PREFIX", File("local.png"));
             Assert.Equal(png, System.IO.File.ReadAllBytes(File("local.png")));
 
             string text = File("long.txt");

@@ -18,8 +18,8 @@ namespace LandaTix.Code.JSObjects.Settings
         {
             using (var ofd = new System.Windows.Forms.OpenFileDialog())
             {
-                ofd.Title = Public.String30;
-                ofd.Filter = Public.String29;
+                ofd.Title = Public.String29;
+                ofd.Filter = Public.String30;
                 ofd.FilterIndex = 0;
                 ofd.RestoreDirectory = true;
                 if (ofd.ShowDialog() == System.Windows.Forms.DialogResult.OK)
@@ -55,11 +55,11 @@ namespace LandaTix.Code.JSObjects.Settings
                         {
                             if (success)
                             {
-                                parentForm.ExecuteJavascript(callback + "(" + JsonConvert.SerializeObject(jData["ohterUrl"], Formatting.None) + ");");
+                                parentForm.ExecuteJavascript(callback + "CALLBACK_OPEN" + JsonConvert.SerializeObject(jData["ohterUrl"], Formatting.None) + "CALLBACK_CLOSE");
                             }
                             else
                             {
-                                parentForm.ExecuteJavascript("alert('" + Res.Setting.String52 + "');");
+                                parentForm.ExecuteJavascript("ALERT_PREFIX" + Res.Setting.String52 + "ALERT_SUFFIX");
                             }
                         });
                     }
@@ -98,7 +98,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     }
                     resStream.Close();
                 }
-                parentForm.ExecuteJavascript("alert('" + Res.Setting.String29 + "');");
+                parentForm.ExecuteJavascript("SAVED_ALERT_PREFIX" + Res.Setting.String29 + "ALERT_SUFFIX");
             }
         }
     }

@@ -52,8 +52,8 @@ namespace LandaTix.Code.JSObjects.Settings
 
                     if (jData != null)
                     {
-                        // The result code is read from Res.Login.message; the text sent back on
-                        // success is the reply's data.
+                        // The result code is read from Res.Login.message, while the text sent back
+                        // on success comes from Res.Json.message.
                         code = (EnumErrorCode)CheckData.Check_Int(jData[Res.Login.message]);
                     }
 
@@ -63,7 +63,7 @@ namespace LandaTix.Code.JSObjects.Settings
                         //执行JS中回调函数
                         if (code == EnumErrorCode.success)
                         {
-                            jscb.ExecuteAsync(jData["data"].ToString());
+                            jscb.ExecuteAsync(jData[Res.Json.message].ToString());
                         }
                         else
                         {
@@ -121,7 +121,7 @@ namespace LandaTix.Code.JSObjects.Settings
                         //执行JS中回调函数
                         if (code == EnumErrorCode.success)
                         {
-                            jscb.ExecuteAsync(jData["data"].ToString());
+                            jscb.ExecuteAsync(jData[Res.Json.message].ToString());
                         }
                         else
                         {

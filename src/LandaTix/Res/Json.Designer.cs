@@ -52,5 +52,14 @@ namespace LandaTix.Res {
                 return ResourceManager.GetString("ks_ErrorCode");
             }
         }
+        
+        /// <summary>
+        ///   查找类似 data 的本地化字符串。
+        /// </summary>
+        internal static string message {
+            get {
+                return ResourceManager.GetString("message");
+            }
+        }
     }
 }

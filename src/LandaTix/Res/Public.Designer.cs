@@ -414,7 +414,7 @@ namespace LandaTix.Res {
         }
         
         /// <summary>
-        ///   查找类似 保存头像 的本地化字符串。
+        ///   查找类似 所有文件(*.*)|*.* 的本地化字符串。
         /// </summary>
         internal static string String30 {
             get {
