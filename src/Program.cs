@@ -35,7 +35,7 @@ namespace LandaTix
 
         /// <summary>
         /// 应用程序的主入口点: the browser is initialised first, then FMain shows the login window
-        /// and runs only when the login succeeded.
+        /// and runs only when the login succeeded; a switch of accounts shows it again.
         /// </summary>
         [STAThread]
         static void Main()
@@ -48,12 +48,24 @@ namespace LandaTix
             CefUtil.Init(settings, null);
 
             FMain main = new FMain();
-            if (!main.SysShutDown)
+            while (!main.SysShutDown)
             {
                 Application.Run(main);
+                main = NextMain(main);
             }
 
             Cef.Shutdown();
+        }
+
+        /// <summary>
+        /// 主窗口关闭后: the old session ends at the server; when the window asked to switch
+        /// accounts (Logout(true) sets switchlogin on a thread-pool thread, so it is waited for a
+        /// moment) the login window comes back in a new FMain, else the closed window is returned.
+        /// </summary>
+        internal static FMain NextMain(FMain closed)
+        {
+            HttpModule.HttpPost_WithAuth(Config.ServerURL + "/user/logout", null);
+            return System.Threading.SpinWait.SpinUntil(() => closed.switchlogin, 1000) ? new FMain() : closed;
         }
     }
 }

@@ -155,8 +155,9 @@ namespace LandaTix.Tests
         {
             string sid = Config.SID;
             s.Page.CallFromPage("JSCSharp.logout()");
-            s.Ui.WaitFor(() => (int)ServerFixture.Post("/chat/chat.ashx?sid=" + sid, new { cseqid = 0 })["code"] == 1009, "session ended");
-            s.Ui.WaitFor(() => s.Ui.Run(() => s.Main.IsDisposed), "window closed");
+            s.AfterClose();
+            s.Ui.WaitFor(() => s.Ended, "program ended");
+            Assert.Equal(1009, (int)ServerFixture.Post("/chat/chat.ashx?sid=" + sid, new { cseqid = 0 })["code"]);
         }
 
         [Fact]

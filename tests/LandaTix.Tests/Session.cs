@@ -78,6 +78,21 @@ namespace LandaTix.Tests
             return Ui.Run(() => Application.OpenForms.OfType<FSettings>().Single().Controls.OfType<ChromiumWebBrowser>().Single());
         }
 
+        /// <summary>Set when the program has ended: Program.Main's step after the closed window gave no new one.</summary>
+        public bool Ended;
+
+        /// <summary>
+        /// Once the main window has closed, the step Program.Main takes next (NextMain): a switch of
+        /// accounts shows the login window again and the login opens the next Main.
+        /// </summary>
+        public void AfterClose()
+        {
+            FMain closed = Main;
+            Ui.WaitFor(() => closed.IsDisposed, "main window closed");
+            MethodInfo next = typeof(FMain).Assembly.GetType("LandaTix.Program").GetMethod("NextMain", BindingFlags.NonPublic | BindingFlags.Static);
+            Ui.Post(() => { var m = (FMain)next.Invoke(null, new object[] { closed }); if (m.SysShutDown) Ended = true; else { m.Show(); Main = m; } });
+        }
+
         public void Dispose()
         {
             // SystemStop stops the polling and timers and closes the window, as Exit does before it

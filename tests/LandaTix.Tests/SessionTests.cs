@@ -76,7 +76,10 @@ namespace LandaTix.Tests
         [Fact]
         public void StatusChange_IsSetAtTheServerAndShown()
         {
-            s.Page.CallFromPage("JSCSharp.StatusChange(\"3\")");
+            // The tray asks the page, which answers through JSCSharp.changeStatus.
+            s.Ui.Run(() => s.Field<ToolStripMenuItem>("tsmiBusy").PerformClick());
+            s.WaitScript("wmcIntranet.Operator.SetStatus('busy')");
+            s.Page.CallFromPage("JSCSharp.changeStatus(\"3\")");
             s.WaitScript("login(3)");
             Assert.Equal(3, Config.LoginStatus);
             // The busy tray icon is the red one (shown first, so that no unseen message makes it
@@ -86,11 +89,13 @@ namespace LandaTix.Tests
             Assert.True(pixel.R > 150 && pixel.G < 100, pixel.ToString());
 
             // A status the server refuses leaves it as it was.
-            s.Page.CallFromPage("JSCSharp.StatusChange(\"9\")");
+            s.Page.CallFromPage("JSCSharp.changeStatus(\"9\")");
             System.Threading.Thread.Sleep(1000);
             Assert.Equal(3, Config.LoginStatus);
 
-            s.Ui.Run(() => s.Field<ToolStripMenuItem>("tsmiOnline").PerformClick());
+            s.Page.CallFromPage("JSCSharp.StatusChange(\"1\")");
+            s.WaitScript("wmcIntranet.Operator.SetStatus('online')");
+            s.Page.CallFromPage("JSCSharp.changeStatus(\"1\")");
             s.WaitScript("login(1)");
             Assert.Equal(1, Config.LoginStatus);
         }
@@ -129,34 +134,34 @@ namespace LandaTix.Tests
     public class SessionEndTests
     {
         [Fact]
-        public void TrayLogOut_ShowsTheLoginAgainAndContinuesInTheSameWindow()
+        public void TrayLogOut_AsksThePage_ItsSwitchLoginBringsTheLoginBack_ForTheNextOperator()
         {
             using (var s = new Session())
             {
                 FMain first = s.Main;
-                s.Ui.Post(() => s.Field<ToolStripMenuItem>("tsmiLogout").PerformClick());
+                string sid = Config.SID;
+                s.Ui.Run(() => s.Field<ToolStripMenuItem>("tsmiLogout").PerformClick());
+                s.WaitScript("wmcIntranet.Account.Logout()");
+                s.Page.CallFromPage("JSCSharp.switchLogin()");
+                s.AfterClose();
                 s.LogIn("op2", "op2pass");
-                s.Ui.WaitFor(() => s.Main.Visible && s.Main.Text.Contains("op2"), "switched account");
-                Assert.Same(first, s.Main);
+                s.Ui.WaitFor(() => s.Main != first && s.Main.Visible && s.Main.Text.Contains("op2"), "main window for op2");
                 Assert.Equal("op2", Config.OperatorName);
+                // The old session is over at the server.
+                Assert.Equal(1009, (int)ServerFixture.Post("/chat/chat.ashx?sid=" + sid, new { cseqid = 0 })["code"]);
             }
         }
 
         [Fact]
-        public void TrayLogOutThenCloseLogin_StopsAndExits()
+        public void SwitchLoginThenCloseLogin_Ends()
         {
             using (var s = new Session())
             {
-                // A window that refuses to close keeps Application.Exit from ending the tests'
-                // own UI thread; the program's window closes all the same.
-                Form guard = s.Ui.Run(() => { var f = new Form(); f.FormClosing += (o, e) => e.Cancel = true; f.Show(); return f; });
-                // Log out from the tray, then close the login window instead of logging in.
-                s.Ui.Post(() => s.Field<ToolStripMenuItem>("tsmiLogout").PerformClick());
+                s.Page.CallFromPage("JSCSharp.switchLogin()");
+                s.AfterClose();
                 s.Ui.WaitFor(() => Application.OpenForms.OfType<FLogin>().Any(f => f.Visible), "login window");
                 s.Ui.Run(() => Application.OpenForms.OfType<FLogin>().Single(f => f.Visible).Controls.OfType<ChromiumWebBrowser>().Single()).CallFromPage("ipc.close()");
-                s.Ui.WaitFor(() => s.Main.IsDisposed, "closed");
-                Assert.True(s.Main.SysShutDown);
-                s.Ui.Run(() => guard.Dispose());
+                s.Ui.WaitFor(() => s.Ended, "program ended");
             }
         }
 

@@ -62,8 +62,9 @@ namespace LandaTix.Tests
             page.CallFromPage("JSInterface.modifyPasswordSave(\"{\\\"oldpassword\\\":\\\"123456\\\",\\\"newpassword\\\":\\\"n1\\\"}\")");
             Wait("modifyPasswordSave(1);");
 
-            // log out from the tray and in again with the new password
-            s.Ui.Post(() => s.Field<ToolStripMenuItem>("tsmiLogout").PerformClick());
+            // switch accounts and log in again with the new password
+            s.Page.CallFromPage("JSCSharp.switchLogin()");
+            s.AfterClose();
             s.LogIn("admin", "n1");
             s.Ui.WaitFor(() => s.Main.Visible && LandaTix.Code.Config.OperatorName == "admin" && s.Ui.Run(() => !Application.OpenForms.OfType<FLogin>().Any(f => f.Visible)), "logged in with the new password");
         }

@@ -253,11 +253,11 @@ namespace LandaTix.Forms
 
         public void ChangeStatus(Code.Enums.EnumOperatorStatus status)
         {
-            // The change runs on a thread-pool thread, so the menu click returns at once; the
-            // server's answer decides the status, the tray icon and what the page is told.
+            // The script runs on a thread-pool thread, so the menu click returns at once. The tray
+            // icon is not changed here.
             new Action(() =>
             {
-                ReSetOperatorStatus(status);
+                ExecuteJavascript($"wmcIntranet.Operator.SetStatus('{status.GetEnumDescription()}')");
             }).BeginInvoke(null, null);
         }
 
@@ -307,11 +307,11 @@ namespace LandaTix.Forms
             try
             {
                 ShowMain();
-                // The logout runs only when CallType is 0. The main window is shown first in every
-                // case.
+                // The script logout runs only when CallType is 0. The main window is shown first
+                // in every case.
                 if (LandaTix.Code.Config.CallType == 0)
                 {
-                    GotoLogon(true);
+                    ExecuteJavascript("wmcIntranet.Account.Logout()");
                 }
             }
             catch (Exception ex)

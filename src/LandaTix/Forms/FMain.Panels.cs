@@ -57,9 +57,13 @@ namespace LandaTix.Forms
             FormHelper.OpenForm(name);
         }
 
+        /// <summary>
+        /// 闲忙操作: the page's answer to wmcIntranet.Operator.SetStatus (the tray's and
+        /// JSCSharp.StatusChange's script); the server decides the status.
+        /// </summary>
         public void ChangeStatus(string status)
         {
-            form.ChangeStatus((EnumOperatorStatus)CheckData.Check_Int(status));
+            form.ReSetOperatorStatus((EnumOperatorStatus)CheckData.Check_Int(status));
         }
 
         public void SwitchLogin()

@@ -12,16 +12,10 @@ namespace LandaTix.Forms
     public partial class FMain
     {
         /// <summary>
-        /// 切换账号: set by Logout, true when a new login follows. Setting it ends the session at the
-        /// server through GotoLogon, which switches or exits (after SystemStop the window is gone,
-        /// so the program ends).
+        /// 切换账号: set by Logout, true when a new login follows; Program.Main reads it once the
+        /// window has closed.
         /// </summary>
-        private bool switchlogin
-        {
-            get { return _switchlogin; }
-            set { _switchlogin = value; GotoLogon(value); }
-        }
-        private bool _switchlogin;
+        internal bool switchlogin;
 
         /// <summary>
         /// 释放资源: stops the background syncs and the hotkey and detaches the events that
