@@ -2,8 +2,12 @@
 // control, CefSettings, ChromeWidgetMessageInterceptor and ControlExtensions. The control renders
 // nothing: it shows the address it was given, logs every script sent to the page, and has one
 // input line where a person types the call the page's own script would make on a bound object.
+// As the browser does, it asks its MenuHandler for the context menu of its page area (the log) and
+// its RequestHandler about each address it loads.
 using System;
 using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.ComponentModel;
 using System.Drawing;
 using System.Linq;
 using System.Threading;
@@ -32,6 +36,15 @@ namespace CefSharp.WinForms
     /// <c>ipc.login({"accountid":100000})</c> and runs it with <see cref="CallFromPage"/> on a
     /// thread-pool thread; the call, its return value ("=> value", JSON) and any exception go
     /// into the visible log only.</item>
+    /// <item>A right-click in the page area (the log) asks MenuHandler for the menu
+    /// (OnBeforeContextMenu, with the log's edit and type flags); a menu with items is shown
+    /// unless RunContextMenu shows it itself, the chosen item goes to OnContextMenuCommand (false:
+    /// the log copies or selects all, as the browser's own command would), and OnContextMenuDismissed
+    /// follows.</item>
+    /// <item>Each address it loads (the first one once initialized, then each Load) goes through
+    /// RequestHandler: OnBeforeBrowse (true cancels), then OnBeforeResourceLoad (Cancel cancels).
+    /// The visible log gets "GET address" with the headers the handler set, or "cancelled
+    /// address"; a cancelled address is not loaded (Address and FrameLoadEnd stay as they were).</item>
     /// </list>
     /// </summary>
     public class ChromiumWebBrowser : Control, IWebBrowser
@@ -63,7 +76,10 @@ namespace CefSharp.WinForms
                 WordWrap = false,
                 Dock = DockStyle.Fill,
                 Font = new Font(FontFamily.GenericMonospace, 9f),
+                ContextMenuStrip = new ContextMenuStrip(),
             };
+            logBox.ContextMenuStrip.Opening += ContextMenu_Opening;
+            logBox.ContextMenuStrip.Closed += (s, e) => MenuHandler?.OnContextMenuDismissed(this, browser, browser.MainFrame);
             addressLabel = new Label
             {
                 Dock = DockStyle.Top,
@@ -122,9 +138,10 @@ namespace CefSharp.WinForms
 
         public IBrowser GetBrowser() => browser;
 
-        /// <summary>Changes <see cref="Address"/>; once initialized, FrameLoadEnd follows on the UI thread.</summary>
+        /// <summary>Changes <see cref="Address"/>; once initialized, the RequestHandler is asked first and FrameLoadEnd follows on the UI thread.</summary>
         public void Load(string url)
         {
+            if (isBrowserInitialized && !RequestAllowed(url)) return;
             address = url;
             RunOnUiThread(() => addressLabel.Text = AddressLabelText(url));
             if (isBrowserInitialized) RunOnUiThread(RaiseFrameLoadEnd);
@@ -196,7 +213,58 @@ namespace CefSharp.WinForms
         {
             isBrowserInitialized = true;
             IsBrowserInitializedChanged?.Invoke(this, new IsBrowserInitializedChangedEventArgs(true));
-            RaiseFrameLoadEnd();
+            if (RequestAllowed(address)) RaiseFrameLoadEnd();
+        }
+
+        /// <summary>
+        /// Asks RequestHandler about <paramref name="url"/> as the browser does before it loads it:
+        /// OnBeforeBrowse, then OnBeforeResourceLoad. Logs the request with the headers the handler
+        /// set, or that it was cancelled; true when it may load.
+        /// </summary>
+        private bool RequestAllowed(string url)
+        {
+            var request = new StandInRequest(url);
+            var handler = RequestHandler;
+            bool allowed = handler == null
+                           || (!handler.OnBeforeBrowse(this, browser, browser.MainFrame, request, false, false)
+                               && handler.OnBeforeResourceLoad(this, browser, browser.MainFrame, request, null) != CefReturnValue.Cancel);
+            WriteVisibleLog(allowed ? "GET " + url + string.Concat(request.Headers.AllKeys.Select(k => "  " + k + ": " + request.Headers[k])) : "cancelled " + url);
+            return allowed;
+        }
+
+        /// <summary>
+        /// A right-click in the log: MenuHandler fills the menu (OnBeforeContextMenu) from the log's
+        /// edit and type flags; an empty menu, or one RunContextMenu shows itself, is not shown.
+        /// </summary>
+        private void ContextMenu_Opening(object sender, CancelEventArgs e)
+        {
+            var strip = (ContextMenuStrip)sender;
+            strip.Items.Clear();
+            var handler = MenuHandler;
+            var parameters = new StandInContextMenuParams(logBox);
+            var model = new StandInMenuModel();
+            handler?.OnBeforeContextMenu(this, browser, browser.MainFrame, parameters, model);
+            if (handler == null || model.Count == 0 || handler.RunContextMenu(this, browser, browser.MainFrame, parameters, model, null))
+            {
+                e.Cancel = true;
+                return;
+            }
+            foreach (var entry in model.Entries)
+            {
+                if (entry.Key == CefMenuCommand.NotFound)
+                {
+                    strip.Items.Add(new ToolStripSeparator());
+                    continue;
+                }
+                var command = entry.Key;
+                strip.Items.Add(entry.Value, null, (s, a) =>
+                {
+                    // false: the browser carries out its own command; the read-only log can copy and select all.
+                    if (handler.OnContextMenuCommand(this, browser, browser.MainFrame, parameters, command, CefEventFlags.None)) return;
+                    if (command == CefMenuCommand.Copy) logBox.Copy();
+                    if (command == CefMenuCommand.SelectAll) logBox.SelectAll();
+                });
+            }
         }
 
         private void RaiseFrameLoadEnd()
@@ -317,6 +385,64 @@ namespace CefSharp.WinForms
 
             public void Dispose()
             {
+            }
+        }
+
+        /// <summary>The page address being loaded, with the headers a request handler may set.</summary>
+        private sealed class StandInRequest : IRequest
+        {
+            internal StandInRequest(string url)
+            {
+                Url = url;
+            }
+
+            public string Url { get; }
+
+            public NameValueCollection Headers { get; set; } = new NameValueCollection();
+        }
+
+        /// <summary>The edit and type flags of a right-click in the log box.</summary>
+        private sealed class StandInContextMenuParams : IContextMenuParams
+        {
+            internal StandInContextMenuParams(TextBoxBase box)
+            {
+                bool selected = box.SelectionLength > 0, editable = !box.ReadOnly;
+                EditStateFlags = (selected ? ContextMenuEditState.CanCopy : 0)
+                                 | (box.TextLength > 0 ? ContextMenuEditState.CanSelectAll : 0)
+                                 | (editable && box.CanUndo ? ContextMenuEditState.CanUndo : 0)
+                                 | (editable && selected ? ContextMenuEditState.CanCut | ContextMenuEditState.CanDelete : 0)
+                                 | (editable ? ContextMenuEditState.CanPaste : 0);
+                TypeFlags = ContextMenuType.Page | (selected ? ContextMenuType.Selection : 0) | (editable ? ContextMenuType.Editable : 0);
+            }
+
+            public ContextMenuEditState EditStateFlags { get; }
+
+            public ContextMenuType TypeFlags { get; }
+        }
+
+        /// <summary>The menu a handler builds: its items in order, a separator as NotFound.</summary>
+        private sealed class StandInMenuModel : IMenuModel
+        {
+            internal readonly List<KeyValuePair<CefMenuCommand, string>> Entries = new List<KeyValuePair<CefMenuCommand, string>>();
+
+            public int Count => Entries.Count;
+
+            public bool Clear()
+            {
+                Entries.Clear();
+                return true;
+            }
+
+            public bool AddItem(CefMenuCommand commandId, string label)
+            {
+                Entries.Add(new KeyValuePair<CefMenuCommand, string>(commandId, label));
+                return true;
+            }
+
+            public bool AddSeparator()
+            {
+                Entries.Add(new KeyValuePair<CefMenuCommand, string>(CefMenuCommand.NotFound, null));
+                return true;
             }
         }
 

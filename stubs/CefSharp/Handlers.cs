@@ -1,6 +1,7 @@
 // Stand-in for CefSharp (the Chromium renderer cannot run here): the handler interfaces LandaTix
 // implements, DefaultRequestHandler and ResourceHandler, with the member signatures of CefSharp 73.
-// Nothing here calls the handlers: there are no real pages, requests or menus.
+// ChromiumWebBrowser calls the menu handler on a right-click in its page area and the request
+// handler for each address it loads; there are no page resources or popups to call the others for.
 using System;
 using System.Collections.Generic;
 using System.IO;

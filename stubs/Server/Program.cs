@@ -116,6 +116,7 @@ namespace LandaTix.Server
 
                 // FMain.8.cs
                 case "/operators/resetstatus": return Authed(req, json, "errorcode", s => store.ResetStatus(s, json));
+                case "/usr/getallstatus": return Authed(req, json, "code", s => store.AllStatus(s));
                 case "/user/logout": return Authed(req, json, "errorcode", s => store.Logout(s));
 
                 // SynchCommonData.cs
@@ -304,7 +305,7 @@ namespace LandaTix.Server
             // test chat and the analysis): /Api/Robot/{action}, {ErrorCode, Message, Data} (Store.Robot.cs)
             if (path.StartsWith("/api/robot/"))
                 return Authed(req, json, "ErrorCode", s => store.Robot(s, path.Substring("/api/robot/".Length), json, req.QueryString));
-            // Issue 9, replies and content library (JSMain.5.cs, JSMain.18.cs, JSMain.19.cs, JSMain.37.cs): {code, data}
+            // Issue 9, replies and content library (JSMain.5.cs, JSMain.18.cs, JSMain.19.cs, JSMain.37.cs): {code, data}; JSMain.20.cs's /Settings/*: {errorcode}
             switch (path)
             {
                 case "/api/fastreply/fast_use": return Authed(req, json, "code", s => store.FastReplyUse(s, json));
@@ -315,6 +316,8 @@ namespace LandaTix.Server
                 case "/favorite/get_myfavorite": return Authed(req, json, "code", s => store.MyFavorites(s, json));
                 case "/favorite/update_status": return Authed(req, json, "code", s => store.UpdateFavoriteStatus(s, json));
                 case "/usr/getskininfolist": return Authed(req, json, "code", s => store.SkinInfoList(s, json));
+                case "/settings/favorites": return Authed(req, json, "errorcode", s => store.SettingsFavorite(s, json));
+                case "/settings/downloadsystemskintheme": return Authed(req, json, "errorcode", s => store.DownloadSkinThemes(s, json));
             }
             // routes: sysset (system settings, issue 12 J10)
             // Issue 12 J10, system settings (JSSettings.9.cs's wrappers, FSettings.Bridge.cs): {code, result, errorCode, errorcode,

@@ -1,6 +1,7 @@
 // Stand-in for the vendor's HTTP server: replies and content library (issue 9, jobs J41/J45/J46:
 // JSMain.5.cs leaveFastreplySend and its customer lookup, JSMain.18.cs AddFavorite/AddFileFavorite, JSMain.19.cs
-// updateMsg/getUpdateFavorites/updateFavorites, JSMain.37.cs apiGetSkinInfoList). A quick reply
+// updateMsg/getUpdateFavorites/updateFavorites, JSMain.20.cs Favorites/DownloadSkinThemes, JSMain.37.cs
+// apiGetSkinInfoList). A quick reply
 // counts its uses; an operator's favorites are kept with their type and status (1: changed, not
 // yet taken by the client; 0: taken); every answer is {code, data}.
 using System.Linq;
@@ -101,6 +102,35 @@ namespace LandaTix.Server
                     return new JObject { ["code"] = ParamError, ["error"] = "favorite not found" };
                 found.ForEach(f => f["status"] = 0);
                 return new JObject { ["code"] = 0, ["data"] = new JArray(found.Select(f => f["id"])) };
+            }
+        }
+
+        /// <summary>POST /Settings/Favorites {type, content} (JSMain.20.cs Favorites): the sticker becomes the operator's favorite of that type, answered as file; {errorcode}.</summary>
+        public JObject SettingsFavorite(OpSession s, JToken body)
+        {
+            lock (gate)
+            {
+                JObject b = body as JObject;
+                if (string.IsNullOrEmpty(Program.Str(b, "content")))
+                    return new JObject { ["errorcode"] = ParamError, ["error"] = "content is required" };
+                return new JObject { ["errorcode"] = 0, ["file"] = AddFavorite(s, b, 2).DeepClone() };
+            }
+        }
+
+        /// <summary>POST /Settings/DownloadSystemSkinTheme [ids] (JSMain.20.cs DownloadSkinThemes): the account's skin themes of those ids
+        /// are installed for the operator; none, or an id with no theme, is refused; {errorcode, data: the installed ids}.</summary>
+        public JObject DownloadSkinThemes(OpSession s, JToken body)
+        {
+            lock (gate)
+            {
+                var ids = (body as JArray)?.Select(t => { int n; return int.TryParse(t.ToString(), out n) ? n : 0; }).ToList();
+                var skins = Arr("skins").Where(k => InAccount(k, s.AccountId)).ToList();
+                if (ids == null || ids.Count == 0 || ids.Any(id => !skins.Any(k => (int)k["id"] == id)))
+                    return new JObject { ["errorcode"] = ParamError, ["error"] = "skin theme not found" };
+                JArray installed = s.Operator["skinthemes"] as JArray ?? new JArray();
+                foreach (int id in ids.Where(id => !installed.Any(t => (int)t == id))) installed.Add(id);
+                s.Operator["skinthemes"] = installed;
+                return new JObject { ["errorcode"] = 0, ["data"] = installed.DeepClone() };
             }
         }
 

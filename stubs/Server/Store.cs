@@ -371,6 +371,16 @@ namespace LandaTix.Server
             }
         }
 
+        /// <summary>POST /usr/GetAllStatus (JSMain.37.cs apiGetAllStatus): {code, data: each operator of the account with its status}.</summary>
+        public JObject AllStatus(OpSession s)
+        {
+            lock (gate)
+                return new JObject { ["code"] = 0, ["data"] = new JArray(Arr("operators").Where(o => InAccount(o, s.AccountId)).Select(o => new JObject
+                {
+                    ["operatorid"] = o["id"], ["operatorname"] = o["operatorname"], ["status"] = opStatus.ContainsKey((int)o["id"]) ? opStatus[(int)o["id"]] : 0
+                })) };
+        }
+
         // ---------------------------------------------------------------- polling
 
         /// <summary>POST /chat/chat.ashx {cseqid,jseqid,nseqid,sessionlist} — read by SynchData.bgw_DoWork.</summary>

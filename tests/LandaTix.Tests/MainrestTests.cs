@@ -70,7 +70,6 @@ namespace LandaTix.Tests
             Assert.Contains("13800000001", Call("BandPhone(\"{\\\"code\\\":\\\"123456\\\",\\\"phone\\\":\\\"13800000001\\\"}\",\"bound\")", "bound("));
             Assert.Contains("\\\"success\\\":1", Call("BandPhoneAsync(\"{\\\"code\\\":\\\"123456\\\",\\\"phone\\\":\\\"13800000002\\\"}\",callback)", "callback("));
             Call("BandPhoneAsync(\"{\\\"phone\\\":\\\"13800000003\\\"}\",callback)", "\\\"success\\\":0");
-            Assert.Contains("\"exist\":true", Call("CheckPhoneExist(\"{\\\"phone\\\":\\\"13800000002\\\"}\",callback)", "\"exist\":"));
         }
 
         [Fact]

@@ -27,7 +27,7 @@ namespace LandaTix.Code.JSObjects.Main
         {
             try
             {
-                string url = Config.ServerURL + "Settings/DownloadSystemSkinTheme";
+                string url = Config.ServerURL + "/Settings/DownloadSystemSkinTheme";
                 HttpResult result;
                 JObject json;
                 bool isok;
@@ -74,7 +74,7 @@ namespace LandaTix.Code.JSObjects.Main
         {
             try
             {
-                string url = Config.ServerURL + "Settings/Favorites";
+                string url = Config.ServerURL + "/Settings/Favorites";
                 HttpResult result;
                 JObject jobject;
                 bool isok = false;

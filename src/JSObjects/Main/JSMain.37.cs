@@ -108,7 +108,7 @@ namespace LandaTix.Code.JSObjects.Main
             {
                 try
                 {
-                    string url = $"{Config.ServerURL}usr/GetAllStatus";
+                    string url = $"{Config.ServerURL}/usr/GetAllStatus";
                     HttpResult result = HttpModule.HttpPost_WithAuth(url, JObject.Parse(param));
                     EnumErrorCode code = EnumErrorCode.error;
                     JObject jData = null;

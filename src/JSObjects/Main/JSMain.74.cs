@@ -152,7 +152,7 @@ namespace LandaTix.Code.JSObjects.Main
                     {
                         JToken phoneToken = jData["phone"];
                         string phone = phoneToken == null ? string.Empty : phoneToken.ToString();
-                        this.parentForm.ExecuteJavascript(callback.ToString() + "(" + JsonConvert.ToString(phone, '\'') + "," + jData.ToString(Formatting.None) + ")");
+                        callback.ExecuteAsync(phone, jData.ToString(Formatting.None));
                     }
                 });
             }

@@ -63,7 +63,7 @@ namespace LandaTix.Res {
         }
         
         /// <summary>
-        ///   查找类似 取消 的本地化字符串。
+        ///   查找类似 code 的本地化字符串。
         /// </summary>
         internal static string String5 {
             get {
@@ -72,7 +72,7 @@ namespace LandaTix.Res {
         }
         
         /// <summary>
-        ///   查找类似 操作成功 的本地化字符串。
+        ///   查找类似 code 的本地化字符串。
         /// </summary>
         internal static string String9 {
             get {
