@@ -39,7 +39,7 @@ namespace CefSharp.WinForms
     /// <item>A right-click in the page area (the log) asks MenuHandler for the menu
     /// (OnBeforeContextMenu, with the log's edit and type flags); a menu with items is shown
     /// unless RunContextMenu shows it itself, the chosen item goes to OnContextMenuCommand (false:
-    /// the log copies or selects all, as the browser's own command would), and OnContextMenuDismissed
+    /// the log copies, as the browser's own command would), and OnContextMenuDismissed
     /// follows.</item>
     /// <item>Each address it loads (the first one once initialized, then each Load) goes through
     /// RequestHandler: OnBeforeBrowse (true cancels), then OnBeforeResourceLoad (Cancel cancels).
@@ -259,10 +259,8 @@ namespace CefSharp.WinForms
                 var command = entry.Key;
                 strip.Items.Add(entry.Value, null, (s, a) =>
                 {
-                    // false: the browser carries out its own command; the read-only log can copy and select all.
-                    if (handler.OnContextMenuCommand(this, browser, browser.MainFrame, parameters, command, CefEventFlags.None)) return;
-                    if (command == CefMenuCommand.Copy) logBox.Copy();
-                    if (command == CefMenuCommand.SelectAll) logBox.SelectAll();
+                    // false: the browser carries out its own command (the read-only log's is Copy).
+                    if (!handler.OnContextMenuCommand(this, browser, browser.MainFrame, parameters, command, CefEventFlags.None) && command == CefMenuCommand.Copy) logBox.Copy();
                 });
             }
         }
@@ -401,18 +399,14 @@ namespace CefSharp.WinForms
             public NameValueCollection Headers { get; set; } = new NameValueCollection();
         }
 
-        /// <summary>The edit and type flags of a right-click in the log box.</summary>
+        /// <summary>The edit and type flags of a right-click in the log box: a read-only page that can copy a selection and select all.</summary>
         private sealed class StandInContextMenuParams : IContextMenuParams
         {
             internal StandInContextMenuParams(TextBoxBase box)
             {
-                bool selected = box.SelectionLength > 0, editable = !box.ReadOnly;
-                EditStateFlags = (selected ? ContextMenuEditState.CanCopy : 0)
-                                 | (box.TextLength > 0 ? ContextMenuEditState.CanSelectAll : 0)
-                                 | (editable && box.CanUndo ? ContextMenuEditState.CanUndo : 0)
-                                 | (editable && selected ? ContextMenuEditState.CanCut | ContextMenuEditState.CanDelete : 0)
-                                 | (editable ? ContextMenuEditState.CanPaste : 0);
-                TypeFlags = ContextMenuType.Page | (selected ? ContextMenuType.Selection : 0) | (editable ? ContextMenuType.Editable : 0);
+                bool selected = box.SelectionLength > 0;
+                EditStateFlags = (selected ? ContextMenuEditState.CanCopy : 0) | (box.TextLength > 0 ? ContextMenuEditState.CanSelectAll : 0);
+                TypeFlags = ContextMenuType.Page | (selected ? ContextMenuType.Selection : 0);
             }
 
             public ContextMenuEditState EditStateFlags { get; }
