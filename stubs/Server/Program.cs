@@ -592,6 +592,17 @@ namespace LandaTix.Server
             if (path == "/file/uploadforwebuploader") return Authed(req, json, "code", s => store.WebUploaderUpload(s, req, RawBody));
             if (path == "/web" && req.QueryString["r"] == "/setting/set/upload") return Authed(req, json, "code", s => store.RecordUpload(s, req, RawBody, "code", "file", f => f)["file"]);
 
+            // routes: backup (history backup, group-chat settings, insurance list, issue 21 J68/J78/J79: Store.Backup.cs)
+            switch (path)
+            {
+                case "/api/sql/backup_sql": return Authed(req, json, "code", s => store.Backup(s, req, json));
+                case "/user/roombanned":
+                case "/user/modifymessage": return Authed(req, json, "code", s => store.GroupSetting(s, "group", "Code", json));
+                case "/systemset/verifymodify": return Authed(req, json, "code", s => store.GroupSetting(s, "verify", "code", json));
+                case "/systemset/groupinvitemodify": return Authed(req, json, "code", s => store.GroupSetting(s, "groupinvite", "code", json));
+                case "/insurance/getpaging": return Authed(req, json, "code", s => store.InsurancePage(s, json));
+            }
+
             return null;
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using CefSharp.WinForms;
 using LandaTix.Forms;
@@ -39,11 +40,21 @@ namespace LandaTix.Tests
             return found;
         }
 
-        /// <summary>The page calls method with this JSON text as its first argument (a dialog it opens is answered by PickFile).</summary>
+        /// <summary>The page calls method with this JSON text as its first argument, from a worker thread as the input line calls (a dialog it opens is answered by Pick).</summary>
         private void Call(string method, string json, string rest = "", bool dialog = false)
         {
             string call = "JSInterface." + method + "(" + JsonConvert.SerializeObject(json) + rest + ")";
-            if (dialog) s.Ui.Post(() => page.CallFromPage(call)); else page.CallFromPage(call);
+            if (dialog) Task.Run(() => page.CallFromPage(call)); else page.CallFromPage(call);
+        }
+
+        /// <summary>The operator picks the file in the dialog the call opened, which must be on the UI thread.</summary>
+        private void Pick(string file)
+        {
+            Form dlg = null;
+            s.Ui.WaitFor(() => (dlg = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "DialogForm" && f.Visible)) != null, "file dialog");
+            bool onUi = !s.Ui.Run(() => dlg.InvokeRequired);
+            s.PickFile(file);
+            Assert.True(onUi, "the dialog opens on the UI thread");
         }
 
         private static string TempFile(string ext)
@@ -61,7 +72,7 @@ namespace LandaTix.Tests
         {
             string xls = TempFile(".xls");
             Call("ExportChatHistoryRecords", "{\"pageIndex\":1,\"pageSize\":2}", ",\"cb\"", true);
-            s.PickFile(xls);
+            Pick(xls);
             Wait("MZClient.showTip(");
             ISheet sheet = Sheet(xls);
             Assert.Equal(3, sheet.LastRowNum);
@@ -69,13 +80,13 @@ namespace LandaTix.Tests
             Assert.Equal("我想查询订单", sheet.GetRow(2).GetCell(3).StringCellValue);
 
             Call("importchatrecords", "{\"kind\":1,\"source\":0,\"mode\":0}", ",callback", true);
-            s.PickFile(xls);
+            Pick(xls);
             Wait("callback(0,3)");
 
             string again = TempFile(".xls");
             int n = page.ScriptLog.Count;
             Call("ExportChatHistoryRecords", "{\"pageIndex\":1,\"pageSize\":20}", ",\"cb\"", true);
-            s.PickFile(again);
+            Pick(again);
             Wait("MZClient.showTip(", n);
             Assert.Equal(6, Sheet(again).LastRowNum);
             Assert.Equal("我想查询订单", Sheet(again).GetRow(5).GetCell(3).StringCellValue);
@@ -85,7 +96,7 @@ namespace LandaTix.Tests
             string cleared = TempFile(".xls");
             n = page.ScriptLog.Count;
             Call("ExportChatHistoryRecords", "{\"pageIndex\":1,\"pageSize\":20}", ",\"cb\"", true);
-            s.PickFile(cleared);
+            Pick(cleared);
             Wait("MZClient.showTip(", n);
             Assert.Equal(1, Sheet(cleared).LastRowNum);
         }

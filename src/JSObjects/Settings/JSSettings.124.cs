@@ -30,7 +30,7 @@ namespace LandaTix.Code.JSObjects.Settings
             saveDialog.Filter = Public.String6;
             saveDialog.FileName = "chat_records.xls";
             // Cancelling the dialog also returns without a tip.
-            if (saveDialog.ShowDialog() != DialogResult.OK) return;
+            if ((DialogResult)parentForm.Invoke(new Func<DialogResult>(saveDialog.ShowDialog)) != DialogResult.OK) return;
             int page = CheckData.Check_Int(obj["pageIndex"]);
             int pageSize = CheckData.Check_Int(obj["pageSize"]);
             string path = saveDialog.FileName;

@@ -76,7 +76,7 @@ namespace LandaTix.Code.JSObjects.Settings
         public void BackUpHistory(IJavascriptCallback callback)
         {
             // 打开文件夹选择对话框
-            Task.Factory.StartNew(() =>
+            this.parentForm.InvokeOnUiThreadIfRequired(() =>
             {
                 OpenFileDialog ofd = new OpenFileDialog();
                 ofd.Filter = Res.Setting.String75;

@@ -228,7 +228,7 @@ namespace LandaTix.Res {
         }
         
         /// <summary>
-        ///   隐藏的字符串 (hidden string, not decoded): 空。
+        ///   查找类似 文件无效，请选择200字以内的文本文件。 的本地化字符串。
         /// </summary>
         internal static string String76 {
             get {
@@ -552,7 +552,7 @@ namespace LandaTix.Res {
         }
         
         /// <summary>
-        ///   查找类似 图片文件(*.jpg;*.png)|*.jpg;*.png 的本地化字符串。
+        ///   查找类似 文本文件(*.txt;*.htm;*.html)|*.txt;*.htm;*.html 的本地化字符串。
         /// </summary>
         internal static string String75 {
             get {
