@@ -621,6 +621,17 @@ namespace LandaTix.Server
                 case "/message/send_appcard": return Authed(req, json, "code", s => store.MediaSend(s, json, 8, "visitorid", "acceptid"));
             }
 
+            // routes: backup (history backup, group-chat settings, insurance list, issue 21 J68/J78/J79: Store.Backup.cs)
+            switch (path)
+            {
+                case "/api/sql/backup_sql": return Authed(req, json, "code", s => store.Backup(s, req, json));
+                case "/user/roombanned":
+                case "/user/modifymessage": return Authed(req, json, "code", s => store.GroupSetting(s, "group", "Code", json));
+                case "/systemset/verifymodify": return Authed(req, json, "code", s => store.GroupSetting(s, "verify", "code", json));
+                case "/systemset/groupinvitemodify": return Authed(req, json, "code", s => store.GroupSetting(s, "groupinvite", "code", json));
+                case "/insurance/getpaging": return Authed(req, json, "code", s => store.InsurancePage(s, json));
+            }
+
             return null;
         }
 
