@@ -34,7 +34,7 @@ namespace LandaTix.Server
                 return 2;
             }
             string dataPath = args.Length > 1 ? args[1] : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data.json");
-            store = new Store(dataPath);
+            store = new Store(dataPath) { Origin = "http://127.0.0.1:" + port };
 
             var listener = new HttpListener();
             listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
@@ -458,6 +458,12 @@ namespace LandaTix.Server
             // Issue 14, channels (Store.Channels.cs): official accounts, mini-programs, Douyin, Weibo, WeCom,
             // WeChat customer service; each path names the channel, the verb and the kind of item
             if (path == "/visitor/scan") return store.ChannelScan(json);
+            if (path.StartsWith("/h5/qrcode/"))
+            {
+                byte[] png = store.ChannelQrCode(path.Substring("/h5/qrcode/".Length), req.QueryString["content"]);
+                FileType = "image/png";
+                return png == null ? null : new JValue(png);
+            }
             if (path == "/domainaction_thirdpartyquery")
                 return Authed(req, json, "code", s => Store.ChannelEnvelope(store.Channel(s, "weapp", "getlist", json), "link"));
             foreach (string[] c in new[] { new[] { "/mpapi/", "wechat", "errcode" }, new[] { "/telsarenphoto/", "weapp", "status" }, new[] { "/api/weapp/", "weapp", "status" },

@@ -5,7 +5,8 @@
 // and the quick-reply groups (/api/cache/*). Each request names a channel, a verb and a kind of item
 // ("wechatAddTag": wechat, add, tag); the account's items of each channel and kind are kept here
 // (first ones below) and listed, added, changed and deleted as asked. A mass message is delivered to
-// the channel's stored fans (their "messages"); a scan (POST /visitor/scan) is logged on its QR code.
+// the channel's stored fans (their "messages"); a scan (POST /visitor/scan) is logged on its QR code; a
+// customer-service QR code's address (GET /h5/qrcode/{id}) answers the PNG of its content.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -16,6 +17,9 @@ namespace LandaTix.Server
     public partial class Store
     {
         readonly Dictionary<string, JArray> channelItems = new Dictionary<string, JArray>();
+
+        /// <summary>The stand-in's own address, http://127.0.0.1:PORT (Program.Main), that the addresses it hands out start with.</summary>
+        public string Origin;
 
         static readonly string[] ChannelPrefixes = { "wechat", "weapp", "wework", "weibo", "wxkefu", "dy", "enterprise", "web", "cache" };
 
@@ -145,9 +149,9 @@ namespace LandaTix.Server
                     if (name.StartsWith(v[0])) { op = v[1]; kind = name.Substring(v[0].Length); break; }
                 foreach (string by in new[] { "bygroupid", "byowner", "bytags", "byremark", "byblack" })
                     if (kind.EndsWith(by)) { op = "batch"; kind = kind.Substring(0, kind.Length - by.Length); }
+                if (op == "batch" && kind == "") kind = "fans";
                 string canon;
                 if (ChannelKinds.TryGetValue(kind, out canon)) kind = canon;
-                if (op == "batch" && kind == "") kind = "fans";
                 JArray list = ChannelList(acc, prefix + "_" + kind);
 
                 switch (op)
@@ -278,13 +282,13 @@ namespace LandaTix.Server
                         JArray codes = ChannelList(acc, "wxkefu_qrcode");
                         JObject code = new JObject { ["id"] = NextId(codes), ["url"] = b["url"] };
                         codes.Add(code);
-                        return Newtonsoft.Json.JsonConvert.SerializeObject("http://127.0.0.1:8080/h5/qrcode/" + code["id"] + "?content=" + Uri.EscapeDataString((string)b["url"]));
+                        return Newtonsoft.Json.JsonConvert.SerializeObject(Origin + "/h5/qrcode/" + code["id"] + "?content=" + Uri.EscapeDataString((string)b["url"]));
                     }
                 case "weibo:useraccount_weibo_auth":
                 case "wework:auth":
                 case "wechat:thirdauth":
                 case "weapp:thirdauth":
-                    return new JObject { ["url"] = "http://127.0.0.1:8080/h5/auth/" + prefix + "?accountid=" + acc }.ToString();
+                    return new JObject { ["url"] = Origin + "/h5/auth/" + prefix + "?accountid=" + acc }.ToString();
                 case "wxkefu:updatesecretstatus":
                     {
                         JArray accounts = ChannelList(acc, "wxkefu_account");
@@ -347,6 +351,15 @@ namespace LandaTix.Server
                 log.Add(new JObject { ["id"] = NextId(log), ["qrcodeid"] = code["id"], ["groupid"] = code["groupid"], ["time"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss") });
                 return ChannelOk(code.DeepClone());
             }
+        }
+
+        /// <summary>GET /h5/qrcode/{id}?content=…: the PNG of a stored customer-service QR code's content; null when no code of that id holds it.</summary>
+        public byte[] ChannelQrCode(string id, string content)
+        {
+            lock (gate)
+                if (!channelItems.Where(l => l.Key.EndsWith(":wxkefu_qrcode")).SelectMany(l => l.Value).Any(c => (string)c["id"] == id && (string)c["url"] == content))
+                    return null;
+            return QRCoder.PngByteQRCodeHelper.GetQRCode(content, QRCoder.QRCodeGenerator.ECCLevel.M, 8);
         }
 
         /// <summary>The query's values as a body.</summary>

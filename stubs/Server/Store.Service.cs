@@ -2,7 +2,8 @@
 // Each configuration list of the account (app access, BCP links, blacklists, IP blacklist, anti-block
 // URLs, sensitive words and their log, working time, work-order types and rules, menus, forms,
 // routing, session rules, auto-replies, CRM tags, common phrases, batch sends…) is kept by name:
-// list, add, edit, delete, sort, save, read back. The quick replies are the ones data.json holds (the
+// list, add, edit, delete, sort, save, read back. The work-order types start as data.json's and the
+// routing list as the account's operators. The quick replies are the ones data.json holds (the
 // main window's sync reads them), the operators and groups too; a batch send reaches its visitors.
 using System;
 using System.Collections.Generic;
@@ -29,8 +30,18 @@ namespace LandaTix.Server
         {
             string key = s.AccountId + "/" + name;
             JToken list;
-            if (!serviceLists.TryGetValue(key, out list) || !(list is JArray)) serviceLists[key] = list = new JArray();
+            if (!serviceLists.TryGetValue(key, out list) || !(list is JArray)) serviceLists[key] = list = SvcSeed(s, name);
             return (JArray)list;
+        }
+
+        // the lists that start from the account's data: its work-order types (which the main window's work
+        // orders read too, Store.WorkOrder.cs) and its operators in routing order
+        JArray SvcSeed(OpSession s, string name)
+        {
+            if (name == "workordertype") return new JArray(Arr("workordertypes").Where(t => InAccount(t, s.AccountId)).Select(t => t.DeepClone()));
+            if (name != "distribution") return new JArray();
+            var ops = Arr("operators").Where(o => (int?)o["accountid"] == s.AccountId).ToList();
+            return new JArray(ops.Select((o, i) => new JObject { ["id"] = o["id"], ["operatorid"] = o["id"], ["operatorname"] = o["operatorname"], ["friendlyname"] = o["friendlyname"], ["seq"] = i + 1 }));
         }
 
         static int SvcId(JToken t) { return (int?)(t as JObject)?["id"] ?? 0; }

@@ -1,6 +1,7 @@
 // Stand-in for the vendor's HTTP server: the settings window (issue 11). System settings kept per
 // account by code (SYS_TIME is the server's clock), and the logged-in operator's own account:
-// password, phone and e-mail, which the next read and the next login see.
+// password, phone and e-mail (with the verification code it was sent), which the next read and the
+// next login see.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -40,13 +41,14 @@ namespace LandaTix.Server
             }
         }
 
-        /// <summary>POST /user/phone|email/modify/complete {field: value} → {code}: the operator's phone or e-mail changed.</summary>
+        /// <summary>POST /user/phone|email/modify/complete {field: value, code} → {code}: the operator's phone or e-mail changed, with the code SendCode made for the operator.</summary>
         public JObject ModifyContact(OpSession s, JToken body, string field)
         {
             lock (gate)
             {
-                string value = Program.Str(body, field);
+                string value = Program.Str(body, field), sent;
                 if (string.IsNullOrEmpty(value)) return new JObject { ["code"] = ParamError, ["error"] = field + " is required" };
+                if (!smsCodes.TryGetValue(s.OperatorId, out sent) || Program.Str(body, "code") != sent) return new JObject { ["code"] = ParamError, ["error"] = "wrong verification code" };
                 s.Operator[field] = value;
                 return new JObject { ["code"] = 0 };
             }

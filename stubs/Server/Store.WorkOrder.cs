@@ -1,9 +1,10 @@
 // Stand-in for the vendor's HTTP server: issue 10's work orders (JSMain.10.cs through DataCache,
 // JSMain.11.cs through CommonEvents, JSMain.22.cs/SynchCommonData.SynchWorkOrders, JSMain.47.cs).
 // The orders are data.json's "workorders" (WorkOrderItem fields, src/Models/WorkOrderItem.cs, and the
-// account), their types "workordertypes"; an order also keeps its customers, customer tags and
-// private messages. The untreated count (Store.cs) counts the orders in state 0; a change tells the
-// account's operators to fetch it again.
+// account), their types the account's settings list "workordertype" (Store.Service.cs, data.json's
+// "workordertypes" first); an order also keeps its customers, customer tags and private messages.
+// The untreated count (Store.cs) counts the orders in state 0; a change tells the account's operators
+// to fetch it again.
 using System;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -116,11 +117,11 @@ namespace LandaTix.Server
                 return new JArray(Arr("operators").Where(o => (int?)o["accountid"] == s.AccountId).Select(OperatorItem));
         }
 
-        /// <summary>POST /Api/WxClient/GetWorkOrderTypes → the account's work-order types.</summary>
+        /// <summary>POST /Api/WxClient/GetWorkOrderTypes → the account's work-order types, the list the settings window keeps (Store.Service.cs).</summary>
         public JArray WorkOrderTypes(OpSession s)
         {
             lock (gate)
-                return new JArray(Arr("workordertypes").Where(t => InAccount(t, s.AccountId)).OrderBy(t => (int?)t["seq"] ?? 0).Select(t => t.DeepClone()));
+                return new JArray(SvcList(s, "workordertype").OrderBy(t => (int?)t["seq"] ?? 0).Select(t => t.DeepClone()));
         }
 
         /// <summary>POST /chat/api/Chat/GetWorkOrder {id} → {code, Data: the order} (JSMain.47.cs, DataCache.工单详情).</summary>

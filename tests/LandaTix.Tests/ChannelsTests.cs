@@ -164,6 +164,14 @@ namespace LandaTix.Tests
             Assert.Contains("\"count\":1", Wait(page, "chart("));
             Call(page, "JSInterface.weappDelQrcode", "qrDel", "{\"id\":9}");
             Assert.StartsWith("qrDel({\"status\":1001", Wait(page, "qrDel("));
+
+            Call(page, "JSInterface.weappUpdByRemark", "remarked", "{\"remark\":\"regular\",\"ids\":\"1,2\"}");
+            Assert.StartsWith("remarked({\"status\":0", Wait(page, "remarked("));
+            Call(page, "JSInterface.weappUpdateByGroupid", "grouped", "{\"groupid\":2,\"ids\":[2]}");
+            Assert.StartsWith("grouped({\"status\":0", Wait(page, "grouped("));
+            Call(page, "JSInterface.weappFans", "fansList", "{\"id\":2}");
+            string fans = Wait(page, "fansList(");
+            Assert.Contains("\"remark\":\"regular\",\"groupid\":2", fans);
         }
 
         [Fact]
@@ -200,7 +208,9 @@ namespace LandaTix.Tests
             Call(page, "JSInterface.wxKeFuLoadAutoReplyRule", "callback", "x");
             Assert.Contains("Sorry", Wait(page, "wxKeFuLoadAutoReplyRule("));
             Call(page, "JSInterface.wxKeFuQrcode", "qr", "https://kf.example/1");
-            Assert.Contains("h5/qrcode/1", Wait(page, "qr("));
+            string qr = Wait(page, "qr(");
+            using (var png = new System.Drawing.Bitmap(new System.IO.MemoryStream(new System.Net.WebClient().DownloadData(qr.Substring(qr.IndexOf("http"), qr.IndexOf('"', qr.IndexOf("http")) - qr.IndexOf("http"))))))
+                Assert.Equal("https://kf.example/1", new ZXing.BarcodeReader().Decode(png).Text);
             Call(page, "JSInterface.wxKeFuUpdCustom", "upd", "{\"id\":1,\"name\":\"Help link\"}");
             Wait(page, "upd({\"code\":0");
             Call(page, "JSInterface.wxKeFuDelCustom", "del", "{\"id\":42}");

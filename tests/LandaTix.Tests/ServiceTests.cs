@@ -98,17 +98,18 @@ namespace LandaTix.Tests
         {
             Call("workingTimeSaveSettings", "callback," + J(new { start = "09:00", end = "17:00" }), "callback(");
             Assert.Equal("17:00", (string)Reply(Call("workingTimeInit", "callback", "callback("))["data"]["end"]);
-            Call("workOrderAddType", J(new { name = "Refund" }) + ",callback", "callback(");
-            Call("workOrderAddType", J(new { name = "Repair" }) + ",callback", "callback(");
-            Call("workOrderSaveOrder", J(new[] { 2, 1 }) + ",callback", "callback(");
-            Assert.Equal("Repair", (string)Reply(Call("workOrderGetTypes", "callback", "callback("))["data"][0]["name"]);
-            Assert.Equal("Refund", (string)Reply(Call("workOrderResetOrder", "callback", "callback("))["data"][0]["name"]);
+            int refund = (int)Reply(Call("workOrderAddType", J(new { name = "Refund" }) + ",callback", "callback("))["data"]["id"];
+            Call("workOrderSaveOrder", J(new[] { refund, 1, 2 }) + ",callback", "callback(");
+            Assert.Equal("Refund", (string)Reply(Call("workOrderGetTypes", "callback", "callback("))["data"][0]["name"]);
+            // the main window's work orders read the same list
+            s.Page.CallFromPage("JSCSharp.workOrderGetTypes(callback)");
+            Assert.Equal("Refund", (string)Reply(s.WaitScript("Refund", "callback("))["Data"][0]["name"]);
+            Assert.Equal("Complaint", (string)Reply(Call("workOrderResetOrder", "callback", "callback("))["data"][0]["name"]);
             Call("buffetmenuSaveSettings", "callback," + J(new[] { new { title = "Orders" } }) + ",\"add\"", "callback(");
             Assert.Contains("Orders", Call("buffetMenuLoadSettings", "callback,\"add\"", "callback("));
             Call("chatFormsSaveSettings", "callback," + J(new[] { new { field = "phone" } }) + ",1,\"addrow\"", "callback(");
             Assert.Contains("phone", Call("chatFormsLoadSettings", "callback,1,\"addrow\"", "callback("));
-            Seed("/cmdServiceSettings/distribution/add", new { operatorid = 1 });
-            Seed("/cmdServiceSettings/distribution/add", new { operatorid = 2 });
+            Assert.Equal(new[] { 1, 2 }, Reply(Call("distributionInit", "callback", "callback("))["data"].Select(o => (int)o["operatorid"]));
             Call("distributionUpdateOperatorSeq", "callback," + J(new[] { 2, 1 }), "callback(");
             Assert.Equal(2, (int)Reply(Call("distributionInit", "callback", "callback("))["data"][0]["operatorid"]);
             Call("sessionRulesSaveSettings", "callback," + J(new { minutes = 30 }), "callback(");

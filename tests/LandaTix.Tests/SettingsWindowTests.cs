@@ -157,14 +157,19 @@ namespace LandaTix.Tests
         }
 
         [Fact]
-        public void SendCode_MakesACode_AndANumberIsRequired()
+        public void SendCode_MakesACode_AndANumberIsRequired_AndOnlyThatCodeChangesThePhone()
         {
             Open();
             Call("SendCode", "{\"phone\":\"\"}", ",callback");
             Wait("alert(");
             Call("SendCode", "{\"phone\":\"13800000000\"}", ",callback");
             Wait("callback()");
-            Call("modifyPhoneSave", "{\"phone\":\"13800000000\"}");
+            Call("GetSms", "{\"page\":1,\"size\":10,\"type\":\"code\"}");
+            string sms = Wait("onGetSms(");
+            string code = (string)Newtonsoft.Json.Linq.JObject.Parse(sms.Substring(9, sms.Length - 10))["list"][0]["code"];
+            Call("modifyPhoneSave", "{\"phone\":\"13800000000\",\"code\":\"000000x\"}");
+            Wait("modifyPhoneSave(0,");
+            Call("modifyPhoneSave", "{\"phone\":\"13800000000\",\"code\":\"" + code + "\"}");
             Wait("modifyPhoneSave(1);");
         }
 
