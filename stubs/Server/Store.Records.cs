@@ -189,7 +189,7 @@ namespace LandaTix.Server
         {
             lock (gate)
             {
-                payQRCodes[s.OperatorId] = "http://127.0.0.1:8080/pay/" + s.AccountId + "/" + s.OperatorId + "/" + Guid.NewGuid().ToString("N").Substring(0, 8);
+                payQRCodes[s.OperatorId] = Origin + "/pay/" + s.AccountId + "/" + s.OperatorId + "/" + Guid.NewGuid().ToString("N").Substring(0, 8);
                 return new JObject { ["ErrorCode"] = 0, ["Data"] = new JObject { ["url"] = payQRCodes[s.OperatorId] } };
             }
         }
