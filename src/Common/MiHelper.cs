@@ -16,6 +16,7 @@ namespace LandaTix.Code.Common
                 string path = File.Exists(file) ? file : Path.Combine(Config.SoundDir, file ?? string.Empty);
                 using (SoundPlayer player = new SoundPlayer(path))
                 {
+                    player.Load();
                     player.Play();
                 }
             }

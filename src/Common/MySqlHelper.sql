@@ -1,6 +1,6 @@
 -- MySqlHelper 的数据库 (MariaDB/MySQL): the tables JSMain.7.cs names (custom faces, recent
--- image-text links, System_Config). Loaded as root by .ci/run; the connection string is
--- Res.Editon.MySqlConnectionString.
+-- image-text links, System_Config) and frm_notify's Chat_Notify. Loaded as root by .ci/run; the
+-- connection string is Res.Editon.MySqlConnectionString.
 CREATE DATABASE IF NOT EXISTS landatix CHARACTER SET utf8mb4;
 CREATE USER IF NOT EXISTS 'landatix'@'127.0.0.1' IDENTIFIED BY 'landatix';
 GRANT ALL PRIVILEGES ON landatix.* TO 'landatix'@'127.0.0.1';
@@ -23,6 +23,15 @@ CREATE TABLE IF NOT EXISTS Chat_RecentlyImgTxtLink (
   img2Link varchar(500),
   Sender int NOT NULL,
   CreateDate datetime NOT NULL DEFAULT CURRENT_TIMESTAMP
+);
+
+-- 通知中心 (frm_notify): the notifications of an account, Data their JSON
+CREATE TABLE IF NOT EXISTS Chat_Notify (
+  Sender int NOT NULL,
+  ID varchar(64) NOT NULL,
+  Data text NOT NULL,
+  IsRead int NOT NULL DEFAULT 0,
+  PRIMARY KEY (Sender, ID)
 );
 
 -- 服务器地址: the server stand-in on this machine

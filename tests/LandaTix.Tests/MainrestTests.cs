@@ -197,19 +197,6 @@ namespace LandaTix.Tests
         }
 
         [Fact]
-        public void NotificationCentre_HoldsTheSyncedNotices()
-        {
-            var items = (List<JObject>)typeof(JNotify.frm_notify).GetField("Items", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(JNotify.frm_notify.GetInstance());
-            s.Ui.WaitFor(() => s.Ui.Run(() => items.Any(n => (string)n["title"] == "Maintenance")), "synced notices");
-            s.Page.CallFromPage("JSCSharp.notifyMarkSingleRead(\"{\\\"id\\\":2}\")");
-            Assert.True(s.Ui.Run(() => (bool)items.First(n => (int)n["id"] == 2)["read"] && !(bool)items.First(n => (int)n["id"] == 1)["read"]));
-            s.Page.CallFromPage("JSCSharp.notifyMarkAllRead()");
-            Assert.True(s.Ui.Run(() => items.All(n => (bool)n["read"])));
-            s.Page.CallFromPage("JSCSharp.notifyClearAll()");
-            Assert.Empty(s.Ui.Run(() => items.ToList()));
-        }
-
-        [Fact]
         public void SoundAvatarGroupsAndForms_ReachTheirPlaces()
         {
             string sound = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".mp3");

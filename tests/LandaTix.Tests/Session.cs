@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -18,6 +19,12 @@ namespace LandaTix.Tests
         private readonly ServerFixture server = new ServerFixture();
         public FMain Main;
         public ChromiumWebBrowser Page;
+
+        static Session()
+        {
+            // No sound card here: ALSA's null sink (stubs/alsa) plays the program's sounds.
+            Environment.SetEnvironmentVariable("ALSA_CONFIG_PATH", Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "stubs", "alsa", "asound.conf")));
+        }
 
         public Session(string name = "admin", string password = "123456", bool init = true)
         {

@@ -252,6 +252,7 @@ namespace LandaTix.Code.JSObjects.Main
             // The notification calls run through the notify form's Invoke and have no catch, so
             // errors reach the caller.
             frm_notify.GetInstance().Invoke(new Action(() => { frm_notify.GetInstance().ParseData(json); }));
+            frm_notify.GetInstance().Invoke(new Action(() => { frm_notify.GetInstance().Show(); }));
         }
         /// <summary>
         /// 获取未读的通知
