@@ -65,6 +65,12 @@ namespace LandaTix.Tests
             s.Page.CallFromPage("JSCSharp.notifyMarkSingleRead(\"{\\\"id\\\":\\\"" + b + "\\\"}\")");
             Assert.Equal(new[] { "●Price", "Holiday" }, rows());
             Assert.Equal(new[] { "0" + a, "1" + b }, Stored(a, b));
+            // handed over again without a read mark, as the sync does: b stays read, a new one arrives unread
+            string c = "c" + Guid.NewGuid().ToString("N");
+            s.Ui.Run(() => frm_notify.GetInstance().ParseData(JsonConvert.SerializeObject(new[] { list[1], new { id = c, title = "Offer", content = "Two for one." } })));
+            Assert.Equal(new[] { "●Price", "Holiday" }, rows());
+            Assert.Contains("●Offer", Shown());
+            Assert.Equal(new[] { "1" + b, "0" + c }, Stored(b, c));
 
             s.Page.CallFromPage("JSCSharp.getUnreadNotifyData()");
             Assert.Equal(new[] { "●Price" }, rows());

@@ -76,7 +76,8 @@ namespace JNotify
         }
 
         /// <summary>
-        /// 解析通知数据: one object or an array; an id already kept is replaced.
+        /// 解析通知数据: one object or an array; an id already kept is replaced, and keeps its read mark
+        /// when the notice comes without one.
         /// </summary>
         public void ParseData(string json)
         {
@@ -86,7 +87,7 @@ namespace JNotify
             {
                 Items.RemoveAll(x => CheckData.Check_String(x["id"]) == CheckData.Check_String(o["id"]));
                 if (o["read"] == null)
-                    o["read"] = false;
+                    o["read"] = new MySqlHelper().Find<int>("select IsRead From Chat_Notify Where Sender={0} and ID={1}", new Dictionary<string, object>() { { "Sender", LandaTix.Code.Config.AccountID }, { "ID", CheckData.Check_String(o["id"]) } }).FirstOrDefault() == 1;
                 Items.Add(o);
                 Save("insert into Chat_Notify (Sender,ID,Data,IsRead) VALUES({0},{1},{2},{3}) on duplicate key update Data={2}, IsRead={3}", CheckData.Check_String(o["id"]), o.ToString(Formatting.None), CheckData.Check_Bool(o["read"]) ? 1 : 0);
             }
