@@ -36,11 +36,7 @@ namespace LandaTix.Code.Util
     {
         public void UploadAppMaterial(object param, out int status, out string data, out string msg)
         {
-            string file = null;
-            FSettings form = FSettings.Instance;
-            Action pick = () => file = PickFile(form);
-            if (form != null && form.InvokeRequired) form.Invoke(pick); else pick();
-            Upload(file, "/upload?scene=weapp_material", out status, out data, out msg);
+            Upload(PickFile(FSettings.Instance), "/upload?scene=weapp_material", out status, out data, out msg);
         }
 
         public void UploadFileByOpen(int istmp, int thumb, out int status, out string data, out string msg)
@@ -48,10 +44,10 @@ namespace LandaTix.Code.Util
             Upload(PickFile(FSettings.Instance), "/upload?scene=weapp&istmp=" + istmp + "&thumb=" + thumb, out status, out data, out msg);
         }
 
-        private static string PickFile(IWin32Window owner)
+        private static string PickFile(Control owner)
         {
             using (OpenFileDialog dialog = new OpenFileDialog { Filter = Res.Setting.String84 })
-                return dialog.ShowDialog(owner) == DialogResult.OK ? dialog.FileName : null;
+                return (DialogResult)owner.Invoke(new Func<IWin32Window, DialogResult>(dialog.ShowDialog), owner) == DialogResult.OK ? dialog.FileName : null;
         }
 
         private static void Upload(string file, string path, out int status, out string data, out string msg)

@@ -46,9 +46,9 @@ namespace LandaTix.Code.JSObjects.Main
                         dialog.Filter = Res.Setting.String82;
 
 
-                        // The dialog runs on the calling thread. The callback receives (path,
+                        // The dialog runs on the UI thread. The callback receives (path,
                         // code, message), with an empty path on cancel.
-                        if (dialog.ShowDialog() != DialogResult.OK)
+                        if ((DialogResult)parentForm.Invoke(new Func<DialogResult>(dialog.ShowDialog)) != DialogResult.OK)
                         {
                             callback.ExecuteAsync(string.Empty, (int)EnumErrorCode.error, Res.Setting.String73);
                             return true;
@@ -134,7 +134,7 @@ namespace LandaTix.Code.JSObjects.Main
                             var dialog = new OpenFileDialog();
                             dialog.Filter = Res.Setting.String84;
 
-                            if (dialog.ShowDialog() != DialogResult.OK)
+                            if ((DialogResult)parentForm.Invoke(new Func<DialogResult>(dialog.ShowDialog)) != DialogResult.OK)
                             {
                                 callback.ExecuteAsync(string.Empty, (int)EnumErrorCode.error, Res.Setting.String73);
                                 return;

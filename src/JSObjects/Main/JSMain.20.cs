@@ -174,7 +174,7 @@ namespace LandaTix.Code.JSObjects.Main
                 var dlg = new OpenFileDialog();
                 dlg.Filter = Setting.String17;
                 // If the dialog is cancelled, the page gets no callback.
-                if (dlg.ShowDialog() != DialogResult.OK)
+                if ((DialogResult)parentForm.Invoke(new Func<DialogResult>(dlg.ShowDialog)) != DialogResult.OK)
                 {
                     return;
                 }

@@ -25,7 +25,7 @@ namespace LandaTix.Code.JSObjects.Main
             var openFileDialog = new OpenFileDialog();
             openFileDialog.Filter = Res.Setting.String73;
             // A cancelled dialog sends nothing and never calls back.
-            if (openFileDialog.ShowDialog() != DialogResult.OK)
+            if ((DialogResult)parentForm.Invoke(new Func<DialogResult>(openFileDialog.ShowDialog)) != DialogResult.OK)
                 return;
 
 

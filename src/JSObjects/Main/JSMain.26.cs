@@ -74,7 +74,7 @@ namespace LandaTix.Code.JSObjects.Main
                 System.Windows.Forms.OpenFileDialog dialog = new System.Windows.Forms.OpenFileDialog();
                 dialog.Filter = Setting.FileFilter;
                 // On cancel, the callback is never executed.
-                if (!(dialog.ShowDialog() == DialogResult.OK))
+                if (!((DialogResult)parentForm.Invoke(new Func<DialogResult>(dialog.ShowDialog)) == DialogResult.OK))
                     return;
                 filename = dialog.FileName;
                 // The read runs off the UI thread. Exceptions must be caught inside, because

@@ -29,7 +29,7 @@ namespace LandaTix.Code.JSObjects.Main
             var ofd = new OpenFileDialog();
             ofd.Filter = Res.Public.String39;
             ofd.Multiselect = false;
-            var result = ofd.ShowDialog();
+            var result = (DialogResult)parentForm.Invoke(new Func<DialogResult>(ofd.ShowDialog));
             if (result != DialogResult.OK)
             {
                 return;

@@ -49,7 +49,7 @@ namespace LandaTix.Code.JSObjects.Main
             OpenFileDialog openFile = new OpenFileDialog();
             openFile.Filter = Res.Public.String35;
             // If the dialog is cancelled, nothing is copied and the page is not called.
-            bool openFlag = (openFile.ShowDialog() == DialogResult.OK);
+            bool openFlag = ((DialogResult)parentForm.Invoke(new Func<DialogResult>(openFile.ShowDialog)) == DialogResult.OK);
             if (openFlag) {
                 string fileName = openFile.FileName;
                 FileInfo fileInfo = new FileInfo(fileName);
