@@ -22,7 +22,7 @@ namespace LandaTix.Code.JSObjects.Settings
                 var f = new FolderBrowserDialog();
                 f.Description = LandaTix.Res.Public.String6;
                 f.ShowNewFolderButton = true;
-                DialogResult result = f.ShowDialog();
+                DialogResult result = (DialogResult)parentForm.Invoke(new Func<DialogResult>(f.ShowDialog));
                 if (result == DialogResult.OK)
                 {
                     str = f.SelectedPath;

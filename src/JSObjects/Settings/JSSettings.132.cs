@@ -22,7 +22,7 @@ namespace LandaTix.Code.JSObjects.Settings
                 ofd.Filter = Public.String30;
                 ofd.FilterIndex = 0;
                 ofd.RestoreDirectory = true;
-                if (ofd.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                if ((System.Windows.Forms.DialogResult)parentForm.Invoke(new Func<System.Windows.Forms.DialogResult>(ofd.ShowDialog)) == System.Windows.Forms.DialogResult.OK)
                 {
                     var success = false;
                     JObject jData = null;
@@ -79,7 +79,7 @@ namespace LandaTix.Code.JSObjects.Settings
             sfd.RestoreDirectory = true;
             sfd.Title = Public.String30;
             sfd.FileName = "DEFAULT_FILE_NAME";
-            if (sfd.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+            if ((System.Windows.Forms.DialogResult)parentForm.Invoke(new Func<System.Windows.Forms.DialogResult>(sfd.ShowDialog)) == System.Windows.Forms.DialogResult.OK)
             {
                 var fileName = sfd.FileName;
                 HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);

@@ -31,7 +31,7 @@ namespace LandaTix.Code.JSObjects.Settings
                 })();
                 ((Action) (() => { ofd.Filter = Res.Setting.String17; }))();
                 var result = false;
-                ((Action) (() => { result = ofd.ShowDialog() == DialogResult.OK; }))();
+                ((Action) (() => { result = (DialogResult)parentForm.Invoke(new Func<DialogResult>(ofd.ShowDialog)) == DialogResult.OK; }))();
                 // Cancelling the dialog ends here, with no upload, callback or message.
                 if (!result)
                 {

@@ -75,7 +75,7 @@ namespace LandaTix.Code.JSObjects.Settings
             SaveFileDialog dialog = new SaveFileDialog();
             dialog.Filter = Res.Setting.String52;
             dialog.Title = Res.Setting.String33;
-            if (dialog.ShowDialog() == DialogResult.OK)
+            if ((DialogResult)parentForm.Invoke(new Func<DialogResult>(dialog.ShowDialog)) == DialogResult.OK)
             {
                 bool jpg = dialog.FilterIndex == 0;
                 string file = dialog.FileName;

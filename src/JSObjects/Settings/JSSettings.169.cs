@@ -24,7 +24,7 @@ namespace LandaTix.Code.JSObjects.Settings
 			{
 				OpenFileDialog openFileDialog = new OpenFileDialog();
 				openFileDialog.Filter = Setting.String17;
-				if (openFileDialog.ShowDialog() != DialogResult.OK)
+				if ((DialogResult)parentForm.Invoke(new Func<DialogResult>(openFileDialog.ShowDialog)) != DialogResult.OK)
 				{
 					return;
 				}
@@ -94,7 +94,7 @@ namespace LandaTix.Code.JSObjects.Settings
 			{
 				OpenFileDialog ofd = new OpenFileDialog();
 				ofd.Filter = Setting.String56;
-				if (ofd.ShowDialog() != DialogResult.OK)
+				if ((DialogResult)parentForm.Invoke(new Func<DialogResult>(ofd.ShowDialog)) != DialogResult.OK)
 				{
 					return;
 				}

@@ -92,7 +92,7 @@ namespace LandaTix.Code.JSObjects.Settings
                 var ofd = new System.Windows.Forms.OpenFileDialog();
                 ofd.Filter = Res.Setting.String17;
 
-                var b = ofd.ShowDialog() == System.Windows.Forms.DialogResult.OK;
+                var b = (System.Windows.Forms.DialogResult)parentForm.Invoke(new Func<System.Windows.Forms.DialogResult>(ofd.ShowDialog)) == System.Windows.Forms.DialogResult.OK;
 
                 // If the dialog is cancelled, nothing further happens and the callback is never
                 // called.

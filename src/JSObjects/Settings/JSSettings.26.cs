@@ -28,7 +28,7 @@ namespace LandaTix.Code.JSObjects.Settings
 
                 ofd.Filter = Res.Setting.String17 ;
                 
-                if (ofd.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                if ((DialogResult)parentForm.Invoke(new Func<DialogResult>(ofd.ShowDialog)) == System.Windows.Forms.DialogResult.OK)
                 {
                     new Action(() =>
                     {

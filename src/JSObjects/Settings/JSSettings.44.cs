@@ -272,7 +272,7 @@ namespace LandaTix.Code.JSObjects.Settings
                 sfd.Filter = Public.String6;
                 sfd.FileName = Setting.String82;
 
-                bool result_dialog = (sfd.ShowDialog() == DialogResult.OK);
+                bool result_dialog = ((DialogResult)parentForm.Invoke(new Func<DialogResult>(sfd.ShowDialog)) == DialogResult.OK);
                 if (!result_dialog)
                     return;
 

@@ -25,7 +25,7 @@ namespace LandaTix.Code.JSObjects.Settings
             ofd.Filter = Res.Setting.String17;
             // The picker runs on the calling thread before any work is queued. Cancelling returns
             // with no callback and no page message.
-            if (ofd.ShowDialog() != DialogResult.OK) return;
+            if ((DialogResult)parentForm.Invoke(new Func<DialogResult>(ofd.ShowDialog)) != DialogResult.OK) return;
             // The upload runs on a pool thread so the HTTP post does not block the UI.
             System.Threading.ThreadPool.QueueUserWorkItem((o) =>
             {
@@ -96,7 +96,7 @@ namespace LandaTix.Code.JSObjects.Settings
             FRecorder frec = new FRecorder();
             frec.ConfirmTxt = Res.Setting.String79;
             frec.OutPutFile = filename;
-            if (frec.ShowDialog() == DialogResult.OK)
+            if ((DialogResult)parentForm.Invoke(new Func<DialogResult>(frec.ShowDialog)) == DialogResult.OK)
             {
                 // A confirmed recorder that wrote no file ends silently, with no page message.
                 if (!System.IO.File.Exists(filename))

@@ -29,7 +29,7 @@ namespace LandaTix.Code.JSObjects.Settings
                 OpenFileDialog openFileDialog1 = new OpenFileDialog();
                 openFileDialog1.Filter = Setting.String17;
                 string filename = "";
-                if (openFileDialog1.ShowDialog() != DialogResult.OK)
+                if ((DialogResult)this.parentForm.Invoke(new Func<DialogResult>(openFileDialog1.ShowDialog)) != DialogResult.OK)
                 {
                     return;
                 }
