@@ -16,7 +16,7 @@ namespace LandaTix.Code.JSObjects.Settings
     public partial class JSSettings
     {
         /// <summary>
-        /// Shows the file dialog on the calling thread, then uploads on a thread-pool thread so the
+        /// Shows the file dialog on the UI thread, then uploads on a thread-pool thread so the
         /// page stays responsive; nothing is returned, and results reach the page only through
         /// callback or an alert.
         /// </summary>

@@ -18,8 +18,8 @@ namespace LandaTix.Code.JSObjects.Settings
 	{
 		public void SelFile(string param, int maxsize, bool isthumb, IJavascriptCallback callback)
 		{
-			// Runs at once on the calling thread, so the dialog opens where the page's call
-			// arrives; only the upload below moves off it.
+			// Runs at once on the calling thread, the dialog on the UI thread; only the upload
+			// below moves off it.
 			new Action(delegate
 			{
 				OpenFileDialog openFileDialog = new OpenFileDialog();

@@ -23,7 +23,7 @@ namespace LandaTix.Code.JSObjects.Settings
         {
             OpenFileDialog ofd = new OpenFileDialog();
             ofd.Filter = Res.Setting.String17;
-            // The picker runs on the calling thread before any work is queued. Cancelling returns
+            // The picker runs on the UI thread before any work is queued. Cancelling returns
             // with no callback and no page message.
             if ((DialogResult)parentForm.Invoke(new Func<DialogResult>(ofd.ShowDialog)) != DialogResult.OK) return;
             // The upload runs on a pool thread so the HTTP post does not block the UI.
