@@ -59,8 +59,8 @@ namespace LandaTix.Tests
             return found;
         }
 
-        /// <summary>The operator picks the file in the open-file dialog (Mono's: its DialogForm's owner).</summary>
-        public void PickFile(string file)
+        /// <summary>The operator picks the file in the open-file dialog (Mono's: its DialogForm's owner); the dialog's form.</summary>
+        public Form PickFile(string file)
         {
             Form dlg = null;
             Ui.WaitFor(() => (dlg = Ui.Run(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "DialogForm" && f.Visible))) != null, "file dialog");
@@ -70,6 +70,7 @@ namespace LandaTix.Tests
                 ((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(fd)).Text = file;
                 ((Button)typeof(FileDialog).GetField("openSaveButton", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(fd)).PerformClick();
             });
+            return dlg;
         }
 
         public T Field<T>(string name)
