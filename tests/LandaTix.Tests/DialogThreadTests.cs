@@ -47,8 +47,8 @@ namespace LandaTix.Tests
             using (var bmp = new System.Drawing.Bitmap(8, 8)) bmp.Save(pic);
             ChromiumWebBrowser settings = s.OpenSettings();
             Assert.Contains("/files/", PickFromWorker(settings, "JSInterface.TAILfileDialog(true,true,callback)", pic, "callback("));
-            // through the shared helper UpFileController (Util/Public.cs PickFile)
-            Assert.Contains("/files/", PickFromWorker(settings, "JSInterface.uploadVeriiedFile(callback)", pic, "callback("));
+            // through the shared helper UpFileController (Util/Public.cs PickFile), from the call's own worker
+            Assert.Contains("/files/", PickFromWorker(settings, "JSInterface.openWeappMaterial(\"picked\",\"{}\")", pic, "picked("));
         }
     }
 }
