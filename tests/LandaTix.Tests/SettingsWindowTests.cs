@@ -1,6 +1,8 @@
 using System;
 using System.Globalization;
+using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using CefSharp.WinForms;
 using LandaTix.Forms;
@@ -195,6 +197,33 @@ namespace LandaTix.Tests
             page.CallFromPage("JSInterface.applyOpen(\"/passwordCode\")");
             s.Ui.WaitFor(() => Log().Substring(start).Contains("OpenURLDefault:http://127.0.0.1:8080/h5/passwordcode/1"), "passwordcode in the log");
             Assert.Contains("OpenURLDefault:http://127.0.0.1:8080/h5/weapp/100100/admin/", Log().Substring(start));
+        }
+
+        /// <summary>The page makes the call from a worker and file is picked in its dialog, which must be the UI thread's; the new script that starts with start.</summary>
+        private string PickFromWorker(ChromiumWebBrowser page, string call, string file, string start)
+        {
+            int n = page.ScriptLog.Count;
+            Task.Run(() => page.CallFromPage(call));
+            Form dlg = s.PickFile(file);
+            Assert.True(s.Ui.Run(() => !dlg.InvokeRequired), call + ": the dialog opens on the UI thread");
+            string found = null;
+            s.Ui.WaitFor(() => (found = page.ScriptLog.Skip(n).FirstOrDefault(x => x.StartsWith(start))) != null, start + " in " + string.Join("\n", page.ScriptLog));
+            return found;
+        }
+
+        [Fact]
+        public void FileDialogsOfPageCallsFromAWorker_AreTheUiThreads_AndTheResultReachesThePage()
+        {
+            string sound = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".mp3");
+            File.WriteAllBytes(sound, new byte[1000]);
+            PickFromWorker(s.Page, "JSCSharp.customSound(\"custom\")", sound, "customSoundChanged(");
+
+            string pic = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".png");
+            using (var bmp = new System.Drawing.Bitmap(8, 8)) bmp.Save(pic);
+            ChromiumWebBrowser settings = Open();
+            Assert.Contains("/files/", PickFromWorker(settings, "JSInterface.TAILfileDialog(true,true,callback)", pic, "callback("));
+            // through the shared helper UpFileController (Util/Public.cs PickFile), from the call's own worker
+            Assert.Contains("/files/", PickFromWorker(settings, "JSInterface.openWeappMaterial(\"picked\",\"{}\")", pic, "picked("));
         }
 }
 }
