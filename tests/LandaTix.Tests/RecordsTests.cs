@@ -144,7 +144,7 @@ namespace LandaTix.Tests
         }
 
         [Fact]
-        public void QRCodes_SaveCodeImage_AndUpdateMyQRCode()
+        public void QRCodes_SaveCodeImage_UpdateMyQRCode_AndSaveShareQR()
         {
             page.CallFromPage("JSInterface.SaveCodeImage(\"http://127.0.0.1:8080/share/1\",callback)");
             string reply = Wait("callback(");
@@ -154,6 +154,17 @@ namespace LandaTix.Tests
 
             page.CallFromPage("JSInterface.UpdateMyQRCode(\"app.onQR\")");
             Assert.Contains("http://127.0.0.1:8080/pay/100100/1/", Wait("app.onQR({'success':true"));
+
+            string saved = TempFile(".png");
+            Call("saveShareQR", "http%3A%2F%2F127.0.0.1%3A8080%2Fshare%2F1", ",200,200", true);
+            Pick(saved);
+            Wait("saveShareQRCallback(");
+            using (var img = new System.Drawing.Bitmap(saved))
+            {
+                Assert.Equal(200, img.Width);
+                Assert.Equal(200, img.Height);
+                Assert.Equal("http://127.0.0.1:8080/share/1", new ZXing.BarcodeReader().Decode(img).Text);
+            }
         }
 
         [Fact]

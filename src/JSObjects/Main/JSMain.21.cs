@@ -23,7 +23,7 @@ namespace LandaTix.Code.JSObjects.Main
         public void selectFileToSend(string thumb, bool istmp, IJavascriptCallback callback)
         {
             var openFileDialog = new OpenFileDialog();
-            openFileDialog.Filter = Res.Setting.String73;
+            openFileDialog.Filter = Res.Setting.String17;
             // A cancelled dialog sends nothing and never calls back.
             if ((DialogResult)parentForm.Invoke(new Func<DialogResult>(openFileDialog.ShowDialog)) != DialogResult.OK)
                 return;

@@ -73,7 +73,7 @@ namespace LandaTix.Code.JSObjects.Settings
             // holds the plain link.
             url = System.Web.HttpUtility.UrlDecode(url);
             SaveFileDialog dialog = new SaveFileDialog();
-            dialog.Filter = Res.Setting.String52;
+            dialog.Filter = Res.Public.String51;
             dialog.Title = Res.Setting.String33;
             if ((DialogResult)parentForm.Invoke(new Func<DialogResult>(dialog.ShowDialog)) == DialogResult.OK)
             {
