@@ -48,11 +48,11 @@ namespace LandaTix.Code
 
             if (Environment.Is64BitProcess)
             {
-                dir = "rundll64.exe";
+                dir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "x64");
             }
             else
             {
-                dir = "rundll32.exe";
+                dir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "x86");
             }
             settings.BrowserSubprocessPath = dir + @"\CefSharp.BrowserSubprocess.exe";
 
