@@ -35,11 +35,11 @@ namespace LandaTix.Code
             {
                 _LockSlim.EnterWriteLock();
 
-                // After Clear the list stays empty but non-null, so the store is not read again
-                // until the process restarts.
+                // After Clear the cache is marked not loaded again, so the next read or write
+                // reloads the pins from the store.
                 if (ChatTops != null)
                 {
-                    ChatTops.Clear();
+                    ChatTops = null;
                 }
             }
             catch (Exception objException)
@@ -59,9 +59,9 @@ namespace LandaTix.Code
             {
                 return;
             }
-            ChatTops = new List<ChatTopItem>();
-
             List<ChatTopItem> olist = new ChatTopData().GetChatTopList(500);
+
+            ChatTops = new List<ChatTopItem>();
             if (olist != null)
             {
                 ChatTops.AddRange(olist);
