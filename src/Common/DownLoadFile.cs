@@ -31,6 +31,7 @@ namespace LandaTix.Code.Common
 				num = 0L;
 			}
 			bool result;
+			Stream responseStream = null;
 			try
 			{
 				HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(fileUrl);
@@ -40,7 +41,7 @@ namespace LandaTix.Code.Common
 					// so the appended data continues it.
 					httpWebRequest.AddRange((int)num);
 				}
-				Stream responseStream = httpWebRequest.GetResponse().GetResponseStream();
+				responseStream = httpWebRequest.GetResponse().GetResponseStream();
 				byte[] array = new byte[512];
 				int num2 = responseStream.Read(array, 0, 512);
 				while (num2 > 0)
@@ -55,6 +56,10 @@ namespace LandaTix.Code.Common
 			catch (Exception)
 			{
 				fileStream.Close();
+				if (responseStream != null)
+				{
+					responseStream.Close();
+				}
 				flag = false;
 			}
 			result = flag;
@@ -108,6 +113,17 @@ namespace LandaTix.Code.Common
 				// Rethrows unchanged, so callers get the network or HTTP error instead of a logged
 				// failure.
 				throw;
+			}
+			finally
+			{
+				if (stream != null)
+				{
+					stream.Close();
+				}
+				if (httpWebResponse != null)
+				{
+					httpWebResponse.Close();
+				}
 			}
 		}
 		public static string DownloadMPImage(string url, string savepath)
