@@ -307,7 +307,7 @@ namespace LandaTix.Code.Common
                 fileStream = new FileStream(file, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
                 // The stream is freshly opened at position 0, so seeking from Current is the same
                 // as seeking from Begin.
-                fileStream.Seek(bufferSize * index, SeekOrigin.Current);
+                fileStream.Seek((long)bufferSize * index, SeekOrigin.Current);
                 var length = fileStream.Read(buffer, 0, bufferSize);
                 // The last block is cut to the bytes actually read. With 2500 bytes and 1024-byte
                 // blocks, index 2 returns 452 bytes.
@@ -315,6 +315,7 @@ namespace LandaTix.Code.Common
             }
             catch
             {
+                buffer = null;
             }
             finally
             {
@@ -341,7 +342,7 @@ namespace LandaTix.Code.Common
             {
                 // The offset is taken before bufferSize is shrunk, so the last block is still read
                 // from the full-block boundary.
-                var currentSeek = bufferSize * index;
+                var currentSeek = (long)bufferSize * index;
                 
                 if (fileSize <= bufferSize)
                 {
@@ -354,7 +355,7 @@ namespace LandaTix.Code.Common
                         // With fileSize 2500, bufferSize 1024 and totalBuffer 3, index 2 gets 2500
                         // - 2048 = 452 bytes. totalBuffer must be the count GetBlockCount gives
                         // for the same sizes.
-                        bufferSize = (int)(fileSize - bufferSize * index);
+                        bufferSize = (int)(fileSize - (long)bufferSize * index);
                     }
                 }
 
@@ -365,6 +366,7 @@ namespace LandaTix.Code.Common
             }
             catch
             {
+                buffer = null;
             }
             finally
             {
@@ -395,7 +397,7 @@ namespace LandaTix.Code.Common
                     fileStream = new FileStream(file, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite);
                     // The offset uses the shared block size, not buffer.Length. The last block is
                     // shorter, so the caller must pass the same bufferSize used when reading.
-                    fileStream.Seek(bufferSize * index, SeekOrigin.Current);
+                    fileStream.Seek((long)bufferSize * index, SeekOrigin.Current);
                     fileStream.Write(buffer, 0, buffer.Length);
                     result = true;
                 }
@@ -427,9 +429,9 @@ namespace LandaTix.Code.Common
             bool result;
             try
             {
-                // OpenOrCreate does not truncate, so if the existing file is longer than
-                // byteArray, its trailing bytes stay after the write.
-                var fileStream = new FileStream(fileName, FileMode.OpenOrCreate, FileAccess.Write);
+                // Create truncates an existing file, so only the bytes of byteArray remain
+                // after the write.
+                var fileStream = new FileStream(fileName, FileMode.Create, FileAccess.Write);
                 try
                 {
                     fileStream.Write(byteArray, 0, byteArray.Length);
