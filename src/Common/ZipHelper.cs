@@ -108,6 +108,11 @@ namespace LandaTix.Code.Common
                             {
                                 continue;
                             }
+                            if (nextEntry.IsDirectory)
+                            {
+                                Directory.CreateDirectory(path);
+                                continue;
+                            }
                             FileInfo fileInfo = new FileInfo(path);
                             if (!Directory.Exists(fileInfo.DirectoryName))
                             {
