@@ -63,7 +63,7 @@ namespace LandaTix.Code.Data
                     // supply, so stored values always win over defaults. If that culture has no
                     // resource set, the parent culture is tried. Nothing is created when neither
                     // exists.
-                    var resourceSet = Res.Default.ResourceManager.GetResourceSet(new CultureInfo("zh-CN"), false, true);
+                    var resourceSet = Res.Default.ResourceManager.GetResourceSet(new CultureInfo("zh-CN"), true, true);
                     if (resourceSet != null)
                     {
                         foreach (DictionaryEntry v in resourceSet)
