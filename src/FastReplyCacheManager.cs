@@ -261,6 +261,7 @@ namespace LandaTix.Code
         public static FastreplyItem GetFastreplyItem(int id)
         {
             FastreplyItem reply = null;
+            _LockSlim.EnterReadLock();
             try
             {
                 reply = Replys.Find((_find) => { return _find.id == id; });
@@ -268,6 +269,10 @@ namespace LandaTix.Code
             catch (Exception e)
             {
                 LogHelper.Log("FastReplyCacheManager.GetFastreplyItem()异常：" + e.ToString());
+            }
+            finally
+            {
+                _LockSlim.ExitReadLock();
             }
             return reply;
         }
