@@ -44,6 +44,9 @@ namespace LandaTix.Code.JSObjects.Main {
                     if (code != EnumErrorCode.success) {
                         parentForm.ExecuteJavascript("warning_function_callback(" + LandaTix.Res.Public.String33 + ")");
                     }
+                    else {
+                        ShowQRLoginResult(code, result);
+                    }
                 });
             }
             catch (Exception ex) {
