@@ -1,5 +1,6 @@
 using System;
 using System.Net;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using CefSharp;
 using CefSharp.WinForms.Internals;
@@ -67,7 +68,7 @@ namespace LandaTix.Code.JSObjects.Main
                     LogHelper.Log("/Home/Login    出错：" + ex);
                 }
             };
-            parentForm.InvokeOnUiThreadIfRequired(action);
+            Task.Run(action);
         }
 
         /// <summary>
@@ -110,7 +111,7 @@ namespace LandaTix.Code.JSObjects.Main
                     LogHelper.Log("/Account/Unlock    出错：" + ex);
                 }
             };
-            parentForm.InvokeOnUiThreadIfRequired(action);
+            Task.Run(action);
         }
 
         /// <summary>
@@ -151,7 +152,7 @@ namespace LandaTix.Code.JSObjects.Main
                     LogHelper.Log("/Account/Lock    出错：" + ex);
                 }
             };
-            parentForm.InvokeOnUiThreadIfRequired(action);
+            Task.Run(action);
         }
     }
 }
