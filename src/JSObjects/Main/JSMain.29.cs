@@ -25,9 +25,9 @@ namespace LandaTix.Code.JSObjects.Main
             Forms.FMain _fmain = HTMLGUI.ChatAction.MainForm;
             if (_fmain != null)
             {
-                // Invoke blocks the calling thread until the request and result check finish on
-                // the main form's thread.
-                _fmain.Invoke(new Action(() =>
+                // The request and result check run on a worker thread; only the result handling
+                // is marshalled to the form's thread.
+                System.Threading.Tasks.Task.Run(new Action(() =>
                 {
                     try
                     {
@@ -83,7 +83,7 @@ namespace LandaTix.Code.JSObjects.Main
             Forms.FMain _fmain = HTMLGUI.ChatAction.MainForm;
             if (_fmain != null)
             {
-                _fmain.Invoke(new Action(() =>
+                System.Threading.Tasks.Task.Run(new Action(() =>
                 {
                     try
                     {
