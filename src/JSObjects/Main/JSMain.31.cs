@@ -161,10 +161,13 @@ namespace LandaTix.Code.JSObjects.Main
                             code = (EnumErrorCode)(jData[Setting.String11262].Check_Int());
                         }
                         bool success = code == EnumErrorCode.success;
-                        // The callback runs whether or not the code is success; on failure the
-                        // error script then also runs.
-                        callback.ExecuteAsync(jData[Setting.String11286].ToString(Formatting.None));
-                        if (!success)
+                        // The callback runs only when the code is success; on failure only the
+                        // error script runs.
+                        if (success)
+                        {
+                            callback.ExecuteAsync(JsonConvert.SerializeObject(jData[Setting.String11286], Formatting.None));
+                        }
+                        else
                         {
                             f.ExecuteJavascript(Setting.String55566 + Setting.String1 + Setting.String19316);
                         }
