@@ -44,7 +44,7 @@ namespace LandaTix.Code.JSObjects.Main
 						}
 						else
 						{
-							parentForm.ExecuteJavascript("function(){alert('" + Setting.String52 + "')}");
+							parentForm.ExecuteJavascript("(function(){alert('" + Setting.String52 + "')})();");
 						}
 					});
 
@@ -88,7 +88,7 @@ namespace LandaTix.Code.JSObjects.Main
 						}
 						else
 						{
-							parentForm.ExecuteJavascript("function(){alert('" + Setting.String52 + "')}");
+							parentForm.ExecuteJavascript("(function(){alert('" + Setting.String52 + "')})();");
 						}
 					});
 
@@ -125,7 +125,7 @@ namespace LandaTix.Code.JSObjects.Main
 						}
 						else
 						{
-							parentForm.ExecuteJavascript("function(){alert('" + Setting.String52 + "')}");
+							parentForm.ExecuteJavascript("(function(){alert('" + Setting.String52 + "')})();");
 						}
 					});
 
