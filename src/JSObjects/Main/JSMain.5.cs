@@ -46,6 +46,8 @@ namespace LandaTix.Code.JSObjects.Main
                         new System.Threading.Thread(() =>
                         {
                             CommonClass.Log(jmdata.ui.visitorid.ToString() + "----" + jmdata.GetRemarks(0));
+                            try
+                            {
                             JObject jstemp = new JObject();
                             jstemp.Add("visitorid", jmdata.ui.visitorid);
                             string result = HttpModule.HttpPost_WithAuth(Config.ServerURL+"/client/getSingleCustomer", jstemp.ToString()).Html;
@@ -84,6 +86,15 @@ namespace LandaTix.Code.JSObjects.Main
                                     if (null != callback) { callback.ExecuteAsync(jobjact.ToString()); }
                                     return;
                                 }
+                            }
+                            }
+                            catch (Exception ex)
+                            {
+                                CommonClass.Log("leaveGetSingleCustomer:" + ex.ToString());
+                                JObject jerr = new JObject();
+                                jerr.Add("code", (int)EnumErrorCode.error);
+                                jerr.Add("remarks", jmdata.GetRemarks(0));
+                                callback.ExecuteAsync(jerr.ToString());
                             }
                         }) { IsBackground = false }.Start();
                         return;
