@@ -73,21 +73,24 @@ namespace LandaTix.Code.JSObjects.Main
                             string savePath = sfd.FileName;
                             string downloadUrl = string.Format("{0}/video/download?account_id={1}&sid={2}&filename={3}", Config.ServerURL, Config.AccountID, Config.SID, fileName);
                             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(downloadUrl);
-                            Stream stream = request.GetResponse().GetResponseStream();
-                            byte[] buffer = new byte[512];
-                            // Copies in 512-byte chunks until Read returns 0; a 1300-byte video
-                            // reads as 512, 512, 276, then 0.
-                            int size = stream.Read(buffer, 0, buffer.Length);
-                            // The target file is created only after the first read succeeds, and
-                            // File.Create overwrites an existing file.
-                            FileStream fs = File.Create(savePath);
-                            while (size > 0)
+                            using (WebResponse response = request.GetResponse())
+                            using (Stream stream = response.GetResponseStream())
                             {
-                                fs.Write(buffer, 0, size);
-                                size = stream.Read(buffer, 0, buffer.Length);
+                                byte[] buffer = new byte[512];
+                                // Copies in 512-byte chunks until Read returns 0; a 1300-byte video
+                                // reads as 512, 512, 276, then 0.
+                                int size = stream.Read(buffer, 0, buffer.Length);
+                                // The target file is created only after the first read succeeds, and
+                                // File.Create overwrites an existing file.
+                                using (FileStream fs = File.Create(savePath))
+                                {
+                                    while (size > 0)
+                                    {
+                                        fs.Write(buffer, 0, size);
+                                        size = stream.Read(buffer, 0, buffer.Length);
+                                    }
+                                }
                             }
-                            fs.Close();
-                            stream.Close();
                         }
 
                         parentForm.InvokeOnUiThreadIfRequired(() =>
@@ -98,15 +101,21 @@ namespace LandaTix.Code.JSObjects.Main
                                 }
                                 else
                                 {
-                                    parentForm.ExecuteJavascript(Res.Public.String33);
+                                    parentForm.ExecuteJavascript(@"showError(""" + Res.Public.String33 + @""")");
                                 }
                                 parentForm.ExecuteJavascript(Res.Main.String65);
                             });
                     }
                     catch (Exception ex)
                     {
-                        // Exceptions are only logged; the page gets no message for them.
+                        // Exceptions are logged; the page then gets the failure message and the
+                        // finish script.
                         LogHelper.Log("" + ex.ToString());
+                        parentForm.InvokeOnUiThreadIfRequired(() =>
+                            {
+                                parentForm.ExecuteJavascript(@"showError(""" + Res.Public.String33 + @""")");
+                                parentForm.ExecuteJavascript(Res.Main.String65);
+                            });
                     }
                 }).BeginInvoke(null, null);
             });
