@@ -52,24 +52,28 @@ namespace LandaTix.Code.JSObjects.Main
                                     {
                                         string postURL = string.Format(LandaTix.Res.Chat.String196, Config.ServerURL, Config.AccountID, Config.SID, filename);
                                         var request = WebRequest.Create(postURL);
-                                        var response = request.GetResponse();
-                                        var ms = response.GetResponseStream();
-                                        byte[] buffer = new byte[512];
-                                        var bytesRead = ms.Read(buffer, 0, buffer.Length);
-                                        // File.Create overwrites any existing file at the path
-                                        // picked in the dialog.
-                                        var file = System.IO.File.Create(sfd.FileName);
-                                        // Copies in 512-byte chunks until Read returns 0; a
-                                        // 1300-byte file takes reads of 512, 512 and 276 bytes,
-                                        // then one more returning 0.
-                                        while (bytesRead > 0)
+                                        using (var response = request.GetResponse())
+                                        using (var ms = response.GetResponseStream())
                                         {
-                                            file.Write(buffer, 0, bytesRead);
-                                            bytesRead = ms.Read(buffer, 0, buffer.Length);
-                                        }
+                                            byte[] buffer = new byte[512];
+                                            var bytesRead = ms.Read(buffer, 0, buffer.Length);
+                                            // File.Create overwrites any existing file at the path
+                                            // picked in the dialog.
+                                            using (var file = System.IO.File.Create(sfd.FileName))
+                                            {
+                                                // Copies in 512-byte chunks until Read returns 0; a
+                                                // 1300-byte file takes reads of 512, 512 and 276 bytes,
+                                                // then one more returning 0.
+                                                while (bytesRead > 0)
+                                                {
+                                                    file.Write(buffer, 0, bytesRead);
+                                                    bytesRead = ms.Read(buffer, 0, buffer.Length);
+                                                }
 
-                                        file.Close();
-                                        ms.Close();
+                                                file.Close();
+                                            }
+                                            ms.Close();
+                                        }
                                     }
                                     else
                                     {
@@ -106,9 +110,14 @@ namespace LandaTix.Code.JSObjects.Main
                     }
                     catch (Exception ee)
                     {
-                        // Exceptions are only logged; the page then gets neither a failure message
-                        // nor the finish message.
+                        // Exceptions are logged; the page then gets the failure message and the
+                        // finish message.
                         Code.Common.LogHelper.Log(LandaTix.Res.Main.String69 + ee.ToString());
+                        parentForm.InvokeOnUiThreadIfRequired(() =>
+                        {
+                            parentForm.ExecuteJavascript("" + LandaTix.Res.Public.String33 + "");
+                            parentForm.ExecuteJavascript(LandaTix.Res.AddfriendL.Addfriendmessage.String76);
+                        });
                     }
                 }).BeginInvoke(null, null);
             });
