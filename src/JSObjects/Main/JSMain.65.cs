@@ -107,6 +107,7 @@ namespace LandaTix.Code.JSObjects.Main
 						HttpResult result = HttpModule.HttpPost_WithAuth(url, new { visitorid = visitorid });
 
 						JObject jObj = null;
+						code = EnumErrorCode.error;
 						if (result.StatusCode == HttpStatusCode.OK)
 						{
 							jObj = JsonConvert.DeserializeObject(result.Html) as JObject;
