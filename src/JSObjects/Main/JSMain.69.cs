@@ -160,6 +160,8 @@ namespace LandaTix.Code.JSObjects.Main
         {
             Action action = async () =>
             {
+              try
+              {
                 JObject jData = new JObject();
                 EnumErrorCode code = EnumErrorCode.error;
 
@@ -188,6 +190,11 @@ namespace LandaTix.Code.JSObjects.Main
                 }
 
                 await (Task)javascriptCallback.ExecuteAsync(JsonConvert.SerializeObject(jData, Formatting.Indented));
+              }
+              catch (Exception ex)
+              {
+                LogHelper.Log("GetOperatorList error: " + ex.ToString());
+              }
             };
             Action taskActon = async () =>
             {
