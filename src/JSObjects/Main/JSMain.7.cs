@@ -135,7 +135,7 @@ EndFragment:{3:0000000000}
                 string url = param;
                 string action = HttpUtility.ParseQueryString(new Uri(url).Query)["action"] ?? "";
                 bool isFunction = action.IndexOf("open_fun:") == 0;
-                string action_url = "open_fun:" + HttpUtility.UrlDecode(action);
+                string action_url = HttpUtility.UrlDecode(action);
                 if (isFunction)
                 {
                     if (this.parentForm.GetLoginCpts().Count > 0)
@@ -149,10 +149,14 @@ EndFragment:{3:0000000000}
                     Cef.UIThreadTaskFactory.StartNew(delegate
                     {
                         MainApp.mainWebViewForm.browserContainer.Focus();
-                        MainApp.mainWebViewForm.browserContainer.FrameLoadEnd += (s, e) =>
+                        EventHandler<FrameLoadEndEventArgs> handler = null;
+                        handler = (s, e) =>
                         {
-                            MainApp.mainWebViewForm.browserContainer.GetMainFrame().ExecuteJavaScriptAsync("openFun('" + action_url + "')");
+                            if (!e.Frame.IsMain) return;
+                            MainApp.mainWebViewForm.browserContainer.FrameLoadEnd -= handler;
+                            MainApp.mainWebViewForm.browserContainer.GetMainFrame().ExecuteJavaScriptAsync("openFun('" + HttpUtility.JavaScriptStringEncode(action_url) + "')");
                         };
+                        MainApp.mainWebViewForm.browserContainer.FrameLoadEnd += handler;
                     });
                 }
                 MainApp.WindowManager.Open(url, isFunction);
@@ -313,7 +317,7 @@ EndFragment:{3:0000000000}
         {
             this.parentForm.Invoke(new Action(() =>
             {
-                this.parentForm.mainCefBrowser.ExecuteScriptAsync("updatePersonalAutoReply('" + json + "')");
+                this.parentForm.mainCefBrowser.ExecuteScriptAsync("updatePersonalAutoReply(" + JsonConvert.ToString(json, '\'') + ")");
             }));
         }
 
@@ -325,7 +329,7 @@ EndFragment:{3:0000000000}
         {
             this.parentForm.Invoke(new Action(() =>
             {
-                var result= this.parentForm.assitCefBrowser.EvaluateScriptAsync("updatePersonalAutoReply('" + json + "','"+sender+"')");
+                var result= this.parentForm.assitCefBrowser.EvaluateScriptAsync("updatePersonalAutoReply(" + JsonConvert.ToString(json, '\'') + ","+JsonConvert.ToString(sender, '\'')+")");
                 result.ContinueWith((s)=>{
                     if (javascriptCallback != null && javascriptCallback.IsDisposed == false)
                         javascriptCallback.ExecuteAsync(s.Result.Result);
