@@ -38,9 +38,9 @@ namespace LandaTix.Code.JSObjects.Main
                 // caught by the catch below.
                 parentForm.BeginInvoke(new Action(() =>
                 {
-                    // Any code other than success runs the error script in the main window instead
-                    // of the callback.
-                    if (code == EnumErrorCode.success)
+                    // Any code other than success, or a missing response object, runs the error script
+                    // in the main window instead of the callback.
+                    if (code == EnumErrorCode.success && jData != null)
                     {
                         // The page receives only the "data" field, as compact JSON.
                         callback.ExecuteAsync(JsonConvert.SerializeObject(jData["data"], Formatting.None));
@@ -78,7 +78,7 @@ namespace LandaTix.Code.JSObjects.Main
                     }
                     parentForm.InvokeOnUiThreadIfRequired(() =>
                     {
-                        if (code == EnumErrorCode.success)
+                        if (code == EnumErrorCode.success && jData != null)
                         {
                             jscb.ExecuteAsync(JsonConvert.SerializeObject(jData["data"], Formatting.None));
                         }
