@@ -256,6 +256,7 @@ namespace LandaTix.Code.JSObjects.Main
             // the result only through the callback: the list on success, otherwise Failure with
             // the numeric reply code and message.
             Task.Run(async ()=>{
+              try {
                 FastreplySearch param = new FastreplySearch()
                 {
                     Key = key
@@ -270,6 +271,11 @@ namespace LandaTix.Code.JSObjects.Main
                 {
                     javascriptCallback.Failure((int)result.ReplyCode, result.Message);
                 }
+              }
+              catch (Exception ex)
+              {
+                javascriptCallback.Failure(ex.HResult, ex.Message);
+              }
             });
         }
 
