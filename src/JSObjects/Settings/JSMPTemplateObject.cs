@@ -47,8 +47,11 @@ namespace LandaTix.Code.JSObjects.Settings
                     // already filled when the caller sees DialogResult.OK.
                     parentForm.Content = CheckData.Check_String(jData[Res.Define.MP_TEMPLATE_CONTENT]);
                     parentForm.AppData = CheckData.Check_String(jData[Res.Define.MP_TEMPLATE_APPDATA]);
-                    parentForm.DialogResult = DialogResult.OK;
-                    parentForm.Close();
+                    parentForm.InvokeOnUiThreadIfRequired(new Action(() =>
+                    {
+                        parentForm.DialogResult = DialogResult.OK;
+                        parentForm.Close();
+                    }));
                 }
             }
             catch (Exception e)
