@@ -43,7 +43,7 @@ namespace LandaTix.Code.JSObjects.Settings {
                             parentForm.ExecuteJavascript(callback + "(" + JsonConvert.ToString(JsonConvert.SerializeObject(jData["data"], Newtonsoft.Json.Formatting.None), '\'', StringEscapeHandling.EscapeHtml) + ")");
                         }
                         else {
-                            parentForm.ExecuteJavascript("('" + LandaTix.Res.Setting.String52 + "')");
+                            parentForm.ExecuteJavascript("alert('" + LandaTix.Res.Setting.String52 + "')");
                         }
                     });
                 }
@@ -104,7 +104,7 @@ namespace LandaTix.Code.JSObjects.Settings {
                             parentForm.ExecuteJavascript(callback + "(" + JsonConvert.ToString(JsonConvert.SerializeObject(jData["data"], Newtonsoft.Json.Formatting.None), '\'', StringEscapeHandling.EscapeHtml) + ")");
                         }
                         else {
-                            parentForm.ExecuteJavascript("('" + LandaTix.Res.Setting.String52 + "')");
+                            parentForm.ExecuteJavascript("alert('" + LandaTix.Res.Setting.String52 + "')");
                         }
                     });
                 }
