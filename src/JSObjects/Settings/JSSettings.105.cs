@@ -105,10 +105,11 @@ namespace LandaTix.Code.JSObjects.Settings
                                         }
                                         if (eiz.eiy.arraytags != null)
                                         {
-                                            // The tags field holds '|'-separated ids. Each
-                                            // matching tag name is appended to the field followed
-                                            // by '|'.
+                                            // The tags field holds '|'-separated ids. The field is
+                                            // cleared, then each matching tag name is appended to
+                                            // it followed by '|'.
                                             string[] tagIds = TypeConvert.ToString(dt.Rows[i]["tags"]).Split(new char[] { '|' });
+                                            dt.Rows[i]["tags"] = string.Empty;
                                             foreach (JToken tag in eiz.eiy.arraytags)
                                             {
                                                 for (int j = 0; j < tagIds.Length; j++)
