@@ -80,7 +80,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     }
                     else
                     {
-                        parentForm.ExecuteJavascript("({state:false,error:'" + Res.Setting.String1 + "'})");
+                        parentForm.ExecuteJavascript(callback + "({state:false,error:'" + Res.Setting.String1 + "'})");
                     }
                 });
             }
