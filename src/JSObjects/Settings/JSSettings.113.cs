@@ -69,7 +69,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     }
                     else
                     {
-                        parentForm.ExecuteJavascript($"resultErrorByStatusCode(" + Setting.String1 + ");");
+                        parentForm.ExecuteJavascript($"resultErrorByStatusCode(" + JsonConvert.SerializeObject(Setting.String1) + ");");
                     }
                 });
 
@@ -123,7 +123,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     }
                     else
                     {
-                        parentForm.ExecuteJavascript($"resultErrorByStatusCode(" + Setting.String52 + ");");
+                        parentForm.ExecuteJavascript($"resultErrorByStatusCode(" + JsonConvert.SerializeObject(Setting.String52) + ");");
                     }
                 });
 
