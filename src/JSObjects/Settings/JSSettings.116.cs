@@ -52,7 +52,7 @@ namespace LandaTix.Code.JSObjects.Settings
             bool flag = jsonData != null;
             if (flag)
             {
-                // The file dialog and the whole export run on the UI thread.
+                // The file dialog runs on the UI thread; the requests and the export run on a pool thread.
                 parentForm.InvokeOnUiThreadIfRequired(() =>
                 {
                     SaveFileDialog sfd = new SaveFileDialog();
@@ -72,6 +72,8 @@ namespace LandaTix.Code.JSObjects.Settings
                     dt.Columns.Add("MName", typeof(string));
                     dt.Columns.Add("MDeduct", typeof(string));
                     dt.Columns.Add("MResult", typeof(string));
+                    ThreadPool.QueueUserWorkItem(state =>
+                    {
                     bool next = true;
                     while (next)
                     {
@@ -140,6 +142,8 @@ namespace LandaTix.Code.JSObjects.Settings
                     {
                         flag5 = NPOIHelper.PageSaveToXls(filePath, dt, titleNames);
                     }
+                    parentForm.InvokeOnUiThreadIfRequired(() =>
+                    {
                     if (flag5)
                     {
                         parentForm.ExecuteJavascript("showSuccess('" + Res.Setting.String2 + "');");
@@ -148,6 +152,8 @@ namespace LandaTix.Code.JSObjects.Settings
                     {
                         parentForm.ExecuteJavascript("showError('" + Res.Setting.String3 + "');");
                     }
+                    });
+                    });
                 });
             }
             else
