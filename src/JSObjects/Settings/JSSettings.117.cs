@@ -65,7 +65,7 @@ namespace LandaTix.Code.JSObjects.Settings
                         }
                         else
                         {
-                            this.parentForm.ExecuteJavascript("({\"success\":false,\"msg\":\"" + Res.Setting.String1 + "\"})");
+                            this.parentForm.ExecuteJavascript(callback + "({\"success\":false,\"msg\":\"" + Res.Setting.String1 + "\"})");
                         }
                     });
                 }
@@ -111,7 +111,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     }
                     else
                     {
-                        this.parentForm.ExecuteJavascript("({\"success\":false,\"msg\":\"" + Res.Setting.String52 + "\"})");
+                        this.parentForm.ExecuteJavascript(callback + "({\"success\":false,\"msg\":\"" + Res.Setting.String52 + "\"})");
                     }
                 });
             }
