@@ -21,9 +21,10 @@ namespace LandaTix.Code.JSObjects.Settings {
             JObject obj = JsonConvert.DeserializeObject(page_url) as JObject;
             if (obj != null) {
                 json = JsonConvert.SerializeObject(obj, Formatting.None);
-                // Invoke is synchronous and the lambda reassigns the captured json, so the
+                // The export runs synchronously and the loop below reassigns json, so the
                 // returned string is the last request body sent. If the dialog is cancelled, it is
                 // the first serialization; if the input is not a JSON object, it is empty.
+                string fileName = null;
                 this.parentForm.Invoke(new Action(() => {
                     SaveFileDialog dialog = new SaveFileDialog();
                     dialog.Filter = Public.String6;
@@ -31,9 +32,13 @@ namespace LandaTix.Code.JSObjects.Settings {
                     if (dialog.ShowDialog() != DialogResult.OK) {
                         return;
                     }
+                    fileName = dialog.FileName;
+                }));
+                if (fileName == null) {
+                    return json;
+                }
                     int pageIndex = CheckData.Check_Int(obj["str_49962"]);
                     int pageSize = CheckData.Check_Int(obj["str_40020"]);
-                    string fileName = dialog.FileName;
                     DataTable table = new DataTable();
                     table.Columns.Add(new DataColumn("str_133456", typeof(string)));
                     table.Columns.Add(new DataColumn("str_132502", typeof(string)));
@@ -97,6 +102,7 @@ namespace LandaTix.Code.JSObjects.Settings {
                     if (table != null && table.Rows.Count > 0) {
                         saved = NPOIHelper.PageSaveToXls(fileName, table, headers);
                     }
+                    this.parentForm.Invoke(new Action(() => {
                     if (saved) {
                         this.parentForm.ExecuteJavascript("str_103900" + Setting.String51 + "str_19316");
                     } else {
