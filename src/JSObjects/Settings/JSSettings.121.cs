@@ -56,7 +56,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     }
                     else
                     {
-                        parentForm.ExecuteJavascript(Setting.String52 + EncodeJsStringContent(resultAPI.Html) + "')");
+                        parentForm.ExecuteJavascript("alert('" + Setting.String52 + EncodeJsStringContent(resultAPI.Html) + "')");
                     }
                 });
             }
