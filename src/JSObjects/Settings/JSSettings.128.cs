@@ -96,7 +96,7 @@ namespace LandaTix.Code.JSObjects.Settings
                             // string it must parse, with quotes inside escaped.
                             parentForm.ExecuteJavascript(callback + "(" + JsonConvert.ToString(JsonConvert.SerializeObject(jData["data"], Formatting.None), '\'') + ")");
                         }
-                        else if (string.Compare(errmsg, "0") == 0) {
+                        else if (!string.IsNullOrEmpty(errmsg) && string.Compare(errmsg, "0") != 0) {
                             parentForm.ExecuteJavascript("alert(" + JsonConvert.ToString(errmsg, '\'') + ")");
                         }
                         else {
