@@ -62,7 +62,7 @@ namespace LandaTix.Code.JSObjects.Settings
                 Graphics graphics = Graphics.FromImage(bitmap);
                 graphics.DrawImage(img, 0, 0, width, height);
 
-                bitmap.Save(path, filterIndex == 0 ? System.Drawing.Imaging.ImageFormat.Jpeg : System.Drawing.Imaging.ImageFormat.Png);
+                bitmap.Save(path, filterIndex == 1 ? System.Drawing.Imaging.ImageFormat.Jpeg : System.Drawing.Imaging.ImageFormat.Png);
                 img.Dispose();
                 stream.Close();
 
