@@ -162,13 +162,17 @@ namespace LandaTix.Code.JSObjects.Settings
                     this.parentForm.InvokeOnUiThreadIfRequired(() =>
                     {
                         #region 一级分类
-                        if (code != EnumErrorCode.success)
+                        if (code == EnumErrorCode.success)
+                        {
+                            this.parentForm.ExecuteJavascript("Show.Notice(" + JsonConvert.ToString(JsonConvert.SerializeObject(jData["data"], Formatting.None), '\'') + ");");
+                        }
+                        else if (code == EnumErrorCode.account_expired)
                         {
                             this.parentForm.ExecuteJavascript("Show.Warning('" + Res.Setting.String57 + "');");
                         }
                         else
                         {
-                            this.parentForm.ExecuteJavascript("Show.Notice('" + Res.Setting.String52 + "');");
+                            this.parentForm.ExecuteJavascript("Show.Warning('" + Res.Setting.String52 + "');");
                         }
                         #endregion
                     });
