@@ -105,7 +105,7 @@ namespace LandaTix.Code.JSObjects.Settings
                 string message = "";
                 WechatCustomCache cache = new WechatCustomCache();
                 FSettings parentForm = this.parentForm;
-                if ((parentForm.setRuntime2Tree.menuData != null) && (parentForm.setRuntime2Tree.menuData.data != null))
+                if ((parentForm.setRuntime2Tree.menuData != null) && (parentForm.setRuntime2Tree.menuData.data != null) && (parentForm.CurrFriend != null))
                 {
                     bool found = false;
                     foreach (FriendMenu menu in parentForm.setRuntime2Tree.menuData.data)
