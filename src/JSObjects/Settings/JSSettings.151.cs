@@ -75,7 +75,7 @@ namespace LandaTix.Code.JSObjects.Settings
                 {
                     if (!success)
                     {
-                        parentForm.ExecuteJavascript(Res.Setting.String52);
+                        parentForm.ExecuteJavascript(string.Concat("alert(", JsonConvert.SerializeObject(Res.Setting.String52), ")"));
                         return;
                     }
                     parentForm.ExecuteJavascript(string.Concat(callback, "(", JsonConvert.SerializeObject(jData, Formatting.None), ")"));
