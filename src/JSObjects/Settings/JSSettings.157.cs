@@ -61,7 +61,7 @@ namespace LandaTix.Code.JSObjects.Settings
                         }
                         else
                         {
-                            parentForm.ExecuteJavascript("showMessage(" + null + "," + Setting.String1 + ")");
+                            parentForm.ExecuteJavascript("showMessage(null," + JsonConvert.SerializeObject(Setting.String1) + ")");
                         }
                     });
 
@@ -107,7 +107,7 @@ namespace LandaTix.Code.JSObjects.Settings
                         }
                         else
                         {
-                            parentForm.ExecuteJavascript("showMessage(" +null+ "," + Setting.String1 + ")");
+                            parentForm.ExecuteJavascript("showMessage(null," + JsonConvert.SerializeObject(Setting.String1) + ")");
                         }
                     });
 
