@@ -73,12 +73,12 @@ namespace LandaTix.Code.JSObjects.Settings
                     else if (string.Compare(errmsg, "Server Error") == 0)
                     {
                         //顯示具體的伺服器錯誤訊息Debug用
-                        parentForm.ExecuteJavascript("(" + "false" + ",'" + errmsg + "'" + ")");
+                        parentForm.ExecuteJavascript(callback + "(" + "false" + ",'" + errmsg + "'" + ")");
                     }
                     else
                     {
                         //修改密碼失敗...
-                        parentForm.ExecuteJavascript("(" + "false" + ",'" + Res.Setting.String52 + "'" + ")");
+                        parentForm.ExecuteJavascript(callback + "(" + "false" + ",'" + Res.Setting.String52 + "'" + ")");
                     }
                 });
             }
@@ -133,7 +133,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     }
                     else
                     {
-                        parentForm.ExecuteJavascript("(" + "false" + ",'" + Res.Setting.String52 + "'" + ")");
+                        parentForm.ExecuteJavascript(callback + "(" + "false" + ",'" + Res.Setting.String52 + "'" + ")");
                     }
                 });
             }
@@ -184,7 +184,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     }
                     else
                     {
-                        parentForm.ExecuteJavascript("(" + "false" + ",'" + Res.Setting.String52 + "'" + ")");
+                        parentForm.ExecuteJavascript(callback + "(" + "false" + ",'" + Res.Setting.String52 + "'" + ")");
                     }
                 });
             }
