@@ -81,8 +81,12 @@ namespace LandaTix.Code.JSObjects.Settings
 					}
 					catch (Exception ex)
 					{
-						// Failures are only logged here, and the page's callback is never called.
+						// Failures are logged here and reported to the page as an error.
 						LogHelper.Log("" + ex.ToString());
+						parentForm.InvokeOnUiThreadIfRequired(delegate
+						{
+							parentForm.ExecuteJavascript("" + Setting.String52 + "");
+						});
 					}
 				}).BeginInvoke(null, null);
 			})();
@@ -135,6 +139,10 @@ namespace LandaTix.Code.JSObjects.Settings
 					catch (Exception ex)
 					{
 						LogHelper.Log("" + ex.ToString());
+						parentForm.InvokeOnUiThreadIfRequired(delegate
+						{
+							OnMediaUploaded(EnumErrorCode.error, null, ofd.SafeFileName, callback);
+						});
 					}
 				}).BeginInvoke(null, null);
 			})();
