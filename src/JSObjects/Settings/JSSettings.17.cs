@@ -168,10 +168,10 @@ namespace LandaTix.Code.JSObjects.Settings
                                 if (flag2)
                                 {
                                     // "data" is read only when the delegate runs. A response
-                                    // without "data" throws at this ToString.
+                                    // without "data" leaves url null.
                                     Result result = new Result(errorCode)
                                     {
-                                        url = jData["data"].ToString()
+                                        url = jData["data"]?.ToString()
                                     };
                                     cb1.ExecuteAsync(result);
                                     cb1.Dispose();
@@ -434,7 +434,7 @@ namespace LandaTix.Code.JSObjects.Settings
 
         /// <summary>
         /// Sends a reply under the name "wxKeFuGetParameters" unless an exception occurs. The reply
-        /// carries only the code, never the response data.
+        /// carries the code and the server's "data" token.
         /// </summary>
         private void RequestParameters()
         {
@@ -462,7 +462,10 @@ namespace LandaTix.Code.JSObjects.Settings
                 // delegate captures do not change afterwards.
                 this.parentForm.InvokeAction(delegate
                 {
-                    this.parentForm.JScript.TriggerJsCallback("wxKeFuGetParameters", new Result(code));
+                    this.parentForm.JScript.TriggerJsCallback("wxKeFuGetParameters", new Result(code)
+                    {
+                        data = jData != null ? jData["data"] : null
+                    });
                 });
             }
             catch (Exception e)
