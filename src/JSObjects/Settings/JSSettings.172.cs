@@ -119,7 +119,7 @@ namespace LandaTix.Code.JSObjects.Settings
 						}
 						else
 						{
-							this.parentForm.ExecuteJavascript("Public.ShowReturnValue(" + Res.Public.String48 + ",\"msg_warn\");");
+							this.parentForm.ExecuteJavascript("Public.ShowReturnValue(" + JsonConvert.SerializeObject(Res.Public.String48) + ",\"msg_warn\");");
 						}
 					});
 				}
