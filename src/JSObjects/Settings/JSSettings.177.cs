@@ -43,7 +43,7 @@ namespace LandaTix.Code.JSObjects.Settings
                         }
                         else
                         {
-                            this.parentForm.ExecuteJavascript("({success:false,code:-1,message:\"" + LandaTix.Res.Setting.String52 + "\"});");
+                            this.parentForm.ExecuteJavascript(callback + "({success:false,code:-1,message:\"" + LandaTix.Res.Setting.String52 + "\"});");
                         }
                     });
                 }
@@ -92,7 +92,7 @@ namespace LandaTix.Code.JSObjects.Settings
                         }
                         else
                         {
-                            this.parentForm.ExecuteJavascript("({success:false,code:-1,message:\"" + LandaTix.Res.Setting.String52 + "\"});");
+                            this.parentForm.ExecuteJavascript(callback + "({success:false,code:-1,message:\"" + LandaTix.Res.Setting.String52 + "\"});");
                         }
                     });
 
@@ -186,7 +186,7 @@ namespace LandaTix.Code.JSObjects.Settings
                         }
                         else
                         {
-                            this.parentForm.ExecuteJavascript("({success:false,code:-1,message:\"" + LandaTix.Res.Setting.String1 + "\"});");
+                            callback.ExecuteAsync(JsonConvert.SerializeObject(new { success = false, code = -1, message = LandaTix.Res.Setting.String1 }, Newtonsoft.Json.Formatting.None));
                         }
                     });
                 }
