@@ -48,7 +48,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     }
                     else
                     {
-                        parentForm.ExecuteJavascript("(" + ToSettingsResultJson(0, Setting.String52) + ")");
+                        parentForm.ExecuteJavascript(callback + "(" + ToSettingsResultJson(0, Setting.String52) + ")");
                     }
                 }));
             }
@@ -99,7 +99,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     }
                     else
                     {
-                        parentForm.ExecuteJavascript("(" + ToSettingsResultJson(0, Setting.String52) + ")");
+                        parentForm.ExecuteJavascript(callback + "(" + ToSettingsResultJson(0, Setting.String52) + ")");
                     }
                 }));
             }
