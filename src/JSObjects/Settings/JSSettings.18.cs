@@ -95,7 +95,7 @@ namespace LandaTix.Code.JSObjects.Settings
                 HttpResult result = HttpModule.HttpPost_WithAuth(serviceUrl, new { eType = 20 });
                 bool isok = result.Status == System.Net.HttpStatusCode.OK;
                 JObject jData = null;
-                EnumErrorCode code = EnumErrorCode.success;
+                EnumErrorCode code = EnumErrorCode.error;
                 if (isok)
                 {
                     jData = JsonConvert.DeserializeObject(result.Result) as JObject;
@@ -176,7 +176,7 @@ namespace LandaTix.Code.JSObjects.Settings
                 HttpResult result = HttpModule.HttpPost_WithAuth(serviceUrl, null);
                 bool isok = result.Status == System.Net.HttpStatusCode.OK;
                 JObject jData = null;
-                EnumErrorCode code = EnumErrorCode.success;
+                EnumErrorCode code = EnumErrorCode.error;
                 if (isok)
                 {
                     jData = JsonConvert.DeserializeObject(result.Result) as JObject;
@@ -217,7 +217,7 @@ namespace LandaTix.Code.JSObjects.Settings
                 HttpResult result = HttpModule.HttpPost_WithAuth(serviceUrl,null);
                 bool isok = result.Status == System.Net.HttpStatusCode.OK;
                 JObject jData = null;
-                EnumErrorCode code = EnumErrorCode.success;
+                EnumErrorCode code = EnumErrorCode.error;
                 if (isok)
                 {
                     jData = JsonConvert.DeserializeObject(result.Result) as JObject;
@@ -299,7 +299,7 @@ namespace LandaTix.Code.JSObjects.Settings
                 HttpResult result = HttpModule.HttpPost_WithAuth(serviceUrl, null);
                 bool isok = result.Status == System.Net.HttpStatusCode.OK;
                 JObject jData = null;
-                EnumErrorCode code = EnumErrorCode.success;
+                EnumErrorCode code = EnumErrorCode.error;
                 if (isok)
                 {
                     jData = JsonConvert.DeserializeObject(result.Result) as JObject;
