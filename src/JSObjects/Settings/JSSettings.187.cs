@@ -107,7 +107,7 @@ namespace LandaTix.Code.JSObjects.Settings
                             }
                             else
                             {
-                                parentForm.ExecuteJavascript(@"edit_fail(" + jData["data"] + @",'" +
+                                parentForm.ExecuteJavascript(@"edit_fail(" + JsonConvert.SerializeObject(jData["data"]) + @",'" +
                                      LandaTix.Res.Setting.String10 + @"');");
                             }
                         }
