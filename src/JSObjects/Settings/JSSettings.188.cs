@@ -121,7 +121,7 @@ namespace LandaTix.Code.JSObjects.Settings
 					{
 						// Formatting.None keeps the JSON on one line inside the injected script
 						// string.
-						this.parentForm.ExecuteJavascript(Res.Setting.String52 + Newtonsoft.Json.JsonConvert.SerializeObject(rObj["data"], Newtonsoft.Json.Formatting.None) + "'}");
+						this.parentForm.ExecuteJavascript(Res.Setting.String52 + Newtonsoft.Json.JsonConvert.SerializeObject(rObj["data"], Newtonsoft.Json.Formatting.None).Replace("\\", "\\\\").Replace("'", "\\'") + "'}");
 					}
 					else
 					{
