@@ -21,9 +21,9 @@ namespace LandaTix.Code.JSObjects.Settings
         /// </summary>
         public void SelectImage(string istmp, string isthumb, IJavascriptCallback callback)
         {
-            // BeginInvoke runs this on a thread-pool thread and returns at once, so the result
+            // The dialog is shown on the form's UI thread and this returns at once, so the result
             // reaches the page only through the callback or a page script.
-            new Action(()=> {
+            parentForm.BeginInvoke(new Action(()=> {
                 OpenFileDialog ofd = new OpenFileDialog();
 
                 ofd.Filter = Res.Setting.String17 ;
@@ -114,7 +114,7 @@ namespace LandaTix.Code.JSObjects.Settings
                         }
                     }).BeginInvoke(null, null);
                 }
-            }).BeginInvoke(null, null);
+            }));
         }
     }
 }
