@@ -55,7 +55,7 @@ namespace LandaTix.Code.JSObjects.Settings
                 parentForm.InvokeOnUiThreadIfRequired(() => {
                     if (code == EnumErrorCode.success)
                     {
-                        jscb.ExecuteAsync(new { code = code, data = jData["data"] }.ToString());
+                        jscb.ExecuteAsync(JsonConvert.SerializeObject(new { code = code, data = jData["data"] }));
                     }
                     else
                     {
