@@ -101,13 +101,17 @@ namespace LandaTix.Code.JSObjects.Settings
                 #region 修改登录密码
                 string url = Config.ServerURL + "updatePassword";
                 HttpResult result = HttpModule.HttpPost_WithAuth(url, JsonConvert.DeserializeObject(param));
-                JObject jData = JsonConvert.DeserializeObject(result.Html) as JObject;
+                JObject jData = null;
                 EnumErrorCode code = EnumErrorCode.error;
                 if (result.StatusCode == System.Net.HttpStatusCode.OK)
                 {
-                    // Only a code of 0 counts as success here, while the update check casts the
-                    // server code straight to EnumErrorCode.
-                    code = CheckData.Check_Int(jData["code"]) == 0 ? EnumErrorCode.success : EnumErrorCode.error;
+                    jData = JsonConvert.DeserializeObject(result.Html) as JObject;
+                    if (jData != null)
+                    {
+                        // Only a code of 0 counts as success here, while the update check casts the
+                        // server code straight to EnumErrorCode.
+                        code = CheckData.Check_Int(jData["code"]) == 0 ? EnumErrorCode.success : EnumErrorCode.error;
+                    }
                 }
                 this.parentForm.InvokeOnUiThreadIfRequired(new Action(() =>
                 {
