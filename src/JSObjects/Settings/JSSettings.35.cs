@@ -61,7 +61,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     {
                         // Every failure shows the same message; the server's own error code is not
                         // passed to the page.
-                        this.parentForm.ExecuteJavascript(Setting.String52 + ":" + ConstDefine.gstrerror + ":" + 19316);
+                        this.parentForm.ExecuteJavascript("alert(" + JsonConvert.SerializeObject(Setting.String52 + ":" + ConstDefine.gstrerror + ":" + 19316) + ");");
                     }
                 });
             }
@@ -109,7 +109,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     }
                     else
                     {
-                        this.parentForm.ExecuteJavascript(Setting.String52 + ":" + ConstDefine.gstrerror + ":" + 19316);
+                        this.parentForm.ExecuteJavascript("alert(" + JsonConvert.SerializeObject(Setting.String52 + ":" + ConstDefine.gstrerror + ":" + 19316) + ");");
                     }
                 });
             }
