@@ -195,7 +195,7 @@ namespace LandaTix.Code.JSObjects.Settings
                                 "showBottomMsg(",
                                 JsonConvert.SerializeObject(string.Concat(
                                     Res.Setting.String52, ":",
-                                    jData["message"])), ")"));
+                                    jData == null ? null : jData["message"])), ")"));
                         }
                         else
                         {
