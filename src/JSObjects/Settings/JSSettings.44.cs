@@ -28,7 +28,7 @@ namespace LandaTix.Code.JSObjects.Settings
                 string name = null;
 
                 FastreplyGroupItem item = AppCache.MyFastReplyGroup.Find(a => a.id == (int)jObject["id"]);
-                id = item.id;
+                id = item != null ? item.id : 0;
 
                 if (EnumJS.edit == (EnumJS)(int)jObject["type"])
                 {
@@ -177,7 +177,7 @@ namespace LandaTix.Code.JSObjects.Settings
                 string html;
 
                 FastreplyItem item = AppCache.MyFastReply.Find(a => a.id == (int)jObject["id"]);
-                id = item.id;
+                id = item != null ? item.id : 0;
 
                 if (EnumJS.edit == (EnumJS)(int)jObject["type"])
                 {
