@@ -8,6 +8,7 @@ using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
 using System.Net;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using LandaTix.Res;
 
@@ -18,7 +19,7 @@ namespace LandaTix.Code.JSObjects.Settings
         #region 快捷回复-修改同步数据
         public void SynchUpdateFastReplyData(string json, IJavascriptCallback callback)
         {
-            this.parentForm.InvokeOnUiThreadIfRequired(() =>
+            Task.Run(() =>
             {
                 try
                 {
