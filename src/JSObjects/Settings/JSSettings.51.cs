@@ -338,6 +338,7 @@ namespace LandaTix.Code.JSObjects.Settings
                 if (dialog.ShowDialog() == DialogResult.OK)
                 {
                     System.IO.File.Copy(dialog.FileName, filePath, true);
+                    isok = 200;
                 }
                 callback.ExecuteAsync(JsonConvert.SerializeObject(new JObject()
                 {
@@ -363,7 +364,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     if (!filePath.Contains("/chatupload") && !filePath.Contains("/bidpic"))
                     {
                         newFilePath = $"{newFilePath}_100.png";
-                        System.IO.File.Copy(filePath, newFilePath);
+                        System.IO.File.Copy(filePath, newFilePath, true);
                     }
                     else
                         newFilePath = filePath;
@@ -372,18 +373,22 @@ namespace LandaTix.Code.JSObjects.Settings
                 else if (filePath.Contains(".bmp") || filePath.Contains(".jpg") || filePath.Contains(".jpeg"))
                 {
                     if (!filePath.Contains("/chatupload") && !filePath.Contains("/bidpic"))
+                    {
                         newFilePath = $"{newFilePath}_100.bmp";
+                        ImageHelper.makeThumbnail(filePath, newFilePath, 100, 100);
+                    }
                     else
                         newFilePath = filePath;
-                    ImageHelper.makeThumbnail(filePath, newFilePath, 100, 100);
                 }
                 else if (filePath.Contains(".gif"))
                 {
                     if (!filePath.Contains("/chatupload") && !filePath.Contains("/bidpic"))
+                    {
                         newFilePath = $"{newFilePath}_100.gif";
+                        System.IO.File.Copy(filePath, newFilePath, true);
+                    }
                     else
                         newFilePath = filePath;
-                    System.IO.File.Copy(filePath, newFilePath);
                 }
                 else //默认是视频
                 {
