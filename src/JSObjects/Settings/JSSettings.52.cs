@@ -94,7 +94,7 @@ namespace LandaTix.Code.JSObjects.Settings
                 //执行事件
                 parentForm.Invoke(new Action(delegate ()
                 {
-                    if (code == EnumErrorCode.success)
+                    if (code == EnumErrorCode.success && jData != null)
                     {
                         // On success, the page gets only the data part of the server reply,
                         // serialized on one line.
