@@ -76,9 +76,10 @@ namespace LandaTix.Code.JSObjects.Settings
                 string url = Config.ServerURL + 102771;
                 HttpResult result = HttpModule.HttpPost_WithAuth(url, JsonConvert.DeserializeObject(param));
                 EnumErrorCode code = EnumErrorCode.success;
+                JObject jData = null;
                 if (result.StatusCode == HttpStatusCode.OK)
                 {
-                    JObject jData = JsonConvert.DeserializeObject(result.Html) as JObject;
+                    jData = JsonConvert.DeserializeObject(result.Html) as JObject;
                     if (jData != null)
                     {
                         code = (EnumErrorCode)CheckData.Check_Int(jData["code"]);
@@ -87,7 +88,7 @@ namespace LandaTix.Code.JSObjects.Settings
 
                 parentForm.InvokeOnUiThreadIfRequired(() =>
                 {
-                    if (code == EnumErrorCode.success)
+                    if (code == EnumErrorCode.success && jData != null)
                     {
                         (parentForm as FSettings).ExecuteJavascript("");
                     }
@@ -110,9 +111,10 @@ namespace LandaTix.Code.JSObjects.Settings
                 string url = Config.ServerURL + 106036;
                 HttpResult result = HttpModule.HttpPost_WithAuth(url, JsonConvert.DeserializeObject(param));
                 EnumErrorCode code = EnumErrorCode.success;
+                JObject jData = null;
                 if (result.StatusCode == HttpStatusCode.OK)
                 {
-                    JObject jData = JsonConvert.DeserializeObject(result.Html) as JObject;
+                    jData = JsonConvert.DeserializeObject(result.Html) as JObject;
                     if (jData != null)
                     {
                         code = (EnumErrorCode)CheckData.Check_Int(jData["code"]);
@@ -121,7 +123,7 @@ namespace LandaTix.Code.JSObjects.Settings
 
                 parentForm.InvokeOnUiThreadIfRequired(() =>
                 {
-                    if (code == EnumErrorCode.success)
+                    if (code == EnumErrorCode.success && jData != null)
                     {
                         (parentForm as FSettings).ExecuteJavascript("");
                     }
