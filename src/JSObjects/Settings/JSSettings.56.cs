@@ -47,7 +47,7 @@ namespace LandaTix.Code.JSObjects.Settings
                 }
                 else
                 {
-                    parentForm.InvokeOnUiThreadIfRequired(() => parentForm.ExecuteJavascript(ResString.Setting_ShowWaitting));
+                    parentForm.InvokeOnUiThreadIfRequired(() => parentForm.ExecuteJavascript("alert('" + Setting.String1 + "');"));
                 }
             }
             catch (Exception ex)
