@@ -62,7 +62,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     }
                     else
                     {
-                        code = EnumErrorCode.success;
+                        code = EnumErrorCode.error;
                     }
 
                     // The work runs on a pool thread, so the script alert is marshalled to the UI
@@ -124,7 +124,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     }
                     else
                     {
-                        code = EnumErrorCode.success;
+                        code = EnumErrorCode.error;
                     }
 
                     parentForm.InvokeOnUiThreadIfRequired(() =>
