@@ -97,7 +97,7 @@ namespace LandaTix.Code.JSObjects.Settings
                 jParam.Remove("UserSignature");
                 if (istmp > 0)
                 {
-                    var filepath = jParam["thumb"];
+                    var filepath = str_UserHeadPic;
                     if (filepath == null)
                     {
                         jParam["UserHeadPic"] = "";
