@@ -77,7 +77,7 @@ namespace LandaTix.Code.JSObjects.Settings
                         {
                             if (code != EnumErrorCode.success)
                             {
-                                parentForm.ExecuteJavascript(Public.String33 + Public.String33 + Public.String32);
+                                parentForm.ExecuteJavascript(Public.String33 + Setting.String72 + Public.String32);
                             }
                             else
                             {
