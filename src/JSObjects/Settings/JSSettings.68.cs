@@ -113,7 +113,7 @@ namespace LandaTix.Code.JSObjects.Settings
                         url = Config.ServerURL + @"/tset/updateMyInfo.ashx";
                     }
 
-                    HttpResult HTML = HttpModule.HttpPost_WithAuth(url, JsonConvert.SerializeObject(json));
+                    HttpResult HTML = HttpModule.HttpPost_WithAuth(url, JsonConvert.SerializeObject(jSource));
                     bool Status = HTML.StatusCode == System.Net.HttpStatusCode.OK ? true : false;
                     dynamic jData = null;
                     bool success = false;
