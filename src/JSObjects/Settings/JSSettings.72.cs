@@ -63,7 +63,7 @@ namespace LandaTix.Code.JSObjects.Settings
                         }
                         else
                         {
-                            parentForm.ExecuteJavascript(",'" + Setting.String1 + "')");
+                            parentForm.ExecuteJavascript(callback + "(1,'" + Setting.String1 + "')");
                         }
                     });
                 }
@@ -111,7 +111,7 @@ namespace LandaTix.Code.JSObjects.Settings
                         }
                         else
                         {
-                            parentForm.ExecuteJavascript(",'" + Setting.String1 + "')");
+                            parentForm.ExecuteJavascript(callback + "(1,'" + Setting.String1 + "')");
                         }
                     });
                 }
