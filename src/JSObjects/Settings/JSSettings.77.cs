@@ -70,7 +70,7 @@ namespace LandaTix.Code.JSObjects.Settings
                         }
                         else
                         {
-                            parentForm.ExecuteJavascript(Setting.JS_MODIFY_MOBIL_S1 + Setting.Error + Setting.JS_MODIFY_MOBIL_S2 + EncodeForScript(resultJson[Setting.MODIFY_MOBIL_ERROR]) + Setting.JS_MODIFY_MOBIL_S3);
+                            parentForm.ExecuteJavascript(Setting.JS_MODIFY_MOBIL_S1 + Setting.Error + Setting.JS_MODIFY_MOBIL_S2 + EncodeForScript(resultJson == null ? null : resultJson[Setting.MODIFY_MOBIL_ERROR]) + Setting.JS_MODIFY_MOBIL_S3);
                         }
                     });
                 }
@@ -236,7 +236,7 @@ namespace LandaTix.Code.JSObjects.Settings
                         }
                         else
                         {
-                            parentForm.ExecuteJavascript(Setting.JS_SETTING_S1 + Res.Setting.String52 + Setting.JS_SETTING_S2 + EncodeForScript(resultJson[Setting.MODIFY_MOBIL_ERROR]) + Setting.JS_SETTING_S3);
+                            parentForm.ExecuteJavascript(Setting.JS_SETTING_S1 + Res.Setting.String52 + Setting.JS_SETTING_S2 + EncodeForScript(resultJson == null ? null : resultJson[Setting.MODIFY_MOBIL_ERROR]) + Setting.JS_SETTING_S3);
                         }
                     });
                 }
