@@ -83,7 +83,7 @@ namespace LandaTix.Code.JSObjects.Settings
                 {
                     return;
                 }
-                HttpResult httpResult = HttpModule.HttpPost_WithAuth(strUrl, JsonConvert.SerializeObject(json));
+                HttpResult httpResult = HttpModule.HttpPost_WithAuth(strUrl, JsonConvert.SerializeObject(jObj));
                 bool success = false;
                 JObject jData = null;
                 if (httpResult.StatusCode == HttpStatusCode.OK)
