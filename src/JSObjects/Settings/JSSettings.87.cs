@@ -112,7 +112,7 @@ namespace LandaTix.Code.JSObjects.Settings
 
                         // The encoded image is stretched to width×width whatever its encoded size.
                         g.DrawImage(image, border, border, imageSize, imageSize);
-                        qrBitmap.Save(savefile, index == 0 ? System.Drawing.Imaging.ImageFormat.Jpeg : System.Drawing.Imaging.ImageFormat.Png);
+                        qrBitmap.Save(savefile, index == 1 ? System.Drawing.Imaging.ImageFormat.Jpeg : System.Drawing.Imaging.ImageFormat.Png);
 
                         this.parentForm.InvokeOnUiThreadIfRequired(() =>
                         {
