@@ -116,8 +116,7 @@ namespace LandaTix.Code.JSObjects.Settings {
                     return;
                 }
 
-                // Only "__time__" gets an answer. Any other non-blank name returns without calling
-                // the callback, so the page waits with no reply.
+                // Only "__time__" gets a value. Any other non-blank name is answered with false.
                 if (param == "__time__") {
                     Model_SystemSetting ms = new Model_SystemSetting();
                     ms.code = "SYS_TIME";
@@ -125,12 +124,19 @@ namespace LandaTix.Code.JSObjects.Settings {
                     ms.section = "GLOBAL";
                     string res = new JSSettingsController().GetSystemSettingComm(ms);
                     // Strips the exact success envelope {"code":0,"message":"操作成功","body":"…"} so
-                    // only the body text is left. Any other reply keeps its wrapper, and
-                    // DateTime.Parse below then throws. The parse uses the current culture.
+                    // only the body text is left. Any other reply keeps its wrapper, fails to
+                    // parse below and is answered with false. The parse uses the current culture.
                     res = res.Replace("{\"code\":0,\"message\":\"操作成功\",\"body\":\"", "").Replace("\"}", "");
                     // 前端格式MM/dd/yyyy HH:mm:ss
 
-                    string time = DateTime.Parse(res).ToString("MM/dd/yyyy HH:mm:ss");
+                    DateTime parsed;
+                    if (!DateTime.TryParse(res, out parsed)) {
+                        if (jscb != null) {
+                            jscb.ExecuteAsync(false);
+                        }
+                        return;
+                    }
+                    string time = parsed.ToString("MM/dd/yyyy HH:mm:ss");
 
 
                     // The reply uses the MM/dd/yyyy HH:mm:ss format the page expects. In a .NET
@@ -138,6 +144,8 @@ namespace LandaTix.Code.JSObjects.Settings {
                     if (jscb != null) {
                         jscb.ExecuteAsync(time);
                     }
+                } else if (jscb != null) {
+                    jscb.ExecuteAsync(false);
                 }
             };
 
