@@ -129,8 +129,9 @@ namespace LandaTix.Code.JSObjects.Settings
                     HttpResult result = HttpModule.HttpPost_WithAuth(url, "");
                     param = JsonConvert.DeserializeObject(result.Html) as JObject;
 
-                    // Any JSON object counts as success, whatever its status code or err_code.
-                    if (param != null)
+                    // Only an OK reply whose err_code is success counts as success.
+                    if (param != null && result.StatusCode == HttpStatusCode.OK
+                        && (EnumErrorCode)CheckData.Check_Int(param["err_code"]) == EnumErrorCode.success)
                     {
                         parentForm.ExecuteJavascript(callback + "({\"success\":true})");
                     }
@@ -229,9 +230,10 @@ namespace LandaTix.Code.JSObjects.Settings
                     }
                 }
 
-                // The success flag reflects only the HTTP status, so an OK reply whose "success"
-                // is not "1" yields, for callback "cb", cb({"success":true,"fileList":[]}).
-                parentForm.ExecuteJavascript(string.Format("{0}({{\"success\":{1},\"fileList\":{2}}})", callback, (result != null && result.StatusCode == System.Net.HttpStatusCode.OK) ? "true" : "false", jData.ToString()));
+                // The success flag is set only when the server reported success and a file was
+                // added, so an OK reply whose "success" is not "1" yields
+                // cb({"success":false,"fileList":[]}) for callback "cb".
+                parentForm.ExecuteJavascript(string.Format("{0}({{\"success\":{1},\"fileList\":{2}}})", callback, jData.Count > 0 ? "true" : "false", jData.ToString()));
             });
         }
     }
