@@ -55,7 +55,8 @@ namespace LandaTix.Code.JSObjects.Settings
                         }
                         else
                         {
-                            parentForm.ExecuteJavascript("{json:'{{  success:false ,message:\"" + Res.Setting.String1 + "\"  }}' }");
+                            var error = JsonConvert.SerializeObject(new { success = false, message = Res.Setting.String1 }, Formatting.None);
+                            parentForm.ExecuteJavascript(callback + "(" + error + ")");
                         }
                     });
                 }
@@ -102,7 +103,7 @@ namespace LandaTix.Code.JSObjects.Settings
                         }
                         else
                         {
-                            parentForm.ExecuteJavascript("{json:'{{  success:false ,message:\"" + Res.Setting.String1 + "\"  }}' }");
+                            callback.ExecuteAsync(JsonConvert.SerializeObject(new { success = false, message = Res.Setting.String1 }, Formatting.None));
                         }
                     });
                 }
