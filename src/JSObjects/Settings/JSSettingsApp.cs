@@ -152,11 +152,11 @@ namespace LandaTix.Code.JSObjects.Settings
                             // content: absent or 1 means show, 0 means hide.
                             if (_temp == null || Convert.ToInt32(_temp) == 1)
                             {
-                                ShowMsgContentToggleSet(true);
+                                this.parentForm.Invoke(new Action(() => ShowMsgContentToggleSet(true)));
                             }
                             else
                             {
-                                ShowMsgContentToggleSet(false);
+                                this.parentForm.Invoke(new Action(() => ShowMsgContentToggleSet(false)));
                             }
                             // If the member is not a JSON object, `as` yields null and the
                             // callback is skipped.
