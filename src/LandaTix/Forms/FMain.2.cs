@@ -299,7 +299,7 @@ namespace LandaTix.Forms
 
         private void tsmiShowMain_Click(object sender, EventArgs e)
         {
-            ShowMain();
+            ShowMain(true);
         }
 
         private void tsmiLogout_Click(object sender, EventArgs e)
