@@ -57,6 +57,7 @@ namespace LandaTix.Forms
                             {
                                 SessionCacheManager.AddSessionItem(newsessionmsg.session, false);
                                 if (!visitorids.Contains(newsessionmsg.visitorid)) { visitorids.Add(newsessionmsg.visitorid); }
+                                if (!visitorremind.Contains(newsessionmsg.visitorid)) { visitorremind.Add(newsessionmsg.visitorid); }
                             }
                             break;
                         //访客正在输入
