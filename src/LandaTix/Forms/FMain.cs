@@ -281,13 +281,11 @@ namespace LandaTix.Forms
                 }));
 
                 //去重
-                var newchatset = new List<string>();
-                RemoveRepeat(chatset, newchatset);
+                var newchatset = chatset == null ? new List<string>() : chatset.Distinct().ToList();
                 var chatlists = ToObjects(newchatset);
 
 
-                var newrecentchatset = new List<string>();
-                RemoveRepeat(recentchatset, newrecentchatset, newchatset);
+                var newrecentchatset = recentchatset == null ? new List<string>() : recentchatset.Distinct().ToList();
                 var recentlist = ToObjects(newrecentchatset);
 
                 foreach (var chat in chatlists)
