@@ -688,11 +688,12 @@ namespace LandaTix.Code
                         break;
                     }
 
-                    // Paging goes on while the reported TotalCount is at least pageSize. With
-                    // pageSize 50, a reply of 50 asks for page 2 and a reply of 49 ends the loop.
+                    // Paging ends at the first page that is not full: a TotalCount below pageSize
+                    // when it counts this page, or fewer than pageSize items in Data when it
+                    // counts all pages (then it never shrinks).
                     // The loop also ends on the first failed page, so pages cached before it stay
                     // cached while the method returns false.
-                    if (total < pageSize)
+                    if (total < pageSize || list == null || list.Count < pageSize)
                     {
                         break;
                     }
@@ -764,7 +765,7 @@ namespace LandaTix.Code
                         break;
                     }
 
-                    if (total < pageSize)
+                    if (total < pageSize || list == null || list.Count < pageSize)
                     {
                         break;
                     }
@@ -834,7 +835,7 @@ namespace LandaTix.Code
                         break;
                     }
 
-                    if (total < pageSize)
+                    if (total < pageSize || list == null || list.Count < pageSize)
                     {
                         break;
                     }
