@@ -80,8 +80,17 @@ namespace LandaTix.Code
         // </summary>
         public void Start(bool start)
         {
-            // RunWorkerAsync throws while the worker is busy, so a repeated Start is ignored.
-            if (bgw.IsBusy) return;
+            // RunWorkerAsync throws while the worker is busy, so a repeated Start does not run it
+            // again; an outside start after Stop clears the stop flag so the loop carries on.
+            if (bgw.IsBusy)
+            {
+                if (start && Cancel)
+                {
+                    ErrorCounter = 0;
+                    Cancel = false;
+                }
+                return;
+            }
             if (Config.AccountID <= 0)
             {
                 LogHelper.Log("SynchData->Start: 用户未登录");
@@ -123,6 +132,7 @@ namespace LandaTix.Code
                 string errmsg = string.Empty;
                 if (e.Cancelled)
                 {
+                    if (!Cancel) Start(false);
                     return;
                 }
 
@@ -256,7 +266,6 @@ namespace LandaTix.Code
                     else if (string.Compare(result.code, "0") == 0)
                     {
                         ErrorCounter = 0;
-                        Cancel = false;
                         if (OnSuccess != null)
                         {
                             SynchDataSuccessEventArgs success = new SynchDataSuccessEventArgs();
