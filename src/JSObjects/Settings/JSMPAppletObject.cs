@@ -34,8 +34,11 @@ namespace LandaTix.Code.JSObjects.Settings
                 // The content comes from common_successfully and is set before the dialog closes
                 // with OK.
                 parentForm.Content = CheckData.Check_String(jData["common_successfully"]);
-                parentForm.DialogResult = DialogResult.OK;
-                parentForm.Close();
+                parentForm.InvokeOnUiThreadIfRequired(new Action(() =>
+                {
+                    parentForm.DialogResult = DialogResult.OK;
+                    parentForm.Close();
+                }));
             }
             catch (Exception ex)
             {

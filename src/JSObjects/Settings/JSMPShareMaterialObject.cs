@@ -47,8 +47,11 @@ namespace LandaTix.Code.JSObjects.Settings
                 // the dialog can read MediaContent once ShowDialog returns OK.
                 parentForm.MediaContent = CheckData.Check_String(jData["mediacontent"]);
                 // DialogResult must be set before Close, or the dialog is reported as cancelled.
-                parentForm.DialogResult = DialogResult.OK;
-                parentForm.Close();
+                parentForm.InvokeOnUiThreadIfRequired(new Action(() =>
+                {
+                    parentForm.DialogResult = DialogResult.OK;
+                    parentForm.Close();
+                }));
             }
             catch (Exception x)
             {

@@ -37,8 +37,11 @@ namespace LandaTix.Code.JSObjects.Settings
                 // The content is stored before setting DialogResult and closing, so the caller
                 // finds it once the dialog returns.
                 parentForm.MediaContent = CheckData.Check_String(jdata["data"]);
-                parentForm.DialogResult = System.Windows.Forms.DialogResult.OK;
-                parentForm.Close();
+                parentForm.InvokeOnUiThreadIfRequired(new Action(() =>
+                {
+                    parentForm.DialogResult = System.Windows.Forms.DialogResult.OK;
+                    parentForm.Close();
+                }));
             }
             catch (Exception ex)
             {
