@@ -97,23 +97,24 @@ namespace LandaTix.Code.JSObjects.Settings
                 var path = dialog.FileName;
 
                 var hwr = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(url);
-                var stream = hwr.GetResponse().GetResponseStream();
-
-                // Copies in 512-byte chunks until Read returns 0 at end of stream; a 1300-byte
-                // body is written as 512, 512 and 276.
-                var buffer = new byte[512];
-                int size = stream.Read(buffer, 0, buffer.Length);
-
-                // File.Create overwrites an existing file at the chosen path.
-                var fileStream = System.IO.File.Create(path);
-                while (size > 0)
+                using (var response = hwr.GetResponse())
+                using (var stream = response.GetResponseStream())
                 {
-                    fileStream.Write(buffer, 0, size);
-                    size = stream.Read(buffer, 0, buffer.Length);
-                }
+                    // Copies in 512-byte chunks until Read returns 0 at end of stream; a 1300-byte
+                    // body is written as 512, 512 and 276.
+                    var buffer = new byte[512];
+                    int size = stream.Read(buffer, 0, buffer.Length);
 
-                fileStream.Close();
-                stream.Close();
+                    // File.Create overwrites an existing file at the chosen path.
+                    using (var fileStream = System.IO.File.Create(path))
+                    {
+                        while (size > 0)
+                        {
+                            fileStream.Write(buffer, 0, size);
+                            size = stream.Read(buffer, 0, buffer.Length);
+                        }
+                    }
+                }
 
                 parentForm.ExecuteJavascript("showTip('" + Res.Setting.String29 + "')");
             });
