@@ -32,10 +32,9 @@ namespace LandaTix.Code.JSObjects.Settings
                 // The page's JSON is parsed and re-sent as the request body, so whatever fields
                 // the page sends are posted unchanged.
                 HttpResult httpResult = HttpModule.HttpPost_WithAuth(url, JsonConvert.DeserializeObject(param));
-                // Starts as success and changes only when the reply is a JSON object with a code,
-                // so a non-200 status or a body that is not a JSON object still reaches
-                // updatePassSuccess.
-                EnumErrorCode code = EnumErrorCode.success;
+                // Starts as error and changes only when the reply is a JSON object with a code,
+                // so a non-200 status or a body that is not a JSON object reaches showError.
+                EnumErrorCode code = EnumErrorCode.error;
                 var success = httpResult.StatusCode == System.Net.HttpStatusCode.OK;
                 if (success)
                 {
@@ -92,9 +91,9 @@ namespace LandaTix.Code.JSObjects.Settings
             {
                 string url = Config.ServerURL + "/user/updateperinfo/";
                 HttpResult httpResult = HttpModule.HttpPost_WithAuth(url, JsonConvert.DeserializeObject(param));
-                // Same default as in UpdatePass: only a JSON object reply with a non-success code
-                // shows an error.
-                EnumErrorCode code = EnumErrorCode.success;
+                // Same default as in UpdatePass: only a JSON object reply with a success code
+                // counts as success.
+                EnumErrorCode code = EnumErrorCode.error;
                 var success = httpResult.StatusCode == System.Net.HttpStatusCode.OK;
                 if (success)
                 {
@@ -137,9 +136,9 @@ namespace LandaTix.Code.JSObjects.Settings
             {
                 string url = Config.ServerURL + "/user/updateavatar/";
                 HttpResult httpResult = HttpModule.HttpPost_WithAuth(url, JsonConvert.DeserializeObject(param));
-                // Same default as in UpdatePass: only a JSON object reply with a non-success code
-                // shows an error.
-                EnumErrorCode code = EnumErrorCode.success;
+                // Same default as in UpdatePass: only a JSON object reply with a success code
+                // counts as success.
+                EnumErrorCode code = EnumErrorCode.error;
                 var success = httpResult.StatusCode == System.Net.HttpStatusCode.OK;
                 if (success)
                 {

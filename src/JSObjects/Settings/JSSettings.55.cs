@@ -91,9 +91,9 @@ namespace LandaTix.Code.JSObjects.Settings
 
                         result = HttpModule.HttpPost_WithAuth(url, JsonConvert.DeserializeObject(param));
 
-                        // Starts as success, so only an EC read from an OK response with an object
-                        // body can turn the result into a failure.
-                        EnumErrorCode code = EnumErrorCode.success;
+                        // Starts as error, so only an EC read from an OK response with an object
+                        // body can turn the result into a success.
+                        EnumErrorCode code = EnumErrorCode.error;
 
                         Boolean requestIsSucceed = (result.StatusCode == HttpStatusCode.OK);
 
@@ -162,7 +162,7 @@ namespace LandaTix.Code.JSObjects.Settings
 
                         result = HttpModule.HttpPost_WithAuth(url, JsonConvert.DeserializeObject(param));
 
-                        EnumErrorCode code = EnumErrorCode.success;
+                        EnumErrorCode code = EnumErrorCode.error;
 
                         Boolean requestIsSucceed = (result.StatusCode == HttpStatusCode.OK);
 
