@@ -119,7 +119,7 @@ namespace LandaTix.Code.JSObjects.Settings
                         }
                         else
                         {
-                            this.parentForm.ExecuteJavascript("('{ \"msg\":\"" + Setting.String52 + "\"}');");
+                            this.parentForm.ExecuteJavascript(callback + "('{ \"msg\":\"" + Setting.String52 + "\"}');");
                         }
                     });
                 }
@@ -167,7 +167,7 @@ namespace LandaTix.Code.JSObjects.Settings
                         }
                         else
                         {
-                            this.parentForm.ExecuteJavascript("('{ \"msg\":\"" + Public.String34 + "\"}');");
+                            this.parentForm.ExecuteJavascript(callback + "('{ \"msg\":\"" + Public.String34 + "\"}');");
                         }
                     });
                 }

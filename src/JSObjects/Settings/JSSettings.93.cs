@@ -58,7 +58,7 @@ namespace LandaTix.Code.JSObjects.Settings
                      }
                      else
                      {
-                         this.parentForm.ExecuteJavascript("({success:false,title:'" + LandaTix.Res.Setting.String52 + "'})");
+                         this.parentForm.ExecuteJavascript(callback + "({success:false,title:'" + LandaTix.Res.Setting.String52 + "'})");
                      }
                  });
 
@@ -104,7 +104,7 @@ namespace LandaTix.Code.JSObjects.Settings
                      }
                      else
                      {
-                         this.parentForm.ExecuteJavascript("({success:false,title:'" + LandaTix.Res.Setting.String52 + "'})");
+                         this.parentForm.ExecuteJavascript(callback + "({success:false,title:'" + LandaTix.Res.Setting.String52 + "'})");
 
                      }
                  });
