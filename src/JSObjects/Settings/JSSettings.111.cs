@@ -52,7 +52,7 @@ namespace LandaTix.Code.JSObjects.Settings
                         }
                         else
                         {
-                            parentForm.ExecuteJavascript(Setting.GetSettingFormLoadError_Function + "(" + 0x66 + "," + Setting.String1 + ")");
+                            parentForm.ExecuteJavascript(Setting.GetSettingFormLoadError_Function + "(" + 0x66 + "," + JsonConvert.SerializeObject(Setting.String1) + ")");
                         }
                     });
                 }
@@ -93,7 +93,7 @@ namespace LandaTix.Code.JSObjects.Settings
                         }
                         else
                         {
-                            parentForm.ExecuteJavascript(Setting.GetSettingFormLoadError_Function + "(" + 0x66 + "," + Setting.String1 + ")");
+                            parentForm.ExecuteJavascript(Setting.GetSettingFormLoadError_Function + "(" + 0x66 + "," + JsonConvert.SerializeObject(Setting.String1) + ")");
                         }
                     });
                 }

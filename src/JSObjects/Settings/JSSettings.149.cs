@@ -68,9 +68,8 @@ namespace LandaTix.Code.JSObjects.Settings
                     {
                         parentForm.InvokeOnUiThreadIfRequired(new Action(() =>
                         {
-                            // Both arguments are inserted as is, so they must already be valid
-                            // script expressions.
-                            parentForm.ExecuteJavascript($"MI.Func.errMsg_Dialog({Strings.Web_ERROR},{Setting.String1},0);");
+                            // Web_ERROR carries its own quotes; the message is quoted here.
+                            parentForm.ExecuteJavascript($"MI.Func.errMsg_Dialog({Strings.Web_ERROR},{JsonConvert.SerializeObject(Setting.String1)},0);");
                         }));
                     }
                 }
@@ -122,7 +121,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     {
                         this.parentForm.InvokeOnUiThreadIfRequired(new Action(() =>
                         {
-                            parentForm.ExecuteJavascript($"MI.Func.errMsg_Dialog({Strings.Web_ERROR},{Setting.String52},0);");
+                            parentForm.ExecuteJavascript($"MI.Func.errMsg_Dialog({Strings.Web_ERROR},{JsonConvert.SerializeObject(Setting.String52)},0);");
                         }));
                     }
                 }

@@ -58,9 +58,8 @@ namespace LandaTix.Code.JSObjects.Settings
                     }
                     else
                     {
-                        // The resource text is inserted into the script as it stands, so it must
-                        // already read as a JavaScript argument.
-                        parentForm.ExecuteJavascript("miChatJSFunctions.ShowTipMsg(" + Res.Setting.String1 + ")");
+                        // The resource text is quoted into the script as a string literal.
+                        parentForm.ExecuteJavascript("miChatJSFunctions.ShowTipMsg(" + JsonConvert.SerializeObject(Res.Setting.String1) + ")");
                     }
                 });
 
@@ -105,7 +104,7 @@ namespace LandaTix.Code.JSObjects.Settings
                         }
                         else
                         {
-                            parentForm.ExecuteJavascript("miChatJSFunctions.ShowTipMsg(" + Res.Setting.String52 + ")");
+                            parentForm.ExecuteJavascript("miChatJSFunctions.ShowTipMsg(" + JsonConvert.SerializeObject(Res.Setting.String52) + ")");
                         }
                     });
                 }
@@ -146,7 +145,7 @@ namespace LandaTix.Code.JSObjects.Settings
                         }
                         else
                         {
-                            parentForm.ExecuteJavascript("miChatJSFunctions.ShowTipMsg(" + Res.Setting.String52 + ")");
+                            parentForm.ExecuteJavascript("miChatJSFunctions.ShowTipMsg(" + JsonConvert.SerializeObject(Res.Setting.String52) + ")");
                         }
                     });
 
@@ -190,7 +189,7 @@ namespace LandaTix.Code.JSObjects.Settings
                         }
                         else
                         {
-                            parentForm.ExecuteJavascript("miChatJSFunctions.ShowTipMsg(" + Res.Setting.String1 + ")");
+                            parentForm.ExecuteJavascript("miChatJSFunctions.ShowTipMsg(" + JsonConvert.SerializeObject(Res.Setting.String1) + ")");
                         }
                     });
 
