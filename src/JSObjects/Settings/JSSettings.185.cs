@@ -57,9 +57,7 @@ namespace LandaTix.Code.JSObjects.Settings
                         }
                         else
                         {
-                            // The localized error text is executed as a parenthesized script
-                            // expression.
-                            parentForm.ExecuteJavascript("(" + Setting.String1 + ")");
+                            callback.ExecuteAsync(JsonConvert.SerializeObject(Setting.String1), code);
                         }
                     });
                 }
