@@ -62,7 +62,7 @@ namespace LandaTix.Code.JSObjects.Main
                     {
                         parentForm.InvokeOnUiThreadIfRequired(new Action(() =>
                         {
-                            ((FMain)parentForm).ExecuteJavascript(Resource.Function_MainShowLoginMessageBox + "(" + Setting.String1 + ");");
+                            ((FMain)parentForm).ExecuteJavascript(Resource.Function_MainShowLoginMessageBox + "(" + JsonConvert.SerializeObject(Setting.String1) + ");");
                         }));
                     }
                 }

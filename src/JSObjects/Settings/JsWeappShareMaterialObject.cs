@@ -103,7 +103,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     }
                     else
                     {
-                        parentForm.ExecuteJavascript(callback + "(" + Setting.String1 + ")" + ";");
+                        parentForm.ExecuteJavascript(callback + "(" + JsonConvert.SerializeObject(Setting.String1) + ")" + ";");
                     }
                 });
             }
@@ -153,7 +153,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     }
                     else
                     {
-                        parentForm.ExecuteJavascript(callback + "(" + Setting.String1 + ")" + ";");
+                        parentForm.ExecuteJavascript(callback + "(" + JsonConvert.SerializeObject(Setting.String1) + ")" + ";");
                     }
                 });
             }
@@ -195,7 +195,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     }
                     else
                     {
-                        parentForm.ExecuteJavascript(callback + "(" + Setting.String1 + ")" + ";");
+                        parentForm.ExecuteJavascript(callback + "(" + JsonConvert.SerializeObject(Setting.String1) + ")" + ";");
                     }
                 });
             }
