@@ -93,9 +93,12 @@ namespace LandaTix.Code.JSObjects.Settings
                         }
                         catch (Exception e)
                         {
-                            // After an exception, the page callback is never called and no toast
-                            // is shown.
+                            // After an exception, the failure toast is shown.
                             LogHelper.Log(Res.Common.String298 + e.ToString());
+                            parentForm.InvokeOnUiThreadIfRequired(() =>
+                            {
+                                parentForm.ToastError(Res.Setting.String52);
+                            });
                         }
                     }).BeginInvoke(null, null);
                 }

@@ -167,6 +167,12 @@ namespace LandaTix.Code.JSObjects.Settings
                         catch (Exception e)
                         {
                             LogHelper.Log("上传文件出错：" + e.ToString());
+                            parentForm.InvokeOnUiThreadIfRequired(() =>
+                            {
+                                parentForm.ExecuteJavascript("Public.SM500('" + Res.Public.String33 + "');");
+                                parentForm.ExecuteJavascript("Public.trigger('ajaxStop');");
+                                parentForm.ExecuteJavascript(callback + "(null, false);");
+                            });
                         }
 
                     }).BeginInvoke(null, null);

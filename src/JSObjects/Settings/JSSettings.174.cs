@@ -74,20 +74,23 @@ namespace LandaTix.Code.JSObjects.Settings
                                     }
                                     // A non-OK status, a reply that is not a JSON object, and any
                                     // non-success error code all lead to this same page error.
-                                    this.parentForm.ExecuteJavascript("EnterForm_Error(" + Setting.String52 + ",\"\");");
+                                    this.parentForm.ExecuteJavascript("EnterForm_Error(" + JsonConvert.SerializeObject(Setting.String52) + ",\"\");");
                                 });
                             }
                             catch (Exception ex)
                             {
-                                // An exception is only logged. The page receives neither the
-                                // callback nor an error.
+                                // An exception is logged and reported to the page as an error.
                                 LogHelper.Log(Setting.String89 + ex.ToString());
+                                this.parentForm.InvokeOnUiThreadIfRequired(delegate()
+                                {
+                                    this.parentForm.ExecuteJavascript("EnterForm_Error(" + JsonConvert.SerializeObject(Setting.String52) + ",\"\");");
+                                });
                             }
                         }).BeginInvoke(null, null);
                     }
                     else
                     {
-                        this.parentForm.ExecuteJavascript("EnterForm_Error(" + Public.String43 + ",\"\");");
+                        this.parentForm.ExecuteJavascript("EnterForm_Error(" + JsonConvert.SerializeObject(Public.String43) + ",\"\");");
                     }
                 }
             });
