@@ -207,6 +207,8 @@ namespace LandaTix.Tests
             Wait(page, "callback({\"code\":0");
             Call(page, "JSInterface.wxKeFuLoadAutoReplyRule", "callback", "x");
             Assert.Contains("Sorry", Wait(page, "wxKeFuLoadAutoReplyRule("));
+            Call(page, "JSInterface.wxKeFuGetParameters", "callback", "x");
+            Assert.Contains("welcome", Wait(page, "wxKeFuGetParameters("));
             Call(page, "JSInterface.wxKeFuQrcode", "qr", "https://kf.example/1");
             string qr = Wait(page, "qr(");
             using (var png = new System.Drawing.Bitmap(new System.IO.MemoryStream(new System.Net.WebClient().DownloadData(qr.Substring(qr.IndexOf("http"), qr.IndexOf('"', qr.IndexOf("http")) - qr.IndexOf("http"))))))

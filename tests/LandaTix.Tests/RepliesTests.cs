@@ -78,6 +78,9 @@ namespace LandaTix.Tests
             s.Page.CallFromPage("JSCSharp.updatePersonalAutoReplyWithCallback(callback,\"{\\\"text\\\":\\\"away\\\"}\",\"op1\")");
             s.WaitScript("updatePersonalAutoReply('{\"text\":\"away\"}','op1')");
             s.WaitScript("callback(null)");
+            // A quote in the reply stays inside the script's string.
+            s.Page.CallFromPage("JSCSharp.updatePersonalAutoReplyWithCallback(callback,\"{\\\"text\\\":\\\"I'm away\\\"}\",\"op1\")");
+            s.WaitScript("updatePersonalAutoReply('{\"text\":\"I\\'m away\"}','op1')");
         }
 
         [Fact]

@@ -55,8 +55,8 @@ namespace LandaTix.Tests
         [Fact]
         public void LoginLock_Saved_AndTheLoginsDevice_ListedUntilActivated()
         {
-            Call("SettingChangeLoginLock(" + Q("{\"loginlock\":1}") + ",callback)", "Show.Notice(");
-            Call("SettingChangeLoginLock(\"{}\",callback)", "Show.Warning(");
+            Assert.Contains("loginlock", Call("SettingChangeLoginLock(" + Q("{\"loginlock\":1}") + ",callback)", "Show.Notice("));
+            Assert.Contains("操作失败", Call("SettingChangeLoginLock(\"{}\",callback)", "Show.Warning("));
 
             JObject list = Arg(Call("SearchNotActiveDeviceList(" + Q("{\"page\":1,\"size\":10}") + ",\"devices\")", "devices("), "devices(");
             JToken device = list["list"].Single();

@@ -138,6 +138,10 @@ namespace LandaTix.Tests
             Assert.Contains(FastReplyCacheManager.GetFastreplyGroupList(), g => g.name == "Shipping");
             Call("fastreplyDelGroups", "callback," + J(new { groupId = gid.ToString() }), "callback(");
             s.Ui.WaitFor(() => !FastReplyCacheManager.GetFastreplyGroupList().Any(g => g.id == gid), "group deleted");
+
+            // A group added through the settings page's group editor (type 0) reaches the server.
+            Call("ModifyFastReplyGroupItem", J(new { type = 0, id = 0, name = "Returns", sortId = 3 }), "CacheMyFastReply(");
+            Assert.Contains(FastReplyCacheManager.GetFastreplyGroupList(), g => g.name == "Returns");
         }
 
         [Fact]

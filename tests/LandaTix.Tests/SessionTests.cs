@@ -44,6 +44,11 @@ namespace LandaTix.Tests
             JObject settings = JObject.Parse((string)JArray.Parse("[" + s.WaitScript("callback(").Substring(9).TrimEnd(')') + "]")[0]);
             Assert.Equal(14, (int)settings["fontsize"]);
 
+            // The page gets the chats it was given, each once.
+            s.Page.CallFromPage("JSCSharp.InitSystem({\"code\":0,\"chatset\":[\"vinit\",\"vinit\"],\"recentchatset\":[\"vrecent\"],\"maxcseqid\":0,\"maxjseqid\":0,\"maxnseqid\":0})");
+            Assert.Single(JArray.Parse(s.WaitScript("LoadClients('[{").Substring("LoadClients('".Length).TrimEnd(';', ')', '\'')));
+            Assert.Contains("vrecent", s.WaitScript("LoadRecentList('[{"));
+
             s.Page.CallFromPage("JSCSharp.InitSystem({\"code\":1})");
             s.WaitScript("miconn.callfun('messageBox',");
         }
