@@ -27,7 +27,7 @@ namespace LandaTix.Code
 
         /// <summary>
         /// 工单: the most orders one Excel export takes, and whether the work-order quick replies
-        /// are on for customers and for operators (JSMain.11.cs).
+        /// are on for customers and for operators (JSMain.WorkOrderExport.cs).
         /// </summary>
         public static int WorkOrderExcelExportCount = 10000;
         public static bool IsOpenWorkorderFastReplyForCustomer = true;

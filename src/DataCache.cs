@@ -14,7 +14,7 @@ using System.Windows.Forms;
 namespace LandaTix.Code
 {
     /// <summary>
-    /// 工单与统计数据 (JSMain.10.cs): each member posts the page's parameters to the server and
+    /// 工单与统计数据 (JSMain.StatsWorkOrders.cs): each member posts the page's parameters to the server and
     /// hands its reply ({ErrorCode, Message, Data}) back for the page; a failed request gives
     /// ErrorCode error. The work-order table header is a local setting.
     /// </summary>

@@ -1,7 +1,7 @@
 namespace LandaTix.Code
 {
     /// <summary>
-    /// 回复中的键名 (JSSettings.94.cs): {ErrorCode, Data}
+    /// 回复中的键名 (JSSettings.DingdongSetting.cs): {ErrorCode, Data}
     /// </summary>
     public static class JK
     {
@@ -10,7 +10,7 @@ namespace LandaTix.Code
     }
 
     /// <summary>
-    /// 回复中的键名 (JSSettings.171.cs)
+    /// 回复中的键名 (JSSettings.FindRemind.cs)
     /// </summary>
     public static class ParseData
     {
@@ -19,7 +19,7 @@ namespace LandaTix.Code
     }
 
     /// <summary>
-    /// 系统设置项目的路径 (JSSettings.126.cs)
+    /// 系统设置项目的路径 (JSSettings.SettingItems.cs)
     /// </summary>
     public static class UrlConstant
     {
@@ -29,7 +29,7 @@ namespace LandaTix.Code
     }
 
     /// <summary>
-    /// 用户设置的路径 (JSSettings.72.cs)
+    /// 用户设置的路径 (JSSettings.UserSetting.cs)
     /// </summary>
     public static class UrlPath
     {

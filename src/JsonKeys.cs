@@ -33,7 +33,7 @@ namespace LandaTix.Code
 namespace LandaTix.Code.JSObjects.Settings
 {
     /// <summary>
-    /// 回复中的键名 (JSSettings.179.cs)
+    /// 回复中的键名 (JSSettings.AvatarMyInfo.cs)
     /// </summary>
     public static class Data
     {
@@ -42,7 +42,7 @@ namespace LandaTix.Code.JSObjects.Settings
     }
 
     /// <summary>
-    /// 回复中的键名 (JSSettings.129.cs)
+    /// 回复中的键名 (JSSettings.NickNameSignature.cs)
     /// </summary>
     public static class Dictionary
     {
@@ -66,7 +66,7 @@ namespace LandaTix.Code
 namespace LandaTix.Code
 {
     /// <summary>
-    /// 接口路径、键名和提示 (JSSettings.35.cs)
+    /// 接口路径、键名和提示 (JSSettings.SaveUserInfo.cs)
     /// </summary>
     public static class ConstDefine
     {
@@ -77,7 +77,7 @@ namespace LandaTix.Code
     }
 
     /// <summary>
-    /// 接口路径、键名和脚本 (JSSettings.81.cs)
+    /// 接口路径、键名和脚本 (JSSettings.ValidateUserInfo.cs)
     /// </summary>
     public static class ConstHelper
     {

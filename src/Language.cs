@@ -1,13 +1,13 @@
 namespace LandaTix.Code
 {
     /// <summary>
-    /// Field names of the server's JSON replies (JSMain.19.cs).
+    /// Field names of the server's JSON replies (JSMain.UpdateFavorites.cs).
     /// </summary>
     public static class Language
     {
         public const string StrCode = "code";
         public const string StrData = "data";
-        // 错误码 (JSSettings.110.cs: the alert formats the code in)
+        // 错误码 (JSSettings.AgentServer.cs: the alert formats the code in)
         public const string String5 = "（错误码：{0}）";
 
         /// <summary>
@@ -18,7 +18,7 @@ namespace LandaTix.Code
             return string.Empty;
         }
 
-        // 隐藏的字符串 (JSSettings.70.cs: Language.Lang_N): not decoded, each reads as empty.
+        // 隐藏的字符串 (JSSettings.CustomSmtp.cs: Language.Lang_N): not decoded, each reads as empty.
         public static string Lang_9778 { get { return strvalue(9778); } }
         public static string Lang_9840 { get { return strvalue(9840); } }
         public static string Lang_11262 { get { return strvalue(11262); } }

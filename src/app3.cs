@@ -1,7 +1,7 @@
 namespace LandaTix.Code
 {
     /// <summary>
-    /// 接口设置: the server paths JSSettings.77.cs posts to.
+    /// 接口设置: the server paths JSSettings.MobileDisturbEmail.cs posts to.
     /// </summary>
     public sealed class app3
     {

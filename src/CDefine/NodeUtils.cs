@@ -1,7 +1,7 @@
 namespace LandaTix.Code.CDefine
 {
     /// <summary>
-    /// 隐藏的字符串 (hidden strings): JSSettings.3.cs reads its keys as <c>119.Ix(n)</c>; not
+    /// 隐藏的字符串 (hidden strings): JSSettings.Applets.cs reads its keys as <c>119.Ix(n)</c>; not
     /// decoded, every number reads as empty.
     /// </summary>
     public static class node_utils

@@ -30,7 +30,7 @@ namespace LandaTix.Code.Common
         }
 
         /// <summary>
-        /// 去除HTML标签 (JSMain.11.cs): the text without its tags, entities decoded; with
+        /// 去除HTML标签 (JSMain.WorkOrderExport.cs): the text without its tags, entities decoded; with
         /// keepLineBreaks a br or a closing p becomes a new line first. Null gives an empty string.
         /// </summary>
         public static string ClearHtmlTags(string html, bool keepLineBreaks)

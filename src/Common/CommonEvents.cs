@@ -15,7 +15,7 @@ using Newtonsoft.Json.Linq;
 namespace LandaTix.Code.Common
 {
     /// <summary>
-    /// 工单页面操作 (JSMain.11.cs).
+    /// 工单页面操作 (JSMain.WorkOrderExport.cs).
     /// </summary>
     public enum Operate
     {
@@ -26,7 +26,7 @@ namespace LandaTix.Code.Common
     }
 
     /// <summary>
-    /// 工单页面事件 (JSMain.11.cs), called on the UI thread: each posts what the page gave to the
+    /// 工单页面事件 (JSMain.WorkOrderExport.cs), called on the UI thread: each posts what the page gave to the
     /// server and answers the page with the reply ({ErrorCode, Message, Data}), through the page's
     /// callback where it gave one, else through the main page's workOrderPage function.
     /// </summary>

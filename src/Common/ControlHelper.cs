@@ -28,7 +28,7 @@ namespace LandaTix.Code.Common
         }
 
         /// <summary>
-        /// 界面线程执行 (JSMain.11.cs): as SafeAction.
+        /// 界面线程执行 (JSMain.WorkOrderExport.cs): as SafeAction.
         /// </summary>
         public static void UIThread(this Control control, Action action)
         {

@@ -1,7 +1,7 @@
 namespace LandaTix.Code.Common
 {
     /// <summary>
-    /// 语言数组: hidden strings looked up by index (JSMain.17.cs). Not decoded: every entry reads
+    /// 语言数组: hidden strings looked up by index (JSMain.QRLogin.cs). Not decoded: every entry reads
     /// as empty.
     /// </summary>
     public static class Defines

@@ -1,7 +1,7 @@
 namespace LandaTix.Code.Common
 {
     /// <summary>
-    /// Field names of the JSON the bridge gives the page's callbacks (JSMain.40.cs: {"Code":…,"Data":…}).
+    /// Field names of the JSON the bridge gives the page's callbacks (JSMain.SqlCommands.cs: {"Code":…,"Data":…}).
     /// </summary>
     public static class Dict
     {

@@ -4,7 +4,7 @@ using System.ComponentModel;
 namespace LandaTix.Code.Common
 {
     /// <summary>
-    /// 枚举与数值的文字 (JSMain.39.cs, JSMain.13.cs).
+    /// 枚举与数值的文字 (JSMain.InfoCallApi.cs, JSMain.InitConfig.cs).
     /// </summary>
     public static class EnumExtensions
     {

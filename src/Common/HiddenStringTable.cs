@@ -1,7 +1,7 @@
 namespace btFy13pd5uf4WC4h18
 {
     /// <summary>
-    /// 隐藏的字符串表 (JSSettings.140.cs looks its paths and keys up by number here): not decoded,
+    /// 隐藏的字符串表 (JSSettings.AccountList.cs looks its paths and keys up by number here): not decoded,
     /// every number reads as empty.
     /// </summary>
     public static class kgbOBx7BanbFa22Hp9

@@ -1,7 +1,7 @@
 namespace LandaTix.Code.JSObjects.Settings
 {
     /// <summary>
-    /// 隐藏的字符串表 (JSSettings.99.cs looks its paths, keys and scripts up by number here): not
+    /// 隐藏的字符串表 (JSSettings.PrivacyLists.cs looks its paths, keys and scripts up by number here): not
     /// decoded, every number reads as empty.
     /// </summary>
     public static class GlobalContext
@@ -13,7 +13,7 @@ namespace LandaTix.Code.JSObjects.Settings
     }
 
     /// <summary>
-    /// 隐藏的字符串表 (JSSettings.45.cs, "str" + number): not decoded, every name reads as empty.
+    /// 隐藏的字符串表 (JSSettings.FastReplyExport.cs, "str" + number): not decoded, every name reads as empty.
     /// </summary>
     public static class LangHelper
     {

@@ -1,7 +1,7 @@
 namespace LandaTix.Code.Common
 {
     /// <summary>
-    /// 隐藏的字符串 (JSSettings.58.cs looks its paths, keys and scripts up by number here): not decoded,
+    /// 隐藏的字符串 (JSSettings.OperatorPermission.cs looks its paths, keys and scripts up by number here): not decoded,
     /// every number reads as empty.
     /// </summary>
     public static class IniLanguage

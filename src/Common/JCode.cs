@@ -1,7 +1,7 @@
 namespace LandaTix.Code.Common
 {
     /// <summary>
-    /// Key names of the server's reply (JSMain.49.cs): result code and message.
+    /// Key names of the server's reply (JSMain.UploadFilesDepts.cs): result code and message.
     /// </summary>
     public static class JCode
     {
@@ -26,7 +26,7 @@ namespace LandaTix.Code.Common
     }
 
     /// <summary>
-    /// Key names of the reply of the settings requests (JSMain.36.cs).
+    /// Key names of the reply of the settings requests (JSMain.UserUpdate.cs).
     /// </summary>
     public static class ResSetting
     {

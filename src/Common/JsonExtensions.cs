@@ -13,7 +13,7 @@ namespace LandaTix.Code.Common
         }
 
         /// <summary>
-        /// Hands the object to the page's callback as one JSON string (JSMain.11.cs).
+        /// Hands the object to the page's callback as one JSON string (JSMain.WorkOrderExport.cs).
         /// </summary>
         public static void ExecuteAsyncJsonResult(this CefSharp.IJavascriptCallback callback, object obj)
         {

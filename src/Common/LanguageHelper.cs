@@ -1,7 +1,7 @@
 namespace LandaTix.Code.Common
 {
     /// <summary>
-    /// 界面文字 by item (JSSettings.69.cs): the paths, reply keys and script pieces are Res.Lang entries named as the item.
+    /// 界面文字 by item (JSSettings.QuotaList.cs): the paths, reply keys and script pieces are Res.Lang entries named as the item.
     /// </summary>
     public static partial class LanguageHelper
     {
@@ -11,7 +11,7 @@ namespace LandaTix.Code.Common
         }
 
         /// <summary>
-        /// 语言表: hidden strings looked up by number (JSMain.43.cs). Not decoded: every number reads
+        /// 语言表: hidden strings looked up by number (JSMain.GetData.cs). Not decoded: every number reads
         /// as empty.
         /// </summary>
         public static string GetValue(int id)

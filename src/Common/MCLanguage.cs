@@ -3,7 +3,7 @@ using System.Reflection;
 namespace LandaTix.Code.Common
 {
     /// <summary>
-    /// 界面语言 (JSMain.13.cs): the current language and the texts of the Lang resources by name;
+    /// 界面语言 (JSMain.InitConfig.cs): the current language and the texts of the Lang resources by name;
     /// a text's {name} parts are filled from the properties of args.
     /// </summary>
     public static class MCLanguage

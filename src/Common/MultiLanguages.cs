@@ -1,7 +1,7 @@
 namespace LandaTix.Code.Common
 {
     /// <summary>
-    /// 多语言: a text of the language resources by its name (JSMain.12.cs), as Consts.Lang.
+    /// 多语言: a text of the language resources by its name (JSMain.WorkOrderNames.cs), as Consts.Lang.
     /// </summary>
     public static class MultiLanguages
     {

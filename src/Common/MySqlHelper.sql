@@ -1,4 +1,4 @@
--- MySqlHelper 的数据库 (MariaDB/MySQL): the tables JSMain.7.cs names (custom faces, recent
+-- MySqlHelper 的数据库 (MariaDB/MySQL): the tables JSMain.FastSendFaces.cs names (custom faces, recent
 -- image-text links, System_Config) and frm_notify's Chat_Notify. Loaded as root by .ci/run; the
 -- connection string is Res.Editon.MySqlConnectionString.
 CREATE DATABASE IF NOT EXISTS landatix CHARACTER SET utf8mb4;

@@ -1,12 +1,12 @@
 namespace LandaTix.Code.Common
 {
     /// <summary>
-    /// 接口地址、页面函数和日志前缀: the texts JSMain.61.cs names as R.common.vistor.api_FetchSession and so on.
+    /// 接口地址、页面函数和日志前缀: the texts JSMain.Connect.cs names as R.common.vistor.api_FetchSession and so on.
     /// </summary>
     public static class R
     {
         /// <summary>
-        /// The hidden strings looked up by number (JSMain.34.cs): not decoded, every number reads as empty.
+        /// The hidden strings looked up by number (JSMain.MainConfig.cs): not decoded, every number reads as empty.
         /// </summary>
         public static string Get(int id)
         {

@@ -8,7 +8,7 @@ using Newtonsoft.Json.Linq;
 namespace LandaTix.Code.Common
 {
     /// <summary>
-    /// What the settings pieces call on callbacks, actions and values (JSSettings.102.cs, .172.cs, .176.cs).
+    /// What the settings pieces call on callbacks, actions and values (JSSettings.PostSettingReply.cs, .172.cs, .176.cs).
     /// </summary>
     public static class SettingsExtensions
     {
@@ -40,7 +40,7 @@ namespace LandaTix.Code.Common
         }
 
         /// <summary>
-        /// 隐藏的字符串 (JSSettings.102.cs: 0.mQ9ouimMp(n)): not decoded, every number reads as empty.
+        /// 隐藏的字符串 (JSSettings.PostSettingReply.cs: 0.mQ9ouimMp(n)): not decoded, every number reads as empty.
         /// </summary>
         public static string mQ9ouimMp(this int _, int id)
         {

@@ -1,7 +1,7 @@
 namespace LandaTix.Code.Common
 {
     /// <summary>
-    /// 隐藏的字符串 (JSSettings.75.cs: Std.StringN, the numbered string table): not decoded, each reads as empty.
+    /// 隐藏的字符串 (JSSettings.UserSystemSettings.cs: Std.StringN, the numbered string table): not decoded, each reads as empty.
     /// </summary>
     public static class Std
     {

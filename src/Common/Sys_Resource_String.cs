@@ -1,7 +1,7 @@
 namespace LandaTix.Code.Common
 {
     /// <summary>
-    /// 系统资源字符串 (JSMain.75.cs): names that carry the hidden table's ids. Not decoded: each
+    /// 系统资源字符串 (JSMain.LoadPage.cs): names that carry the hidden table's ids. Not decoded: each
     /// reads as empty.
     /// </summary>
     public static class Sys_Resource_String

@@ -1,7 +1,7 @@
 namespace LandaTix.Code.Common
 {
     /// <summary>
-    /// 用户数据 (JSMain.25.cs): the logged-in operator as the avatar upload reads and writes it.
+    /// 用户数据 (JSMain.EnterpriseMemberFriend.cs): the logged-in operator as the avatar upload reads and writes it.
     /// </summary>
     public static class UData
     {

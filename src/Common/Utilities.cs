@@ -3,7 +3,7 @@ using System.Drawing;
 namespace LandaTix.Code.Common
 {
     /// <summary>
-    /// 工具方法 (JSMain.13.cs): version, client type, log line, image filter and size.
+    /// 工具方法 (JSMain.InitConfig.cs): version, client type, log line, image filter and size.
     /// </summary>
     public static class Utilities
     {

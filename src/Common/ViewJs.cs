@@ -3,7 +3,7 @@ using Newtonsoft.Json;
 namespace LandaTix.Code.Common
 {
     /// <summary>
-    /// 页面提示脚本 (JSMain.25.cs): the page's message box with its message number and text.
+    /// 页面提示脚本 (JSMain.EnterpriseMemberFriend.cs): the page's message box with its message number and text.
     /// </summary>
     public static class ViewJs
     {

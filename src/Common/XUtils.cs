@@ -1,7 +1,7 @@
 namespace LandaTix.Code.Common
 {
     /// <summary>
-    /// 隐藏的字符串 (JSMain.21.cs reads its paths and keys by number here): not decoded, every
+    /// 隐藏的字符串 (JSMain.FileCustomerKnowledge.cs reads its paths and keys by number here): not decoded, every
     /// number reads as empty.
     /// </summary>
     public static class XUtils

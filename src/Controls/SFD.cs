@@ -4,7 +4,7 @@ using LandaTix.Code.UIHelpers;
 namespace LandaTix.Code.Controls
 {
     /// <summary>
-    /// 保存文件: asks where to save the Excel export (JSMain.11.cs); Result is the Operation chosen
+    /// 保存文件: asks where to save the Excel export (JSMain.WorkOrderExport.cs); Result is the Operation chosen
     /// and path the file named.
     /// </summary>
     public class SFD

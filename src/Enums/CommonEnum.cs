@@ -3,7 +3,7 @@ using System.ComponentModel;
 namespace LandaTix.Code.Enums
 {
     /// <summary>
-    /// 公共枚举: the reply's code key is the description of CommonEnum.Code.Code (JSSettings.76.cs).
+    /// 公共枚举: the reply's code key is the description of CommonEnum.Code.Code (JSSettings.UserConfigServer.cs).
     /// </summary>
     public static class CommonEnum
     {

@@ -1,7 +1,7 @@
 namespace LandaTix.Code.Enums
 {
     /// <summary>
-    /// 回复中的键名, by their names (JSSettings.126.cs: EnumJson.errorcode.ToString())
+    /// 回复中的键名, by their names (JSSettings.SettingItems.cs: EnumJson.errorcode.ToString())
     /// </summary>
     public enum EnumJson
     {

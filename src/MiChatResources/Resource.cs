@@ -1,7 +1,7 @@
 namespace MiChatResources
 {
     /// <summary>
-    /// 资源名 (JSMain.48.cs): the login path, the page's login message function and the local
+    /// 资源名 (JSMain.LoginArgs.cs): the login path, the page's login message function and the local
     /// setting that keeps the page's test login.
     /// </summary>
     public static class Resource

@@ -14,7 +14,7 @@ namespace LandaTix.Code.Models
     }
 
     /// <summary>
-    /// 系统参数请求项: one setting asked for by name (JSSettings.172.cs).
+    /// 系统参数请求项: one setting asked for by name (JSSettings.SettingsByOp.cs).
     /// </summary>
     public class SettingParam<T>
     {
@@ -27,7 +27,7 @@ namespace LandaTix.Code.Models
     }
 
     /// <summary>
-    /// 系统参数请求项: a key with its value (JSSettings.172.cs: the operator the settings are asked for).
+    /// 系统参数请求项: a key with its value (JSSettings.SettingsByOp.cs: the operator the settings are asked for).
     /// </summary>
     public class KeyValueParam<TKey, TValue>
     {

@@ -1,7 +1,7 @@
 namespace LandaTix.Code.Models
 {
     /// <summary>
-    /// 收藏请求体 {type, content}: the pair JSMain.20's Favorites posts (type 1 with the page's json),
+    /// 收藏请求体 {type, content}: the pair JSMain.ThemesStickers's Favorites posts (type 1 with the page's json),
     /// in the shape of the other favorite requests ({type:0, content:...}).
     /// </summary>
     public class be<T1, T2>

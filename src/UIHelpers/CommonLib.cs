@@ -13,7 +13,7 @@ namespace LandaTix.Code.UIHelpers
     }
 
     /// <summary>
-    /// 界面公共方法: the save dialog and the message boxes of the work-order export (JSMain.11.cs).
+    /// 界面公共方法: the save dialog and the message boxes of the work-order export (JSMain.WorkOrderExport.cs).
     /// </summary>
     public static class CommonLib
     {

@@ -1,13 +1,13 @@
 // Stand-in for the vendor's HTTP server that the LandaTix client talks to (the real one cannot be had).
 // This file: the HttpListener loop on http://127.0.0.1:PORT/, the routes and the reply envelopes.
 // Each client caller reads its own envelope, so each route answers in that caller's shape:
-//   /chat/chat.ashx, /chat/send          {code, error}               (SynchData.2.cs, JSMain.57.cs)
-//   /InterfaceForChat/SendText.ashx      {code, error}               (JSMain.38.cs)
-//   /operators/resetstatus, /user/logout {errorcode, errormsg}       (FMain.8.cs)
+//   /chat/chat.ashx, /chat/send          {code, error}               (SynchData.Polling.cs, JSMain.UploadSendFile.cs)
+//   /InterfaceForChat/SendText.ashx      {code, error}               (JSMain.LocalMessageSend.cs)
+//   /operators/resetstatus, /user/logout {errorcode, errormsg}       (FMain.OperatorStatus.cs)
 //   /Api/...                             {ErrorCode, Message, Data}  (SynchCommonData.cs)
 //   /login                               {error, description, data}  (FLogin.cs)
 //   /ds/query                            {fail, server}              (FLogin.cs)
-//   /chatopt/GetDownloadUrl              {errcode, errmsg, data}     (JSMain.69.cs)
+//   /chatopt/GetDownloadUrl              {errcode, errmsg, data}     (JSMain.MessageCache.cs)
 // The state lives in Store (Store.cs).
 using System;
 using System.IO;
@@ -114,7 +114,7 @@ namespace LandaTix.Server
                 case "/chat/send":
                 case "/interfaceforchat/sendtext.ashx": return Authed(req, json, "code", s => store.OperatorSend(s, json));
 
-                // FMain.8.cs
+                // FMain.OperatorStatus.cs
                 case "/operators/resetstatus": return Authed(req, json, "errorcode", s => store.ResetStatus(s, json));
                 case "/usr/getallstatus": return Authed(req, json, "code", s => store.AllStatus(s));
                 case "/user/logout": return Authed(req, json, "errorcode", s => store.Logout(s));
@@ -148,7 +148,7 @@ namespace LandaTix.Server
             {
                 case "/chat/invitecolleague": return Authed(req, json, "code", s => store.InviteColleague(s, json));
             }
-            // Issue 4, chat actions (JSMain.3.cs, JSMain.4.cs: ChatAction, ChatAPI, ClientConfiguration): {code, error}
+            // Issue 4, chat actions (JSMain.SendFileChat.cs, JSMain.MessageCrmHistory.cs: ChatAction, ChatAPI, ClientConfiguration): {code, error}
             switch (path)
             {
                 case "/chat/accept":
@@ -161,7 +161,7 @@ namespace LandaTix.Server
                 case "/chat/messagehistory": return Authed(req, json, "code", s => store.MessageHistory(s, json));
             }
 
-            // Issue 4, joining, inviting, online/offline (JSMain.61.cs, ChatAPI, InvitePublicChatEvent, JSMain.66.cs): {code, session}
+            // Issue 4, joining, inviting, online/offline (JSMain.Connect.cs, ChatAPI, InvitePublicChatEvent, JSMain.HistorySessions.cs): {code, session}
             switch (path)
             {
                 case "/chat/fetchsession":
@@ -172,14 +172,14 @@ namespace LandaTix.Server
                 case "/api/session/online": return Authed(req, json, "code", s => store.SessionState(s, json, 1));
                 case "/api/session/offline": return Authed(req, json, "code", s => store.SessionState(s, json, 0));
             }
-            // Issue 4, service evaluation (JSMain.3.cs: ChatAPI; JSMain.4.cs: ChatEvaluateDispose): {code, session}
+            // Issue 4, service evaluation (JSMain.SendFileChat.cs: ChatAPI; JSMain.MessageCrmHistory.cs: ChatEvaluateDispose): {code, session}
             switch (path)
             {
                 case "/chat/invitescore": return Authed(req, json, "code", s => store.InviteScore(s, json));
                 case "/chat/evaluate": return Authed(req, json, "code", s => store.Evaluate(s, json));
             }
 
-            // Issue 4, chat history (JSMain.8.cs, JSMain.23.cs, JSMain.71.cs, SynchCommonData.SynchHistory*)
+            // Issue 4, chat history (JSMain.RobotDicts.cs, JSMain.HistoryChats.cs, JSMain.DeleteSession.cs, SynchCommonData.SynchHistory*)
             switch (path)
             {
                 case "/api/wxclient/gethistorysessionlist": return Authed(req, json, "ErrorCode", s => Ok(store.HistorySessions(s, json)));
@@ -196,12 +196,12 @@ namespace LandaTix.Server
             }
             switch (path)
             {
-                // media uploads (multipart), each in its caller's shape (JSMain.53, .57, .58, .59, SendAPI)
+                // media uploads (multipart), each in its caller's shape (JSMain.SendImage, .57, .58, .59, SendAPI)
                 case "/file/upload/chat": return Authed(req, json, "code", s => store.UploadReply(req, RawBody, "data", f => new JObject { ["src"] = f["url"], ["thumb"] = f["url"] }));
                 case "/upload": return Authed(req, json, "code", s => store.UploadReply(req, RawBody, "info", f => f));
                 case "/upload/upvoice": return Authed(req, json, "code", s => store.UploadReply(req, RawBody, "data", f => new JObject { ["url"] = f["url"], ["playlength"] = int.Parse(req.QueryString["playlength"] ?? "0"), ["length"] = f["length"] }));
                 case "/interfaceforchat/upload.ashx": return Authed(req, json, "code", s => store.UploadReply(req, RawBody, null, f => f));
-                // JSMain.58 uploads and sends on the one address: a JSON body is the send
+                // JSMain.VideoSend uploads and sends on the one address: a JSON body is the send
                 case "/customer/uploadimg": return Authed(req, json, "code", s => json is JObject ? store.MediaSend(s, json, 5) : store.UploadReply(req, RawBody, "msg", f => new JObject { ["url"] = f["url"], ["thumburl"] = f["url"], ["playlength"] = 0, ["length"] = f["length"] }));
                 // media sends: the operator's message to the visitor
                 case "/msggateway/sendasyncmsg": return Authed(req, json, "code", s => store.MediaSend(s, json, 1, "visitorid", "accountid", "clientmsgid", "msg"));
@@ -212,12 +212,12 @@ namespace LandaTix.Server
                 case "/interfaceforchat/sendimgtxtlink.ashx": return Authed(req, json, "code", s => store.MediaSend(s, json, 6));
                 case "/interfaceforchat/sendtransfertask.ashx": return Authed(req, json, "code", s => store.MediaSend(s, json, 8));
             }
-            // Issue 4, chat history "more" (JSMain.16.cs ChathistoryMoreClick): {code, data: {message}}
+            // Issue 4, chat history "more" (JSMain.ImageCopyClicks.cs ChathistoryMoreClick): {code, data: {message}}
             switch (path)
             {
                 case "/chathistory/messageparse": return Authed(req, json, "code", s => store.MessageParse(s, json));
             }
-            // Issue 4, export and save (ExphisDispose, JSMain.45.cs, JSMain.54.cs, JSMain.55.cs): {code, error}, files as bytes
+            // Issue 4, export and save (ExphisDispose, JSMain.LoginOutDownload.cs, JSMain.DownloadVideo.cs, JSMain.ExportChatList.cs): {code, error}, files as bytes
             switch (path)
             {
                 case "/history/export": return Authed(req, json, "code", s => store.ExportHistory(s, json));
@@ -232,7 +232,7 @@ namespace LandaTix.Server
                 case "/visitor/upload": return store.VisitorUpload(json);
             }
 
-            // Issue 4, session list and search (JSMain.29.cs, JSMain.50.cs): {code, data}. GetServerSessionList
+            // Issue 4, session list and search (JSMain.ServerSearch.cs, JSMain.FastreplyLists.cs): {code, data}. GetServerSessionList
             // posts to Config.ServerURL + Res.Public.String298, a hidden string (empty): the root.
             switch (path)
             {
@@ -245,7 +245,7 @@ namespace LandaTix.Server
             {
                 case "/api/trans/vip/translate": return store.Translate(req.QueryString["q"], req.QueryString["from"], req.QueryString["to"]);
             }
-            // Issue 4, transfer and join (JSMain.3.cs: ChatAction, CEFMgr; JSMain.62.cs, JSMain.69.cs)
+            // Issue 4, transfer and join (JSMain.SendFileChat.cs: ChatAction, CEFMgr; JSMain.SessionTransfer.cs, JSMain.MessageCache.cs)
             switch (path)
             {
                 case "/chat/transfer":
@@ -256,7 +256,7 @@ namespace LandaTix.Server
                 case "/smsg/gethistory": return Authed(req, json, "code", s => store.SessionHistory(s, json));
                 case "/chatopt/getdownloadurl": return Authed(req, json, "errcode", s => store.DownloadUrl(s, json));
             }
-            // Issue 11, the settings window (JSSettingsController, JSSettings.38.cs): {code, message, body}, {code, error}
+            // Issue 11, the settings window (JSSettingsController, JSSettings.ModifyPhoneEmail.cs): {code, message, body}, {code, error}
             switch (path)
             {
                 case "/cmdsyssettings/getsystemsetting": return Authed(req, json, "code", s => store.SystemSetting(s, json));
@@ -272,7 +272,7 @@ namespace LandaTix.Server
                 case "/setting/setheadphoto": return Authed(req, json, "result", s => store.SetHeadPhoto(s, json));
                 case "/chatmobileapi/setting.ashx": return req.QueryString["action"] == "GetCode" ? Authed(req, json, "ret", s => store.SendCode(s, json)) : req.QueryString["action"] == "UpdateSetting" ? Authed(req, json, "ret", s => store.SysSettingsSave(s, json)) : null;
             }
-            // Issue 9, custom faces (JSMain.7.cs addCustomFace through FMain.UploadData, loadCustomFace) and stickers (JSMain.20.cs UploadStiker)
+            // Issue 9, custom faces (JSMain.FastSendFaces.cs addCustomFace through FMain.UploadData, loadCustomFace) and stickers (JSMain.ThemesStickers.cs UploadStiker)
             if (path.StartsWith("/store/face/")) return store.Face(path);
             switch (path)
             {
@@ -280,7 +280,7 @@ namespace LandaTix.Server
                 case "/mapp/appapi.aspx": return Authed(req, json, "code", s => store.UploadReply(req, RawBody, "data", f => f));
             }
             // Issue 10, work orders (DataCache, CommonEvents, SynchCommonData.SynchWorkOrders): {ErrorCode, Message, Data};
-            // the order's detail (JSMain.47.cs GetWorkOrder): {code, Data | msg}
+            // the order's detail (JSMain.UserMain.cs GetWorkOrder): {code, Data | msg}
             switch (path)
             {
                 case "/api/wxclient/getworkorderlist": return Authed(req, json, "ErrorCode", s => store.WorkOrderList(s, json));
@@ -301,11 +301,11 @@ namespace LandaTix.Server
             // Issue 10, statistics (DataCache, StatisticManager): /Api/Statistic/{action}, {ErrorCode, Message, Data} (Store.Statistic.cs)
             if (path.StartsWith("/api/statistic/"))
                 return Authed(req, json, "ErrorCode", s => store.Statistic(s, path.Substring("/api/statistic/".Length)));
-            // Issue 10, the robot (JSMain.8.cs's events, JSMain.9.cs's page-named GETs, the question lists, the
+            // Issue 10, the robot (JSMain.RobotDicts.cs's events, JSMain.RobotQAEdit.cs's page-named GETs, the question lists, the
             // test chat and the analysis): /Api/Robot/{action}, {ErrorCode, Message, Data} (Store.Robot.cs)
             if (path.StartsWith("/api/robot/"))
                 return Authed(req, json, "ErrorCode", s => store.Robot(s, path.Substring("/api/robot/".Length), json, req.QueryString));
-            // Issue 9, replies and content library (JSMain.5.cs, JSMain.18.cs, JSMain.19.cs, JSMain.37.cs): {code, data}; JSMain.20.cs's /Settings/*: {errorcode}
+            // Issue 9, replies and content library (JSMain.LeaveMessageMenu.cs, JSMain.FileFavorites.cs, JSMain.UpdateFavorites.cs, JSMain.SkinListStatus.cs): {code, data}; JSMain.ThemesStickers.cs's /Settings/*: {errorcode}
             switch (path)
             {
                 case "/api/fastreply/fast_use": return Authed(req, json, "code", s => store.FastReplyUse(s, json));
@@ -320,8 +320,8 @@ namespace LandaTix.Server
                 case "/settings/downloadsystemskintheme": return Authed(req, json, "errorcode", s => store.DownloadSkinThemes(s, json));
             }
             // routes: sysset (system settings, issue 12 J10)
-            // Issue 12 J10, system settings (JSSettings.9.cs's wrappers, FSettings.Bridge.cs): {code, result, errorCode, errorcode,
-            // status_code, ret, data} (Store.Sysset.cs); J11, the operator's user settings (JSSettings.145.cs): {code, data}
+            // Issue 12 J10, system settings (JSSettings.RolesParameters.cs's wrappers, FSettings.Bridge.cs): {code, result, errorCode, errorcode,
+            // status_code, ret, data} (Store.Sysset.cs); J11, the operator's user settings (JSSettings.ChatUserSettings.cs): {code, data}
             switch (path)
             {
                 case "/cmdsyssettings/getsystemsettings": return Authed(req, json, "code", s => store.SysSettingsGet(s, json, false));
@@ -407,7 +407,7 @@ namespace LandaTix.Server
             }
             switch (path)
             {
-                // the blacklists (JSSettings.122, .147, .177): one list of the account
+                // the blacklists (JSSettings.MyBlacklist, .147, .177): one list of the account
                 case "/user/getblacks": return Authed(req, json, "code", s => store.BlackList(s, "list", json));
                 case "/user/removeblack":
                 case "/user/batchdelblacks":
@@ -415,7 +415,7 @@ namespace LandaTix.Server
                 case "/friend/addblack": return Authed(req, json, "code", s => store.BlackList(s, "add", json));
                 case "/friend/getblacklist": return Authed(req, json, "code", s => store.BlackList(s, "page", json));
                 case "/friend/getinfo": return Authed(req, json, "code", s => store.BlackList(s, "info", json));
-                // quick replies (JSSettings.8's SettingsManager, .41-.45, .48, .49)
+                // quick replies (JSSettings.FastReplyOperators's SettingsManager, .41-.45, .48, .49)
                 case "/fastreplygroup/queryfastreplygroupitems": return Authed(req, json, "code", s => store.FastReplyGroup(s, "query", json));
                 case "/fastreplygroup/addfastreplygroupitem": return Authed(req, json, "code", s => store.FastReplyGroup(s, "add", json));
                 case "/fastreplygroup/modifyfastreplygroupitem":
@@ -432,7 +432,7 @@ namespace LandaTix.Server
                 case "/servers/updatefastreplys": return Authed(req, json, "errcode", s => Store.SvcAlias(store.FastReply(s, "delete", json), "errcode"));
                 case "/servers/updatefastreply": return Authed(req, json, "errcode", s => store.SaveFastReply(s, json));
                 case "/multiopt/fastreply/get_fastreply_list": return Authed(req, json, "errorcode", s => Store.SvcAlias(store.FastReply(s, "query", json), "errorcode"));
-                // operators, roles, permissions (JSSettings.57, .71, .107, .149, FSettings.RoleRequest)
+                // operators, roles, permissions (JSSettings.OperatorList, .71, .107, .149, FSettings.RoleRequest)
                 case "/api/members/getusers": return Authed(req, json, "code", s => store.Members(s, "getusers", json));
                 case "/api/members/updateuser": return Authed(req, json, "code", s => store.Members(s, "updateuser", json));
                 case "/api/common/roletype_reg":
@@ -441,10 +441,10 @@ namespace LandaTix.Server
                 case "/userpermit": return Authed(req, json, "code", s => store.UserPermit(s));
                 case "/api/setting/setoperatorlist": return Authed(req, json, "code", s => store.ServiceSetting(s, "operatorpermission", "add", json));
                 case "/api/setting/sendeditpermission": return Authed(req, json, "code", s => store.ServiceSetting(s, "permissionrequest", "add", json));
-                // sensitive-word log, common phrases (JSSettings.78, .106)
+                // sensitive-word log, common phrases (JSSettings.SecuritySafe, .106)
                 case "/logsensitive/remove": return Authed(req, json, "code", s => store.ClearSensitiveLog(s, json));
                 case "/webapi.php": return req.QueryString["action"] == "getwords" ? Authed(req, json, "errcode", s => store.Words(s, req.QueryString["page"], req.QueryString["size"])) : null;
-                // batch send to visitors (JSSettings.80)
+                // batch send to visitors (JSSettings.BatchSendStatistics)
                 case "/c.chatservice.example/settings/set_cn.php": return Authed(req, json, "code", s => store.BatchSend(s, json));
                 case "/c.chatservice.example/settings/batchsend_list_status_record.php": return Authed(req, json, "code", s => store.BatchStatistics(s, json));
                 case "/c.chatservice.example/settings/batchsend_circular.php": return Authed(req, json, "code", s => store.BatchCircular(s, json));
@@ -479,32 +479,32 @@ namespace LandaTix.Server
             // routes: records (records, exports, logs, uploads, issue 15)
             switch (path)
             {
-                // J68 chat records (JSSettings.124.cs, .90, .112, JSSettings.Support.cs importChatRecords)
+                // J68 chat records (JSSettings.ChatHistoryExport.cs, .90, .112, JSSettings.Support.cs importChatRecords)
                 case "/api/chatrecords": return Authed(req, json, "code", s => store.ChatRecords(s, json));
                 case "/logservice/logexportchatrecord": return Authed(req, json, "code", s => store.ChatRecordText(s, json));
                 case "/chat/importrecords": return Authed(req, json, "code", s => store.ImportChatRecords(s, json));
                 case "/cleardata": return Authed(req, json, "code", s => store.ClearChatRecords(s));
-                // J69, J70 statistics export and the account's uploads (JSSettings.116.cs, .139)
+                // J69, J70 statistics export and the account's uploads (JSSettings.GroupMemberStatistics.cs, .139)
                 case "/api/group/membermessagestatistics": return Authed(req, json, "code", s => store.MemberStatistics(s, json));
                 case "/setting/getfilelog": return Authed(req, json, "code", s => store.FileLog(s, json));
                 case "/setting/getfileinfo": return Authed(req, json, "code", s => store.FileInfo(s, json));
-                // J71 account logs (JSSettings.143.cs {status, data}, .136 {ErrorCode, Data})
+                // J71 account logs (JSSettings.SmsLoginLog.cs {status, data}, .136 {ErrorCode, Data})
                 case "/settingsvc.asmx/getloginlog": return Authed(req, json, "code", s => store.LoginLogList(s, json));
                 case "/settingsvc.asmx/getsms": return Authed(req, json, "code", s => store.SmsLog(s, json));
                 case "/mineaccountlist": return Authed(req, json, "ErrorCode", s => store.InOutRecords(s, json));
-                // J72 uploads (JSSettings.170.cs {code, data: the address}, .174 voice {code, data: the file})
+                // J72 uploads (JSSettings.OpenFile.cs {code, data: the address}, .174 voice {code, data: the file})
                 case "/v1/file/upload": return Authed(req, json, "code", s => store.RecordUpload(s, req, RawBody, "code", "data", f => f["url"]));
                 case "/user/enterfile.ashx": return Authed(req, json, "code", s => store.RecordUpload(s, req, RawBody, "code", "data", f => f));
-                // J74 payment QR (JSSettings.136.cs)
+                // J74 payment QR (JSSettings.PayQRCode.cs)
                 case "/updatepayqrcode": return Authed(req, json, "ErrorCode", s => store.UpdatePayQRCode(s));
-                // J78 contact groups (JSSettings.97.cs {ErrorCode, Data}, .67 {err_code, data})
+                // J78 contact groups (JSSettings.GroupInfo.cs {ErrorCode, Data}, .67 {err_code, data})
                 case "/user/insertgroupinfo":
                 case "/user/updategroupinfo":
                 case "/user/deletegroupinfo":
                 case "/user/updategrouporder": return Authed(req, json, "ErrorCode", s => store.GroupInfo(s, path.Substring("/user/".Length), json));
                 case "/group/querymygroup":
                 case "/group/querymyasset": return Authed(req, json, "code", s => store.MyGroups(s, json));
-                // J79 the other features (JSSettings.65.cs, .108, .123, .141)
+                // J79 the other features (JSSettings.MemberLabels.cs, .108, .123, .141)
                 case "/account/moneylog": return Authed(req, json, "code", s => store.RecordListPage(s, "moneylog", "status", json));
                 case "/account/yybtcount": return Authed(req, json, "code", s => store.ChallengerCount(s));
                 case "/likefind": return Authed(req, json, "code", s => store.LikeFind(s, json));
@@ -593,7 +593,7 @@ namespace LandaTix.Server
                 return page == null ? null : new JValue(page);
             }
             // routes: savefiles (settings uploads and pickers, issue 15 item 3): the picked file kept in the
-            // account's file log, its address handed back (JSSettings.51 ChooseFile1/2/6 {code, data}, .85 Upload
+            // account's file log, its address handed back (JSSettings.ChooseFile ChooseFile1/2/6 {code, data}, .85 Upload
             // {errcode, obj}, .96 GetAmtImg {success, name, filename, size, type, url}: Store.Savefiles.cs, .173
             // UploadFile: the file's fields, url among them)
             if (path.StartsWith("/api/info/chatupload")) return Authed(req, json, "code", s => store.RecordUpload(s, req, RawBody, "code", "data", f => f["url"]));
@@ -602,7 +602,7 @@ namespace LandaTix.Server
             if (path == "/web" && req.QueryString["r"] == "/setting/set/upload") return Authed(req, json, "code", s => store.RecordUpload(s, req, RawBody, "code", "file", f => f)["file"]);
 
             // routes: security (login lock, devices, authorization codes, user list, issue 21 J04/J39/J69): the operator's
-            // security settings {retCode, data} and devices {code, data} (JSSettings.137, .98), the account's authorization
+            // security settings {retCode, data} and devices {code, data} (JSSettings.ChangeLoginPhone, .98), the account's authorization
             // codes {code, data} (.135), its operators paged and the operator's settings {errcode, data} (.155; Store.Security.cs)
             switch (path)
             {
@@ -614,7 +614,7 @@ namespace LandaTix.Server
                 case "/api/user/getcurrentusersetting": return Authed(req, json, "errcode", s => store.SettingsRead(s, json, "errcode", "data"));
             }
 
-            // routes: fastsend (the quick-reply sends, JSMain.7.cs fastSend, issue 20): the reply goes to the visitor
+            // routes: fastsend (the quick-reply sends, JSMain.FastSendFaces.cs fastSend, issue 20): the reply goes to the visitor
             // named acceptid as the operator's message, in its kind's content type, {code} (a multipart body on
             // /message/send_image is the face upload above)
             switch (path)
@@ -641,7 +641,7 @@ namespace LandaTix.Server
             return null;
         }
 
-        /// <summary>Runs the handler for a known sid, else answers in the caller's envelope with the texts SynchData.2.cs reacts to.</summary>
+        /// <summary>Runs the handler for a known sid, else answers in the caller's envelope with the texts SynchData.Polling.cs reacts to.</summary>
         private static JToken Authed(HttpListenerRequest req, JToken json, string style, Func<Store.OpSession, JToken> handler)
         {
             string sid = req.Headers["SID"] ?? req.Headers["X-SID"] ?? req.QueryString["sid"] ?? Str(json, "sid");
@@ -651,7 +651,7 @@ namespace LandaTix.Server
             return session == null ? Fail(style, code, text) : handler(session);
         }
 
-        /// <summary>A reply whose data holds the code and data again (JSMain.15.cs reads data.code and data.data).</summary>
+        /// <summary>A reply whose data holds the code and data again (JSMain.GroupFriendViewer.cs reads data.code and data.data).</summary>
         private static JObject Nested(JObject r)
         {
             return new JObject { ["code"] = r["code"], ["error"] = r["error"], ["data"] = new JObject { ["code"] = r["code"], ["data"] = r["data"] } };

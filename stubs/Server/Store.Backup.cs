@@ -16,7 +16,7 @@ namespace LandaTix.Server
         readonly Dictionary<string, JObject> groupSettings = new Dictionary<string, JObject>();
 
         /// <summary>POST /api/sql/backup_sql {name, data} → {code, data: the kept file}: kept in the account's file log
-        /// (/Setting/GetFileLog lists it, /files/{savename} gives it back). JSSettings.88.cs sends the name under
+        /// (/Setting/GetFileLog lists it, /files/{savename} gives it back). JSSettings.BackupHistory.cs sends the name under
         /// Setting.String7, a message text, so the name is the field beside data.</summary>
         public JObject Backup(OpSession s, HttpListenerRequest req, JToken json)
         {
@@ -35,8 +35,8 @@ namespace LandaTix.Server
             }
         }
 
-        /// <summary>POST /User/RoomBanned, /User/ModifyMessage {ServerId, …} (the group's settings, JSSettings.22.cs {Code, ServerId})
-        /// and /systemset/verifymodify, /systemset/groupinvitemodify {…} (the account's, JSSettings.79.cs {code}):
+        /// <summary>POST /User/RoomBanned, /User/ModifyMessage {ServerId, …} (the group's settings, JSSettings.GroupBanNotice.cs {Code, ServerId})
+        /// and /systemset/verifymodify, /systemset/groupinvitemodify {…} (the account's, JSSettings.VerifyGroupInvite.cs {code}):
         /// what is sent is kept over what was, the reply carries it; a group without ServerId or nothing sent is refused.</summary>
         public JObject GroupSetting(OpSession s, string name, string codeKey, JToken json)
         {
@@ -53,7 +53,7 @@ namespace LandaTix.Server
         }
 
         /// <summary>POST /Insurance/GetPaging {page, size} → {code, data: {total, list}}: the account's insurance items, that page of
-        /// them (JSSettings.78.cs); a request without a page size is refused.</summary>
+        /// them (JSSettings.SecuritySafe.cs); a request without a page size is refused.</summary>
         public JObject InsurancePage(OpSession s, JToken json)
         {
             JObject body = RecordBody(json);

@@ -1,7 +1,7 @@
 // Stand-in for the vendor's HTTP server: customers, CRM, CRM tokens and leave messages (issue 9,
 // jobs J47-J50). A customer record is kept per visitor of the account (CustomerItem fields, src/Models/
 // CustomerItem.cs); every read and save path reads and merges into the same record: the chat's
-// /Api/WxClient/GetCustomer and SaveCustomer (SynchCommonData, SaveCRMInfoEvent), JSMain.65.cs's
+// /Api/WxClient/GetCustomer and SaveCustomer (SynchCommonData, SaveCRMInfoEvent), JSMain.CustomerCrm.cs's
 // /wx_api/javascript/query_visitor_info and update_visitor_info, CEFMgr's and the CRM page's /crm/*
 // (src/Dispose/Crm*.cs) with the follow-ups. A visitor without a record reads as its chat's session.
 // The CRM token (JSMain.JS_Tokens.cs) is issued per operator and a refresh must name the current one.

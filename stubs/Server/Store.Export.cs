@@ -1,5 +1,5 @@
 // Stand-in for the vendor's HTTP server that the LandaTix client talks to (the real one cannot be had).
-// This file: exports and files (issue 4, jobs 19 and 21: ExphisDispose, JSMain.45/.54/.55). An export
+// This file: exports and files (issue 4, jobs 19 and 21: ExphisDispose, JSMain.LoginOutDownload/.54/.55). An export
 // is written at once from the stored chats and messages as tab-separated text and kept by its file
 // name for the download routes; a visitor's uploaded file (a video) is kept the same way.
 using System;
@@ -114,7 +114,7 @@ namespace LandaTix.Server
             }
         }
 
-        /// <summary>POST /video/check {video} → {value, data: {filename}} (JSMain.54.cs reads value): the video is kept here.</summary>
+        /// <summary>POST /video/check {video} → {value, data: {filename}} (JSMain.DownloadVideo.cs reads value): the video is kept here.</summary>
         public JObject VideoCheck(OpSession s, JToken body)
         {
             lock (gate)

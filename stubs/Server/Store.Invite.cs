@@ -1,6 +1,6 @@
 // Stand-in for the vendor's HTTP server that the LandaTix client talks to (the real one cannot be had).
-// This file: issue 4, joining, inviting and online/offline (JSMain.61.cs Connect/Connect_NEW,
-// ChatAPI.InviteChat/FastInviteChat, InvitePublicChatEvent, JSMain.66.cs ChangeState): {code, ...}.
+// This file: issue 4, joining, inviting and online/offline (JSMain.Connect.cs Connect/Connect_NEW,
+// ChatAPI.InviteChat/FastInviteChat, InvitePublicChatEvent, JSMain.HistorySessions.cs ChangeState): {code, ...}.
 using Newtonsoft.Json.Linq;
 
 namespace LandaTix.Server

@@ -31,7 +31,7 @@ namespace LandaTix.Server
         readonly Dictionary<int, List<JObject>> restParams = new Dictionary<int, List<JObject>>();
         readonly List<JObject> restForms = new List<JObject>();
 
-        // a JSON text posted as a JSON string (JSMain.36.cs) reads as the object it holds
+        // a JSON text posted as a JSON string (JSMain.UserUpdate.cs) reads as the object it holds
         static JObject Body(JToken body) { return body != null && body.Type == JTokenType.String ? JObject.Parse((string)body) : body as JObject ?? new JObject(); }
 
         /// <summary>//login/LoginOut, /chatopt/UserLogOut, /usr/Logout: the operator's sid ends; the reply in the caller's envelope.</summary>
@@ -102,7 +102,7 @@ namespace LandaTix.Server
         {
             lock (gate)
             {
-                // JSMain.36.cs posts the page's JSON text as a JSON string
+                // JSMain.UserUpdate.cs posts the page's JSON text as a JSON string
                 JObject b = Body(body);
                 if (!b.Properties().Any()) return new JObject { ["code"] = ParamError, ["error"] = "nothing to update" };
                 foreach (JProperty p in b.Properties().Where(p => p.Name != "password" && p.Name != "id" && p.Name != "accountid"))
@@ -333,7 +333,7 @@ namespace LandaTix.Server
             return new JObject { ["errcode"] = 0, ["path"] = f["url"] };
         }
 
-        /// <summary>/Api/WxClient/GetInitConfig (JSMain.13.cs LoadInitConfig): {errorCode, data: the account's operators,
+        /// <summary>/Api/WxClient/GetInitConfig (JSMain.InitConfig.cs LoadInitConfig): {errorCode, data: the account's operators,
         /// groups, roles and functions, the operator's open and recent chats and the three sequence ids}.</summary>
         public JObject RestInitConfig(OpSession s)
         {
@@ -368,8 +368,8 @@ namespace LandaTix.Server
             }
         }
 
-        /// <summary>/System/GetOperatorClientOptions, /Operator/GetVisitorListData (JSMain.14.cs): {errcode, data: ParamItem[]}
-        /// from the operator's own values (JSMain.24.cs's passthrough keys) and the account's settings.</summary>
+        /// <summary>/System/GetOperatorClientOptions, /Operator/GetVisitorListData (JSMain.VisitorListHelpers.cs): {errcode, data: ParamItem[]}
+        /// from the operator's own values (JSMain.ApiRequests.cs's passthrough keys) and the account's settings.</summary>
         public JObject RestParams(OpSession s)
         {
             lock (gate)
@@ -380,7 +380,7 @@ namespace LandaTix.Server
             }
         }
 
-        /// <summary>/Api/WxClient/GetSystemSetting (JSMain.13.cs LoadSystemSetting): {errorCode, data: the account's system settings by code}.</summary>
+        /// <summary>/Api/WxClient/GetSystemSetting (JSMain.InitConfig.cs LoadSystemSetting): {errorCode, data: the account's system settings by code}.</summary>
         public JObject RestSystemSettings(OpSession s)
         {
             lock (gate)
@@ -453,7 +453,7 @@ namespace LandaTix.Server
             }
         }
 
-        /// <summary>/chat/api/Chat/GetUserMain (JSMain.47.cs): {code, data: the operator and the account}.</summary>
+        /// <summary>/chat/api/Chat/GetUserMain (JSMain.UserMain.cs): {code, data: the operator and the account}.</summary>
         public JObject RestUserMain(OpSession s)
         {
             lock (gate)
@@ -463,7 +463,7 @@ namespace LandaTix.Server
             }
         }
 
-        /// <summary>/OtherAction/ConfigDepts (JSMain.49.cs GetDepts): {code, data: the account's departments (operator groups)}.</summary>
+        /// <summary>/OtherAction/ConfigDepts (JSMain.UploadFilesDepts.cs GetDepts): {code, data: the account's departments (operator groups)}.</summary>
         public JObject RestDepts(OpSession s)
         {
             lock (gate)

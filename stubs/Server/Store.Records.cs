@@ -38,7 +38,7 @@ namespace LandaTix.Server
             return list;
         }
 
-        /// <summary>The page's JSON, also when the client posted it as a JSON string (JSSettings.97.cs).</summary>
+        /// <summary>The page's JSON, also when the client posted it as a JSON string (JSSettings.GroupInfo.cs).</summary>
         static JObject RecordBody(JToken json)
         {
             if (json != null && json.Type == JTokenType.String)
@@ -59,13 +59,13 @@ namespace LandaTix.Server
 
         // ---------------------------------------------------------------- J68 chat records
 
-        /// <summary>POST /api/chatrecords {pageIndex, pageSize} → {code, data: {total, rows}} (JSSettings.124.cs).</summary>
+        /// <summary>POST /api/chatrecords {pageIndex, pageSize} → {code, data: {total, rows}} (JSSettings.ChatHistoryExport.cs).</summary>
         public JObject ChatRecords(OpSession s, JToken json)
         {
             lock (gate) return new JObject { ["code"] = 0, ["data"] = RecordPage(RecordList(s, "chatrecords"), RecordBody(json), "pageIndex", "pageSize", "rows") };
         }
 
-        /// <summary>POST /logService/logExportChatRecord {key?} → {code, data: {content}}: the records (those holding key) as text lines (JSSettings.90.cs).</summary>
+        /// <summary>POST /logService/logExportChatRecord {key?} → {code, data: {content}}: the records (those holding key) as text lines (JSSettings.ExportChatRecord.cs).</summary>
         public JObject ChatRecordText(OpSession s, JToken json)
         {
             lock (gate)
@@ -97,7 +97,7 @@ namespace LandaTix.Server
             }
         }
 
-        /// <summary>POST /ClearData → {result}: the account's chat records are emptied (JSSettings.112.cs).</summary>
+        /// <summary>POST /ClearData → {result}: the account's chat records are emptied (JSSettings.PasswordClearData.cs).</summary>
         public JObject ClearChatRecords(OpSession s)
         {
             lock (gate)
@@ -109,7 +109,7 @@ namespace LandaTix.Server
 
         // ---------------------------------------------------------------- J69, J70 lists and files
 
-        /// <summary>POST /api/group/memberMessageStatistics {page, size} → {code, data: {total, list}} (JSSettings.116.cs).</summary>
+        /// <summary>POST /api/group/memberMessageStatistics {page, size} → {code, data: {total, list}} (JSSettings.GroupMemberStatistics.cs).</summary>
         public JObject MemberStatistics(OpSession s, JToken json)
         {
             lock (gate) return new JObject { ["code"] = 0, ["data"] = RecordPage(RecordList(s, "memberstats"), RecordBody(json), "page", "size", "list") };
@@ -125,7 +125,7 @@ namespace LandaTix.Server
             return new JObject { [codeKey] = 0, [key] = shape(f) };
         }
 
-        /// <summary>POST /Setting/GetFileLog {page, size, name?} → {code, data: {total, list}}: the account's uploads (JSSettings.139.cs).</summary>
+        /// <summary>POST /Setting/GetFileLog {page, size, name?} → {code, data: {total, list}}: the account's uploads (JSSettings.FileLog.cs).</summary>
         public JObject FileLog(OpSession s, JToken json)
         {
             lock (gate)
@@ -228,7 +228,7 @@ namespace LandaTix.Server
             }
         }
 
-        /// <summary>POST /group/queryMyGroup {page, size} → {err_code, data: {total, list}} (JSSettings.67.cs).</summary>
+        /// <summary>POST /group/queryMyGroup {page, size} → {err_code, data: {total, list}} (JSSettings.MyGroups.cs).</summary>
         public JObject MyGroups(OpSession s, JToken json)
         {
             lock (gate) return new JObject { ["err_code"] = 0, ["data"] = RecordPage(RecordList(s, "groups").OrderBy(g => (int)g["order"]), RecordBody(json), "page", "size", "list") };

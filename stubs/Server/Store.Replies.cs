@@ -1,6 +1,6 @@
 // Stand-in for the vendor's HTTP server: replies and content library (issue 9, jobs J41/J45/J46:
-// JSMain.5.cs leaveFastreplySend and its customer lookup, JSMain.18.cs AddFavorite/AddFileFavorite, JSMain.19.cs
-// updateMsg/getUpdateFavorites/updateFavorites, JSMain.20.cs Favorites/DownloadSkinThemes, JSMain.37.cs
+// JSMain.LeaveMessageMenu.cs leaveFastreplySend and its customer lookup, JSMain.FileFavorites.cs AddFavorite/AddFileFavorite, JSMain.UpdateFavorites.cs
+// updateMsg/getUpdateFavorites/updateFavorites, JSMain.ThemesStickers.cs Favorites/DownloadSkinThemes, JSMain.SkinListStatus.cs
 // apiGetSkinInfoList). A quick reply
 // counts its uses; an operator's favorites are kept with their type and status (1: changed, not
 // yet taken by the client; 0: taken); every answer is {code, data}.
@@ -25,7 +25,7 @@ namespace LandaTix.Server
             }
         }
 
-        /// <summary>POST /client/getSingleCustomer "{visitorid}" (a JSON text, as JSMain.5.cs leaveGetSingleCustomer posts it): the visitor's customer record (Store.Customer.cs), else its session item.</summary>
+        /// <summary>POST /client/getSingleCustomer "{visitorid}" (a JSON text, as JSMain.LeaveMessageMenu.cs leaveGetSingleCustomer posts it): the visitor's customer record (Store.Customer.cs), else its session item.</summary>
         public JObject SingleCustomer(OpSession s, JToken body)
         {
             lock (gate)
@@ -105,7 +105,7 @@ namespace LandaTix.Server
             }
         }
 
-        /// <summary>POST /Settings/Favorites {type, content} (JSMain.20.cs Favorites): the sticker becomes the operator's favorite of that type, answered as file; {errorcode}.</summary>
+        /// <summary>POST /Settings/Favorites {type, content} (JSMain.ThemesStickers.cs Favorites): the sticker becomes the operator's favorite of that type, answered as file; {errorcode}.</summary>
         public JObject SettingsFavorite(OpSession s, JToken body)
         {
             lock (gate)
@@ -117,7 +117,7 @@ namespace LandaTix.Server
             }
         }
 
-        /// <summary>POST /Settings/DownloadSystemSkinTheme [ids] (JSMain.20.cs DownloadSkinThemes): the account's skin themes of those ids
+        /// <summary>POST /Settings/DownloadSystemSkinTheme [ids] (JSMain.ThemesStickers.cs DownloadSkinThemes): the account's skin themes of those ids
         /// are installed for the operator; none, or an id with no theme, is refused; {errorcode, data: the installed ids}.</summary>
         public JObject DownloadSkinThemes(OpSession s, JToken body)
         {

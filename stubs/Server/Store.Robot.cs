@@ -1,5 +1,5 @@
 // Stand-in for the vendor's HTTP server: issue 10, the robot (chatbot) administration under /Api/Robot/
-// (JSMain.8.cs's robot events, JSMain.9.cs's page-named calls, JSMain.IgnoreQuestion.cs,
+// (JSMain.RobotDicts.cs's robot events, JSMain.RobotQAEdit.cs's page-named calls, JSMain.IgnoreQuestion.cs,
 // JSMain.UnknownQuestion.cs, JSMain.UnstatisfyQuestion.cs, JSMain.RobotTest.cs, JSMain.Analysis.cs).
 // Keywords, Q&A types, Q&A, ignored and unsatisfied questions and the settings start from data.json
 // (robot*). The test chat answers from the stored Q&A (keywords' synonyms read as their word) and keeps

@@ -1,5 +1,5 @@
 // Stand-in for the vendor's HTTP server: the searches of issue 4's session list and search job
-// (JSMain.29.cs Main_SearchUsers / Main_SearchChatLogs, JSMain.50.cs GetServerSessionList).
+// (JSMain.ServerSearch.cs Main_SearchUsers / Main_SearchChatLogs, JSMain.FastreplyLists.cs GetServerSessionList).
 using System;
 using System.Linq;
 using Newtonsoft.Json.Linq;

@@ -354,7 +354,7 @@ namespace LandaTix.Server
         }
 
         /// <summary>/api/Common/RoleType_Reg|Update|Del {id, name, permission} → {code, nWarnningID, data: the account's
-        /// roles, Data: the role} (FSettings.RoleRequest reads the list, JSSettings.107 the role).</summary>
+        /// roles, Data: the role} (FSettings.RoleRequest reads the list, JSSettings.RoleSave the role).</summary>
         public JObject Role(OpSession s, string op, JToken body)
         {
             lock (gate)

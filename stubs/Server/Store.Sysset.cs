@@ -110,7 +110,7 @@ namespace LandaTix.Server
         }
 
         /// <summary>POST /cmdSysSettings/saveSettings [{setid, setval[, op, kind]}…], saveSetting {…} (and
-        /// /chatmobileapi/setting.ashx?action=UpdateSetting, JSSettings.128.cs's SaveSetting): all kept, or none
+        /// /chatmobileapi/setting.ashx?action=UpdateSetting, JSSettings.SendCode.cs's SaveSetting): all kept, or none
         /// when an item has no name (or nothing is sent) → data: the saved items.</summary>
         public JObject SysSettingsSave(OpSession s, JToken body)
         {

@@ -1,6 +1,6 @@
 // Stand-in for the vendor's HTTP server that the LandaTix client talks to (the real one cannot be had).
-// This file: issue 4's transfer, join, session history and message-cache endpoints (JSMain.3.cs through
-// ChatAction/CEFMgr, JSMain.62.cs, JSMain.69.cs).
+// This file: issue 4's transfer, join, session history and message-cache endpoints (JSMain.SendFileChat.cs through
+// ChatAction/CEFMgr, JSMain.SessionTransfer.cs, JSMain.MessageCache.cs).
 using System;
 using System.Linq;
 using Newtonsoft.Json.Linq;

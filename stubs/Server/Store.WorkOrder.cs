@@ -1,5 +1,5 @@
-// Stand-in for the vendor's HTTP server: issue 10's work orders (JSMain.10.cs through DataCache,
-// JSMain.11.cs through CommonEvents, JSMain.22.cs/SynchCommonData.SynchWorkOrders, JSMain.47.cs).
+// Stand-in for the vendor's HTTP server: issue 10's work orders (JSMain.StatsWorkOrders.cs through DataCache,
+// JSMain.WorkOrderExport.cs through CommonEvents, JSMain.LocalSearch.cs/SynchCommonData.SynchWorkOrders, JSMain.UserMain.cs).
 // The orders are data.json's "workorders" (WorkOrderItem fields, src/Models/WorkOrderItem.cs, and the
 // account), their types the account's settings list "workordertype" (Store.Service.cs, data.json's
 // "workordertypes" first); an order also keeps its customers, customer tags and private messages.
@@ -124,7 +124,7 @@ namespace LandaTix.Server
                 return new JArray(SvcList(s, "workordertype").OrderBy(t => (int?)t["seq"] ?? 0).Select(t => t.DeepClone()));
         }
 
-        /// <summary>POST /chat/api/Chat/GetWorkOrder {id} → {code, Data: the order} (JSMain.47.cs, DataCache.工单详情).</summary>
+        /// <summary>POST /chat/api/Chat/GetWorkOrder {id} → {code, Data: the order} (JSMain.UserMain.cs, DataCache.工单详情).</summary>
         public JObject WorkOrderDetail(OpSession s, JToken body)
         {
             lock (gate)

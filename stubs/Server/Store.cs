@@ -372,7 +372,7 @@ namespace LandaTix.Server
             }
         }
 
-        /// <summary>POST /usr/GetAllStatus (JSMain.37.cs apiGetAllStatus): {code, data: each operator of the account with its status}.</summary>
+        /// <summary>POST /usr/GetAllStatus (JSMain.SkinListStatus.cs apiGetAllStatus): {code, data: each operator of the account with its status}.</summary>
         public JObject AllStatus(OpSession s)
         {
             lock (gate)
@@ -775,7 +775,7 @@ namespace LandaTix.Server
             }
         }
 
-        // ---------------------------------------------------------------- issue 4: chat actions (JSMain.3.cs, JSMain.4.cs: ChatAction, ChatAPI, ClientConfiguration)
+        // ---------------------------------------------------------------- issue 4: chat actions (JSMain.SendFileChat.cs, JSMain.MessageCrmHistory.cs: ChatAction, ChatAPI, ClientConfiguration)
 
         /// <summary>{code, session}: ChatAction.Post writes the session into the client's cache.</summary>
         JObject ChatReply(Chat chat)
@@ -886,7 +886,7 @@ namespace LandaTix.Server
             }
         }
 
-        // ---------------------------------------------------------------- issue 4: chat history (JSMain.8.cs, JSMain.23.cs, JSMain.71.cs)
+        // ---------------------------------------------------------------- issue 4: chat history (JSMain.RobotDicts.cs, JSMain.HistoryChats.cs, JSMain.DeleteSession.cs)
 
         /// <summary>A ChatSessionItem (src/Models/ChatSessionItem.cs) for a stored chat.</summary>
         static JObject HistoryItem(Chat c)

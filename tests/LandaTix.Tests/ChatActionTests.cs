@@ -9,7 +9,7 @@ using Xunit;
 namespace LandaTix.Tests
 {
     /// <summary>
-    /// The main page's chat actions (JSMain.3.cs, JSMain.4.cs) against the server stand-in.
+    /// The main page's chat actions (JSMain.SendFileChat.cs, JSMain.MessageCrmHistory.cs) against the server stand-in.
     /// </summary>
     [Collection("ui")]
     public class ChatActionTests : System.IDisposable

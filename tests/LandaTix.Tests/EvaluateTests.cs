@@ -5,7 +5,7 @@ using Xunit;
 namespace LandaTix.Tests
 {
     /// <summary>
-    /// Service evaluation and blacklist (JSMain.3.cs, JSMain.4.cs) against the server stand-in.
+    /// Service evaluation and blacklist (JSMain.SendFileChat.cs, JSMain.MessageCrmHistory.cs) against the server stand-in.
     /// </summary>
     [Collection("ui")]
     public class EvaluateTests : System.IDisposable

@@ -34,7 +34,7 @@ namespace LandaTix.Tests
 
             ServerFixture.Post("/visitor/send", new { visitorid = "vfr", name = "Ann", text = "hi" });
             s.Ui.WaitFor(() => SessionCacheManager.GetSessionItem("vfr") != null, "session");
-            // JSMain.7's fastSend: the text on /message/send_txt, the picture on /message/send_image, to acceptid.
+            // JSMain.FastSendFaces's fastSend: the text on /message/send_txt, the picture on /message/send_image, to acceptid.
             s.Page.CallFromPage("JSCSharp.fastreplySend(\"vfr\",\"5\")");
             Assert.Equal("Thanks for waiting.", (string)Sent("vfr", 0)["content"]);
             s.Page.CallFromPage("JSCSharp.fastreplySend(\"vfr\",\"6\")");

@@ -6,7 +6,7 @@ using Xunit;
 namespace LandaTix.Tests
 {
     /// <summary>
-    /// The main page's session list and search (JSMain.2.cs, JSMain.22.cs, JSMain.29.cs, JSMain.50.cs)
+    /// The main page's session list and search (JSMain.SendMessages.cs, JSMain.LocalSearch.cs, JSMain.ServerSearch.cs, JSMain.FastreplyLists.cs)
     /// against the server stand-in.
     /// </summary>
     [Collection("ui")]

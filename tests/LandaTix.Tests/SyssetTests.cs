@@ -11,7 +11,7 @@ using Xunit;
 namespace LandaTix.Tests
 {
     /// <summary>
-    /// System settings (SETTINGS J10) and the operator's user settings (J11, JSSettings.145.cs) from the
+    /// System settings (SETTINGS J10) and the operator's user settings (J11, JSSettings.ChatUserSettings.cs) from the
     /// settings window's page, against the server stand-in.
     /// </summary>
     [Collection("ui")]

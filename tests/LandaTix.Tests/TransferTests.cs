@@ -8,7 +8,7 @@ namespace LandaTix.Tests
 {
     /// <summary>
     /// Transfer, join, session history, the message cache's server check and the robot name
-    /// (JSMain.3.cs, JSMain.62.cs, JSMain.69.cs, JSMain.40.cs) against the server stand-in.
+    /// (JSMain.SendFileChat.cs, JSMain.SessionTransfer.cs, JSMain.MessageCache.cs, JSMain.SqlCommands.cs) against the server stand-in.
     /// </summary>
     [Collection("ui")]
     public class TransferTests : System.IDisposable

@@ -6,8 +6,8 @@ using Xunit;
 namespace LandaTix.Tests
 {
     /// <summary>
-    /// Translation (JSMain.4.cs, JSMain.67.cs, JSMain.68.cs, Translate) against the translation
-    /// stand-in of the server stand-in, the pin of JSMain.68.cs and the video-call window of JSMain.67.cs.
+    /// Translation (JSMain.MessageCrmHistory.cs, JSMain.VideoTranslate.cs, JSMain.TranslateChatTop.cs, Translate) against the translation
+    /// stand-in of the server stand-in, the pin of JSMain.TranslateChatTop.cs and the video-call window of JSMain.VideoTranslate.cs.
     /// </summary>
     [Collection("ui")]
     public class TranslateTests : System.IDisposable

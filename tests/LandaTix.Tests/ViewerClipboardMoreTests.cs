@@ -12,7 +12,7 @@ using Xunit;
 namespace LandaTix.Tests
 {
     /// <summary>
-    /// The rest of the viewer, clipboard, link, save and history-more calls (JSMain.15.cs, JSMain.16.cs, JSMain.19.cs).
+    /// The rest of the viewer, clipboard, link, save and history-more calls (JSMain.GroupFriendViewer.cs, JSMain.ImageCopyClicks.cs, JSMain.UpdateFavorites.cs).
     /// </summary>
     [Collection("ui")]
     public class ViewerClipboardMoreTests : IDisposable

@@ -14,7 +14,7 @@ using Xunit;
 namespace LandaTix.Tests
 {
     /// <summary>
-    /// The viewer, clipboard and link calls of the main page (JSMain.6.cs, JSMain.7.cs).
+    /// The viewer, clipboard and link calls of the main page (JSMain.PersonalSettingsNotify.cs, JSMain.FastSendFaces.cs).
     /// </summary>
     [Collection("ui")]
     public class ViewerClipboardTests : IDisposable

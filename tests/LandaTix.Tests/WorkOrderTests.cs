@@ -8,9 +8,9 @@ using Xunit;
 namespace LandaTix.Tests
 {
     /// <summary>
-    /// Work orders (issue 10): the list and its changes (job 51, JSMain.10.cs through DataCache,
-    /// JSMain.47.cs, JSMain.48.cs, JSMain.8.cs), private messages, customers and the query (job 52,
-    /// JSMain.11.cs through CommonEvents), the Excel export (job 53) against the server stand-in.
+    /// Work orders (issue 10): the list and its changes (job 51, JSMain.StatsWorkOrders.cs through DataCache,
+    /// JSMain.UserMain.cs, JSMain.LoginArgs.cs, JSMain.RobotDicts.cs), private messages, customers and the query (job 52,
+    /// JSMain.WorkOrderExport.cs through CommonEvents), the Excel export (job 53) against the server stand-in.
     /// </summary>
     [Collection("ui")]
     public class WorkOrderTests : IDisposable

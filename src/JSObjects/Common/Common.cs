@@ -3,7 +3,7 @@ using System;
 namespace LandaTix.Code.JSObjects.Common
 {
     /// <summary>
-    /// 页面对象的公共方法 (JSMain.25.cs).
+    /// 页面对象的公共方法 (JSMain.EnterpriseMemberFriend.cs).
     /// </summary>
     public static class Common
     {

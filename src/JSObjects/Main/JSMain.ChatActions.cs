@@ -4,7 +4,7 @@ namespace LandaTix.Code.JSObjects.Main
 {
     public partial class JSMain
     {
-        // 页面最近一次调用的参数和回调 (JSMain.4.cs keeps them here).
+        // 页面最近一次调用的参数和回调 (JSMain.MessageCrmHistory.cs keeps them here).
         private string json;
         private string param;
         private IJavascriptCallback javascriptCallback;

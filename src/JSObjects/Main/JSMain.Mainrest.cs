@@ -14,7 +14,7 @@ namespace LandaTix.Code.JSObjects.Main
     public partial class JSMain
     {
         /// <summary>
-        /// 登录过期时的页面脚本 (JSMain.51.cs)
+        /// 登录过期时的页面脚本 (JSMain.ChooseFilePost.cs)
         /// </summary>
         private const string String42 = "CC.pushLoginException({\"exception\":\"登录已过期，请重新登录\"})";
 

@@ -9,7 +9,7 @@ namespace LandaTix.Code.JSObjects.Main
 	{
 		/// <summary>
 		/// 后台执行: the work (a request and the page's answer) runs off the calling thread; what it
-		/// throws is logged (JSMain.10.cs).
+		/// throws is logged (JSMain.StatsWorkOrders.cs).
 		/// </summary>
 		private void BeginInvoke(Action action)
 		{
@@ -25,7 +25,7 @@ namespace LandaTix.Code.JSObjects.Main
 		}
 
 		/// <summary>
-		/// The code's own numbered strings (JSMain.11.cs): hidden, read through EncodedStrings (empty).
+		/// The code's own numbered strings (JSMain.WorkOrderExport.cs): hidden, read through EncodedStrings (empty).
 		/// </summary>
 		private static string GetString(int id)
 		{

@@ -5,7 +5,7 @@ namespace LandaTix.Code.JSObjects.Settings
     public partial class JSSettings
     {
         /// <summary>
-        /// The code's own numbered strings (JSSettings.24.cs): hidden, read through EncodedStrings (empty).
+        /// The code's own numbered strings (JSSettings.SystemConfig.cs): hidden, read through EncodedStrings (empty).
         /// </summary>
         private static string GetString(int id)
         {

@@ -1,7 +1,7 @@
 namespace LandaTix.Forms
 {
     /// <summary>
-    /// 下载窗口 (JSMain.15.cs DownLoadRadarsatImage): shown as a dialog.
+    /// 下载窗口 (JSMain.GroupFriendViewer.cs DownLoadRadarsatImage): shown as a dialog.
     /// </summary>
     public class FDownLoad : Mi.UI.UIForm
     {

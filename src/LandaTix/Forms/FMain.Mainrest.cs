@@ -13,7 +13,7 @@ using Newtonsoft.Json.Linq;
 namespace LandaTix.Forms
 {
     /// <summary>
-    /// 主窗体: members JSMain.13.cs and JSMain.25.cs call (page scripts, minimise, avatar).
+    /// 主窗体: members JSMain.InitConfig.cs and JSMain.EnterpriseMemberFriend.cs call (page scripts, minimise, avatar).
     /// </summary>
     public partial class FMain
     {

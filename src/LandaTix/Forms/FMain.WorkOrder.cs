@@ -3,7 +3,7 @@ namespace LandaTix.Forms
     public partial class FMain
     {
         /// <summary>
-        /// 显示客户资料 (JSMain.12.cs): the page opens the customer's details.
+        /// 显示客户资料 (JSMain.WorkOrderNames.cs): the page opens the customer's details.
         /// </summary>
         internal void ShowCustForm(int accessway, int id, int tab)
         {

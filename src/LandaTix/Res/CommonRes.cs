@@ -1,7 +1,7 @@
 namespace LandaTix.Res
 {
     /// <summary>
-    ///   一个强类型的资源类: the page's error function and its unused second argument (JSMain.47.cs), in Main.resx.
+    ///   一个强类型的资源类: the page's error function and its unused second argument (JSMain.UserMain.cs), in Main.resx.
     /// </summary>
     internal class CommonRes
     {

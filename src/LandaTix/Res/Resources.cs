@@ -21,7 +21,7 @@ namespace LandaTix.Res
         public const string _CallbackEnd = "_CallbackEnd";
         public const string _Code = "_Code";
         public const string _Data = "_Data";
-        // 回复中的键名 (JSSettings.138.cs)
+        // 回复中的键名 (JSSettings.ClientInfo.cs)
         public const string code = "code";
         public const string data = "data";
         public const string window_ = "window_";

@@ -3,7 +3,7 @@ using Newtonsoft.Json.Linq;
 namespace LandaTix.Code.Models.Custom
 {
     /// <summary>
-    /// 工单导出: what the page hands workorderExport (JSMain.11.cs).
+    /// 工单导出: what the page hands workorderExport (JSMain.WorkOrderExport.cs).
     /// </summary>
     public class FWorkOrderExportAPIResult
     {
@@ -13,7 +13,7 @@ namespace LandaTix.Code.Models.Custom
     }
 
     /// <summary>
-    /// 工单详情导出: what the page hands workorderDetailExport (JSMain.11.cs).
+    /// 工单详情导出: what the page hands workorderDetailExport (JSMain.WorkOrderExport.cs).
     /// </summary>
     public class FWorkOrderDetailsExportAPIResult
     {
