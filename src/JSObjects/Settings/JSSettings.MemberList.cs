@@ -35,7 +35,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     bool success = false;
                     JObject jData = null;
                     //据服务器获取数据
-                    HttpResult result = HttpModule.HttpPost_WithAuth($"{Config.ServerURL}{Strings.Web_Login_WithAuth}", JsonConvert.DeserializeObject(json));
+                    HttpResult result = HttpModule.HttpPost_WithAuth($"{Config.ServerURL}{Strings.Web_GetUsers_WithAuth}", JsonConvert.DeserializeObject(json));
                     if (result.StatusCode == HttpStatusCode.OK)
                     {
                         // A response that is not a JSON object gives null here and ends in the

@@ -110,9 +110,9 @@ namespace LandaTix.Res {
         /// <summary>
         ///   查找类似 /api/members/getusers 的本地化字符串。
         /// </summary>
-        internal static string Web_Login_WithAuth {
+        internal static string Web_GetUsers_WithAuth {
             get {
-                return ResourceManager.GetString("Web_Login_WithAuth");
+                return ResourceManager.GetString("Web_GetUsers_WithAuth");
             }
         }
         
