@@ -1,7 +1,7 @@
 namespace LandaTix.Code
 {
     /// <summary>
-    /// 设置窗口 (JSSettings.DingdongSetting.cs, .180.cs): the settings path and the operator's own settings.
+    /// 设置窗口 (JSSettings.DingdongSetting.cs, JSSettings.SettingDistinctId.cs): the settings path and the operator's own settings.
     /// </summary>
     public partial class Config
     {

@@ -8,7 +8,7 @@ using Newtonsoft.Json.Linq;
 namespace LandaTix.Code.Common
 {
     /// <summary>
-    /// What the settings pieces call on callbacks, actions and values (JSSettings.PostSettingReply.cs, .172.cs, .176.cs).
+    /// What the settings pieces call on callbacks, actions and values (JSSettings.PostSettingReply.cs, JSSettings.SettingsByOp.cs, JSSettings.SaveSystemSettings.cs).
     /// </summary>
     public static class SettingsExtensions
     {

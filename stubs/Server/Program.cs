@@ -196,7 +196,7 @@ namespace LandaTix.Server
             }
             switch (path)
             {
-                // media uploads (multipart), each in its caller's shape (JSMain.SendImage, .57, .58, .59, SendAPI)
+                // media uploads (multipart), each in its caller's shape (JSMain.SendImage, JSMain.UploadSendFile, JSMain.VideoSend, JSMain.VoiceSend, SendAPI)
                 case "/file/upload/chat": return Authed(req, json, "code", s => store.UploadReply(req, RawBody, "data", f => new JObject { ["src"] = f["url"], ["thumb"] = f["url"] }));
                 case "/upload": return Authed(req, json, "code", s => store.UploadReply(req, RawBody, "info", f => f));
                 case "/upload/upvoice": return Authed(req, json, "code", s => store.UploadReply(req, RawBody, "data", f => new JObject { ["url"] = f["url"], ["playlength"] = int.Parse(req.QueryString["playlength"] ?? "0"), ["length"] = f["length"] }));
@@ -334,7 +334,7 @@ namespace LandaTix.Server
             }
 
             // routes: setj11 (settings through other endpoints, issue 12 J11)
-            // Settings read and saved through the other endpoints (JSSettings .36, .93, .168, .25, .76, .72, .138, .94, .69):
+            // Settings read and saved through the other endpoints (JSSettings.UpdateUserSetting, JSSettings.UsersSettings, JSSettings.GetSaveSetting, JSSettings.ClientSetting, JSSettings.UserConfigServer, JSSettings.UserSetting, JSSettings.ClientInfo, JSSettings.DingdongSetting, JSSettings.QuotaList):
             // one store (Store.Setj11.cs), each family in its own envelope
             switch (path)
             {
@@ -407,7 +407,7 @@ namespace LandaTix.Server
             }
             switch (path)
             {
-                // the blacklists (JSSettings.MyBlacklist, .147, .177): one list of the account
+                // the blacklists (JSSettings.MyBlacklist, JSSettings.FriendBlacklist, JSSettings.BasicInfoBlacks): one list of the account
                 case "/user/getblacks": return Authed(req, json, "code", s => store.BlackList(s, "list", json));
                 case "/user/removeblack":
                 case "/user/batchdelblacks":
@@ -415,7 +415,7 @@ namespace LandaTix.Server
                 case "/friend/addblack": return Authed(req, json, "code", s => store.BlackList(s, "add", json));
                 case "/friend/getblacklist": return Authed(req, json, "code", s => store.BlackList(s, "page", json));
                 case "/friend/getinfo": return Authed(req, json, "code", s => store.BlackList(s, "info", json));
-                // quick replies (JSSettings.FastReplyOperators's SettingsManager, .41-.45, .48, .49)
+                // quick replies (JSSettings.FastReplyOperators's SettingsManager, JSSettings.FastReplyGroups, JSSettings.ReplyGroupUpdate, JSSettings.FastReplyAdd, JSSettings.FastReplyItems, JSSettings.FastReplyExport, JSSettings.FastReplySync, JSSettings.FastReplyUpdate)
                 case "/fastreplygroup/queryfastreplygroupitems": return Authed(req, json, "code", s => store.FastReplyGroup(s, "query", json));
                 case "/fastreplygroup/addfastreplygroupitem": return Authed(req, json, "code", s => store.FastReplyGroup(s, "add", json));
                 case "/fastreplygroup/modifyfastreplygroupitem":
@@ -432,7 +432,7 @@ namespace LandaTix.Server
                 case "/servers/updatefastreplys": return Authed(req, json, "errcode", s => Store.SvcAlias(store.FastReply(s, "delete", json), "errcode"));
                 case "/servers/updatefastreply": return Authed(req, json, "errcode", s => store.SaveFastReply(s, json));
                 case "/multiopt/fastreply/get_fastreply_list": return Authed(req, json, "errorcode", s => Store.SvcAlias(store.FastReply(s, "query", json), "errorcode"));
-                // operators, roles, permissions (JSSettings.OperatorList, .71, .107, .149, FSettings.RoleRequest)
+                // operators, roles, permissions (JSSettings.OperatorList, JSSettings.UserPermitUpdate, JSSettings.RoleSave, JSSettings.MemberList, FSettings.RoleRequest)
                 case "/api/members/getusers": return Authed(req, json, "code", s => store.Members(s, "getusers", json));
                 case "/api/members/updateuser": return Authed(req, json, "code", s => store.Members(s, "updateuser", json));
                 case "/api/common/roletype_reg":
@@ -441,7 +441,7 @@ namespace LandaTix.Server
                 case "/userpermit": return Authed(req, json, "code", s => store.UserPermit(s));
                 case "/api/setting/setoperatorlist": return Authed(req, json, "code", s => store.ServiceSetting(s, "operatorpermission", "add", json));
                 case "/api/setting/sendeditpermission": return Authed(req, json, "code", s => store.ServiceSetting(s, "permissionrequest", "add", json));
-                // sensitive-word log, common phrases (JSSettings.SecuritySafe, .106)
+                // sensitive-word log, common phrases (JSSettings.SecuritySafe, JSSettings.UsualPhrase)
                 case "/logsensitive/remove": return Authed(req, json, "code", s => store.ClearSensitiveLog(s, json));
                 case "/webapi.php": return req.QueryString["action"] == "getwords" ? Authed(req, json, "errcode", s => store.Words(s, req.QueryString["page"], req.QueryString["size"])) : null;
                 // batch send to visitors (JSSettings.BatchSendStatistics)
@@ -479,32 +479,32 @@ namespace LandaTix.Server
             // routes: records (records, exports, logs, uploads, issue 15)
             switch (path)
             {
-                // J68 chat records (JSSettings.ChatHistoryExport.cs, .90, .112, JSSettings.Support.cs importChatRecords)
+                // J68 chat records (JSSettings.ChatHistoryExport.cs, JSSettings.ExportChatRecord, JSSettings.PasswordClearData, JSSettings.Support.cs importChatRecords)
                 case "/api/chatrecords": return Authed(req, json, "code", s => store.ChatRecords(s, json));
                 case "/logservice/logexportchatrecord": return Authed(req, json, "code", s => store.ChatRecordText(s, json));
                 case "/chat/importrecords": return Authed(req, json, "code", s => store.ImportChatRecords(s, json));
                 case "/cleardata": return Authed(req, json, "code", s => store.ClearChatRecords(s));
-                // J69, J70 statistics export and the account's uploads (JSSettings.GroupMemberStatistics.cs, .139)
+                // J69, J70 statistics export and the account's uploads (JSSettings.GroupMemberStatistics.cs, JSSettings.FileLog)
                 case "/api/group/membermessagestatistics": return Authed(req, json, "code", s => store.MemberStatistics(s, json));
                 case "/setting/getfilelog": return Authed(req, json, "code", s => store.FileLog(s, json));
                 case "/setting/getfileinfo": return Authed(req, json, "code", s => store.FileInfo(s, json));
-                // J71 account logs (JSSettings.SmsLoginLog.cs {status, data}, .136 {ErrorCode, Data})
+                // J71 account logs (JSSettings.SmsLoginLog.cs {status, data}, JSSettings.PayQRCode {ErrorCode, Data})
                 case "/settingsvc.asmx/getloginlog": return Authed(req, json, "code", s => store.LoginLogList(s, json));
                 case "/settingsvc.asmx/getsms": return Authed(req, json, "code", s => store.SmsLog(s, json));
                 case "/mineaccountlist": return Authed(req, json, "ErrorCode", s => store.InOutRecords(s, json));
-                // J72 uploads (JSSettings.OpenFile.cs {code, data: the address}, .174 voice {code, data: the file})
+                // J72 uploads (JSSettings.OpenFile.cs {code, data: the address}, JSSettings.SendVoice voice {code, data: the file})
                 case "/v1/file/upload": return Authed(req, json, "code", s => store.RecordUpload(s, req, RawBody, "code", "data", f => f["url"]));
                 case "/user/enterfile.ashx": return Authed(req, json, "code", s => store.RecordUpload(s, req, RawBody, "code", "data", f => f));
                 // J74 payment QR (JSSettings.PayQRCode.cs)
                 case "/updatepayqrcode": return Authed(req, json, "ErrorCode", s => store.UpdatePayQRCode(s));
-                // J78 contact groups (JSSettings.GroupInfo.cs {ErrorCode, Data}, .67 {err_code, data})
+                // J78 contact groups (JSSettings.GroupInfo.cs {ErrorCode, Data}, JSSettings.MyGroups {err_code, data})
                 case "/user/insertgroupinfo":
                 case "/user/updategroupinfo":
                 case "/user/deletegroupinfo":
                 case "/user/updategrouporder": return Authed(req, json, "ErrorCode", s => store.GroupInfo(s, path.Substring("/user/".Length), json));
                 case "/group/querymygroup":
                 case "/group/querymyasset": return Authed(req, json, "code", s => store.MyGroups(s, json));
-                // J79 the other features (JSSettings.MemberLabels.cs, .108, .123, .141)
+                // J79 the other features (JSSettings.MemberLabels.cs, JSSettings.IncomeChallengers, JSSettings.Likes, JSSettings.UncommonInfo)
                 case "/account/moneylog": return Authed(req, json, "code", s => store.RecordListPage(s, "moneylog", "status", json));
                 case "/account/yybtcount": return Authed(req, json, "code", s => store.ChallengerCount(s));
                 case "/likefind": return Authed(req, json, "code", s => store.LikeFind(s, json));
@@ -593,8 +593,8 @@ namespace LandaTix.Server
                 return page == null ? null : new JValue(page);
             }
             // routes: savefiles (settings uploads and pickers, issue 15 item 3): the picked file kept in the
-            // account's file log, its address handed back (JSSettings.ChooseFile ChooseFile1/2/6 {code, data}, .85 Upload
-            // {errcode, obj}, .96 GetAmtImg {success, name, filename, size, type, url}: Store.Savefiles.cs, .173
+            // account's file log, its address handed back (JSSettings.ChooseFile ChooseFile1/2/6 {code, data}, JSSettings.UploadMaterial Upload
+            // {errcode, obj}, JSSettings.PasswordSecurityQuestion GetAmtImg {success, name, filename, size, type, url}: Store.Savefiles.cs, JSSettings.SaveSettingsUpload
             // UploadFile: the file's fields, url among them)
             if (path.StartsWith("/api/info/chatupload")) return Authed(req, json, "code", s => store.RecordUpload(s, req, RawBody, "code", "data", f => f["url"]));
             if (path == "/api/attachment/upload") return Authed(req, json, "errcode", s => store.RecordUpload(s, req, RawBody, "errcode", "obj", f => f["url"]));
@@ -602,8 +602,8 @@ namespace LandaTix.Server
             if (path == "/web" && req.QueryString["r"] == "/setting/set/upload") return Authed(req, json, "code", s => store.RecordUpload(s, req, RawBody, "code", "file", f => f)["file"]);
 
             // routes: security (login lock, devices, authorization codes, user list, issue 21 J04/J39/J69): the operator's
-            // security settings {retCode, data} and devices {code, data} (JSSettings.ChangeLoginPhone, .98), the account's authorization
-            // codes {code, data} (.135), its operators paged and the operator's settings {errcode, data} (.155; Store.Security.cs)
+            // security settings {retCode, data} and devices {code, data} (JSSettings.ChangeLoginPhone, JSSettings.DeviceActive), the account's authorization
+            // codes {code, data} (JSSettings.AuthCodeApp), its operators paged and the operator's settings {errcode, data} (JSSettings.PageListSetting; Store.Security.cs)
             switch (path)
             {
                 case "/api/appsettingapi/settingchangeloginlock": return Authed(req, json, "retCode", s => store.LoginLock(s, json));

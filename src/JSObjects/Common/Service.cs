@@ -10,7 +10,7 @@ using Newtonsoft.Json.Linq;
 namespace LandaTix.Code.JSObjects.Common
 {
     /// <summary>
-    /// 小程序服务的命令 (JSSettings.WeappFansMass.cs, .12.cs): a command goes to the server's
+    /// 小程序服务的命令 (JSSettings.WeappFansMass.cs, JSSettings.WeappQrcodeWeb.cs): a command goes to the server's
     /// /api/weapp/&lt;name&gt; with its content; the reply goes to the settings page's function the
     /// command names (CallbackFun, else the command's name).
     /// </summary>
