@@ -143,12 +143,12 @@ namespace LandaTix.Server
                 case "/visitor/messages": return store.VisitorMessages(req.QueryString["visitorid"], req.QueryString["accountid"], req.QueryString["after"]);
                 case "/admin/expire": return store.Expire(json);
             }
-            // Issue 4, opening and inviting (JSMain.cs, FMain.Invite.cs): {code, error}
+            // Opening and inviting (JSMain.cs, FMain.Invite.cs): {code, error}
             switch (path)
             {
                 case "/chat/invitecolleague": return Authed(req, json, "code", s => store.InviteColleague(s, json));
             }
-            // Issue 4, chat actions (JSMain.SendFileChat.cs, JSMain.MessageCrmHistory.cs: ChatAction, ChatAPI, ClientConfiguration): {code, error}
+            // Chat actions (JSMain.SendFileChat.cs, JSMain.MessageCrmHistory.cs: ChatAction, ChatAPI, ClientConfiguration): {code, error}
             switch (path)
             {
                 case "/chat/accept":
@@ -161,7 +161,7 @@ namespace LandaTix.Server
                 case "/chat/messagehistory": return Authed(req, json, "code", s => store.MessageHistory(s, json));
             }
 
-            // Issue 4, joining, inviting, online/offline (JSMain.Connect.cs, ChatAPI, InvitePublicChatEvent, JSMain.HistorySessions.cs): {code, session}
+            // Joining, inviting, online/offline (JSMain.Connect.cs, ChatAPI, InvitePublicChatEvent, JSMain.HistorySessions.cs): {code, session}
             switch (path)
             {
                 case "/chat/fetchsession":
@@ -172,14 +172,14 @@ namespace LandaTix.Server
                 case "/api/session/online": return Authed(req, json, "code", s => store.SessionState(s, json, 1));
                 case "/api/session/offline": return Authed(req, json, "code", s => store.SessionState(s, json, 0));
             }
-            // Issue 4, service evaluation (JSMain.SendFileChat.cs: ChatAPI; JSMain.MessageCrmHistory.cs: ChatEvaluateDispose): {code, session}
+            // Service evaluation (JSMain.SendFileChat.cs: ChatAPI; JSMain.MessageCrmHistory.cs: ChatEvaluateDispose): {code, session}
             switch (path)
             {
                 case "/chat/invitescore": return Authed(req, json, "code", s => store.InviteScore(s, json));
                 case "/chat/evaluate": return Authed(req, json, "code", s => store.Evaluate(s, json));
             }
 
-            // Issue 4, chat history (JSMain.RobotDicts.cs, JSMain.HistoryChats.cs, JSMain.DeleteSession.cs, SynchCommonData.SynchHistory*)
+            // Chat history (JSMain.RobotDicts.cs, JSMain.HistoryChats.cs, JSMain.DeleteSession.cs, SynchCommonData.SynchHistory*)
             switch (path)
             {
                 case "/api/wxclient/gethistorysessionlist": return Authed(req, json, "ErrorCode", s => Ok(store.HistorySessions(s, json)));
@@ -212,12 +212,12 @@ namespace LandaTix.Server
                 case "/interfaceforchat/sendimgtxtlink.ashx": return Authed(req, json, "code", s => store.MediaSend(s, json, 6));
                 case "/interfaceforchat/sendtransfertask.ashx": return Authed(req, json, "code", s => store.MediaSend(s, json, 8));
             }
-            // Issue 4, chat history "more" (JSMain.ImageCopyClicks.cs ChathistoryMoreClick): {code, data: {message}}
+            // Chat history "more" (JSMain.ImageCopyClicks.cs ChathistoryMoreClick): {code, data: {message}}
             switch (path)
             {
                 case "/chathistory/messageparse": return Authed(req, json, "code", s => store.MessageParse(s, json));
             }
-            // Issue 4, export and save (ExphisDispose, JSMain.LoginOutDownload.cs, JSMain.DownloadVideo.cs, JSMain.ExportChatList.cs): {code, error}, files as bytes
+            // Export and save (ExphisDispose, JSMain.LoginOutDownload.cs, JSMain.DownloadVideo.cs, JSMain.ExportChatList.cs): {code, error}, files as bytes
             switch (path)
             {
                 case "/history/export": return Authed(req, json, "code", s => store.ExportHistory(s, json));
@@ -232,7 +232,7 @@ namespace LandaTix.Server
                 case "/visitor/upload": return store.VisitorUpload(json);
             }
 
-            // Issue 4, session list and search (JSMain.ServerSearch.cs, JSMain.FastreplyLists.cs): {code, data}. GetServerSessionList
+            // Session list and search (JSMain.ServerSearch.cs, JSMain.FastreplyLists.cs): {code, data}. GetServerSessionList
             // posts to Config.ServerURL + Res.Public.String298, a hidden string (empty): the root.
             switch (path)
             {
@@ -240,12 +240,12 @@ namespace LandaTix.Server
                 case "/chat/searchchatlogs": return Authed(req, json, "code", s => store.SearchChatLogs(s, json));
                 case "": return Authed(req, json, "code", s => store.ServerSessionList(s, json));
             }
-            // Issue 4, translation (Translate.BaiDuTranslate, at Res.Editon.TranslateServer): the service's own reply
+            // Translation (Translate.BaiDuTranslate, at Res.Editon.TranslateServer): the service's own reply
             switch (path)
             {
                 case "/api/trans/vip/translate": return store.Translate(req.QueryString["q"], req.QueryString["from"], req.QueryString["to"]);
             }
-            // Issue 4, transfer and join (JSMain.SendFileChat.cs: ChatAction, CEFMgr; JSMain.SessionTransfer.cs, JSMain.MessageCache.cs)
+            // Transfer and join (JSMain.SendFileChat.cs: ChatAction, CEFMgr; JSMain.SessionTransfer.cs, JSMain.MessageCache.cs)
             switch (path)
             {
                 case "/chat/transfer":
@@ -256,7 +256,7 @@ namespace LandaTix.Server
                 case "/smsg/gethistory": return Authed(req, json, "code", s => store.SessionHistory(s, json));
                 case "/chatopt/getdownloadurl": return Authed(req, json, "errcode", s => store.DownloadUrl(s, json));
             }
-            // Issue 11, the settings window (JSSettingsController, JSSettings.ModifyPhoneEmail.cs): {code, message, body}, {code, error}
+            // The settings window (JSSettingsController, JSSettings.ModifyPhoneEmail.cs): {code, message, body}, {code, error}
             switch (path)
             {
                 case "/cmdsyssettings/getsystemsetting": return Authed(req, json, "code", s => store.SystemSetting(s, json));
@@ -272,14 +272,14 @@ namespace LandaTix.Server
                 case "/setting/setheadphoto": return Authed(req, json, "result", s => store.SetHeadPhoto(s, json));
                 case "/chatmobileapi/setting.ashx": return req.QueryString["action"] == "GetCode" ? Authed(req, json, "ret", s => store.SendCode(s, json)) : req.QueryString["action"] == "UpdateSetting" ? Authed(req, json, "ret", s => store.SysSettingsSave(s, json)) : null;
             }
-            // Issue 9, custom faces (JSMain.FastSendFaces.cs addCustomFace through FMain.UploadData, loadCustomFace) and stickers (JSMain.ThemesStickers.cs UploadStiker)
+            // Custom faces (JSMain.FastSendFaces.cs addCustomFace through FMain.UploadData, loadCustomFace) and stickers (JSMain.ThemesStickers.cs UploadStiker)
             if (path.StartsWith("/store/face/")) return store.Face(path);
             switch (path)
             {
                 case "/message/send_image": if (json is JObject) break; return Authed(req, json, "code", s => store.FaceUpload(req, RawBody));
                 case "/mapp/appapi.aspx": return Authed(req, json, "code", s => store.UploadReply(req, RawBody, "data", f => f));
             }
-            // Issue 10, work orders (DataCache, CommonEvents, SynchCommonData.SynchWorkOrders): {ErrorCode, Message, Data};
+            // Work orders (DataCache, CommonEvents, SynchCommonData.SynchWorkOrders): {ErrorCode, Message, Data};
             // the order's detail (JSMain.UserMain.cs GetWorkOrder): {code, Data | msg}
             switch (path)
             {
@@ -298,14 +298,14 @@ namespace LandaTix.Server
                 case "/api/wxclient/getworkorderreplies": return Authed(req, json, "ErrorCode", s => Ok(store.FastReplies(s)));
                 case "/chat/api/chat/getworkorder": return Authed(req, json, "code", s => store.WorkOrderDetail(s, json));
             }
-            // Issue 10, statistics (DataCache, StatisticManager): /Api/Statistic/{action}, {ErrorCode, Message, Data} (Store.Statistic.cs)
+            // Statistics (DataCache, StatisticManager): /Api/Statistic/{action}, {ErrorCode, Message, Data} (Store.Statistic.cs)
             if (path.StartsWith("/api/statistic/"))
                 return Authed(req, json, "ErrorCode", s => store.Statistic(s, path.Substring("/api/statistic/".Length)));
-            // Issue 10, the robot (JSMain.RobotDicts.cs's events, JSMain.RobotQAEdit.cs's page-named GETs, the question lists, the
+            // The robot (JSMain.RobotDicts.cs's events, JSMain.RobotQAEdit.cs's page-named GETs, the question lists, the
             // test chat and the analysis): /Api/Robot/{action}, {ErrorCode, Message, Data} (Store.Robot.cs)
             if (path.StartsWith("/api/robot/"))
                 return Authed(req, json, "ErrorCode", s => store.Robot(s, path.Substring("/api/robot/".Length), json, req.QueryString));
-            // Issue 9, replies and content library (JSMain.LeaveMessageMenu.cs, JSMain.FileFavorites.cs, JSMain.UpdateFavorites.cs, JSMain.SkinListStatus.cs): {code, data}; JSMain.ThemesStickers.cs's /Settings/*: {errorcode}
+            // Replies and content library (JSMain.LeaveMessageMenu.cs, JSMain.FileFavorites.cs, JSMain.UpdateFavorites.cs, JSMain.SkinListStatus.cs): {code, data}; JSMain.ThemesStickers.cs's /Settings/*: {errorcode}
             switch (path)
             {
                 case "/api/fastreply/fast_use": return Authed(req, json, "code", s => store.FastReplyUse(s, json));
@@ -319,9 +319,9 @@ namespace LandaTix.Server
                 case "/settings/favorites": return Authed(req, json, "errorcode", s => store.SettingsFavorite(s, json));
                 case "/settings/downloadsystemskintheme": return Authed(req, json, "errorcode", s => store.DownloadSkinThemes(s, json));
             }
-            // routes: sysset (system settings, issue 12 J10)
-            // Issue 12 J10, system settings (JSSettings.RolesParameters.cs's wrappers, FSettings.Bridge.cs): {code, result, errorCode, errorcode,
-            // status_code, ret, data} (Store.Sysset.cs); J11, the operator's user settings (JSSettings.ChatUserSettings.cs): {code, data}
+            // routes: sysset (system settings)
+            // System settings (JSSettings.RolesParameters.cs's wrappers, FSettings.Bridge.cs): {code, result, errorCode, errorcode,
+            // status_code, ret, data} (Store.Sysset.cs); the operator's user settings (JSSettings.ChatUserSettings.cs): {code, data}
             switch (path)
             {
                 case "/cmdsyssettings/getsystemsettings": return Authed(req, json, "code", s => store.SysSettingsGet(s, json, false));
@@ -333,7 +333,7 @@ namespace LandaTix.Server
                 case "/chat/getusersettings": return Authed(req, json, "code", s => store.UserSettings(s, json, false));
             }
 
-            // routes: setj11 (settings through other endpoints, issue 12 J11)
+            // routes: setj11 (settings through other endpoints)
             // Settings read and saved through the other endpoints (JSSettings.UpdateUserSetting, JSSettings.UsersSettings, JSSettings.GetSaveSetting, JSSettings.ClientSetting, JSSettings.UserConfigServer, JSSettings.UserSetting, JSSettings.ClientInfo, JSSettings.DingdongSetting, JSSettings.QuotaList):
             // one store (Store.Setj11.cs), each family in its own envelope
             switch (path)
@@ -358,7 +358,7 @@ namespace LandaTix.Server
                 case "/api/user/getsetting": return Authed(req, json, "errorcode", s => store.SettingsRead(s, json, "errorcode", "data"));
             }
 
-            // routes: prefs (notifications, hotkeys, appearance, network, version, feedback, issue 12 J12-J17)
+            // routes: prefs (notifications, hotkeys, appearance, network, version, feedback)
             // notifications {code, data}, saved settings and hotkeys {code, data}, colour schemes and backgrounds
             // {code, data} / {ret, ohterUrl}, connectivity {code, result}, versions (each caller's envelope),
             // clauses {error, data}, feedback {errorCode, errorMessage} / {code, obj} (Store.Prefs.cs); a refused
@@ -396,8 +396,8 @@ namespace LandaTix.Server
                 case "/user/commit_feedback": return Authed(req, json, "code", s => store.Feedback(s, json, true));
             }
 
-            // routes: service (service configuration, issue 13)
-            // Issue 13, service configuration (Store.Service.cs): the managers' lists, {code, message, data}
+            // routes: service (service configuration)
+            // Service configuration (Store.Service.cs): the managers' lists, {code, message, data}
             if (path.StartsWith("/cmdservicesettings/operators/")) return Authed(req, json, "code", s => store.Operators(s, path.Substring("/cmdservicesettings/operators/".Length), json));
             if (path.StartsWith("/cmdservicesettings/"))
             {
@@ -457,8 +457,8 @@ namespace LandaTix.Server
                     });
             }
 
-            // routes: channels (channels, issue 14)
-            // Issue 14, channels (Store.Channels.cs): official accounts, mini-programs, Douyin, Weibo, WeCom,
+            // routes: channels (channels)
+            // Channels (Store.Channels.cs): official accounts, mini-programs, Douyin, Weibo, WeCom,
             // WeChat customer service; each path names the channel, the verb and the kind of item
             if (path == "/visitor/scan") return store.ChannelScan(json);
             if (path.StartsWith("/h5/qrcode/"))
@@ -476,35 +476,35 @@ namespace LandaTix.Server
                     return Authed(req, json, c[2], s => store.ChannelRequest(s, c[1], path.Substring(c[0].Length),
                         json ?? Store.ChannelQuery(req.QueryString), c[2]));
 
-            // routes: records (records, exports, logs, uploads, issue 15)
+            // routes: records (records, exports, logs, uploads)
             switch (path)
             {
-                // J68 chat records (JSSettings.ChatHistoryExport.cs, JSSettings.ExportChatRecord, JSSettings.PasswordClearData, JSSettings.Support.cs importChatRecords)
+                // chat records (JSSettings.ChatHistoryExport.cs, JSSettings.ExportChatRecord, JSSettings.PasswordClearData, JSSettings.Support.cs importChatRecords)
                 case "/api/chatrecords": return Authed(req, json, "code", s => store.ChatRecords(s, json));
                 case "/logservice/logexportchatrecord": return Authed(req, json, "code", s => store.ChatRecordText(s, json));
                 case "/chat/importrecords": return Authed(req, json, "code", s => store.ImportChatRecords(s, json));
                 case "/cleardata": return Authed(req, json, "code", s => store.ClearChatRecords(s));
-                // J69, J70 statistics export and the account's uploads (JSSettings.GroupMemberStatistics.cs, JSSettings.FileLog)
+                // statistics export and the account's uploads (JSSettings.GroupMemberStatistics.cs, JSSettings.FileLog)
                 case "/api/group/membermessagestatistics": return Authed(req, json, "code", s => store.MemberStatistics(s, json));
                 case "/setting/getfilelog": return Authed(req, json, "code", s => store.FileLog(s, json));
                 case "/setting/getfileinfo": return Authed(req, json, "code", s => store.FileInfo(s, json));
-                // J71 account logs (JSSettings.SmsLoginLog.cs {status, data}, JSSettings.PayQRCode {ErrorCode, Data})
+                // account logs (JSSettings.SmsLoginLog.cs {status, data}, JSSettings.PayQRCode {ErrorCode, Data})
                 case "/settingsvc.asmx/getloginlog": return Authed(req, json, "code", s => store.LoginLogList(s, json));
                 case "/settingsvc.asmx/getsms": return Authed(req, json, "code", s => store.SmsLog(s, json));
                 case "/mineaccountlist": return Authed(req, json, "ErrorCode", s => store.InOutRecords(s, json));
-                // J72 uploads (JSSettings.OpenFile.cs {code, data: the address}, JSSettings.SendVoice voice {code, data: the file})
+                // uploads (JSSettings.OpenFile.cs {code, data: the address}, JSSettings.SendVoice voice {code, data: the file})
                 case "/v1/file/upload": return Authed(req, json, "code", s => store.RecordUpload(s, req, RawBody, "code", "data", f => f["url"]));
                 case "/user/enterfile.ashx": return Authed(req, json, "code", s => store.RecordUpload(s, req, RawBody, "code", "data", f => f));
-                // J74 payment QR (JSSettings.PayQRCode.cs)
+                // payment QR (JSSettings.PayQRCode.cs)
                 case "/updatepayqrcode": return Authed(req, json, "ErrorCode", s => store.UpdatePayQRCode(s));
-                // J78 contact groups (JSSettings.GroupInfo.cs {ErrorCode, Data}, JSSettings.MyGroups {err_code, data})
+                // contact groups (JSSettings.GroupInfo.cs {ErrorCode, Data}, JSSettings.MyGroups {err_code, data})
                 case "/user/insertgroupinfo":
                 case "/user/updategroupinfo":
                 case "/user/deletegroupinfo":
                 case "/user/updategrouporder": return Authed(req, json, "ErrorCode", s => store.GroupInfo(s, path.Substring("/user/".Length), json));
                 case "/group/querymygroup":
                 case "/group/querymyasset": return Authed(req, json, "code", s => store.MyGroups(s, json));
-                // J79 the other features (JSSettings.MemberLabels.cs, JSSettings.IncomeChallengers, JSSettings.Likes, JSSettings.UncommonInfo)
+                // the other features (JSSettings.MemberLabels.cs, JSSettings.IncomeChallengers, JSSettings.Likes, JSSettings.UncommonInfo)
                 case "/account/moneylog": return Authed(req, json, "code", s => store.RecordListPage(s, "moneylog", "status", json));
                 case "/account/yybtcount": return Authed(req, json, "code", s => store.ChallengerCount(s));
                 case "/likefind": return Authed(req, json, "code", s => store.LikeFind(s, json));
@@ -515,7 +515,7 @@ namespace LandaTix.Server
                 case "/productsystem/accountinfo/saveaccountaction.ashx": return Authed(req, json, "code", s => store.RecordSave(s, "accountactions", "code", json, true));
             }
 
-            // routes: customer (customer profile, CRM, tokens, leave messages, exports, issues 9 and 10)
+            // routes: customer (customer profile, CRM, tokens, leave messages, exports)
             switch (path)
             {
                 case "/api/wxclient/getcustomer": return Authed(req, json, "ErrorCode", s => store.CustomerGet(s, json));
@@ -528,7 +528,7 @@ namespace LandaTix.Server
             if (path.StartsWith("/crm/")) return Authed(req, json, "code", s => store.Crm(s, path.Substring("/crm/".Length), json));
             if (path.StartsWith("/leave/")) return Authed(req, json, "code", s => store.Leave(s, path.Substring("/leave/".Length), json));
 
-            // routes: mainrest (the rest of JSMain, issue 16)
+            // routes: mainrest (the rest of JSMain)
             switch (path)
             {
                 case "//login/loginout": return Authed(req, json, "code", s => store.RestLogout(s, "code"));
@@ -585,14 +585,14 @@ namespace LandaTix.Server
                 case "/selectsupporttld.action": return Authed(req, json, "code", s => store.RestValue(s, json, "code"));
             }
 
-            // routes: webent (web-chat page and enterprise, issue 13 J40/J41; their /api/web/*, /api/enterprise/* go through the channels' block)
+            // routes: webent (web-chat page and enterprise; their /api/web/*, /api/enterprise/* go through the channels' block)
             if (path.StartsWith("/h5/chat/"))
             {
                 byte[] page = store.WebChatPage(path);
                 FileType = "text/html; charset=utf-8";
                 return page == null ? null : new JValue(page);
             }
-            // routes: savefiles (settings uploads and pickers, issue 15 item 3): the picked file kept in the
+            // routes: savefiles (settings uploads and pickers): the picked file kept in the
             // account's file log, its address handed back (JSSettings.ChooseFile ChooseFile1/2/6 {code, data}, JSSettings.UploadMaterial Upload
             // {errcode, obj}, JSSettings.PasswordSecurityQuestion GetAmtImg {success, name, filename, size, type, url}: Store.Savefiles.cs, JSSettings.SaveSettingsUpload
             // UploadFile: the file's fields, url among them)
@@ -601,7 +601,7 @@ namespace LandaTix.Server
             if (path == "/file/uploadforwebuploader") return Authed(req, json, "code", s => store.WebUploaderUpload(s, req, RawBody));
             if (path == "/web" && req.QueryString["r"] == "/setting/set/upload") return Authed(req, json, "code", s => store.RecordUpload(s, req, RawBody, "code", "file", f => f)["file"]);
 
-            // routes: security (login lock, devices, authorization codes, user list, issue 21 J04/J39/J69): the operator's
+            // routes: security (login lock, devices, authorization codes, user list): the operator's
             // security settings {retCode, data} and devices {code, data} (JSSettings.ChangeLoginPhone, JSSettings.DeviceActive), the account's authorization
             // codes {code, data} (JSSettings.AuthCodeApp), its operators paged and the operator's settings {errcode, data} (JSSettings.PageListSetting; Store.Security.cs)
             switch (path)
@@ -614,7 +614,7 @@ namespace LandaTix.Server
                 case "/api/user/getcurrentusersetting": return Authed(req, json, "errcode", s => store.SettingsRead(s, json, "errcode", "data"));
             }
 
-            // routes: fastsend (the quick-reply sends, JSMain.FastSendFaces.cs fastSend, issue 20): the reply goes to the visitor
+            // routes: fastsend (the quick-reply sends, JSMain.FastSendFaces.cs fastSend): the reply goes to the visitor
             // named acceptid as the operator's message, in its kind's content type, {code} (a multipart body on
             // /message/send_image is the face upload above)
             switch (path)
@@ -627,7 +627,7 @@ namespace LandaTix.Server
                 case "/message/send_appcard": return Authed(req, json, "code", s => store.MediaSend(s, json, 8, "visitorid", "acceptid"));
             }
 
-            // routes: backup (history backup, group-chat settings, insurance list, issue 21 J68/J78/J79: Store.Backup.cs)
+            // routes: backup (history backup, group-chat settings, insurance list: Store.Backup.cs)
             switch (path)
             {
                 case "/api/sql/backup_sql": return Authed(req, json, "code", s => store.Backup(s, req, json));

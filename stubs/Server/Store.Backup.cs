@@ -1,5 +1,5 @@
-// Stand-in for the vendor's HTTP server: the settings window's history backup (SETTINGS J68), the group-chat
-// settings (J78) and the insurance list (J79), issue 21. A backup is kept as a file of the account (the file log
+// Stand-in for the vendor's HTTP server: the settings window's history backup, the group-chat
+// settings and the insurance list. A backup is kept as a file of the account (the file log
 // lists it), each group setting per account, and the insurance items come from data.json ("insurance").
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
-// Stand-in for the vendor's server and, behind it, the channel platforms (issue 14, SETTINGS J43-J67,
-// MAIN J73-J76): WeChat official accounts (/mpapi/*), mini-programs (/TelsaRenPhoto/*, /api/weapp/*,
+// Stand-in for the vendor's server and, behind it, the channel platforms:
+// WeChat official accounts (/mpapi/*), mini-programs (/TelsaRenPhoto/*, /api/weapp/*,
 // /DomainAction_thirdPartyQuery), Douyin (/api/douyin/*), Weibo and WeCom (/api/channel/*), WeChat
 // customer service (/api/WxKeFu/*), the enterprise and reception pages (/api/enterprise/*, /api/web/*)
 // and the quick-reply groups (/api/cache/*). Each request names a channel, a verb and a kind of item

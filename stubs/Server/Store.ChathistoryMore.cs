@@ -6,7 +6,7 @@ using Newtonsoft.Json.Linq;
 namespace LandaTix.Server
 {
     /// <summary>
-    /// Issue 4, chat history "more" (JSMain.ImageCopyClicks.cs ChathistoryMoreClick, ChathistoryApi.ApiMessageParse):
+    /// Chat history "more" (JSMain.ImageCopyClicks.cs ChathistoryMoreClick, ChathistoryApi.ApiMessageParse):
     /// the record's html parsed to its full text.
     /// </summary>
     public partial class Store

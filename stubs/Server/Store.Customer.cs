@@ -1,5 +1,5 @@
-// Stand-in for the vendor's HTTP server: customers, CRM, CRM tokens and leave messages (issue 9,
-// jobs J47-J50). A customer record is kept per visitor of the account (CustomerItem fields, src/Models/
+// Stand-in for the vendor's HTTP server: customers, CRM, CRM tokens and leave messages.
+// A customer record is kept per visitor of the account (CustomerItem fields, src/Models/
 // CustomerItem.cs); every read and save path reads and merges into the same record: the chat's
 // /Api/WxClient/GetCustomer and SaveCustomer (SynchCommonData, SaveCRMInfoEvent), JSMain.CustomerCrm.cs's
 // /wx_api/javascript/query_visitor_info and update_visitor_info, CEFMgr's and the CRM page's /crm/*

@@ -1,5 +1,5 @@
 // Stand-in for the vendor's HTTP server that the LandaTix client talks to (the real one cannot be had).
-// This file: issue 4, service evaluation (JSMain.SendFileChat.cs inviteScore/evaluateChat, JSMain.MessageCrmHistory.cs chatEvaluate):
+// This file: service evaluation (JSMain.SendFileChat.cs inviteScore/evaluateChat, JSMain.MessageCrmHistory.cs chatEvaluate):
 // the invitation to rate and the rating are kept on the visitor's chat; each answer is the chat's session.
 using System;
 using Newtonsoft.Json.Linq;

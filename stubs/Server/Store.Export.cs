@@ -1,5 +1,5 @@
 // Stand-in for the vendor's HTTP server that the LandaTix client talks to (the real one cannot be had).
-// This file: exports and files (issue 4, jobs 19 and 21: ExphisDispose, JSMain.LoginOutDownload/JSMain.DownloadVideo/JSMain.ExportChatList). An export
+// This file: exports and files (ExphisDispose, JSMain.LoginOutDownload/JSMain.DownloadVideo/JSMain.ExportChatList). An export
 // is written at once from the stored chats and messages as tab-separated text and kept by its file
 // name for the download routes; a visitor's uploaded file (a video) is kept the same way.
 using System;

@@ -1,4 +1,4 @@
-// Stand-in for the vendor's HTTP server: custom faces (issue 9, job J43).
+// Stand-in for the vendor's HTTP server: custom faces.
 // A face image uploaded (multipart) to /message/send_image is kept under the MD5 of its bytes and
 // answered as {code, Obj: that id}; GET /Store/Face/{id}.gif gives the kept image back.
 using System.Collections.Generic;

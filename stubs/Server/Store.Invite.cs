@@ -1,5 +1,5 @@
 // Stand-in for the vendor's HTTP server that the LandaTix client talks to (the real one cannot be had).
-// This file: issue 4, joining, inviting and online/offline (JSMain.Connect.cs Connect/Connect_NEW,
+// This file: joining, inviting and online/offline (JSMain.Connect.cs Connect/Connect_NEW,
 // ChatAPI.InviteChat/FastInviteChat, InvitePublicChatEvent, JSMain.HistorySessions.cs ChangeState): {code, ...}.
 using Newtonsoft.Json.Linq;
 

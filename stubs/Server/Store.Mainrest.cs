@@ -1,4 +1,4 @@
-// Stand-in for the vendor's HTTP server: the rest of the main window (issue 16). The page-driven
+// Stand-in for the vendor's HTTP server: the rest of the main window. The page-driven
 // log-outs end the operator's sid; the client version data (the newest version and its files); the
 // operator's own name, profile, avatar, phone, password e-mail and lock state; friends, friend
 // applications and enterprise members; the new-notice check; a SQLite database per account that the

@@ -1,4 +1,4 @@
-// Stand-in for the vendor's HTTP server: the media sends (issue 4, jobs 4-7).
+// Stand-in for the vendor's HTTP server: the media sends.
 // Uploads (multipart/form-data) are stored in a folder of the stand-in's own and answered with
 // the stored file's address in the shape each caller reads; the sends of images, files, videos,
 // voices, image-text links and app cards go out as the operator's message (OperatorSend), stored

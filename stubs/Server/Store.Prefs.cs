@@ -1,4 +1,4 @@
-// Stand-in for the vendor's HTTP server: the settings window's preferences (issue 12, J12-J17).
+// Stand-in for the vendor's HTTP server: the settings window's preferences.
 // Kept per operator: notification settings (by name), the message do-not-disturb, the saved
 // settings (hotkeys in the main window's "modifiers|key" form, general and privacy settings, user
 // settings) and the chat backgrounds uploaded; per account: feedback. The colour schemes and clauses

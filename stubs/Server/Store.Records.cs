@@ -1,5 +1,5 @@
 // Stand-in for the vendor's HTTP server: the settings window's records, exports, logs, uploads, groups
-// and the other lists (issue 15). Each list is kept per account (its first items seeded here), and is
+// and the other lists. Each list is kept per account (its first items seeded here), and is
 // paged, searched, added to, changed and emptied by what the client sends; the login, SMS and in/out
 // logs are read from what the server keeps of logins (Store.Statistic.cs) and codes (Store.Settings.cs).
 using System;
@@ -57,7 +57,7 @@ namespace LandaTix.Server
             return new JObject { ["total"] = all.Count, [listKey] = new JArray(shown.Select(i => i.DeepClone())) };
         }
 
-        // ---------------------------------------------------------------- J68 chat records
+        // ---------------------------------------------------------------- chat records
 
         /// <summary>POST /api/chatrecords {pageIndex, pageSize} → {code, data: {total, rows}} (JSSettings.ChatHistoryExport.cs).</summary>
         public JObject ChatRecords(OpSession s, JToken json)
@@ -107,7 +107,7 @@ namespace LandaTix.Server
             }
         }
 
-        // ---------------------------------------------------------------- J69, J70 lists and files
+        // ---------------------------------------------------------------- lists and files
 
         /// <summary>POST /api/group/memberMessageStatistics {page, size} → {code, data: {total, list}} (JSSettings.GroupMemberStatistics.cs).</summary>
         public JObject MemberStatistics(OpSession s, JToken json)
@@ -146,7 +146,7 @@ namespace LandaTix.Server
             }
         }
 
-        // ---------------------------------------------------------------- J71 account logs
+        // ---------------------------------------------------------------- account logs
 
         /// <summary>POST /SettingSvc.asmx/GetLoginLog {page, size} → {status, data: {total, list}}: the account's logins, newest first.</summary>
         public JObject LoginLogList(OpSession s, JToken json)
@@ -182,7 +182,7 @@ namespace LandaTix.Server
             }
         }
 
-        // ---------------------------------------------------------------- J74 payment QR
+        // ---------------------------------------------------------------- payment QR
 
         /// <summary>POST /UpdatePayQRCode → {ErrorCode, Data: {url}}: the operator's payment QR address, made anew each time.</summary>
         public JObject UpdatePayQRCode(OpSession s)
@@ -194,7 +194,7 @@ namespace LandaTix.Server
             }
         }
 
-        // ---------------------------------------------------------------- J78 contact groups
+        // ---------------------------------------------------------------- contact groups
 
         /// <summary>POST /User/{Insert|Update|Delete}GroupInfo, /User/UpdateGroupOrder → {ErrorCode, Data: the groups by order}.</summary>
         public JObject GroupInfo(OpSession s, string action, JToken json)
@@ -234,7 +234,7 @@ namespace LandaTix.Server
             lock (gate) return new JObject { ["err_code"] = 0, ["data"] = RecordPage(RecordList(s, "groups").OrderBy(g => (int)g["order"]), RecordBody(json), "page", "size", "list") };
         }
 
-        // ---------------------------------------------------------------- J79 the other lists
+        // ---------------------------------------------------------------- the other lists
 
         /// <summary>A paged list in the caller's envelope (codeKey 0, data: {total, list}).</summary>
         public JObject RecordListPage(OpSession s, string name, string codeKey, JToken json)

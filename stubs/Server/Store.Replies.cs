@@ -1,5 +1,5 @@
-// Stand-in for the vendor's HTTP server: replies and content library (issue 9, jobs J41/J45/J46:
-// JSMain.LeaveMessageMenu.cs leaveFastreplySend and its customer lookup, JSMain.FileFavorites.cs AddFavorite/AddFileFavorite, JSMain.UpdateFavorites.cs
+// Stand-in for the vendor's HTTP server: replies and content library
+// (JSMain.LeaveMessageMenu.cs leaveFastreplySend and its customer lookup, JSMain.FileFavorites.cs AddFavorite/AddFileFavorite, JSMain.UpdateFavorites.cs
 // updateMsg/getUpdateFavorites/updateFavorites, JSMain.ThemesStickers.cs Favorites/DownloadSkinThemes, JSMain.SkinListStatus.cs
 // apiGetSkinInfoList). A quick reply
 // counts its uses; an operator's favorites are kept with their type and status (1: changed, not

@@ -1,4 +1,4 @@
-// Stand-in for the vendor's HTTP server: issue 10, the robot (chatbot) administration under /Api/Robot/
+// Stand-in for the vendor's HTTP server: the robot (chatbot) administration under /Api/Robot/
 // (JSMain.RobotDicts.cs's robot events, JSMain.RobotQAEdit.cs's page-named calls, JSMain.IgnoreQuestion.cs,
 // JSMain.UnknownQuestion.cs, JSMain.UnstatisfyQuestion.cs, JSMain.RobotTest.cs, JSMain.Analysis.cs).
 // Keywords, Q&A types, Q&A, ignored and unsatisfied questions and the settings start from data.json

@@ -1,5 +1,5 @@
-// Stand-in for the vendor's HTTP server: the settings page's web-uploader image upload (issue 15 item 3,
-// JSSettings.PasswordSecurityQuestion.cs GetAmtImg). The posted file is kept like the other uploads, in the account's file log
+// Stand-in for the vendor's HTTP server: the settings page's web-uploader image upload
+// (JSSettings.PasswordSecurityQuestion.cs GetAmtImg). The posted file is kept like the other uploads, in the account's file log
 // (Store.Records.cs), and answered flat in the uploader's shape.
 using System.Net;
 using Newtonsoft.Json.Linq;

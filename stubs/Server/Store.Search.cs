@@ -1,4 +1,4 @@
-// Stand-in for the vendor's HTTP server: the searches of issue 4's session list and search job
+// Stand-in for the vendor's HTTP server: the searches of the session list and search
 // (JSMain.ServerSearch.cs Main_SearchUsers / Main_SearchChatLogs, JSMain.FastreplyLists.cs GetServerSessionList).
 using System;
 using System.Linq;

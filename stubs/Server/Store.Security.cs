@@ -1,5 +1,5 @@
-// Stand-in for the vendor's HTTP server: login security, authorization codes and the user list (issue 21:
-// SETTINGS J04, J39, J69). The operator's security settings (/api/appsettingapi/SettingChangeLoginLock) and
+// Stand-in for the vendor's HTTP server: login security, authorization codes and the user list.
+// The operator's security settings (/api/appsettingapi/SettingChangeLoginLock) and
 // the devices its logins report (clientid, mac, version: not active until /runtimeInfo/active); the
 // function authorization codes the account holds (data.json, accounts[].authcodes); the account's
 // operators as a paged user list (/api/User/GetPageList).

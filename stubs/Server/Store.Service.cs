@@ -1,4 +1,4 @@
-// Stand-in for the vendor's HTTP server: the settings window's service configuration (issue 13).
+// Stand-in for the vendor's HTTP server: the settings window's service configuration.
 // Each configuration list of the account (app access, BCP links, blacklists, IP blacklist, anti-block
 // URLs, sensitive words and their log, working time, work-order types and rules, menus, forms,
 // routing, session rules, auto-replies, CRM tags, common phrases, batch sends…) is kept by name:
@@ -131,7 +131,7 @@ namespace LandaTix.Server
             return reply;
         }
 
-        // ---------------------------------------------------------------- blacklist (J22)
+        // ---------------------------------------------------------------- blacklist
 
         /// <summary>The account's blacklist (the settings list "blacklist"); a listed visitor's conversation
         /// is marked black, so /visitor/send refuses it, and unmarked when the entry goes.</summary>
@@ -159,7 +159,7 @@ namespace LandaTix.Server
             }
         }
 
-        // ---------------------------------------------------------------- quick replies (J34-J36)
+        // ---------------------------------------------------------------- quick replies
 
         JObject OwnGroup(OpSession s, int id) { return Arr("fastreplygroups").FirstOrDefault(g => (int?)g["id"] == id && (int?)g["ownerid"] == s.OperatorId); }
         JObject OwnReply(OpSession s, int id) { return Arr("fastreplies").FirstOrDefault(r => (int?)r["id"] == id && (int?)r["ownerid"] == s.OperatorId); }
@@ -288,7 +288,7 @@ namespace LandaTix.Server
             }
         }
 
-        // ---------------------------------------------------------------- operators, groups, roles, members (J38)
+        // ---------------------------------------------------------------- operators, groups, roles, members
 
         static JObject Public(JObject op) { JObject o = (JObject)op.DeepClone(); o.Remove("password"); o.Remove("historypwd"); return o; }
 
@@ -386,7 +386,7 @@ namespace LandaTix.Server
             }
         }
 
-        // ---------------------------------------------------------------- sensitive-word log, common phrases (J25, J37)
+        // ---------------------------------------------------------------- sensitive-word log, common phrases
 
         /// <summary>/LogSensitive/Remove {type} → {code}: the sensitive-word log entries of that type cleared.</summary>
         public JObject ClearSensitiveLog(OpSession s, JToken body)
@@ -410,7 +410,7 @@ namespace LandaTix.Server
             }
         }
 
-        // ---------------------------------------------------------------- batch send (J42)
+        // ---------------------------------------------------------------- batch send
 
         /// <summary>set_cn.php {visitorids, content}: the text goes to each of the account's visitors named
         /// (as the operator's message, seen on /visitor/messages), and the batch is kept and counted;

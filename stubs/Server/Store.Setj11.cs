@@ -1,5 +1,5 @@
 // Stand-in for the vendor's HTTP server: settings read and saved through the settings page's other
-// endpoints (issue 12, J11: /api/Setting/*, /api/Users/*, /settings/*, /services/ClientSetting/*,
+// endpoints (/api/Setting/*, /api/Users/*, /settings/*, /services/ClientSetting/*,
 // /PCChat/*, /User/*UserSetting, /JSResult/*). One store of settings per account, and one per operator
 // for the operator's own; a read gives the account's settings with the operator's over them.
 using System.Collections.Generic;

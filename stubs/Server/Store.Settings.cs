@@ -1,4 +1,4 @@
-// Stand-in for the vendor's HTTP server: the settings window (issue 11). System settings kept per
+// Stand-in for the vendor's HTTP server: the settings window. System settings kept per
 // account by code (SYS_TIME is the server's clock), and the logged-in operator's own account:
 // password, phone and e-mail (with the verification code it was sent), which the next read and the
 // next login see.

@@ -1,4 +1,4 @@
-// Stand-in for the vendor's HTTP server: the statistics dashboards (issue 10, J54; DataCache and
+// Stand-in for the vendor's HTTP server: the statistics dashboards (DataCache and
 // StatisticManager). Every figure is counted from what the stand-in stores: the account's sessions
 // and their messages, work orders, evaluations, and the operators' logins (a log kept here).
 using System;

@@ -1,5 +1,5 @@
-// Stand-in for the vendor's HTTP server: system settings through /cmdSysSettings/* (issue 12, J10) and the
-// operator's own user settings (/Chat/*UserSetting*, J11). A system setting is kept per account (by name,
+// Stand-in for the vendor's HTTP server: system settings through /cmdSysSettings/* and the
+// operator's own user settings (/Chat/*UserSetting*). A system setting is kept per account (by name,
 // the same store /cmdSysSettings/getSystemSetting reads by code) or, when it is saved with an "op", per
 // operator; a read by operator sees the account's settings with that operator's own values over them.
 using System.Collections.Generic;

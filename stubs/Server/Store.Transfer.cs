@@ -1,5 +1,5 @@
 // Stand-in for the vendor's HTTP server that the LandaTix client talks to (the real one cannot be had).
-// This file: issue 4's transfer, join, session history and message-cache endpoints (JSMain.SendFileChat.cs through
+// This file: the transfer, join, session history and message-cache endpoints (JSMain.SendFileChat.cs through
 // ChatAction/CEFMgr, JSMain.SessionTransfer.cs, JSMain.MessageCache.cs).
 using System;
 using System.Linq;

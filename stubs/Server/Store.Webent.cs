@@ -1,5 +1,5 @@
-// Stand-in for the vendor's server: the web-chat page and the enterprise page of the settings window
-// (issue 13, SETTINGS J40/J41), on top of the channel lists of Store.Channels.cs (/api/web/*,
+// Stand-in for the vendor's server: the web-chat page and the enterprise page of the settings window,
+// on top of the channel lists of Store.Channels.cs (/api/web/*,
 // /api/enterprise/*). The pages' opening calls answer with what is stored (the reception components
 // and the chat-page address; the enterprise information, its sites and verifications); the enterprise
 // information is one item, changed in place. GET /h5/chat/{account}/{component} is the chat page of a

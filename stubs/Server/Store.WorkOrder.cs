@@ -1,4 +1,4 @@
-// Stand-in for the vendor's HTTP server: issue 10's work orders (JSMain.StatsWorkOrders.cs through DataCache,
+// Stand-in for the vendor's HTTP server: the work orders (JSMain.StatsWorkOrders.cs through DataCache,
 // JSMain.WorkOrderExport.cs through CommonEvents, JSMain.LocalSearch.cs/SynchCommonData.SynchWorkOrders, JSMain.UserMain.cs).
 // The orders are data.json's "workorders" (WorkOrderItem fields, src/Models/WorkOrderItem.cs, and the
 // account), their types the account's settings list "workordertype" (Store.Service.cs, data.json's

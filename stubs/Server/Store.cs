@@ -745,7 +745,7 @@ namespace LandaTix.Server
             }
         }
 
-        // ---------------------------------------------------------------- issue 4: opening and inviting (JSMain.cs, FMain.Invite.cs)
+        // ---------------------------------------------------------------- opening and inviting (JSMain.cs, FMain.Invite.cs)
 
         const int InviteColleagueMsg = 56;   // EnumMsgType.invitecolleague
 
@@ -775,7 +775,7 @@ namespace LandaTix.Server
             }
         }
 
-        // ---------------------------------------------------------------- issue 4: chat actions (JSMain.SendFileChat.cs, JSMain.MessageCrmHistory.cs: ChatAction, ChatAPI, ClientConfiguration)
+        // ---------------------------------------------------------------- chat actions (JSMain.SendFileChat.cs, JSMain.MessageCrmHistory.cs: ChatAction, ChatAPI, ClientConfiguration)
 
         /// <summary>{code, session}: ChatAction.Post writes the session into the client's cache.</summary>
         JObject ChatReply(Chat chat)
@@ -886,7 +886,7 @@ namespace LandaTix.Server
             }
         }
 
-        // ---------------------------------------------------------------- issue 4: chat history (JSMain.RobotDicts.cs, JSMain.HistoryChats.cs, JSMain.DeleteSession.cs)
+        // ---------------------------------------------------------------- chat history (JSMain.RobotDicts.cs, JSMain.HistoryChats.cs, JSMain.DeleteSession.cs)
 
         /// <summary>A ChatSessionItem (src/Models/ChatSessionItem.cs) for a stored chat.</summary>
         static JObject HistoryItem(Chat c)
