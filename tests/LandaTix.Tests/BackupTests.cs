@@ -10,8 +10,8 @@ using Xunit;
 namespace LandaTix.Tests
 {
     /// <summary>
-    /// The settings page's history backup (SETTINGS J68), group-chat settings (J78) and insurance list (J79),
-    /// called on JSInterface from a worker thread, as the input line calls, against the server stand-in (issue 21).
+    /// The settings page's history backup, group-chat settings and insurance list,
+    /// called on JSInterface from a worker thread, as the input line calls, against the server stand-in.
     /// </summary>
     [Collection("ui")]
     public class BackupTests : IDisposable

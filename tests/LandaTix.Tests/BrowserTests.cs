@@ -8,7 +8,7 @@ using Xunit;
 namespace LandaTix.Tests
 {
     /// <summary>
-    /// Issue 22 items 4-7: the settings paths of favorites and skins, the operators' statuses, the
+    /// The settings paths of favorites and skins, the operators' statuses, the
     /// phone check's callback, the main browser's context menu and request headers, and the reply
     /// codes of the enterprise member and the passthrough, against the server stand-in.
     /// </summary>

@@ -8,7 +8,7 @@ using Xunit;
 namespace LandaTix.Tests
 {
     /// <summary>
-    /// The settings window's channels (issue 14): official accounts, mini-programs, Douyin, Weibo,
+    /// The settings window's channels: official accounts, mini-programs, Douyin, Weibo,
     /// WeCom and WeChat customer service against the server stand-in, and the four picker dialogs.
     /// </summary>
     [Collection("ui")]

@@ -10,8 +10,8 @@ using Xunit;
 namespace LandaTix.Tests
 {
     /// <summary>
-    /// Export chat history, chat list and session files (issue 4, job 19) and saving files and
-    /// media (job 21). The save dialog is Mono's own: the test types the path into it and presses
+    /// Export chat history, chat list and session files and saving files and
+    /// media. The save dialog is Mono's own: the test types the path into it and presses
     /// Save, on the UI thread its modal loop runs on.
     /// </summary>
     [Collection("ui")]

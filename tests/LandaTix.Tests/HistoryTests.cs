@@ -5,7 +5,7 @@ using Xunit;
 namespace LandaTix.Tests
 {
     /// <summary>
-    /// Chat history (issue 4, job 18) and ending or deleting a session (job 11) through the server stand-in.
+    /// Chat history and ending or deleting a session through the server stand-in.
     /// </summary>
     [Collection("ui")]
     public class HistoryTests : System.IDisposable

@@ -4,7 +4,7 @@ using Xunit;
 namespace LandaTix.Tests
 {
     /// <summary>
-    /// Joining (Connect, Connect_NEW), inviting a visitor, online/offline and the history sessions (issue 4, jobs 9, 10, 11, 18).
+    /// Joining (Connect, Connect_NEW), inviting a visitor, online/offline and the history sessions.
     /// </summary>
     [Collection("ui")]
     public class InviteConnectTests : System.IDisposable

@@ -11,7 +11,7 @@ using Xunit;
 namespace LandaTix.Tests
 {
     /// <summary>
-    /// Issue 16's leftovers: UserLogOut, the download dialog, the upload picker, the proxy saved from
+    /// JSMain's leftovers: UserLogOut, the download dialog, the upload picker, the proxy saved from
     /// the main page and the sound picker's size limit, against the server stand-in.
     /// </summary>
     [Collection("ui")]

@@ -16,7 +16,7 @@ using Xunit;
 namespace LandaTix.Tests
 {
     /// <summary>
-    /// The rest of the main page's calls (issue 16): log-out, update, profile, phone, password mail,
+    /// The rest of the main page's calls: log-out, update, profile, phone, password mail,
     /// lock, remote SQL, Excel import, friends, notices and passthroughs, against the server stand-in.
     /// </summary>
     [Collection("ui")]

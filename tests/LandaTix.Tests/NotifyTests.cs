@@ -13,7 +13,7 @@ using Xunit;
 namespace LandaTix.Tests
 {
     /// <summary>
-    /// Default sounds (MAIN J63) and the notification centre (MAIN J69, kept in MariaDB's Chat_Notify).
+    /// Default sounds and the notification centre (kept in MariaDB's Chat_Notify).
     /// </summary>
     [Collection("ui")]
     public class NotifyTests : IDisposable

@@ -11,7 +11,7 @@ using Xunit;
 namespace LandaTix.Tests
 {
     /// <summary>
-    /// The settings window's preferences (issue 12, SETTINGS J12-J17): the settings page's calls on
+    /// The settings window's preferences: the settings page's calls on
     /// JSInterface in the window JSCSharp.MainLoad("FSettings") opens, against the server stand-in.
     /// </summary>
     [Collection("ui")]

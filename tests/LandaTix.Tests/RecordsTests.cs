@@ -13,8 +13,8 @@ using Xunit;
 namespace LandaTix.Tests
 {
     /// <summary>
-    /// The settings page's records, exports, logs, uploads, QR codes, groups and other lists
-    /// (issue 15), called on JSInterface in the window JSCSharp.MainLoad("FSettings") opens.
+    /// The settings page's records, exports, logs, uploads, QR codes, groups and other lists,
+    /// called on JSInterface in the window JSCSharp.MainLoad("FSettings") opens.
     /// </summary>
     [Collection("ui")]
     public class RecordsTests : IDisposable

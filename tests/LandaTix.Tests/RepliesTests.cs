@@ -8,7 +8,7 @@ using Xunit;
 namespace LandaTix.Tests
 {
     /// <summary>
-    /// Replies and content library (issue 9): quick replies, personal auto-reply, favorites.
+    /// Replies and content library: quick replies, personal auto-reply, favorites.
     /// </summary>
     [Collection("ui")]
     public class RepliesTests : IDisposable

@@ -6,7 +6,7 @@ using Xunit;
 namespace LandaTix.Tests
 {
     /// <summary>
-    /// The robot administration (issue 10, MAIN J56-J60: JSMain.RobotDicts.cs, JSMain.RobotQAEdit.cs, the question,
+    /// The robot administration (JSMain.RobotDicts.cs, JSMain.RobotQAEdit.cs, the question,
     /// test and analysis pieces) against the server stand-in's stored keywords, Q&A and questions.
     /// </summary>
     [Collection("ui")]

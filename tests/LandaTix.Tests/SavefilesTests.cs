@@ -15,8 +15,8 @@ using Xunit;
 namespace LandaTix.Tests
 {
     /// <summary>
-    /// The settings page saving remote files, images and text to disk (SETTINGS J73) and its
-    /// upload pickers (J72), called on JSInterface in the window JSCSharp.MainLoad("FSettings") opens.
+    /// The settings page saving remote files, images and text to disk and its
+    /// upload pickers, called on JSInterface in the window JSCSharp.MainLoad("FSettings") opens.
     /// </summary>
     [Collection("ui")]
     public class SavefilesTests : IDisposable

@@ -10,7 +10,7 @@ using Xunit;
 namespace LandaTix.Tests
 {
     /// <summary>
-    /// Login security (SETTINGS J04), function authorization codes (J39) and the user list (J69) from the
+    /// Login security, function authorization codes and the user list from the
     /// settings window's page, against the server stand-in.
     /// </summary>
     [Collection("ui")]

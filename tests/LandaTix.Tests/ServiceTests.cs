@@ -12,7 +12,7 @@ using Xunit;
 namespace LandaTix.Tests
 {
     /// <summary>
-    /// The settings window's service configuration (issue 13): the settings page's calls on its bridge
+    /// The settings window's service configuration: the settings page's calls on its bridge
     /// (JSInterface) in the window JSCSharp.MainLoad("FSettings") opens, against the server stand-in.
     /// </summary>
     [Collection("ui")]

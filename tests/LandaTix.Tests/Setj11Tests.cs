@@ -8,7 +8,7 @@ using Xunit;
 namespace LandaTix.Tests
 {
     /// <summary>
-    /// Settings load and save through the settings page's other endpoints (issue 12, SETTINGS J11):
+    /// Settings load and save through the settings page's other endpoints:
     /// the settings window opened from the main page, its page's calls on JSInterface against the
     /// server stand-in.
     /// </summary>

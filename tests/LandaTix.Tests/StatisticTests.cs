@@ -4,7 +4,7 @@ using Xunit;
 namespace LandaTix.Tests
 {
     /// <summary>
-    /// Statistics dashboards (issue 10, job 54): JSMain.StatsWorkOrders.cs's sts* calls through DataCache and
+    /// Statistics dashboards: JSMain.StatsWorkOrders.cs's sts* calls through DataCache and
     /// JSMain.StsPage.cs's through StatisticManager, counted by the server stand-in from what it stores.
     /// </summary>
     [Collection("ui")]

@@ -11,7 +11,7 @@ using Xunit;
 namespace LandaTix.Tests
 {
     /// <summary>
-    /// System settings (SETTINGS J10) and the operator's user settings (J11, JSSettings.ChatUserSettings.cs) from the
+    /// System settings and the operator's user settings (JSSettings.ChatUserSettings.cs) from the
     /// settings window's page, against the server stand-in.
     /// </summary>
     [Collection("ui")]

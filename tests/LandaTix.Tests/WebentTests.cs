@@ -10,7 +10,7 @@ using Xunit;
 namespace LandaTix.Tests
 {
     /// <summary>
-    /// The settings window's web-chat page (SETTINGS J40) and enterprise page (J41) against the
+    /// The settings window's web-chat page and enterprise page against the
     /// server stand-in.
     /// </summary>
     [Collection("ui")]

@@ -8,9 +8,9 @@ using Xunit;
 namespace LandaTix.Tests
 {
     /// <summary>
-    /// Work orders (issue 10): the list and its changes (job 51, JSMain.StatsWorkOrders.cs through DataCache,
-    /// JSMain.UserMain.cs, JSMain.LoginArgs.cs, JSMain.RobotDicts.cs), private messages, customers and the query (job 52,
-    /// JSMain.WorkOrderExport.cs through CommonEvents), the Excel export (job 53) against the server stand-in.
+    /// Work orders: the list and its changes (JSMain.StatsWorkOrders.cs through DataCache,
+    /// JSMain.UserMain.cs, JSMain.LoginArgs.cs, JSMain.RobotDicts.cs), private messages, customers and the query
+    /// (JSMain.WorkOrderExport.cs through CommonEvents), the Excel export against the server stand-in.
     /// </summary>
     [Collection("ui")]
     public class WorkOrderTests : IDisposable
