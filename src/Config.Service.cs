@@ -1,7 +1,7 @@
 namespace LandaTix.Code
 {
     /// <summary>
-    /// 快捷回复分组的接口 (the settings window, issue 13), and the reply cache reloaded after an import.
+    /// 快捷回复分组的接口 (the settings window), and the reply cache reloaded after an import.
     /// </summary>
     public partial class Config
     {

@@ -1,7 +1,7 @@
 namespace LandaTix.Code
 {
     /// <summary>
-    /// 回复与请求中的键名 (the settings window's service configuration, issue 13), by the names each piece uses.
+    /// 回复与请求中的键名 (the settings window's service configuration), by the names each piece uses.
     /// </summary>
     public static class JsonKey
     {

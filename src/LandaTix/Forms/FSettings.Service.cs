@@ -11,7 +11,7 @@ using Newtonsoft.Json.Linq;
 namespace LandaTix.Forms
 {
     /// <summary>
-    /// What the settings page's service configuration (issue 13) asks of its window.
+    /// What the settings page's service configuration asks of its window.
     /// </summary>
     public partial class FSettings
     {
