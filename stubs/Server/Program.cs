@@ -333,9 +333,9 @@ namespace LandaTix.Server
                 case "/chat/getusersettings": return Authed(req, json, "code", s => store.UserSettings(s, json, false));
             }
 
-            // routes: setj11 (settings through other endpoints)
+            // routes: other settings (settings through other endpoints)
             // Settings read and saved through the other endpoints (JSSettings.UpdateUserSetting, JSSettings.UsersSettings, JSSettings.GetSaveSetting, JSSettings.ClientSetting, JSSettings.UserConfigServer, JSSettings.UserSetting, JSSettings.ClientInfo, JSSettings.DingdongSetting, JSSettings.QuotaList):
-            // one store (Store.Setj11.cs), each family in its own envelope
+            // one store (Store.OtherSettings.cs), each family in its own envelope
             switch (path)
             {
                 case "/api/setting/getsetting": return Authed(req, json, "code", s => store.SettingsRead(s, json, "code", "data"));

@@ -13,12 +13,12 @@ namespace LandaTix.Tests
     /// server stand-in.
     /// </summary>
     [Collection("ui")]
-    public class Setj11Tests : IDisposable
+    public class OtherSettingsTests : IDisposable
     {
         private readonly Session s = new Session();
         private readonly ChromiumWebBrowser page;
 
-        public Setj11Tests()
+        public OtherSettingsTests()
         {
             page = s.OpenSettings();
         }
