@@ -11,7 +11,7 @@ namespace LandaTix.Code.JSObjects.Settings
 {
     public partial class JSSettings
     {
-        private sealed partial class agz
+        private sealed partial class FirstPost
         {
         }
 
@@ -22,7 +22,7 @@ namespace LandaTix.Code.JSObjects.Settings
         {
             public EnumErrorCode code;
             public JObject jData;
-            public agz outer;
+            public FirstPost outer;
 
             internal void ShowResult()
             {
@@ -32,7 +32,7 @@ namespace LandaTix.Code.JSObjects.Settings
                 }
                 else
                 {
-                    outer.fco.parentForm.ExecuteJavascript("" + LandaTix.Res.Setting.String1 + "");
+                    outer.owner.parentForm.ExecuteJavascript("" + LandaTix.Res.Setting.String1 + "");
                 }
             }
         }

@@ -37,46 +37,46 @@ namespace LandaTix.Code.JSObjects.Settings
                 parentForm.ExecuteJavascript("layer.msg('" + Res.Setting.String52 + "');");
         }
 
-        private sealed partial class agz
+        private sealed partial class FirstPost
         {
             public IJavascriptCallback jscb;
-            public JSSettings fco;
+            public JSSettings owner;
         }
 
         private sealed partial class SettingsRequest
         {
             public string json;
-            public JSSettings fat;
+            public JSSettings owner;
         }
 
         /// <summary>
         /// 查询结果: the data to the page's function, or the failure text.
         /// </summary>
-        private sealed class agh
+        private sealed class QueryResponse
         {
-            public QueryRequest fbe;
+            public QueryRequest request;
             public bool success;
             public JObject jData;
 
-            internal void fbf()
+            internal void Show()
             {
                 if (success)
-                    fbe.owner.parentForm.ExecuteJavascript(fbe.callback + "(" + JsonConvert.SerializeObject(jData["data"], Formatting.None) + ");");
+                    request.owner.parentForm.ExecuteJavascript(request.callback + "(" + JsonConvert.SerializeObject(jData["data"], Formatting.None) + ");");
                 else
-                    fbe.owner.parentForm.ExecuteJavascript("layer.msg('" + Res.Setting.String52 + "');");
+                    request.owner.parentForm.ExecuteJavascript("layer.msg('" + Res.Setting.String52 + "');");
             }
         }
 
-        private sealed partial class uu
+        private sealed partial class InitResult
         {
             public EnumErrorCode code;
             public JObject jData;
-            public ut eeo;
+            public InitRequest request;
         }
 
-        private sealed class ut
+        private sealed class InitRequest
         {
-            public JSSettings eem;
+            public JSSettings owner;
         }
 
         private sealed partial class afp

@@ -12,7 +12,7 @@ namespace LandaTix.Code.JSObjects.Settings
 {
     public partial class JSSettings
     {
-        private sealed partial class uu
+        private sealed partial class InitResult
         {
             /// <summary>
             /// Each server error code maps to its own message; any code not listed falls back to
@@ -22,23 +22,23 @@ namespace LandaTix.Code.JSObjects.Settings
             {
                 if (code == EnumErrorCode.success)
                 {
-                    eeo.eem.parentForm.ExecuteJavascript("Script_Settings.InitData(" + JsonConvert.SerializeObject(jData["msg"], Formatting.None) + ");");
+                    request.owner.parentForm.ExecuteJavascript("Script_Settings.InitData(" + JsonConvert.SerializeObject(jData["msg"], Formatting.None) + ");");
                 }
                 else if (code == EnumErrorCode.account_expired)
                 {
-                    eeo.eem.parentForm.ExecuteJavascript("Script_Settings.AccountExpired" + Setting.String57 + "');");
+                    request.owner.parentForm.ExecuteJavascript("Script_Settings.AccountExpired" + Setting.String57 + "');");
                 }
                 else if (code == EnumErrorCode.appidandsecret_error)
                 {
-                    eeo.eem.parentForm.ExecuteJavascript("Script_Settings.AccountExpired" + Setting.String58 + "');");
+                    request.owner.parentForm.ExecuteJavascript("Script_Settings.AccountExpired" + Setting.String58 + "');");
                 }
                 else if (code == EnumErrorCode.appid_error)
                 {
-                    eeo.eem.parentForm.ExecuteJavascript("Script_Settings.AccountExpired" + Setting.String59 + "');");
+                    request.owner.parentForm.ExecuteJavascript("Script_Settings.AccountExpired" + Setting.String59 + "');");
                 }
                 else
                 {
-                    eeo.eem.parentForm.ExecuteJavascript("Script_Settings.AccountExpired" + Setting.String52 + "');");
+                    request.owner.parentForm.ExecuteJavascript("Script_Settings.AccountExpired" + Setting.String52 + "');");
                 }
             }
         }
@@ -120,7 +120,7 @@ namespace LandaTix.Code.JSObjects.Settings
             {
                 try
                 {
-                    uy result = new uy();
+                    InitLoadResult result = new InitLoadResult();
                     result.request = this;
 
                     string url = Config.ServerURL + "/api/setting/init";
@@ -153,7 +153,7 @@ namespace LandaTix.Code.JSObjects.Settings
             }
         }
 
-        private sealed partial class uy
+        private sealed partial class InitLoadResult
         {
             public bool success;
             public JObject jData;

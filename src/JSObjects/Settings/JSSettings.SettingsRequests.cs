@@ -43,7 +43,7 @@ namespace LandaTix.Code.JSObjects.Settings
                             response.code = (EnumErrorCode)CheckData.Check_Int(response.jData[""]);
                         }
                     }
-                    ((Control)fat.parentForm).InvokeOnUiThreadIfRequired(response.Show);
+                    ((Control)owner.parentForm).InvokeOnUiThreadIfRequired(response.Show);
                 }
                 catch (Exception ex)
                 {
@@ -65,7 +65,7 @@ namespace LandaTix.Code.JSObjects.Settings
             internal void Show()
             {
                 // parentForm must be an FSettings, because the cast is made here.
-                var form = (FSettings)request.fat.parentForm;
+                var form = (FSettings)request.owner.parentForm;
                 if (code == EnumErrorCode.success)
                 {
                     form.ExecuteJavascript("" + JsonConvert.SerializeObject(jData[""], Formatting.None) + "");
@@ -154,8 +154,8 @@ namespace LandaTix.Code.JSObjects.Settings
             {
                 try
                 {
-                    var response = new agh();
-                    response.fbe = this;
+                    var response = new QueryResponse();
+                    response.request = this;
                     string url = Config.ServerURL + "";
                     // The status query posts no body.
                     HttpResult result = HttpModule.HttpPost_WithAuth(url, null);
@@ -174,7 +174,7 @@ namespace LandaTix.Code.JSObjects.Settings
                             }
                         }
                     }
-                    ((Control)owner.parentForm).InvokeOnUiThreadIfRequired(response.fbf);
+                    ((Control)owner.parentForm).InvokeOnUiThreadIfRequired(response.Show);
                 }
                 catch (Exception ex)
                 {
