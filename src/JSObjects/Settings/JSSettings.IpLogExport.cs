@@ -19,14 +19,14 @@ namespace LandaTix.Code.JSObjects.Settings
 {
     public partial class JSSettings
     {
-        private sealed partial class xb
+        private sealed partial class IpLogExportState
         {
             /// <summary>
             /// Asks for a target file, then requests successive pages of log records and appends
             /// each one to a single table. The table is written as a spreadsheet, and the page
             /// shows a success or failure tip.
             /// </summary>
-            internal void eja()
+            internal void Export()
             {
                 SaveFileDialog dlg = new SaveFileDialog();
                 dlg.Filter = "Excel文件(*.xlsx)|*.xlsx|Excel文件(*.xls)|*.xls";
@@ -62,7 +62,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     // rows are already collected.
                     hasMore = false;
                     string url = HttpUtility.UrlCombin(Config.ServerURL, "/Api/IP/SearchByType");
-                    HttpResult httpResult = HttpModule.HttpPost_WithAuth(url, JsonConvert.DeserializeObject(eiz.json));
+                    HttpResult httpResult = HttpModule.HttpPost_WithAuth(url, JsonConvert.DeserializeObject(request.json));
                     bool success = false;
                     JObject jobject = null;
                     if (httpResult.StatusCode == HttpStatusCode.OK)
@@ -103,14 +103,14 @@ namespace LandaTix.Code.JSObjects.Settings
                                                 dt.Rows[i]["targetName"] = item.operatorname;
                                             }
                                         }
-                                        if (eiz.eiy.arraytags != null)
+                                        if (request.owner.arraytags != null)
                                         {
                                             // The tags field holds '|'-separated ids. The field is
                                             // cleared, then each matching tag name is appended to
                                             // it followed by '|'.
                                             string[] tagIds = TypeConvert.ToString(dt.Rows[i]["tags"]).Split(new char[] { '|' });
                                             dt.Rows[i]["tags"] = string.Empty;
-                                            foreach (JToken tag in eiz.eiy.arraytags)
+                                            foreach (JToken tag in request.owner.arraytags)
                                             {
                                                 for (int j = 0; j < tagIds.Length; j++)
                                                 {
@@ -144,7 +144,7 @@ namespace LandaTix.Code.JSObjects.Settings
                                 }
                                 page++;
                                 obj["page"] = page;
-                                eiz.json = JsonConvert.SerializeObject(obj);
+                                request.json = JsonConvert.SerializeObject(obj);
                                 // The first condition stops after the server's last page and the
                                 // second caps the page number at 20. Starting at page 1 with 3
                                 // pages, pages 1 to 3 are fetched.
@@ -184,10 +184,10 @@ namespace LandaTix.Code.JSObjects.Settings
                 }
                 if (saved)
                 {
-                    eiz.eiy.parentForm.ExecuteJavascript("showSuccessTip('" + "导出成功" + "')");
+                    request.owner.parentForm.ExecuteJavascript("showSuccessTip('" + "导出成功" + "')");
                     return;
                 }
-                eiz.eiy.parentForm.ExecuteJavascript("showErrorTip('" + "导出失败" + "')");
+                request.owner.parentForm.ExecuteJavascript("showErrorTip('" + "导出失败" + "')");
             }
         }
     }

@@ -14,13 +14,13 @@ namespace LandaTix.Code.JSObjects.Settings
 {
     public partial class JSSettings
     {
-        private sealed partial class afp
+        private sealed partial class PagedExportState
         {
             /// <summary>
             /// Pages through the records from the first requested page, merges every page into one
             /// table and saves it. Each failed or empty response simply ends or pads the export.
             /// </summary>
-            internal void ezw()
+            internal void Export()
             {
                 SaveFileDialog dialog = new SaveFileDialog();
                 dialog.Filter = Public.String6;
@@ -56,9 +56,9 @@ namespace LandaTix.Code.JSObjects.Settings
                     // failure ends the loop with no retry.
                     hasMore = false;
                     string url = Config.ServerURL + LoadString(141444);
-                    // The body is ezv.json, which is rewritten below with the advanced page index,
+                    // The body is request.json, which is rewritten below with the advanced page index,
                     // so each pass requests the next page.
-                    HttpResult result = HttpModule.HttpPost_WithAuth(url, Newtonsoft.Json.JsonConvert.DeserializeObject(ezv.json));
+                    HttpResult result = HttpModule.HttpPost_WithAuth(url, Newtonsoft.Json.JsonConvert.DeserializeObject(request.json));
                     bool succeeded = false;
                     Newtonsoft.Json.Linq.JObject response = null;
                     if (result.StatusCode == HttpStatusCode.OK)
@@ -115,7 +115,7 @@ namespace LandaTix.Code.JSObjects.Settings
                                 }
                                 pageIndex++;
                                 Vl8kdSO0wLLcIsfYC9Ii(obj, LoadString(49962), rADlPeO0SD1x4wu38wMj(pageIndex));
-                                ezv.json = (string)MOTrKSO0E4qsvfPIuj8S(obj);
+                                request.json = (string)MOTrKSO0E4qsvfPIuj8S(obj);
                                 // For example, starting at page 1 with 3 pages, pages 1, 2 and 3
                                 // are fetched and the loop stops at 4. The cap of 20 limits this
                                 // to at most 20 pages from page 1.
@@ -148,10 +148,10 @@ namespace LandaTix.Code.JSObjects.Settings
                 }
                 if (saved)
                 {
-                    CYkYqSO0BSUx0OV8Ek4r(ezv.ezu.parentForm, MKMy63O0LQyEAEHuL2m7(LoadString(103900), goEsQGO05WMkPHw3gBYR(), LoadString(19316)));
+                    CYkYqSO0BSUx0OV8Ek4r(request.owner.parentForm, MKMy63O0LQyEAEHuL2m7(LoadString(103900), goEsQGO05WMkPHw3gBYR(), LoadString(19316)));
                     return;
                 }
-                CYkYqSO0BSUx0OV8Ek4r(ezv.ezu.parentForm, MKMy63O0LQyEAEHuL2m7(LoadString(102950), TqiLt0O0pOHuDGoS5uTy(), LoadString(19316)));
+                CYkYqSO0BSUx0OV8Ek4r(request.owner.parentForm, MKMy63O0LQyEAEHuL2m7(LoadString(102950), TqiLt0O0pOHuDGoS5uTy(), LoadString(19316)));
             }
 
             private static string LoadString(int id)

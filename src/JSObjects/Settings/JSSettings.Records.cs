@@ -79,10 +79,10 @@ namespace LandaTix.Code.JSObjects.Settings
             public JSSettings owner;
         }
 
-        private sealed partial class afp
+        private sealed partial class PagedExportState
         {
             public JObject obj;
-            public afo ezv;
+            public PagedExportRequest request;
 
             private static void Vl8kdSO0wLLcIsfYC9Ii(JObject o, string key, JToken value) { o[key] = value; }
             private static JToken rADlPeO0SD1x4wu38wMj(int value) { return value; }
@@ -94,10 +94,10 @@ namespace LandaTix.Code.JSObjects.Settings
             private static string TqiLt0O0pOHuDGoS5uTy() { return Res.Setting.String52; }
         }
 
-        private sealed class afo
+        private sealed class PagedExportRequest
         {
             public string json;
-            public JSSettings ezu;
+            public JSSettings owner;
         }
 
         private sealed partial class jm
@@ -163,16 +163,16 @@ namespace LandaTix.Code.JSObjects.Settings
             }
         }
 
-        private sealed partial class xb
+        private sealed partial class IpLogExportState
         {
             public JObject obj;
-            public xa eiz;
+            public IpLogExportRequest request;
         }
 
-        private sealed class xa
+        private sealed class IpLogExportRequest
         {
             public string json;
-            public JSSettings eiy;
+            public JSSettings owner;
         }
     }
 
