@@ -13,22 +13,22 @@ namespace LandaTix.Code.JSObjects.Settings
 {
 	public partial class JSSettings
 	{
-		private sealed partial class jm
+		private sealed partial class SaveCallbackResult
 		{
-			internal void dhp()
+			internal void ShowResult()
 			{
 				if (code != EnumErrorCode.success)
 				{
-					((FSettings)dho.dhm.parentForm).ExecuteJavascript(Text(102950) + LandaTix.Res.Public.String33 + Text(19316));
+					((FSettings)request.owner.parentForm).ExecuteJavascript(Text(102950) + LandaTix.Res.Public.String33 + Text(19316));
 				}
 				else
 				{
-					((FSettings)dho.dhm.parentForm).ExecuteJavascript(Text(102950) + LandaTix.Res.Public.String34 + Text(19316));
+					((FSettings)request.owner.parentForm).ExecuteJavascript(Text(102950) + LandaTix.Res.Public.String34 + Text(19316));
 				}
 				// The callback runs whatever the result code, after the message is shown.
-				dho.callback.ExecuteAsync(new object[]
+				request.callback.ExecuteAsync(new object[]
 				{
-					dho.jsarray
+					request.jsarray
 				});
 			}
 
@@ -38,13 +38,13 @@ namespace LandaTix.Code.JSObjects.Settings
 			}
 		}
 
-		private sealed class jn
+		private sealed class BatchSendPost
 		{
 			public string param;
 
-			public JSSettings dhq;
+			public JSSettings owner;
 
-			internal void dhr()
+			internal void Run()
 			{
 				try
 				{
@@ -68,7 +68,7 @@ namespace LandaTix.Code.JSObjects.Settings
 					}
 					// Report calls ExecuteJavascript on the form, so it is moved to that form's UI
 					// thread when needed.
-					ControlExtensions.InvokeOnUiThreadIfRequired((System.Windows.Forms.Control)dhq.parentForm, new Action(result.Report));
+					ControlExtensions.InvokeOnUiThreadIfRequired((System.Windows.Forms.Control)owner.parentForm, new Action(result.Report));
 				}
 				catch (Exception ex)
 				{
@@ -87,11 +87,11 @@ namespace LandaTix.Code.JSObjects.Settings
 		{
 			public EnumErrorCode code;
 
-			public JSSettings.jn owner;
+			public JSSettings.BatchSendPost owner;
 
 			internal void Report()
 			{
-				FSettings form = (FSettings)owner.dhq.parentForm;
+				FSettings form = (FSettings)owner.owner.parentForm;
 				if (code == EnumErrorCode.success)
 				{
 					form.ExecuteJavascript(Text(108062));
@@ -113,15 +113,15 @@ namespace LandaTix.Code.JSObjects.Settings
 			}
 		}
 
-		private sealed class jp
+		private sealed class LoadPost
 		{
 			public string param;
 
-			public JSSettings dhu;
+			public JSSettings owner;
 
 			public IJavascriptCallback jscb;
 
-			internal void dhv()
+			internal void Run()
 			{
 				try
 				{
@@ -141,7 +141,7 @@ namespace LandaTix.Code.JSObjects.Settings
 					}
 					// The page callback runs only on success. On failure the page gets an error
 					// message and its callback is never invoked.
-					ControlExtensions.InvokeOnUiThreadIfRequired((System.Windows.Forms.Control)dhu.parentForm, new Action(result.Report));
+					ControlExtensions.InvokeOnUiThreadIfRequired((System.Windows.Forms.Control)owner.parentForm, new Action(result.Report));
 				}
 				catch (Exception ex)
 				{
@@ -161,7 +161,7 @@ namespace LandaTix.Code.JSObjects.Settings
 
 			public JObject jData;
 
-			public JSSettings.jp owner;
+			public JSSettings.LoadPost owner;
 
 			internal void Report()
 			{
@@ -176,7 +176,7 @@ namespace LandaTix.Code.JSObjects.Settings
 				}
 				else
 				{
-					((FSettings)owner.dhu.parentForm).ExecuteJavascript(Text(102950) + LandaTix.Res.Setting.String1 + Text(19316));
+					((FSettings)owner.owner.parentForm).ExecuteJavascript(Text(102950) + LandaTix.Res.Setting.String1 + Text(19316));
 				}
 			}
 
@@ -186,20 +186,20 @@ namespace LandaTix.Code.JSObjects.Settings
 			}
 		}
 
-		private sealed partial class jr
+		private sealed partial class CallbackPost
 		{
 			public string param;
 
-			public JSSettings dhy;
+			public JSSettings owner;
 
 			public IJavascriptCallback jscb;
 
-			internal void dhz()
+			internal void Run()
 			{
 				try
 				{
-					JSSettings.js result = new JSSettings.js();
-					result.dia = this;
+					JSSettings.CallbackPostResult result = new JSSettings.CallbackPostResult();
+					result.request = this;
 					string url = (string)BafLuvs137EyhnUMgYjW(Config.ServerURL, wSvUcxs1Yv0iyEBf8X5y(108372));
 					HttpResult response = HttpModule.HttpPost_WithAuth(url, yFCjIVs1PkTsA3mGaxZQ(param));
 					// Stays error unless a 200 response carries a JSON object.
@@ -212,7 +212,7 @@ namespace LandaTix.Code.JSObjects.Settings
 							result.code = (EnumErrorCode)aT1GyRs1XH9cpP8WyLBs(CJUq2Ms1bwGmyUdgiUF1(json, wSvUcxs1Yv0iyEBf8X5y(11262)));
 						}
 					}
-					Vg4Dgks1aOgoaUF7WyhO(dhy.parentForm, new Action(result.dib));
+					Vg4Dgks1aOgoaUF7WyhO(owner.parentForm, new Action(result.ShowResult));
 				}
 				catch (Exception ex)
 				{

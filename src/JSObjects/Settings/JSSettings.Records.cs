@@ -100,20 +100,20 @@ namespace LandaTix.Code.JSObjects.Settings
             public JSSettings owner;
         }
 
-        private sealed partial class jm
+        private sealed partial class SaveCallbackResult
         {
             public EnumErrorCode code;
-            public jl dho;
+            public SaveCallbackRequest request;
         }
 
-        private sealed class jl
+        private sealed class SaveCallbackRequest
         {
-            public JSSettings dhm;
+            public JSSettings owner;
             public IJavascriptCallback callback;
             public string jsarray;
         }
 
-        private sealed partial class jr
+        private sealed partial class CallbackPost
         {
             private static object BafLuvs137EyhnUMgYjW(string a, string b) { return a + b; }
             private static string wSvUcxs1Yv0iyEBf8X5y(int id) { return btFy13pd5uf4WC4h18.kgbOBx7BanbFa22Hp9.ol99ukmDA(id); }
@@ -127,19 +127,19 @@ namespace LandaTix.Code.JSObjects.Settings
         }
 
         /// <summary>
-        /// jr's result: the page's callback on success, the failure text otherwise.
+        /// CallbackPost's result: the page's callback on success, the failure text otherwise.
         /// </summary>
-        private sealed class js
+        private sealed class CallbackPostResult
         {
-            public jr dia;
+            public CallbackPost request;
             public EnumErrorCode code;
 
-            internal void dib()
+            internal void ShowResult()
             {
                 if (code == EnumErrorCode.success)
-                    dia.jscb.ExecuteAsync();
+                    request.jscb.ExecuteAsync();
                 else
-                    dia.dhy.parentForm.ExecuteJavascript("layer.msg('" + Res.Setting.String52 + "');");
+                    request.owner.parentForm.ExecuteJavascript("layer.msg('" + Res.Setting.String52 + "');");
             }
         }
 
