@@ -143,23 +143,23 @@ namespace LandaTix.Code.JSObjects.Settings
             }
         }
 
-        private sealed partial class pb
+        private sealed partial class DataCallbackRequest
         {
             public IJavascriptCallback callback;
-            public JSSettings dta;
+            public JSSettings owner;
         }
 
-        private sealed partial class pg
+        private sealed partial class IsAdminResult
         {
             /// <summary>
             /// 是否管理员: the answer's data to the page, or the failure text.
             /// </summary>
-            internal void dtn()
+            internal void Show()
             {
                 if (success)
-                    dtm.dtk.parentForm.ExecuteJavascript(Tip.show_loading(JsonConvert.SerializeObject(jData[Field.data], Formatting.None)));
+                    request.owner.parentForm.ExecuteJavascript(Tip.show_loading(JsonConvert.SerializeObject(jData[Field.data], Formatting.None)));
                 else
-                    dtm.dtk.parentForm.ExecuteJavascript(Tip.alert(Res.Setting.String1));
+                    request.owner.parentForm.ExecuteJavascript(Tip.alert(Res.Setting.String1));
             }
         }
 

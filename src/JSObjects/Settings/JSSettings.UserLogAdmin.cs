@@ -12,26 +12,26 @@ namespace LandaTix.Code.JSObjects.Settings
 {
     public partial class JSSettings
     {
-        private sealed partial class pb
+        private sealed partial class DataCallbackRequest
         {
         }
 
-        private sealed class pc
+        private sealed class DataCallbackResult
         {
             public EnumErrorCode code;
 
             public JObject jData;
 
-            public JSSettings.pb dte;
+            public JSSettings.DataCallbackRequest request;
 
-            internal void dtf()
+            internal void ShowResult()
             {
                 bool flag = this.code == EnumErrorCode.success;
                 if (flag)
                 {
                     // The data goes to the callback as a serialized JSON string, alongside the
                     // code.
-                    this.dte.callback.ExecuteAsync(new object[]
+                    this.request.callback.ExecuteAsync(new object[]
                     {
                         JsonConvert.SerializeObject(this.jData[Field.data], Formatting.None),
                         this.code
@@ -39,18 +39,18 @@ namespace LandaTix.Code.JSObjects.Settings
                 }
                 else
                 {
-                    this.dte.dta.parentForm.ExecuteJavascript(Tip.alert(Setting.String1));
+                    this.request.owner.parentForm.ExecuteJavascript(Tip.alert(Setting.String1));
                 }
             }
         }
 
-        private sealed class pd
+        private sealed class UserLogRequest
         {
             public string json;
 
-            public JSSettings dtg;
+            public JSSettings owner;
 
-            internal void dth()
+            internal void Run()
             {
                 try
                 {
@@ -95,7 +95,7 @@ namespace LandaTix.Code.JSObjects.Settings
                             }
                         }
                     }
-                    FSettings parentForm = this.dtg.parentForm;
+                    FSettings parentForm = this.owner.parentForm;
                     // The HTTP call above blocks the current thread. The script call is marshalled
                     // onto the form's UI thread, and only when no exception was thrown.
                     ControlExtensions.InvokeOnUiThreadIfRequired(parentForm, new Action(result.ShowUserLog));
@@ -123,7 +123,7 @@ namespace LandaTix.Code.JSObjects.Settings
 
             public int size;
 
-            public JSSettings.pd owner;
+            public JSSettings.UserLogRequest owner;
 
             internal void ShowUserLog()
             {
@@ -135,27 +135,27 @@ namespace LandaTix.Code.JSObjects.Settings
                     // object, and it runs only after error_code was success.
                     this.jData[Field.data][Field.page] = this.page;
                     this.jData[Field.data][Field.size] = this.size;
-                    this.owner.dtg.parentForm.ExecuteJavascript(Tip.show_loading(JsonConvert.SerializeObject(this.jData[Field.data], Formatting.None)));
+                    this.owner.owner.parentForm.ExecuteJavascript(Tip.show_loading(JsonConvert.SerializeObject(this.jData[Field.data], Formatting.None)));
                 }
                 else
                 {
-                    this.owner.dtg.parentForm.ExecuteJavascript(Tip.alert(Setting.String1));
+                    this.owner.owner.parentForm.ExecuteJavascript(Tip.alert(Setting.String1));
                 }
             }
         }
 
-        private sealed class pf
+        private sealed class IsAdminRequest
         {
             public string json;
 
-            public JSSettings dtk;
+            public JSSettings owner;
 
-            internal void dtl()
+            internal void Run()
             {
                 try
                 {
-                    pg result = new pg();
-                    result.dtm = this;
+                    IsAdminResult result = new IsAdminResult();
+                    result.request = this;
                     JObject jObject = JsonConvert.DeserializeObject<JObject>(this.json);
                     string user_jid = CheckData.Check_String(jObject[Field.user_jid]);
                     int size = CheckData.Check_Int(jObject[Field.size]);
@@ -184,8 +184,8 @@ namespace LandaTix.Code.JSObjects.Settings
                             }
                         }
                     }
-                    FSettings parentForm = this.dtk.parentForm;
-                    ControlExtensions.InvokeOnUiThreadIfRequired(parentForm, new Action(result.dtn));
+                    FSettings parentForm = this.owner.parentForm;
+                    ControlExtensions.InvokeOnUiThreadIfRequired(parentForm, new Action(result.Show));
                 }
                 catch (Exception ex)
                 {
@@ -194,13 +194,13 @@ namespace LandaTix.Code.JSObjects.Settings
             }
         }
 
-        private sealed partial class pg
+        private sealed partial class IsAdminResult
         {
             public bool success;
 
             public JObject jData;
 
-            public JSSettings.pf dtm;
+            public JSSettings.IsAdminRequest request;
         }
     }
 }
