@@ -200,23 +200,23 @@ namespace LandaTix.Code.JSObjects.Settings
 				{
 					JSSettings.CallbackPostResult result = new JSSettings.CallbackPostResult();
 					result.request = this;
-					string url = (string)BafLuvs137EyhnUMgYjW(Config.ServerURL, wSvUcxs1Yv0iyEBf8X5y(108372));
-					HttpResult response = HttpModule.HttpPost_WithAuth(url, yFCjIVs1PkTsA3mGaxZQ(param));
+					string url = (string)Concat(Config.ServerURL, wSvUcxs1Yv0iyEBf8X5y(108372));
+					HttpResult response = HttpModule.HttpPost_WithAuth(url, Deserialize(param));
 					// Stays error unless a 200 response carries a JSON object.
 					result.code = EnumErrorCode.error;
-					if (GpWRBAs1qkY0xJaRqGX9(response) == HttpStatusCode.OK)
+					if (GetStatusCode(response) == HttpStatusCode.OK)
 					{
-						JObject json = yFCjIVs1PkTsA3mGaxZQ(hxx2Xks11ClnCVIUoIMg(response)) as JObject;
+						JObject json = Deserialize(GetHtml(response)) as JObject;
 						if (json != null)
 						{
-							result.code = (EnumErrorCode)aT1GyRs1XH9cpP8WyLBs(CJUq2Ms1bwGmyUdgiUF1(json, wSvUcxs1Yv0iyEBf8X5y(11262)));
+							result.code = (EnumErrorCode)ToInt(GetValue(json, wSvUcxs1Yv0iyEBf8X5y(11262)));
 						}
 					}
-					Vg4Dgks1aOgoaUF7WyhO(owner.parentForm, new Action(result.ShowResult));
+					InvokeOnUiThread(owner.parentForm, new Action(result.ShowResult));
 				}
 				catch (Exception ex)
 				{
-					McCqqos1JCTXyPvUHpSh(BafLuvs137EyhnUMgYjW(wSvUcxs1Yv0iyEBf8X5y(108432), ex.ToString()));
+					Log(Concat(wSvUcxs1Yv0iyEBf8X5y(108432), ex.ToString()));
 				}
 			}
 		}

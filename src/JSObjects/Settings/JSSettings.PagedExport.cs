@@ -114,8 +114,8 @@ namespace LandaTix.Code.JSObjects.Settings
                                     table.Rows.Add(emptyRow);
                                 }
                                 pageIndex++;
-                                Vl8kdSO0wLLcIsfYC9Ii(obj, LoadString(49962), rADlPeO0SD1x4wu38wMj(pageIndex));
-                                request.json = (string)MOTrKSO0E4qsvfPIuj8S(obj);
+                                SetValue(obj, LoadString(49962), ToToken(pageIndex));
+                                request.json = (string)Serialize(obj);
                                 // For example, starting at page 1 with 3 pages, pages 1, 2 and 3
                                 // are fetched and the loop stops at 4. The cap of 20 limits this
                                 // to at most 20 pages from page 1.
@@ -127,7 +127,7 @@ namespace LandaTix.Code.JSObjects.Settings
                         }
                     }
                     // This runs after every pass, failed ones included.
-                    yRyZcEO0cy9GMGhLbgGy(1000);
+                    Sleep(1000);
                 }
 
                 bool saved = false;
@@ -148,10 +148,10 @@ namespace LandaTix.Code.JSObjects.Settings
                 }
                 if (saved)
                 {
-                    CYkYqSO0BSUx0OV8Ek4r(request.owner.parentForm, MKMy63O0LQyEAEHuL2m7(LoadString(103900), goEsQGO05WMkPHw3gBYR(), LoadString(19316)));
+                    RunScript(request.owner.parentForm, Concat(LoadString(103900), SettingString51(), LoadString(19316)));
                     return;
                 }
-                CYkYqSO0BSUx0OV8Ek4r(request.owner.parentForm, MKMy63O0LQyEAEHuL2m7(LoadString(102950), TqiLt0O0pOHuDGoS5uTy(), LoadString(19316)));
+                RunScript(request.owner.parentForm, Concat(LoadString(102950), SettingString52(), LoadString(19316)));
             }
 
             private static string LoadString(int id)

@@ -84,14 +84,14 @@ namespace LandaTix.Code.JSObjects.Settings
             public JObject obj;
             public PagedExportRequest request;
 
-            private static void Vl8kdSO0wLLcIsfYC9Ii(JObject o, string key, JToken value) { o[key] = value; }
-            private static JToken rADlPeO0SD1x4wu38wMj(int value) { return value; }
-            private static object MOTrKSO0E4qsvfPIuj8S(JObject o) { return JsonConvert.SerializeObject(o); }
-            private static void yRyZcEO0cy9GMGhLbgGy(int ms) { System.Threading.Thread.Sleep(ms); }
-            private static void CYkYqSO0BSUx0OV8Ek4r(FSettings form, string script) { form.ExecuteJavascript(script); }
-            private static string MKMy63O0LQyEAEHuL2m7(string a, string b, string c) { return a + b + c; }
-            private static string goEsQGO05WMkPHw3gBYR() { return Res.Setting.String51; }
-            private static string TqiLt0O0pOHuDGoS5uTy() { return Res.Setting.String52; }
+            private static void SetValue(JObject o, string key, JToken value) { o[key] = value; }
+            private static JToken ToToken(int value) { return value; }
+            private static object Serialize(JObject o) { return JsonConvert.SerializeObject(o); }
+            private static void Sleep(int ms) { System.Threading.Thread.Sleep(ms); }
+            private static void RunScript(FSettings form, string script) { form.ExecuteJavascript(script); }
+            private static string Concat(string a, string b, string c) { return a + b + c; }
+            private static string SettingString51() { return Res.Setting.String51; }
+            private static string SettingString52() { return Res.Setting.String52; }
         }
 
         private sealed class PagedExportRequest
@@ -115,15 +115,15 @@ namespace LandaTix.Code.JSObjects.Settings
 
         private sealed partial class CallbackPost
         {
-            private static object BafLuvs137EyhnUMgYjW(string a, string b) { return a + b; }
+            private static object Concat(string a, string b) { return a + b; }
             private static string wSvUcxs1Yv0iyEBf8X5y(int id) { return btFy13pd5uf4WC4h18.kgbOBx7BanbFa22Hp9.ol99ukmDA(id); }
-            private static object yFCjIVs1PkTsA3mGaxZQ(string json) { return JsonConvert.DeserializeObject(json); }
-            private static HttpStatusCode GpWRBAs1qkY0xJaRqGX9(HttpResult result) { return result.StatusCode; }
-            private static string hxx2Xks11ClnCVIUoIMg(HttpResult result) { return result.Html; }
-            private static int aT1GyRs1XH9cpP8WyLBs(JToken value) { return CheckData.Check_Int(value); }
-            private static JToken CJUq2Ms1bwGmyUdgiUF1(JObject o, string key) { return o[key]; }
-            private static void Vg4Dgks1aOgoaUF7WyhO(FSettings form, Action action) { form.InvokeOnUiThreadIfRequired(action); }
-            private static void McCqqos1JCTXyPvUHpSh(object text) { LogHelper.Log(text.ToString()); }
+            private static object Deserialize(string json) { return JsonConvert.DeserializeObject(json); }
+            private static HttpStatusCode GetStatusCode(HttpResult result) { return result.StatusCode; }
+            private static string GetHtml(HttpResult result) { return result.Html; }
+            private static int ToInt(JToken value) { return CheckData.Check_Int(value); }
+            private static JToken GetValue(JObject o, string key) { return o[key]; }
+            private static void InvokeOnUiThread(FSettings form, Action action) { form.InvokeOnUiThreadIfRequired(action); }
+            private static void Log(object text) { LogHelper.Log(text.ToString()); }
         }
 
         /// <summary>
