@@ -11,7 +11,7 @@ namespace LandaTix.Tests
     /// <summary>
     /// Customers in the chat (issue 9, job 47: JSMain.CustomerCrm.cs, JSMain.RobotDicts.cs), CRM management (job 48,
     /// JSMain.MessageCrmHistory.cs through the Crm*Dispose classes), the CRM token (job 49, JSMain.JS_Tokens.cs),
-    /// leave messages (job 50) and the online-time export (issue 10, job 55, JSMain+4fc9e2e0.cs)
+    /// leave messages (job 50) and the online-time export (issue 10, job 55, JSMain.SessionFileOnlineExport.cs)
     /// against the server stand-in.
     /// </summary>
     [Collection("ui")]

@@ -5,11 +5,11 @@ namespace LandaTix.Code.JSObjects.Main
     public partial class JSMain
     {
         /// <summary>
-        /// 会话文件下载 (JSMain+4fc9e2e0.cs): the request and the file picked in the save dialog.
+        /// 会话文件下载 (JSMain.SessionFileOnlineExport.cs): the request and the file picked in the save dialog.
         /// </summary>
         private sealed partial class SessionFileDownloadState
         {
-            public SessionFileRequest gew;
+            public SessionFileRequest request;
 
             public SaveFileDialog sfd;
         }
@@ -21,7 +21,7 @@ namespace LandaTix.Code.JSObjects.Main
         {
             public string param;
 
-            public JSMain geu;
+            public JSMain owner;
         }
     }
 }

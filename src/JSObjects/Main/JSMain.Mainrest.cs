@@ -63,7 +63,7 @@ namespace LandaTix.Code.JSObjects.Main
         /// <summary>
         /// 客户端配置已加载: runs the given page script.
         /// </summary>
-        private static void qam1QAD8qMvBYTF2J0N(FMain form, string script)
+        private static void RunScript(FMain form, string script)
         {
             form.ExecuteJavascript(script);
         }
@@ -81,26 +81,26 @@ namespace LandaTix.Code.JSObjects.Main
         /// <summary>
         /// 访客列表请求的状态: the reply's code and data, handed to the page on the UI thread.
         /// </summary>
-        private sealed class aof
+        private sealed class VisitorListState
         {
-            public JSMain fst;
+            public JSMain owner;
             public JObject data;
             public EnumErrorCode code;
 
-            internal void fsu()
+            internal void Deliver()
             {
-                fst.parentForm.ExecuteJavascript("miconn.callfun('loadVisitorList'," + JsonConvert.SerializeObject(new { code = (int)code, data = data }, Formatting.None) + ")");
+                owner.parentForm.ExecuteJavascript("miconn.callfun('loadVisitorList'," + JsonConvert.SerializeObject(new { code = (int)code, data = data }, Formatting.None) + ")");
             }
         }
 
         /// <summary>
         /// 请求参数: one named value as the request body.
         /// </summary>
-        private sealed class bc<T>
+        private sealed class SystemParameterName<T>
         {
             public T name;
 
-            public bc(T name)
+            public SystemParameterName(T name)
             {
                 this.name = name;
             }
@@ -109,9 +109,9 @@ namespace LandaTix.Code.JSObjects.Main
         /// <summary>
         /// 请求上下文: the bridge and the page's callback that PendingReply delivers to.
         /// </summary>
-        private sealed class atr
+        private sealed class PendingRequest
         {
-            public JSMain gdz;
+            public JSMain owner;
             public IJavascriptCallback callback;
         }
     }

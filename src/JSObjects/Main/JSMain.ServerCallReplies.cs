@@ -20,7 +20,7 @@ namespace LandaTix.Code.JSObjects.Main
         {
             public EnumErrorCode code;
             public JObject jData;
-            public atr owner;
+            public PendingRequest owner;
 
             /// <summary>
             /// Same delivery rule as FirstServerReply.Deliver, reached through owner instead.
@@ -33,7 +33,7 @@ namespace LandaTix.Code.JSObjects.Main
                 }
                 else
                 {
-                    owner.gdz.parentForm.ExecuteJavascript("<error-script-prefix>" + Public.String48 + "<error-script-suffix>");
+                    owner.owner.parentForm.ExecuteJavascript("<error-script-prefix>" + Public.String48 + "<error-script-suffix>");
                 }
             }
         }

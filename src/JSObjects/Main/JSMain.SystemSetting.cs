@@ -109,7 +109,7 @@ namespace LandaTix.Code.JSObjects.Main
             {
                 var f = (FMain)this.parentForm;
 
-                HttpResult result = this.GetSystemSetting(new bc<string>(Setting.String158014));
+                HttpResult result = this.GetSystemSetting(new SystemParameterName<string>(Setting.String158014));
 
                 EnumErrorCode code = EnumErrorCode.error;
                 JObject jData = null;
@@ -146,7 +146,7 @@ namespace LandaTix.Code.JSObjects.Main
             {
                 var f = (FMain)this.parentForm;
 
-                HttpResult result = this.GetSystemSetting(new bc<string>(Setting.String158162));
+                HttpResult result = this.GetSystemSetting(new SystemParameterName<string>(Setting.String158162));
 
                 // A non-OK status reaches neither the callback nor the error script. Parsing and
                 // the code check happen inside the UI delegate, not on this thread.

@@ -65,7 +65,7 @@ namespace LandaTix.Code.JSObjects.Main
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void OnOperatorClientOptionsLoaded()
         {
-            qam1QAD8qMvBYTF2J0N(parentForm, "");
+            RunScript(parentForm, "");
         }
 
         /// <summary>
@@ -78,8 +78,8 @@ namespace LandaTix.Code.JSObjects.Main
             // request.
             try
             {
-                aof _state = new aof();
-                _state.fst = this;
+                VisitorListState _state = new VisitorListState();
+                _state.owner = this;
                 // Starts as an empty object and the code starts as error, so any non-OK status or
                 // non-object reply still reaches the page in that state.
                 _state.data = new JObject();
@@ -112,7 +112,7 @@ namespace LandaTix.Code.JSObjects.Main
 
                 // As with the options request, the page is called back on the UI thread even when
                 // the request failed.
-                parentForm.InvokeOnUiThreadIfRequired(new Action(_state.fsu));
+                parentForm.InvokeOnUiThreadIfRequired(new Action(_state.Deliver));
             }
             catch (Exception ex)
             {

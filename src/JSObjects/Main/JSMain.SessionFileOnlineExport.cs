@@ -28,7 +28,7 @@ namespace LandaTix.Code.JSObjects.Main
 				try
 				{
 					string url = Config.ServerURL + (string)btFy13pd5uf4WC4h18.kgbOBx7BanbFa22Hp9.ol99ukmDA(162800);
-					HttpResult httpResult = HttpModule.HttpPost_WithAuth(url, JObject.Parse(gew.param));
+					HttpResult httpResult = HttpModule.HttpPost_WithAuth(url, JObject.Parse(request.param));
 					JObject job = null;
 					if (httpResult.StatusCode == HttpStatusCode.OK)
 					{
@@ -52,7 +52,7 @@ namespace LandaTix.Code.JSObjects.Main
 				}
 				// This runs after both success and caught failures, so the page always receives a
 				// callback, marshalled to the form's thread.
-				gew.geu.parentForm.InvokeOnUiThreadIfRequired(new Action(result.Callback));
+				request.owner.parentForm.InvokeOnUiThreadIfRequired(new Action(result.Callback));
 			}
 		}
 
@@ -69,7 +69,7 @@ namespace LandaTix.Code.JSObjects.Main
 				// "1" means the file was saved, "2" means the server answered data_error, and "0"
 				// covers everything else, including a failed download after a success code.
 				string text = (this.success ? "1" : ((this.code == EnumErrorCode.data_error) ? "2" : "0"));
-				((FMain)this.owner.gew.geu.parentForm).ExecuteJavascript("SessionFile_Callback" + "('" + text + "');");
+				((FMain)this.owner.request.owner.parentForm).ExecuteJavascript("SessionFile_Callback" + "('" + text + "');");
 			}
 		}
 
