@@ -17,7 +17,7 @@ namespace LandaTix.Forms
 {
     public partial class FMain : UIForm
     {
-        private sealed partial class cp
+        private sealed partial class RoboAssistedTask
         {
             internal void Run()
             {
@@ -64,8 +64,8 @@ namespace LandaTix.Forms
                     data[EncodedStrings.Get(18680)] = msg.visitorid;
                     data[EncodedStrings.Get(101506)] = JToken.FromObject(words);
                     // Run may execute off the UI thread, so the script call is marshalled first.
-                    boj.InvokeOnUiThreadIfRequired(() =>
-                        boj.ExecuteJavascript(EncodedStrings.Get(101570) +
+                    owner.InvokeOnUiThreadIfRequired(() =>
+                        owner.ExecuteJavascript(EncodedStrings.Get(101570) +
                                               JsonConvert.SerializeObject(data, Formatting.None, Consts.DateTimeConverter) +
                                               EncodedStrings.Get(9840)));
                 }

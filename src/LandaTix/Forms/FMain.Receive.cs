@@ -21,11 +21,11 @@ namespace LandaTix.Forms
         /// <summary>
         /// 机器人辅助的一次查询：访客消息的文字，那条消息，主窗体
         /// </summary>
-        private sealed partial class cp
+        private sealed partial class RoboAssistedTask
         {
             public string content;
             public MessageItem msg;
-            public FMain boj;
+            public FMain owner;
         }
 
         /// <summary>
@@ -165,14 +165,14 @@ namespace LandaTix.Forms
         }
 
         /// <summary>
-        /// 机器人辅助：本地设置 RoboAssisted 为 1 时，访客的文字消息在后台线程上拿去取推荐的词，交给界面（cp）
+        /// 机器人辅助：本地设置 RoboAssisted 为 1 时，访客的文字消息在后台线程上拿去取推荐的词，交给界面（RoboAssistedTask）
         /// </summary>
         private void DoRoboAssisted(MessageItem msg)
         {
             if (msg == null || Config.GetLocalSettingValue<int>(Consts.LocalSetting_RoboAssisted) != 1) return;
             TextMessage text = JsonConvert.DeserializeObject<TextMessage>(msg.content);
             if (text == null || string.IsNullOrEmpty(text.content)) return;
-            cp task = new cp() { content = CheckData.HtmlToText(text.content), msg = msg, boj = this };
+            RoboAssistedTask task = new RoboAssistedTask() { content = CheckData.HtmlToText(text.content), msg = msg, owner = this };
             Task.Run(new Action(task.Run));
         }
 
