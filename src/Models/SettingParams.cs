@@ -3,11 +3,11 @@ namespace LandaTix.Code.Models
     /// <summary>
     /// 系统参数请求项: one setting asked for by name (/cmdSysSettings/getSystemSettings*).
     /// </summary>
-    public class bc<T>
+    public class SystemSettingParam<T>
     {
         public T name { get; set; }
 
-        public bc(T name)
+        public SystemSettingParam(T name)
         {
             this.name = name;
         }

@@ -55,7 +55,7 @@ namespace LandaTix.Code.JSObjects.Main
                 //处理失败
                 else
                 {
-                    parentForm.ExecuteJavascript(MessageJsHelper.CreateMessageBox(JsonConvert.SerializeObject(new ap<string, string>(Res.Public.String1, Res.Login.String1))));
+                    parentForm.ExecuteJavascript(MessageJsHelper.CreateMessageBox(JsonConvert.SerializeObject(new MessageBoxContent<string, string>(Res.Public.String1, Res.Login.String1))));
                 }
             });
         }

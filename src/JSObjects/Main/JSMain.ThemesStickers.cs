@@ -84,7 +84,7 @@ namespace LandaTix.Code.JSObjects.Main
                 jobject = null;
                 item = null;
 
-                result = HttpModule.HttpPost_WithAuth(url, new be<int, string>(1, json));
+                result = HttpModule.HttpPost_WithAuth(url, new FavoriteRequest<int, string>(1, json));
 
                 isok = result.StatusCode == HttpStatusCode.OK;
                 if (isok)

@@ -106,7 +106,7 @@ namespace LandaTix.Code.JSObjects.Settings
 					List<object> ops = new List<object>();
 					foreach (int op in LoadSettingsOps)
 					{
-						ops.Add(new bc<string>(SettingsString(op)));
+						ops.Add(new SystemSettingParam<string>(SettingsString(op)));
 					}
 					HttpResult httpResult = owner.GetSystemSettingsByOp(ops);
 					// Starts as error, so a non-OK status or a body that is not a JSON object

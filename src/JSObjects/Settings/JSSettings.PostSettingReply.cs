@@ -133,11 +133,11 @@ namespace LandaTix.Code.JSObjects.Settings
                 // still runs with it, so the page must handle a missing parameter field.
                 JObject data = new JObject();
                 List<object> paramList = new List<object>();
-                paramList.Add(new bc<string>(btFy13pd5uf4WC4h18.kgbOBx7BanbFa22Hp9.ol99ukmDA(128292)));
-                paramList.Add(new bc<string>(btFy13pd5uf4WC4h18.kgbOBx7BanbFa22Hp9.ol99ukmDA(128322)));
-                paramList.Add(new bc<string>(btFy13pd5uf4WC4h18.kgbOBx7BanbFa22Hp9.ol99ukmDA(128360)));
-                paramList.Add(new bc<string>(btFy13pd5uf4WC4h18.kgbOBx7BanbFa22Hp9.ol99ukmDA(128402)));
-                paramList.Add(new bc<string>(btFy13pd5uf4WC4h18.kgbOBx7BanbFa22Hp9.ol99ukmDA(128428)));
+                paramList.Add(new SystemSettingParam<string>(btFy13pd5uf4WC4h18.kgbOBx7BanbFa22Hp9.ol99ukmDA(128292)));
+                paramList.Add(new SystemSettingParam<string>(btFy13pd5uf4WC4h18.kgbOBx7BanbFa22Hp9.ol99ukmDA(128322)));
+                paramList.Add(new SystemSettingParam<string>(btFy13pd5uf4WC4h18.kgbOBx7BanbFa22Hp9.ol99ukmDA(128360)));
+                paramList.Add(new SystemSettingParam<string>(btFy13pd5uf4WC4h18.kgbOBx7BanbFa22Hp9.ol99ukmDA(128402)));
+                paramList.Add(new SystemSettingParam<string>(btFy13pd5uf4WC4h18.kgbOBx7BanbFa22Hp9.ol99ukmDA(128428)));
                 HttpResult result = this.GetSystemSettings(paramList);
 
                 JObject jData = null;

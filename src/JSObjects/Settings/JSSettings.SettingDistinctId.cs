@@ -31,15 +31,15 @@ namespace LandaTix.Code.JSObjects.Settings
                     List<object> param = new List<object>();
                     {
                         // Entries go in key, value pairs; keep each value directly after its key.
-                        param.Add(new bc<string>(Translations.Key_userid));
-                        param.Add(new bc<string>(Config.My.Id));
+                        param.Add(new SystemSettingParam<string>(Translations.Key_userid));
+                        param.Add(new SystemSettingParam<string>(Config.My.Id));
 
-                        param.Add(new bc<string>(Translations.Key_distinct));
-                        param.Add(new bc<string>(Config.My.Distinct));
-                        param.Add(new bc<string>(Translations.Key_savepath));
-                        param.Add(new bc<string>(Config.My.SavePath));
-                        param.Add(new bc<string>(Translations.Key_allowreceiveoffline));
-                        param.Add(new bc<string>(Config.My.AllowReceiveOffline));
+                        param.Add(new SystemSettingParam<string>(Translations.Key_distinct));
+                        param.Add(new SystemSettingParam<string>(Config.My.Distinct));
+                        param.Add(new SystemSettingParam<string>(Translations.Key_savepath));
+                        param.Add(new SystemSettingParam<string>(Config.My.SavePath));
+                        param.Add(new SystemSettingParam<string>(Translations.Key_allowreceiveoffline));
+                        param.Add(new SystemSettingParam<string>(Config.My.AllowReceiveOffline));
                     }
 
                     string url = Config.ServerURL + "setting/setting";
