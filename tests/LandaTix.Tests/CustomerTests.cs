@@ -11,7 +11,7 @@ namespace LandaTix.Tests
     /// <summary>
     /// Customers in the chat (JSMain.CustomerCrm.cs, JSMain.RobotDicts.cs), CRM management
     /// (JSMain.MessageCrmHistory.cs through the Crm*Dispose classes), the CRM token (JSMain.JS_Tokens.cs),
-    /// leave messages and the online-time export (JSMain+4fc9e2e0.cs)
+    /// leave messages and the online-time export (JSMain.SessionFileOnlineExport.cs)
     /// against the server stand-in.
     /// </summary>
     [Collection("ui")]

@@ -37,142 +37,142 @@ namespace LandaTix.Code.JSObjects.Settings
                 parentForm.ExecuteJavascript("layer.msg('" + Res.Setting.String52 + "');");
         }
 
-        private sealed partial class agz
+        private sealed partial class FirstPost
         {
             public IJavascriptCallback jscb;
-            public JSSettings fco;
+            public JSSettings owner;
         }
 
         private sealed partial class SettingsRequest
         {
             public string json;
-            public JSSettings fat;
+            public JSSettings owner;
         }
 
         /// <summary>
         /// 查询结果: the data to the page's function, or the failure text.
         /// </summary>
-        private sealed class agh
+        private sealed class QueryResponse
         {
-            public QueryRequest fbe;
+            public QueryRequest request;
             public bool success;
             public JObject jData;
 
-            internal void fbf()
+            internal void Show()
             {
                 if (success)
-                    fbe.owner.parentForm.ExecuteJavascript(fbe.callback + "(" + JsonConvert.SerializeObject(jData["data"], Formatting.None) + ");");
+                    request.owner.parentForm.ExecuteJavascript(request.callback + "(" + JsonConvert.SerializeObject(jData["data"], Formatting.None) + ");");
                 else
-                    fbe.owner.parentForm.ExecuteJavascript("layer.msg('" + Res.Setting.String52 + "');");
+                    request.owner.parentForm.ExecuteJavascript("layer.msg('" + Res.Setting.String52 + "');");
             }
         }
 
-        private sealed partial class uu
+        private sealed partial class InitResult
         {
             public EnumErrorCode code;
             public JObject jData;
-            public ut eeo;
+            public InitRequest request;
         }
 
-        private sealed class ut
+        private sealed class InitRequest
         {
-            public JSSettings eem;
+            public JSSettings owner;
         }
 
-        private sealed partial class afp
+        private sealed partial class PagedExportState
         {
             public JObject obj;
-            public afo ezv;
+            public PagedExportRequest request;
 
-            private static void Vl8kdSO0wLLcIsfYC9Ii(JObject o, string key, JToken value) { o[key] = value; }
-            private static JToken rADlPeO0SD1x4wu38wMj(int value) { return value; }
-            private static object MOTrKSO0E4qsvfPIuj8S(JObject o) { return JsonConvert.SerializeObject(o); }
-            private static void yRyZcEO0cy9GMGhLbgGy(int ms) { System.Threading.Thread.Sleep(ms); }
-            private static void CYkYqSO0BSUx0OV8Ek4r(FSettings form, string script) { form.ExecuteJavascript(script); }
-            private static string MKMy63O0LQyEAEHuL2m7(string a, string b, string c) { return a + b + c; }
-            private static string goEsQGO05WMkPHw3gBYR() { return Res.Setting.String51; }
-            private static string TqiLt0O0pOHuDGoS5uTy() { return Res.Setting.String52; }
+            private static void SetValue(JObject o, string key, JToken value) { o[key] = value; }
+            private static JToken ToToken(int value) { return value; }
+            private static object Serialize(JObject o) { return JsonConvert.SerializeObject(o); }
+            private static void Sleep(int ms) { System.Threading.Thread.Sleep(ms); }
+            private static void RunScript(FSettings form, string script) { form.ExecuteJavascript(script); }
+            private static string Concat(string a, string b, string c) { return a + b + c; }
+            private static string SettingString51() { return Res.Setting.String51; }
+            private static string SettingString52() { return Res.Setting.String52; }
         }
 
-        private sealed class afo
+        private sealed class PagedExportRequest
         {
             public string json;
-            public JSSettings ezu;
+            public JSSettings owner;
         }
 
-        private sealed partial class jm
+        private sealed partial class SaveCallbackResult
         {
             public EnumErrorCode code;
-            public jl dho;
+            public SaveCallbackRequest request;
         }
 
-        private sealed class jl
+        private sealed class SaveCallbackRequest
         {
-            public JSSettings dhm;
+            public JSSettings owner;
             public IJavascriptCallback callback;
             public string jsarray;
         }
 
-        private sealed partial class jr
+        private sealed partial class CallbackPost
         {
-            private static object BafLuvs137EyhnUMgYjW(string a, string b) { return a + b; }
+            private static object Concat(string a, string b) { return a + b; }
             private static string wSvUcxs1Yv0iyEBf8X5y(int id) { return btFy13pd5uf4WC4h18.kgbOBx7BanbFa22Hp9.ol99ukmDA(id); }
-            private static object yFCjIVs1PkTsA3mGaxZQ(string json) { return JsonConvert.DeserializeObject(json); }
-            private static HttpStatusCode GpWRBAs1qkY0xJaRqGX9(HttpResult result) { return result.StatusCode; }
-            private static string hxx2Xks11ClnCVIUoIMg(HttpResult result) { return result.Html; }
-            private static int aT1GyRs1XH9cpP8WyLBs(JToken value) { return CheckData.Check_Int(value); }
-            private static JToken CJUq2Ms1bwGmyUdgiUF1(JObject o, string key) { return o[key]; }
-            private static void Vg4Dgks1aOgoaUF7WyhO(FSettings form, Action action) { form.InvokeOnUiThreadIfRequired(action); }
-            private static void McCqqos1JCTXyPvUHpSh(object text) { LogHelper.Log(text.ToString()); }
+            private static object Deserialize(string json) { return JsonConvert.DeserializeObject(json); }
+            private static HttpStatusCode GetStatusCode(HttpResult result) { return result.StatusCode; }
+            private static string GetHtml(HttpResult result) { return result.Html; }
+            private static int ToInt(JToken value) { return CheckData.Check_Int(value); }
+            private static JToken GetValue(JObject o, string key) { return o[key]; }
+            private static void InvokeOnUiThread(FSettings form, Action action) { form.InvokeOnUiThreadIfRequired(action); }
+            private static void Log(object text) { LogHelper.Log(text.ToString()); }
         }
 
         /// <summary>
-        /// jr's result: the page's callback on success, the failure text otherwise.
+        /// CallbackPost's result: the page's callback on success, the failure text otherwise.
         /// </summary>
-        private sealed class js
+        private sealed class CallbackPostResult
         {
-            public jr dia;
+            public CallbackPost request;
             public EnumErrorCode code;
 
-            internal void dib()
+            internal void ShowResult()
             {
                 if (code == EnumErrorCode.success)
-                    dia.jscb.ExecuteAsync();
+                    request.jscb.ExecuteAsync();
                 else
-                    dia.dhy.parentForm.ExecuteJavascript("layer.msg('" + Res.Setting.String52 + "');");
+                    request.owner.parentForm.ExecuteJavascript("layer.msg('" + Res.Setting.String52 + "');");
             }
         }
 
-        private sealed partial class pb
+        private sealed partial class DataCallbackRequest
         {
             public IJavascriptCallback callback;
-            public JSSettings dta;
+            public JSSettings owner;
         }
 
-        private sealed partial class pg
+        private sealed partial class IsAdminResult
         {
             /// <summary>
             /// 是否管理员: the answer's data to the page, or the failure text.
             /// </summary>
-            internal void dtn()
+            internal void Show()
             {
                 if (success)
-                    dtm.dtk.parentForm.ExecuteJavascript(Tip.show_loading(JsonConvert.SerializeObject(jData[Field.data], Formatting.None)));
+                    request.owner.parentForm.ExecuteJavascript(Tip.show_loading(JsonConvert.SerializeObject(jData[Field.data], Formatting.None)));
                 else
-                    dtm.dtk.parentForm.ExecuteJavascript(Tip.alert(Res.Setting.String1));
+                    request.owner.parentForm.ExecuteJavascript(Tip.alert(Res.Setting.String1));
             }
         }
 
-        private sealed partial class xb
+        private sealed partial class IpLogExportState
         {
             public JObject obj;
-            public xa eiz;
+            public IpLogExportRequest request;
         }
 
-        private sealed class xa
+        private sealed class IpLogExportRequest
         {
             public string json;
-            public JSSettings eiy;
+            public JSSettings owner;
         }
     }
 
