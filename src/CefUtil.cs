@@ -24,8 +24,10 @@ namespace LandaTix.Code
             settings.AcceptLanguageList = "zh-CN,zh;q=0.9,en;q=0.8";
             settings.CachePath = @"CefCache";
 
+#if DEBUG
             //暴露调试端口
             settings.RemoteDebuggingPort = 8088;
+#endif
             //可解决页面上某些控件在关闭Window时，children.Clear()会出现NullReferenceException的问题
             CefSharpSettings.FocusedNodeChangedEnabled = true;
             //解决renderer进程和browser进程间单向通讯，用于在主进程中需要调用渲染进程中的方法
