@@ -33,7 +33,7 @@ namespace LandaTix.Code.JSObjects.Settings
 
                 if (isMeAccount)
                 {
-                    data = "/meaccount/" + Config.AccountID + Config.AccountPassword + ConfigHelper.UserCenterOpenID + "/" + Config.OperatorName;
+                    data = "/meaccount/" + Config.AccountID + AESHelper.AESEncrypt(Config.AccountPassword) + ConfigHelper.UserCenterOpenID + "/" + Config.OperatorName;
                 }
                 else if (isQrCode)
                 {
