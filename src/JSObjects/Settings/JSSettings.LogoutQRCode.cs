@@ -52,7 +52,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     // UI thread.
                     parentForm.InvokeOnUiThreadIfRequired(new Action(()=> {
                         if (success) {
-                            parentForm.ExecuteJavascript(callback + "(0" + JsonConvert.SerializeObject(jData["data"], Formatting.None) + ");");
+                            parentForm.ExecuteJavascript(callback + "(0," + JsonConvert.SerializeObject(jData["data"], Formatting.None) + ");");
                             return;
                         }
                         parentForm.ExecuteJavascript("alert('" + Setting.String52 + "');");
