@@ -113,6 +113,18 @@ namespace LandaTix.Tests
             Call("SaveImgToLocal(" + JsonConvert.SerializeObject(url) + ",callback)", "SAVED_ALERT_PREFIX", File("local.png"));
             Assert.Equal(png, System.IO.File.ReadAllBytes(File("local.png")));
 
+            // Saved again over a larger file, once the dialog's overwrite question is answered: none of the old bytes stay.
+            File("local.png", new byte[png.Length * 2]);
+            int n = page.ScriptLog.Count;
+            s.Ui.Post(() => page.CallFromPage("JSInterface.SaveImgToLocal(" + JsonConvert.SerializeObject(url) + ",callback)"));
+            var pick = System.Threading.Tasks.Task.Run(() => s.PickFile(File("local.png")));
+            Form box = null;
+            s.Ui.WaitFor(() => (box = s.Ui.Run(() => Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.GetType().Name == "MessageBoxForm" && f.Visible))) != null, "overwrite question");
+            s.Ui.Run(() => box.Controls.OfType<Button>().First(b => b.Text == "OK").PerformClick());
+            pick.Wait();
+            Wait("SAVED_ALERT_PREFIX", n);
+            Assert.Equal(png, System.IO.File.ReadAllBytes(File("local.png")));
+
             string text = File("long.txt");
             Assert.Contains("long.txt", Call("SaveMessageLongTextLocal(\"{\\\"kind\\\":1}\",callback)", "callback(", text));
         }

@@ -87,7 +87,7 @@ namespace LandaTix.Code.JSObjects.Settings
                 {
                     byte[] buffer = new byte[512];
                     int len = resStream.Read(buffer, 0, buffer.Length);
-                    using (FileStream output = File.OpenWrite(fileName))
+                    using (FileStream output = File.Create(fileName))
                     {
                         while (len > 0)
                         {
