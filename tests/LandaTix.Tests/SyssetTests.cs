@@ -78,6 +78,9 @@ namespace LandaTix.Tests
         public void ASettingWithoutName_AndAnUnreachableSearchEngine_AreNotSaved()
         {
             Assert.Equal(1001, (int)Args(Call("SaveSystemSettings(" + Q("[{\"setval\":\"x\"}]") + ",callback)", "callback("))[1]);
+            // The same through SaveSystemSettings_ex: the page shows the failure, then gets the code.
+            Assert.Equal(1001, (int)Args(Call("SaveSystemSettings_ex(" + Q("[{\"setval\":\"x\"}]") + ",callback,1,\"op1\")", "callback("))[3]);
+            Assert.Contains("showError('保存失败')", page.ScriptLog);
 
             string engines = "[{\"setid\":\"DEFAULT_WEB_SEARCH_ENGINE\",\"setval\":\"[{\\\"url\\\":\\\"http://127.0.0.1:8080/nosuch\\\"}]\"}]";
             Call("SaveSettings(" + Q(engines) + ",callback)", "layer.alert('搜索引擎地址无法访问");

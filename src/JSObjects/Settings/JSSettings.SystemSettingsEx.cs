@@ -97,7 +97,7 @@ namespace LandaTix.Code.JSObjects.Settings
                         }
                         else
                         {
-                            (parentForm as FSettings).ExecuteJavascript($"({Public.String48})");
+                            (parentForm as FSettings).ExecuteJavascript($"window.showError('{Public.String48}')");
                         }
                     });
                 }
@@ -149,11 +149,11 @@ namespace LandaTix.Code.JSObjects.Settings
                     {
                         if (code == EnumErrorCode.success)
                         {
-                            (parentForm as FSettings).ExecuteJavascript($"({Public.String34})");
+                            (parentForm as FSettings).ExecuteJavascript($"showSuccess('{Public.String34}')");
                         }
                         else
                         {
-                            (parentForm as FSettings).ExecuteJavascript($"({Public.String33})");
+                            (parentForm as FSettings).ExecuteJavascript($"showError('{Public.String33}')");
                         }
 
                         // The callback runs after the notice, on success or failure, and gets the
