@@ -67,6 +67,9 @@ namespace LandaTix.Tests
             string url = (string)Received(vid, 1)["content"]["url"];
             Assert.StartsWith("http://127.0.0.1:8080/files/", url);
             Assert.Contains("\"status\":4", s.WaitScript("miconn.callfun('upload_success',"));
+            // An image message whose picture is already hosted: the page hears its state through a call.
+            s.Page.CallFromPage("JSCSharp.UploadImageMessage(" + JsonConvert.SerializeObject(JsonConvert.SerializeObject(new { msgid = "mi", clientmsgid = "ci", visitorid = vid, msgtype = 3, contenttype = 1, content = JsonConvert.SerializeObject(new { url }) })) + ")");
+            Assert.Matches("^receiveUploadImage\\(\\{\"msgid\":\"mi\",\"tempid\":\"ci\",\"state\":[34]\\}\\);$", s.WaitScript("receiveUploadImage"));
             using (var web = new System.Net.WebClient())
             {
                 Assert.Equal(File.ReadAllBytes(file), web.DownloadData(url));

@@ -116,7 +116,7 @@ namespace LandaTix.Code.JSObjects.Main
 
                 // ExecuteJavascript is marshalled onto the UI thread.
                 parentForm.InvokeOnUiThreadIfRequired(new Action(() => {
-                    parentForm.ExecuteJavascript("receiveUploadImage" + Newtonsoft.Json.JsonConvert.SerializeObject(data, new Newtonsoft.Json.JsonConverter[] { Consts.DateTimeConverter }) + "png");
+                    parentForm.ExecuteJavascript("receiveUploadImage(" + Newtonsoft.Json.JsonConvert.SerializeObject(data, new Newtonsoft.Json.JsonConverter[] { Consts.DateTimeConverter }) + ");");
                 }));
             }
             catch (Exception ex)
