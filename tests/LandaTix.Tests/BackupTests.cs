@@ -68,8 +68,10 @@ namespace LandaTix.Tests
         {
             Call("SendSettingGroupNotice", "{\"ServerId\":\"g1\",\"Message\":\"Welcome\"}", "", "ModifyServerNoticeByKick(\"g1\")");
             Call("SendSettingGroupAllBan", "{\"ServerId\":\"g1\",\"IsBanned\":1}", "", "SetAllowGroupSpeak(");
-            Call("ModifyVerifySetting", "{\"verify\":1}", ",callback", "app.tip('{0}');");
-            Call("UploadGroupInvite", "{\"invite\":0}", ",callback", "app.tip('{0}',en-US');");
+            Call("ModifyVerifySetting", "{\"verify\":1}", ",callback", "app.tip('操作成功');");
+            Call("ModifyVerifySetting", "{}", ",callback", "app.tip('操作失败，请稍后重试。');");
+            Call("UploadGroupInvite", "{\"invite\":0}", ",callback", "app.tip('en-US');");
+            Call("UploadGroupInvite", "{}", ",callback", "app.tip('zh-CN');");
             Call("SendSettingGroupNotice", "{\"Message\":\"Welcome\"}", "", "ShowTips('请求失败");
         }
 

@@ -50,17 +50,17 @@ namespace LandaTix.Code.JSObjects.Settings
                 {
                     if (code == EnumErrorCode.success)
                     {
-                        this.parentForm.ExecuteJavascript("app.tip('{0}');");
+                        this.parentForm.ExecuteJavascript(string.Concat("app.tip('", Setting.String48, "');"));
                         return;
                     }
                     // A no-data code gets its own tip; every other code, including an unparsed
                     // reply, gets the general failure tip.
                     if (code == EnumErrorCode.batchsend_no_data)
                     {
-                        this.parentForm.ExecuteJavascript(string.Concat("app.tip('{0}',", Public.String47, "');"));
+                        this.parentForm.ExecuteJavascript(string.Concat("app.tip('", Public.String47, "');"));
                         return;
                     }
-                    this.parentForm.ExecuteJavascript(string.Concat("app.tip('{0}',", Setting.String52, "');"));
+                    this.parentForm.ExecuteJavascript(string.Concat("app.tip('", Setting.String52, "');"));
                 });
             }
             catch (Exception ex)
@@ -100,10 +100,10 @@ namespace LandaTix.Code.JSObjects.Settings
                 {
                     if (code == EnumErrorCode.success)
                     {
-                        this.parentForm.ExecuteJavascript(string.Concat("app.tip('{0}',", Public.String48, "');")); ;
+                        this.parentForm.ExecuteJavascript(string.Concat("app.tip('", Public.String48, "');")); ;
                         return;
                     }
-                    this.parentForm.ExecuteJavascript(string.Concat("app.tip('{0}',", Public.String47, "');"));
+                    this.parentForm.ExecuteJavascript(string.Concat("app.tip('", Public.String47, "');"));
                 });
             }
             catch (Exception ex)
