@@ -56,11 +56,13 @@ namespace LandaTix.Tests
         }
 
         [Fact]
-        public void BackUpHistory_KeepsTheFile_TheFileLogListsIt_AndTextWithSpacesIsRefused()
+        public void BackUpHistory_KeepsTheFile_TheFileLogListsIt_AndTextOver200IsRefused()
         {
             BackUp("chat_history-2026", "callback()");
             Assert.Contains("\"size\":17", Call("GetFileLog", "{\"page\":1,\"size\":10,\"name\":\"backup_\"}", ",\"onFiles\"", "onFiles("));
-            BackUp("chat history", "文件无效");
+            BackUp("你好 chat history", "callback()");
+            BackUp(new string('x', 201), "文件无效");
+            Call("UpdateUserInfo", "{\"nickname\":\"Ann\"}", ",callback", "修改失败");
         }
 
         [Fact]

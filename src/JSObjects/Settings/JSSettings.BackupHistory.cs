@@ -58,7 +58,7 @@ namespace LandaTix.Code.JSObjects.Settings
                         }
                         else
                         {
-                            this.parentForm.ExecuteJavascript(Res.Setting.String1 + Res.Setting.String1 + Res.Setting.String2);
+                            this.parentForm.ExecuteJavascript(Res.Setting.String1 + Res.Setting.String3 + Res.Setting.String2);
                         }
                     });
                 }
@@ -106,13 +106,10 @@ namespace LandaTix.Code.JSObjects.Settings
                             }
 
                             // The upload is rejected if the text is empty, longer than 200
-                            // characters, changed by UrlEncode, or the file is not txt/html. Only
-                            // text that UrlEncode leaves unchanged passes, such as ASCII letters,
-                            // digits and marks like '-', '_' and '.'. A space becomes '+' and so
-                            // fails.
+                            // characters, or the file is not txt/html.
                             var data = sb.ToString();
                             // 检查如果读取的文件数据为空，超过200字符，或者不是文本，弹出提醒提示框并退出
-                            if (data.IsEmpty() || data.Length > 200 || data != HttpUtility.UrlEncode(data) || !CheckData.IsTxtOrHtml(fileName))
+                            if (data.IsEmpty() || data.Length > 200 || !CheckData.IsTxtOrHtml(fileName))
                             {
                                 this.parentForm.InvokeOnUiThreadIfRequired(() =>
                                 {
