@@ -198,6 +198,11 @@ namespace LandaTix.Tests
             int n = page.ScriptLog.Count;
             Call("SetUncommonInfo", "{\"hobby\":\"chess\"}", ",callback");
             Assert.Contains("chess", Wait("callback(", n));
+            n = page.ScriptLog.Count;
+            Call("SettingsAPI", "{\"apikey\":\"k1\"}", ",callback");
+            Assert.Contains("k1", Wait("callback(", n));
+            Call("SettingsAPI", "{}", ",callback");
+            Wait("popup('请求失败", n);
         }
     }
 }

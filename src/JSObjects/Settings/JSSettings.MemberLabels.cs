@@ -153,9 +153,17 @@ namespace LandaTix.Code.JSObjects.Settings
 
                 parentForm.InvokeOnUiThreadIfRequired(() => {
 
-                    // Runs for every request that completes without an exception, so the element
-                    // is hidden and the popup shown once the post returns.
-                    parentForm.ExecuteJavascript("$('#altetra').fadeOut();popup('" + Res.OperationResult.Msg72 + "')");
+                    // The element is hidden once the post returns; only a success code gets the
+                    // done popup and the server's data through the callback.
+                    if (code == Enums.EnumErrorCode.success)
+                    {
+                        parentForm.ExecuteJavascript("$('#altetra').fadeOut();popup('" + Res.OperationResult.Msg72 + "')");
+                        callback.ExecuteAsync(JsonConvert.SerializeObject(jData["data"], Formatting.None));
+                    }
+                    else
+                    {
+                        parentForm.ExecuteJavascript("$('#altetra').fadeOut();popup('" + Res.Setting.String1 + "')");
+                    }
                 });
             }
             catch (Exception ex)
