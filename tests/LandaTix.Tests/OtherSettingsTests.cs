@@ -65,6 +65,8 @@ namespace LandaTix.Tests
             Wait("showBottomMsg(\"操作失败，请稍后重试。:no settings given\")");
             Call("GetSystemSetting", "{\"name\":\"nothing\"}", ",callback");
             Wait("showBottomMsg('操作失败，请稍后重试。')");
+            Call("ClientSave", "{}", ",\"cb\"");
+            Wait("cb({\"code\":0,\"message\":\"请求失败，请稍后重试。\"})");
             Assert.DoesNotContain(page.ScriptLog, x => x.StartsWith("callback("));
         }
     }

@@ -52,7 +52,7 @@ namespace LandaTix.Code.JSObjects.Settings
                            }
                            else
                            {
-                               parentForm.ExecuteJavascript("({\"code\":0," + Res.Setting.String1 + "})");
+                               parentForm.ExecuteJavascript(callback + "({\"code\":0,\"message\":\"" + Res.Setting.String1 + "\"})");
                            }
                        });
                    }
@@ -104,7 +104,7 @@ namespace LandaTix.Code.JSObjects.Settings
                             }
                             else
                             {
-                                parentForm.ExecuteJavascript("({\"code\":0," + Res.Setting.String1 + "})");
+                                parentForm.ExecuteJavascript(callback + "({\"code\":0,\"message\":\"" + Res.Setting.String1 + "\"})");
                             }
                         });
                     }
