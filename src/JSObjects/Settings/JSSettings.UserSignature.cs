@@ -109,6 +109,7 @@ namespace LandaTix.Code.JSObjects.Settings
                     jParam.Remove("thumb");
                 }
                 jParam.Remove("IsCustomHead");
+                jParam["UserSignature"] = str_UserSignature;
                 string url = Config.ServerURL + "/SynMultiData";
                 var result = HttpModule.HttpPost_WithAuth(url, jParam);
                 EnumErrorCode code = EnumErrorCode.error;
