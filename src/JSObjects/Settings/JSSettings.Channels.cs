@@ -346,11 +346,11 @@ namespace LandaTix.Code.JSObjects.Settings
         private int width;
         private int height;
 
-        // 保存到本地: the page's JSON kept in the local cache of its kind and the account; the page's callback told
+        // 保存到本地: the page's JSON kept in the local cache of its kind and the account (menus where wechatGetApi reads them); the page's callback told
         private void SaveCacheToLocal(FSettings form, string kind)
         {
             string code = form.CurrFriend == null ? "" : form.CurrFriend.Server_CustomerCode;
-            bool saved = LandaTix.Code.ComObjects.Settings.MaterialMessageCache.SaveToSQLight(new LandaTix.Code.ComObjects.Settings.MaterialMessageCache().FromJSON(this.json), "WECHAT_" + kind.ToUpper() + "_CACHE_" + code);
+            bool saved = LandaTix.Code.ComObjects.Settings.MaterialMessageCache.SaveToSQLight(new LandaTix.Code.ComObjects.Settings.MaterialMessageCache().FromJSON(this.json), "WECHAT_" + (kind == "menu" ? "MENUS" : kind.ToUpper()) + "_CACHE_" + code);
             if (!string.IsNullOrEmpty(this.callbackName))
                 form.ExecuteJavascript(this.callbackName + "(" + JsonConvert.SerializeObject(saved) + ");");
         }

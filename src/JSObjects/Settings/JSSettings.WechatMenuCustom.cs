@@ -112,9 +112,9 @@ namespace LandaTix.Code.JSObjects.Settings
                     {
                         if (menu.code == parentForm.CurrFriend.Server_CustomerCode)
                         {
-                            // The same payload is saved as the menu cache before it is parsed as
-                            // custom replies.
-                            MaterialMessageCache.SaveToSQLight(new MaterialMessageCache().FromJSON(this.json), "WECHAT_MENUS_CACHE_" + menu.code);
+                            // The payload is saved in the account's custom-reply cache (not the
+                            // menu cache wechatGetApi reads) before it is parsed as custom replies.
+                            MaterialMessageCache.SaveToSQLight(new MaterialMessageCache().FromJSON(this.json), "WECHAT_CUSTOM_CACHE_" + menu.code);
                             bool flag;
                             cache = new WechatCustomCache().FromJSON(this.json, out flag);
                             // The panel is cleared and refilled only when parsing reports success.
