@@ -81,7 +81,7 @@ namespace LandaTix.Code.JSObjects.Settings
             {
                 jData = await Task.Run(() =>
                 {
-                    var result = HttpModule.HttpPost_WithAuth($"{Config.ServerURL}/setting/creditlog/myslist", null);
+                    var result = HttpModule.HttpPost_WithAuth($"{Config.ServerURL}/setting/creditlog/myslist", new { page = page, size = size });
 
                     if (result.StatusCode == System.Net.HttpStatusCode.OK)
                     {
